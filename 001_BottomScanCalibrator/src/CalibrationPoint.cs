@@ -1,0 +1,45 @@
+namespace BottomScanCalibrator
+{
+    /// <summary>
+    /// Ties one target position in millimetres to where it was seen in pixels, with its found
+    /// status.
+    /// </summary>
+    public class CalibrationPoint
+    {
+        private double _X;
+        private double _y;
+        private double _xPixel;
+        private double _yPixel;
+        private FoundStatus _foundStatus;
+
+        public double X_mm
+        {
+            get { return _X; }
+            set { _X = value; }
+        }
+
+        public double Y_mm
+        {
+            get { return _y; }
+            set { _y = value; }
+        }
+
+        public double X_pixel
+        {
+            get { return _xPixel; }
+            set { _xPixel = value; }
+        }
+
+        public double Y_pixel
+        {
+            get { return _yPixel; }
+            set { _yPixel = value; }
+        }
+
+        public FoundStatus Found
+        {
+            get { return _foundStatus; }
+            set { _foundStatus = value; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BottomScanCalibrator
+{
+    public enum FoundStatus
+    {
+        /// <summary>
+        /// Found is zero, so a default-initialized status reads as Found.
+        /// </summary>
+        Found, Expected, NearDataMatrix, NearFovEdge, OutsideImage
+    }
+}

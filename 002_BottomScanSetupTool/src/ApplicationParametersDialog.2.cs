@@ -1,0 +1,225 @@
+using System;
+using System.Windows.Forms;
+using BottomScanCalibrator;
+namespace BottomScanSetupTool
+{
+    public partial class ApplicationParametersDialog : Form
+    {
+        private void ValidateNumericInput(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // Only text boxes are checked. Other senders leave the error provider unchanged.
+            if (!(sender is TextBox textBox))
+            {
+                return;
+            }
+
+            // Any text that double.TryParse accepts clears the error. An empty string clears the
+            // message.
+            errorProvider.SetError(textBox, double.TryParse(textBox.Text, out double _) ? "" : "Please enter a valid number.");
+        }
+
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            // This validates the control that has focus before all children are checked, so its
+            // Validating handler runs first.
+            Validate();
+            if (this.ValidateChildren())
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+            else
+            {
+                _ = MessageBox.Show("There was an error in one or more of your parameters, please make sure that" +
+                    " your values are valid.");
+            }
+        }
+
+        private void SaveParametersToFile(object sender, EventArgs e)
+        {
+            SaveFileDialog fileDialog = new SaveFileDialog();
+            _ = fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
+            _ = fileDialog.Title = "Save Parameters";
+
+            if (fileDialog.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+
+            // Checked after the file is chosen, so invalid values still let the dialog open but
+            // nothing is written.
+            if (!this.ValidateChildren())
+            {
+                _ = MessageBox.Show("One or more of your parameters are invalid, so they were not saved.");
+                return;
+            }
+
+            using System.IO.StreamWriter file = new System.IO.StreamWriter(fileDialog.FileName);
+            file.Write(Newtonsoft.Json.JsonConvert.SerializeObject(InstallationParameters));
+            _ = System.Windows.Forms.MessageBox.Show("Successfully saved parameters to file.");
+        }
+
+        private void LoadParametersFromFile(object sender, EventArgs e)
+        {
+            OpenFileDialog fileDialog = new OpenFileDialog();
+            _ = fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
+            _ = fileDialog.Title = "Load Parameters";
+
+            if (fileDialog.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+
+            if (System.IO.File.Exists(fileDialog.FileName))
+            {
+                using System.IO.StreamReader file = new System.IO.StreamReader(fileDialog.FileName);
+                try
+                {
+                    InstallationParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<BSInstallationParameters>(file.ReadToEnd());
+                }
+                catch (Exception ex)
+                {
+                    using ErrorDialog ed = new ErrorDialog("An error occurred attempting to read your file.", ex.StackTrace, BSConstants.ErrorSeverity.Major);
+                    _ = ed.ShowDialog();
+                }
+                finally
+                {
+                    // Runs even when reading fails, so the fields are refilled from whatever
+                    // InstallationParameters holds after the attempt: the new values on success,
+                    // the earlier ones on an exception.
+                    PopulateFrom(InstallationParameters);
+                }
+            }
+        }
+
+        private void OnOffsetModeChanged(object sender, EventArgs e)
+        {
+            // Index 0 means no custom offset, so the text is cleared along with disabling the box.
+            if (exposureComboBox.SelectedIndex != 0)
+            {
+                customOffsetTextBox.Enabled = true;
+            }
+            else
+            {
+                customOffsetTextBox.Text = "";
+                customOffsetTextBox.Enabled = false;
+            }
+        }
+
+        private void OnFlowPanelResize(object sender, EventArgs e)
+        {
+            FlowLayoutPanel panel = (FlowLayoutPanel)sender;
+            // An empty panel has no container to size.
+            if (panel.Controls.Count <= 0)
+            {
+                return;
+            }
+            TableLayoutPanel container = (TableLayoutPanel)panel.Controls[0];
+            // Stretches the first child across the panel's client width minus the panel's
+            // horizontal margins.
+            container.Width = panel.ClientSize.Width - panel.Margin.Left - panel.Margin.Right;
+        }
+
+        private void CollectInstallationParameters(object sender, EventArgs e)
+        {
+            BSInstallationParameters iParams = InstallationParameters;
+
+            CalibrationCheckerBoard newBoard;
+
+            switch (calibrationBoardComboBox.SelectedIndex)
+            {
+                case 0:
+                    newBoard = BSConstants.CalibrationBoard_4Camera;
+                    break;
+                case 1:
+                    newBoard = BSConstants.CalibrationBoard_5Camera;
+                    break;
+                case 2:
+                    newBoard = BSConstants.CalibrationBoard_6Camera;
+                    break;
+                default:
+                    // Any index past the three standard boards keeps the current checkerboard
+                    // instead of replacing it.
+                    newBoard = InstallationParameters.CalibrationCheckerboard;
+                    break;
+            }
+            iParams.CalibrationCheckerboard = newBoard;
+
+            UpdateBoardDetails();
+
+            // The last entry in the board list counts as the custom board, so a custom entry must
+            // stay last. Only then can the camera pose controls be edited.
+            bool customBoard = calibrationBoardComboBox.SelectedIndex == calibrationBoardComboBox.Items.Count - 1;
+            cameraHeightUpDown.Enabled = customBoard;
+            mBrugD9Fdu.Enabled = customBoard;
+            cameraTiltUpDown.Enabled = customBoard;
+            cameraYawUpDown.Enabled = customBoard;
+            cameraRollUpDown.Enabled = customBoard;
+        }
+
+        public MeasurementSystem GetUnitSystem()
+        {
+            return measurementSystem;
+        }
+
+        private void OnCancelClicked(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void ApplyUnitSelection(object sender, EventArgs e)
+        {
+            // CheckedChanged fires on both the button being cleared and the one being set. Only
+            // the newly checked button acts, and only when the unit system actually changes.
+            if (sender is not RadioButton rb || !rb.Checked) return;
+            if (measurementSystem != MeasurementSystem.Imperial)
+            {
+                SwitchToImperialUnits();
+            }
+        }
+
+        private void OnUnitRadioCheckedChanged(object sender, EventArgs e)
+        {
+            if (sender is not RadioButton rb || !rb.Checked) return;
+            if (measurementSystem != MeasurementSystem.si)
+            {
+                SwitchToMetricUnits();
+            }
+        }
+
+        private void OnUnitSystemChanged(object sender, EventArgs e)
+        {
+            string hi = (string)modelComboBox.SelectedItem;
+            if (hi == "Custom")
+            {
+                lengthTextBox.Enabled = false;
+                // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The default
+                // on line 187 follows the same rule: 8.24 × 25.4 = 209.296.
+                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.si ? 6.76 : 171.704);
+                beltSpeedTextBox.Text = 3.0.ToString();
+            }
+            else
+            if (hi == "Automatic")
+            {
+                lengthTextBox.Enabled = false;
+                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.si ? 8.24 : 209.296);
+                beltSpeedTextBox.Text = 2.0.ToString();
+            }
+            else
+            {
+                // Models other than these two let the user enter a length. The text box keeps its
+                // current text and gets no default here.
+                lengthTextBox.Enabled = true;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,506 @@
+using BottomScanCalibrator;
+using BottomScanCalibrator.EncoderUtilities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace BottomScanSetupTool
+{
+    public partial class ApplicationParametersDialog : Form
+    {
+        /// <summary>
+        /// One entry per EncoderResolution value in enum declaration order; combo box index i maps
+        /// to encoderResolutions[i], so the combo list must be built from this same list.
+        /// </summary>
+        private readonly List<EncoderResolution> encoderResolutions;
+
+        private MeasurementSystem measurementSystem;
+        private BSInstallationParameters currentParameters;
+
+        private System.ComponentModel.IContainer components;
+        private Label statusLabel;
+        private ToolTip toolTip;
+        private Label warningLabel;
+        private Label beltSpeedLabel;
+        private TextBox beltSpeedTextBox;
+        private Label beltSpeedUnitLabel;
+        private TextBox maxCodeLengthTextBox;
+        private TextBox lengthTextBox;
+        private Label targetResolutionLabel;
+        private TextBox mrsGroupNameTextBox;
+        private Label mrsGroupNameLabel;
+        private TextBox triggerSourceDistanceTextBox;
+        private Label triggerSourceDistanceLabel;
+        private Label noteLabel;
+        private Label headingLabel;
+        private Button okButton;
+        private Button cancelButton;
+        private ErrorProvider errorProvider;
+        private Label firstTimeNoteLabel;
+        private ComboBox inputTypeComboBox;
+        private Label inputTypeLabel;
+        private PictureBox inputTypeDiagram;
+        private PictureBox directionDiagram;
+        private ComboBox modelComboBox;
+        private Label resolutionLabel;
+        private Label thresholdLabel;
+        private TextBox masterTriggerOnDelayTextBox;
+        private GroupBox directionGroupBox;
+        private Label checkerboardLabel;
+        private GroupBox measurementGroupBox;
+        private GroupBox exposureGroupBox;
+        private RadioButton directionForwardRadio;
+        private Label directionLabel;
+        private Label directionHintLabel;
+        private RadioButton directionReverseRadio;
+        private GroupBox unitsGroupBox;
+        private RadioButton metricRadioButton;
+        private RadioButton imperialRadioButton;
+        private Button firstTimeButton;
+        private Label beltSpeedHintLabel;
+        private TextBox masterTriggerOffDelayTextBox;
+        private Label triggerOffDelayLabel;
+        private Label triggerOnDelayLabel;
+        private Label exposureLabel;
+        private Label codeBlockLabel;
+        private Label pitchLabel;
+        private ComboBox encoderResolutionComboBox;
+        private ComboBox exposureComboBox;
+        private Label encoderResolutionLabel;
+        private TextBox customOffsetTextBox;
+        private TableLayoutPanel mainLayoutPanel;
+        private TableLayoutPanel measurementLayoutPanel;
+        private TableLayoutPanel unitsLayoutPanel;
+        private Label unitsLabel;
+        private Button helpButton;
+        private FlowLayoutPanel buttonPanel;
+        private TableLayoutPanel parametersLayoutPanel;
+        private Panel contentPanel;
+        private GroupBox codeGroupBox;
+        private TableLayoutPanel codeLayoutPanel;
+        private Label checkerboardRowsLabel;
+        private Label checkerboardColumnsLabel;
+        private Label gridPitchLabel;
+        private Label codePitchLabel;
+        private Label codeBlockSizeLabel;
+        private Label widthLabel;
+        private Label heightLabel;
+        private Label calibrationLabel;
+        private Label masterTriggerLabel;
+        private Label calibrationNoteLabel;
+        private NumericUpDown cameraHeightUpDown;
+        private NumericUpDown checkerboardHeightUpDown;
+        private NumericUpDown cameraTiltUpDown;
+        private NumericUpDown cameraYawUpDown;
+        private NumericUpDown cameraRollUpDown;
+        private ComboBox calibrationBoardComboBox;
+        private Label checkerboardTypeLabel;
+
+        /// <summary>
+        /// Builds default parameters, then loads them into the controls.
+        /// </summary>
+        public ApplicationParametersDialog(bool firstTime = false)
+        {
+            encoderResolutions = Enum.GetValues(typeof(EncoderResolution)).Cast<EncoderResolution>().ToList();
+
+            var p = new BSInstallationParameters
+            {
+                TargetResolution_dpmm = 6.76,
+                TargetResolutionThreshold_dpi = 2,
+                BeltSpeed_mps = 3,
+                MaxCodeLength_mm = 140,
+                MasterTriggerOnDelay_mm = 0,
+                MasterTriggerOffDelay_mm = 0,
+                MeasuredTriggerSourceDistance_mm = 0,
+                MRSGroupName = BSConstants.MRSGroupName,
+                InputType = BSInputType.Conveyor,
+                Direction = BSDirection.FarthestCameraFirst,
+                SetupMode = BSSetupMode.CalibrationCheckerboard,
+
+                CalibrationCheckerboard = new CalibrationCheckerBoard()
+            };
+
+            // Assigned before InitializeComponent and ApplyLanguage because ApplyLanguage reads
+            // InstallationParameters.
+            currentParameters = p;
+
+            InitializeComponent();
+
+            inputTypeComboBox.DataSource = new List<BSInputType>() { BSInputType.Conveyor, BSInputType.Divert, BSInputType.ConveyorInspectOnlyUni, BSInputType.ConveyorInspectOnlyBoth };
+
+            encoderResolutionComboBox.DataSource = encoderResolutions.Select(x => x.ToFriendlyString()).ToList();
+
+            // Runs after the data sources are bound so SelectedItem and SelectedIndex can be set.
+            // The measurementSystem field starts at the enum's default here.
+            ApplyLanguage();
+
+            if (firstTime)
+            {
+                firstTimeButton.Visible = false;
+
+                measurementSystem = MeasurementSystem.Metric;
+            }
+        }
+
+        public BSInstallationParameters InstallationParameters
+        {
+            get { return currentParameters; }
+            private set { currentParameters = value; }
+        }
+
+        /// <summary>
+        /// Switches the displayed units to the requested system before showing the dialog,
+        /// converting the current text. The radio button is checked after the conversion.
+        /// </summary>
+        public DialogResult ShowDialog(bool showFirstTimeNote, MeasurementSystem measurementSystem)
+        {
+            firstTimeNoteLabel.Visible = showFirstTimeNote;
+
+            if (measurementSystem != this.measurementSystem)
+            {
+                switch (measurementSystem)
+                {
+                    case MeasurementSystem.Metric:
+                        SetMetric();
+                        metricRadioButton.Checked = true; break;
+                    case MeasurementSystem.Imperial:
+                        SetImperial();
+                        imperialRadioButton.Checked = true; break;
+                }
+            }
+
+            return ShowDialog();
+        }
+
+        /// <summary>
+        /// Replaces the whole parameter object and reloads every control from it.
+        /// </summary>
+        public void UpdateParameters(BSInstallationParameters appParams)
+        {
+            InstallationParameters = appParams;
+           
+            ApplyLanguage();
+        }
+
+        /// <summary>
+        /// Loads InstallationParameters into the controls. The fields are written in metric, so the
+        /// form is first switched to metric, then switched back to imperial if it was imperial
+        /// before, which converts the freshly loaded values.
+        /// </summary>
+        private void ApplyLanguage()
+        {
+            var oldMeasurementSystem = measurementSystem;
+
+            // Called before the text boxes are overwritten. Any conversion it makes of the old
+            // text is immediately replaced.
+            SetMetric();
+
+            inputTypeComboBox.SelectedItem = InstallationParameters.InputType;
+
+            maxCodeLengthTextBox.Text = InstallationParameters.MaxCodeLength_mm.ToString();
+            beltSpeedTextBox.Text = InstallationParameters.BeltSpeed_mps.ToString();
+            lengthTextBox.Text = InstallationParameters.TargetResolution_dpmm.ToString();
+            mrsGroupNameTextBox.Text = InstallationParameters.MRSGroupName;
+            masterTriggerOnDelayTextBox.Text = InstallationParameters.MasterTriggerOnDelay_mm.ToString();
+            masterTriggerOffDelayTextBox.Text = InstallationParameters.MasterTriggerOffDelay_mm.ToString();
+            triggerSourceDistanceTextBox.Text = InstallationParameters.MeasuredTriggerSourceDistance_mm.ToString();
+            directionForwardRadio.Checked = InstallationParameters.Direction == BSDirection.ClosestCameraFirst;
+            directionReverseRadio.Checked = InstallationParameters.Direction == BSDirection.FarthestCameraFirst;
+
+            // Compares against the known board constants; anything else is treated as a custom
+            // board and selects the last combo entry.
+            if (InstallationParameters.CalibrationCheckerboard == BSConstants.CalibrationBoard_4Camera)
+            {
+                calibrationBoardComboBox.SelectedIndex = 0;
+            }
+            else if (InstallationParameters.CalibrationCheckerboard == BSConstants.CalibrationBoard_5Camera)
+            {
+                calibrationBoardComboBox.SelectedIndex = 1;
+            }
+            else if (InstallationParameters.CalibrationCheckerboard == BSConstants.CalibrationBoard_6Camera)
+            {
+                calibrationBoardComboBox.SelectedIndex = 2;
+            }
+            else // Custom
+            {
+                calibrationBoardComboBox.SelectedIndex = calibrationBoardComboBox.Items.Count - 1;
+            }
+
+            SetCheckerboardControlsFromConfig();
+
+            // An Exposure of 0 selects the first exposure option and leaves the custom text empty.
+            // Any other value selects the second option and shows the number.
+            exposureComboBox.SelectedIndex = InstallationParameters.Exposure == 0 ? 0 : 1;
+            customOffsetTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
+            // IndexOf returns -1 when MRSResolution is not in the list.
+            encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.MRSResolution);
+            if (oldMeasurementSystem == MeasurementSystem.Imperial)
+            {
+                SetImperial();
+            }
+
+            var targetResolution = InstallationParameters.TargetResolution_dpmm;
+            // Exact double comparison against the stored resolution. Any value other than 6.76 or
+            // 8.24 selects the third model entry.
+            modelComboBox.SelectedIndex = targetResolution == 6.76 ? 0 : targetResolution == 8.24 ? 1 : 2;
+
+            // Runs the controls' validation so any error markers reflect the loaded values.
+            ValidateChildren();
+        }
+
+        /// <summary>
+        /// Copies the checkerboard dimensions into the numeric controls. Assigning a value outside
+        /// a control's Minimum/Maximum throws, and the casts require the board to be a
+        /// CalibrationCheckerBoard.
+        /// </summary>
+        private void SetCheckerboardControlsFromConfig()
+        {
+            cameraRollUpDown.Value = 
+                (decimal) InstallationParameters.CalibrationCheckerboard.CodePitch;
+
+            cameraTiltUpDown.Value = 
+                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch;
+
+            cameraHeightUpDown.Value = 
+                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).Width;
+
+            checkerboardHeightUpDown.Value = 
+                (decimal) InstallationParameters.CalibrationCheckerboard.Height;
+            
+            cameraYawUpDown.Value = 
+                (decimal) InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
+        }        
+
+        /// <summary>
+        /// Converts the four unit-bearing text boxes from metric to imperial in place and relabels
+        /// their units. Text that does not parse is left unchanged, so an invalid entry survives
+        /// the switch for validation to flag.
+        /// </summary>
+        private void SetImperial()
+        {
+            measurementSystem = MeasurementSystem.Imperial;
+
+            // Max code length
+            double lengthInInches;
+            string maxCodeLengthAsInches;
+            if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInInches))
+            {
+                // For example, 140 mm / 25.4 = 5.51 in.
+                maxCodeLengthAsInches = System.Math.Round(lengthInInches / 25.4, 2).ToString();
+            }
+            else
+            {
+                maxCodeLengthAsInches = maxCodeLengthTextBox.Text;
+            }
+
+            maxCodeLengthTextBox.Text = maxCodeLengthAsInches;
+            warningLabel.Text = "in";
+
+            // Belt speed
+            double beltSpeedInInchesPerSecond;
+            string beltSpeedAsImperial;
+            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInInchesPerSecond))
+            {
+                // m/s to in/s: for example, 3 m/s / 0.00508 = 590.55 in/s. Rounding to two places
+                // means repeated unit switches can drift the stored value slightly.
+                beltSpeedAsImperial = System.Math.Round(beltSpeedInInchesPerSecond / 0.00508, 2).ToString();
+            }
+            else
+            {
+                beltSpeedAsImperial = beltSpeedTextBox.Text;
+            }
+
+            beltSpeedTextBox.Text = beltSpeedAsImperial;
+            statusLabel.Text = "in/s";
+
+            // Target resolution
+            double resolutionInDotsPerInch;
+            string resolutionAsImperial;
+            if (double.TryParse(lengthTextBox.Text, out resolutionInDotsPerInch))
+            {
+                // Dots per mm times 25.4 gives dots per inch: for example, 6.76 dpmm becomes 171.7
+                // dpi.
+                resolutionAsImperial = System.Math.Round(resolutionInDotsPerInch * 25.4, 2).ToString();
+            }
+            else
+            {
+                resolutionAsImperial = lengthTextBox.Text;
+            }
+
+            lengthTextBox.Text = resolutionAsImperial;
+            noteLabel.Text = "dpi";
+
+            // Trigger source to camera 1 distance
+            double mtsDistanceInInches;
+            string mtsDistanceAsImperial;
+            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInInches))
+            {
+                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInInches / 25.4, 2).ToString();
+            }
+            else
+            {
+                mtsDistanceAsImperial = triggerSourceDistanceTextBox.Text;
+            }
+
+            triggerSourceDistanceTextBox.Text = mtsDistanceAsImperial;
+            headingLabel.Text = "in";
+        }
+
+        /// <summary>
+        /// Inverse of SetImperial. It assumes the text boxes currently hold imperial values;
+        /// calling it on metric text would multiply them again.
+        /// </summary>
+        private void SetMetric()
+        {
+            measurementSystem = MeasurementSystem.Metric;
+
+            // Max code length
+            double length;
+            string maxCodeLengthAsMM;
+            if (double.TryParse(maxCodeLengthTextBox.Text, out length))
+            {
+                // For example, 5.51 in * 25.4 = 139.95 mm, so a metric/imperial round trip of 140
+                // mm does not return exactly 140.
+                maxCodeLengthAsMM = System.Math.Round(length * 25.4, 2).ToString();
+            }
+            else
+            {
+                maxCodeLengthAsMM = maxCodeLengthTextBox.Text;
+            }
+
+            maxCodeLengthTextBox.Text = maxCodeLengthAsMM;
+            warningLabel.Text = "mm";
+
+            // Belt speed
+            double beltSpeed;
+            string beltSpeedAsMetric;
+            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeed))
+            {
+                // For example, 590.55 in/s * 0.00508 = 3 m/s after rounding.
+                beltSpeedAsMetric = System.Math.Round( beltSpeed * 0.00508, 2).ToString();
+            }
+            else
+            {
+                beltSpeedAsMetric = beltSpeedTextBox.Text;
+            }
+
+            beltSpeedTextBox.Text = beltSpeedAsMetric;
+            statusLabel.Text = "m/s";
+
+            // Target resolution
+            double resolution;
+            string resolutionAsMetric;
+            if (double.TryParse(lengthTextBox.Text, out resolution))
+            {
+                resolutionAsMetric = System.Math.Round(resolution / 25.4, 2).ToString();
+            }
+            else
+            {
+                resolutionAsMetric = lengthTextBox.Text;
+            }
+
+            lengthTextBox.Text = resolutionAsMetric;
+            noteLabel.Text = "dpmm";
+
+            // Trigger source to camera 1 distance
+            double mtsDistance;
+            string mtsDistanceAsMetric;
+            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistance))
+            {
+                mtsDistanceAsMetric = System.Math.Round(mtsDistance * 25.4, 2).ToString();
+            }
+            else
+            {
+                mtsDistanceAsMetric = triggerSourceDistanceTextBox.Text;
+            }
+
+            triggerSourceDistanceTextBox.Text = mtsDistanceAsMetric;
+            headingLabel.Text = "mm";
+        }
+
+        /// <summary>
+        /// Writes the control values back into InstallationParameters in metric units. Returns
+        /// false if any control has an error or a conversion fails. The displayed unit system is
+        /// restored before returning, except on the early error return.
+        /// </summary>
+        private bool SaveChanges()
+        {
+            bool success = true;
+
+            var oldMeasurementSystem = measurementSystem;
+
+            // Conversions below assume metric text, so an imperial form is converted first.
+            if (oldMeasurementSystem != MeasurementSystem.Metric)
+            {
+                SetMetric();
+            }
+
+            if (errorProvider.ContainerControl.Controls.Cast<Control>().Any(HasError))
+            {
+                // Returns while the form may still be switched to metric even if it was imperial
+                // on entry.
+                return false;
+            }
+
+            try
+            {
+                // Throws if no encoder resolution is selected (index -1); the catch below reports
+                // it.
+                InstallationParameters.MRSResolution = encoderResolutions[encoderResolutionComboBox.SelectedIndex];
+
+                int exposure = 0;
+                // Unparseable custom exposure text leaves exposure at 0 because TryParse sets its
+                // out value to 0 on failure.
+                if (exposureComboBox.SelectedIndex != 0)
+                {
+                    int.TryParse(customOffsetTextBox.Text, out exposure);
+                }
+                InstallationParameters.Exposure = exposure;
+                InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.ClosestCameraFirst : BSDirection.FarthestCameraFirst;
+                InstallationParameters.InputType = (BSInputType) inputTypeComboBox.SelectedItem;
+
+                // Convert text to calibration setup tool settings.
+                InstallationParameters.MaxCodeLength_mm = Convert.ToDouble(maxCodeLengthTextBox.Text);
+                InstallationParameters.BeltSpeed_mps = Convert.ToDouble(beltSpeedTextBox.Text);
+                InstallationParameters.TargetResolution_dpmm = Convert.ToDouble(lengthTextBox.Text);
+                InstallationParameters.MRSGroupName = mrsGroupNameTextBox.Text;
+                InstallationParameters.MeasuredTriggerSourceDistance_mm = Convert.ToDouble(triggerSourceDistanceTextBox.Text);
+                InstallationParameters.MasterTriggerOnDelay_mm = Convert.ToDouble(masterTriggerOnDelayTextBox.Text);
+                InstallationParameters.MasterTriggerOffDelay_mm = Convert.ToDouble(masterTriggerOffDelayTextBox.Text);
+
+                // Decimal to int casts truncate any fractional part of the numeric controls.
+                InstallationParameters.CalibrationCheckerboard.Width = 
+                    (int) cameraHeightUpDown.Value;
+
+                InstallationParameters.CalibrationCheckerboard.Height = 
+                    (int) checkerboardHeightUpDown.Value;
+
+                ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch = 
+                    (double) cameraTiltUpDown.Value;
+
+                InstallationParameters.CalibrationCheckerboard.CodeBlockSize = 
+                    (int) cameraYawUpDown.Value;
+
+                InstallationParameters.CalibrationCheckerboard.CodePitch = 
+                    (int) cameraRollUpDown.Value;
+            }
+            catch (Exception ex)
+            {
+                using (var errorDialog = new ErrorDialog("Configuration Error", ex.StackTrace, BSConstants.ErrorSeverity.Error))
+                {
+                    errorDialog.ShowDialog();
+                }
+
+                success = false;
+            }
+
+            if (oldMeasurementSystem == MeasurementSystem.Imperial)
+            {
+                SetImperial();
+            }
+
+            return success;
+        }
+    }
+}

@@ -1,0 +1,367 @@
+using Cognex.DataMan.SDK;
+using Cognex.DataMan.SDK.Discovery;
+using Cognex.VisionPro;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using BottomScanCalibrator;
+using BottomScanCalibrator.Parameters;
+
+namespace BottomScanSetupTool
+{
+    public partial class DeviceDocument : UserControl
+    {
+        /// <summary>
+        /// Despite its name, this property reads and writes pendingRefresh. When true,
+        /// CalculateCameraParams passes null instead of a computed timeout.
+        /// </summary>
+        public bool UseCustomStitcherTimeout
+        {
+            get { return pendingRefresh; }
+            set { pendingRefresh = value; }
+        }
+
+        public event EventHandler<ImageArrivedDeviceDocumentEventArgs> ImageArrived
+        {
+            add { imageArrivedHandler += value; }
+            remove { imageArrivedHandler -= value; }
+        }
+
+        protected virtual void OnVisionToolRan(EventArgs e)
+        {
+            visionToolRanHandler?.Invoke(this, e);
+        }
+
+        protected virtual void RaiseReaderDisconnected()
+        {
+            readerConnectedHandler?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void RaiseReaderConnectionFailed()
+        {
+            readerConnectionFailed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void RaiseReaderConnected()
+        {
+            readerConnected?.Invoke(this, EventArgs.Empty);
+        }
+
+        // Wait until the reader has been discovered. Gives up after 45 seconds.
+        private bool WaitForDiscovery()
+        {
+            // Currently there is no way to cancel a discoverer, so we need to manage it ourselves. 
+            bool bCancel = false;
+            CancellationTokenSource ctsCancelSource = new CancellationTokenSource();
+
+            var searchForCamera = new EthSystemDiscoverer();
+            var systemDiscoveredHandler = new EthSystemDiscoverer.SystemDiscoveredHandler(OnReaderDiscovered);
+            searchForCamera.SystemDiscovered += systemDiscoveredHandler;
+            // The polling loop only exits when the discoverer stops on its own or bCancel is set;
+            // cancelling the token does not stop a loop that is already running.
+            Task tValue = Task.Run(() =>
+            {
+                while (searchForCamera.IsDiscovering)
+                {
+                    if (bCancel)
+                    {
+                        searchForCamera.Stop();
+                        break;
+                    }
+                    Thread.Sleep(100);
+                }
+
+            }, ctsCancelSource.Token);
+
+
+            // The 45 second limit runs in parallel with the polling task; whichever finishes first
+            // decides the result, and both paths cancel the shared token so neither outlives this
+            // call.
+            Task failure = Task.Delay(45 * 1000, ctsCancelSource.Token);
+
+            // Blocks the calling thread on .Result until discovery ends or the timeout elapses, so
+            // this method must not be called where blocking is unacceptable.
+            if (Task.WhenAny(tValue, failure).Result == failure)
+            {
+                ctsCancelSource.Cancel();
+                RaiseReaderConnectionFailed();
+                return false;
+            }
+            else
+            {
+                ctsCancelSource.Cancel();
+                // Short pause before detaching the handler so that discovery callbacks still in
+                // flight can reach OnReaderDiscovered.
+                Thread.Sleep(500);
+                // The handler is detached only on success; on timeout it stays attached to the
+                // discoverer.
+                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
+                return true;
+            }
+        }
+
+        internal string GetCameraName()
+        {
+            return Camera.SerialNumber;
+        }
+
+        internal Boolean HasBottomScanFeatureKey()
+        {
+            //this returns true if the feature is unlocked
+            return Camera?.HasBottomScanFeatureKey() ?? true;
+        }
+
+        internal BSDmccManagerResultSet GetManagerResults()
+        {
+            return Camera.Manager.ResultSet;
+        }
+
+
+        // This is a callback function that will receive the parsed XML string.  
+        private void DmccClient_XmlResultArrivedEvent(object sender, XmlResultArrivedEventArgs e)
+        {
+            var encoded = ExtractSdsResult(e.XmlResult);
+            // SdsResult is kept only when the decoded text contains the expected marker; otherwise
+            // it is cleared to null.
+            if (encoded.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(7532))) SdsResult = encoded; else SdsResult = null;
+        }
+
+        private string ExtractSdsResult(string xmlResult)
+        {
+            string returnValue = "";
+            XmlNodeList xmlNodes = null;
+            XmlNode xmlData = null;
+
+            XmlAttribute xmlAttr = null;
+            XmlNode xmlID = null;
+
+            XmlDocument searchXml = new XmlDocument();
+            // Setting the resolver to null stops the parser from resolving external resources
+            // referenced by the result XML.
+            searchXml.XmlResolver = null;
+            searchXml.LoadXml(xmlResult);
+
+            xmlNodes = searchXml.SelectNodes(ResourceStrings.StringLookup.mrRLEuaT3e(7544));
+
+            // With no matching node the result is an empty string, which the caller treats as no
+            // SDS result.
+            if (xmlNodes == null || xmlNodes.Count == 0)
+            {
+                return returnValue;
+            }
+
+            XmlNode node = xmlNodes[0];
+            xmlData = node.SelectSingleNode(ResourceStrings.StringLookup.mrRLEuaT3e(7576));
+            xmlID = node.SelectSingleNode(ResourceStrings.StringLookup.mrRLEuaT3e(7602));
+
+            Console.WriteLine(xmlID.InnerText);
+
+            if (systemInfo != null)
+            {
+                // Only data from the reader this document is connected to is decoded. Results
+                // naming another system are ignored.
+                if (string.Equals(systemInfo.SystemInfo.Name, xmlID.InnerText))
+                {
+                    xmlAttr = xmlData.Attributes[ResourceStrings.StringLookup.mrRLEuaT3e(7632)];
+                    if (xmlAttr != null && xmlAttr.InnerText == ResourceStrings.StringLookup.mrRLEuaT3e(7652))
+                    {
+                        if (!string.IsNullOrEmpty(xmlData.InnerText))
+                        {
+                            // The payload is base64-encoded UTF-8 text. A payload that is not
+                            // valid base64 throws here.
+                            var buffer = Convert.FromBase64String(xmlData.InnerText);
+                            returnValue = Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+                        }
+                    }
+                }
+            }
+
+            return returnValue;
+        }
+
+        private void OnCameraImageReady(object source, EventArgs e)
+        {
+            // Subscribers receive a bitmap copy of the camera image, while the display is given
+            // the camera image itself.
+            imageArrivedHandler?.Invoke(source, new ImageArrivedDeviceDocumentEventArgs(this, Camera.Image.ToBitmap()));
+            DisplayImage(Camera.Image);
+        }
+
+        public void ClearImage()
+        {
+            DisplayImage(null);
+        }
+
+
+        /// <summary>
+        /// Set all of the acquisition parameters required for the bottom side calibration
+        /// </summary>
+        /// <param name="applyMstSettings">whether or not to apply mst settings</param>
+        /// <param name="groupName">the group name to apply to the mst settings</param>
+        /// <param name="isMaster">whether or not it is a master or a slave</param>
+        /// <returns>returns 0 when there are no errors, or the number of settings that had errors/did not get wrote</returns>
+        public int ApplyCalibrationAcquisitionSettings(bool applyMstSettings, string groupName, bool isMaster, int exposure, int gain)
+        {
+            // force the tool to use the correct acquisition settings
+            try
+            {
+                // Clears any queued commands first, so that only the settings added below are
+                // sent.
+                Camera.Manager.ClearAll();
+                Camera.AddBSCalibAcquisitionSettings(exposure, gain);
+
+                // note - this should always be ignored for the bottom...
+                if (applyMstSettings)
+                {
+                    // A value of -1 or null appears to leave that parameter unset. This call sets
+                    // only the master/slave mode (2 for master, 1 for slave) and the group name.
+                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, isMaster ? (MSMode)2 : (MSMode)1, groupName, (Status)(-1), (Status)(-1), (Status)(-1));
+                    // The second call sets only the three trailing status flags. The last flag is
+                    // 0 for the master and 1 for a slave.
+                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, (MSMode)(-1), (string)null, (Status)1, (Status)1, isMaster ? (Status)0 : (Status)1);
+                }
+
+                // Only a Bottom document sends the settings. Any other type returns 0 without
+                // sending, even though settings were queued.
+                if (DeviceDocumentType == DeviceDocumentType.Bottom)
+                {
+                    Camera.Manager.SendAll();
+                }
+                else
+                {
+                    return 0;
+                }
+            }
+            catch (DataManException ex)
+            {
+                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.mrRLEuaT3e(7668) + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(7788), ex));
+            }
+            // Reached after a successful send or after a DataManException. The count of failed
+            // plus unsent commands is the error total, and it is 0 when everything was written.
+            return Camera.Manager.ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
+        }
+
+        public void ApplyTrainingSettings()
+        {
+            // force training to use the correct acquisition settings
+            try
+            {
+                Camera.Manager.ClearAll();
+                Camera.AddTrainingSettings();
+                Camera.Manager.SendAll();
+            }
+            catch (DataManException ex)
+            {
+                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.mrRLEuaT3e(7952), ex));
+            }
+        }
+
+        public bool CalculateCameraParams(BSSystemParameters systemParameters, double maxCodeLength_mm)
+        {
+            // Interval-dependent behaviour is set before the result parameters are calculated and
+            // applied.
+            Camera.SetIntervalDependentBehavior(systemParameters.AcqInterval_ms);
+            // Lengths in millimetres are converted to pixels using the calibrated DPMM. The
+            // maximum code length gets a 10% margin, so 50 mm at 8 DPMM becomes round(440) = 440.
+            // The timeout is encoder resolution divided by belt speed, for example 0.5 mm / 2 m/s
+            // = 0.25.
+            return Camera.SetCalculatedResultParams((int)Math.Round(systemParameters.EncoderResolution_mm * Calibrator.DPMM), (int)Math.Round(maxCodeLength_mm * Calibrator.DPMM * 1.1), Calibrator.DPI,
+                !UseCustomStitcherTimeout ? systemParameters.EncoderResolution_mm / systemParameters.BeltSpeed_mps : (double?)null);
+        }
+
+        public PTPStatus RefreshPtpStatus()
+        {
+            return Camera.RefreshPtpStatus();
+        }
+
+        internal Dictionary<string, string> GetCalibrationValues()
+        {
+
+            return new Dictionary<string, string>()
+            {
+                [ResourceStrings.StringLookup.mrRLEuaT3e(8024)] = Calibrator.Pan.ToString("N"),
+                [ResourceStrings.StringLookup.mrRLEuaT3e(8046)] = Calibrator.Tilt.ToString("N"),
+                [ResourceStrings.StringLookup.mrRLEuaT3e(8058)] = Calibrator.ConveyorRoll.ToString("N"),
+                [ResourceStrings.StringLookup.mrRLEuaT3e(8070)] = Calibrator.DPMM.ToString("N")
+            };
+        }
+
+        public string MessageFromException(string prompt, DataManException ex)
+        {
+            string message = prompt;
+            List<Type> reasonsWhyExtraInfoIsNotUseful = new List<Type>
+            {
+                typeof(Cognex.DataMan.SDK.OperationCanceledException),
+                typeof(UnknownErrorException),
+                typeof(InvalidResponseException),
+                typeof(ParameterRejectedException),
+                typeof(InvalidParameterException),
+                typeof(IncorrectChecksumException)
+            };
+
+            // For these exception types an extra property, fetched by reflection, is appended
+            // before the exception message.
+            if (reasonsWhyExtraInfoIsNotUseful.Contains(ex.GetType()))
+            {
+                message = message + Environment.NewLine + ex.GetType().GetProperty(ResourceStrings.StringLookup.mrRLEuaT3e(534)).GetValue(ex)?.ToString();
+            }
+            message = message + Environment.NewLine + ex.Message;
+            return message;
+        }
+
+        public bool BackupCamera(string backupPath, string backupFolderName)
+        {
+            try
+            {
+                // Any failure during backup is caught and reported only as false.
+                Camera.Backup(backupPath, backupFolderName);
+                return true;
+            }
+            catch
+            {
+            }
+            return false;
+        }
+
+        public void UpdatePerspectiveToolResults(bool success)
+        {
+            // This can be called from a worker thread, so it re-enters itself on the UI thread
+            // before touching labels.
+            if (InvokeRequired)
+            {
+                Invoke(new MethodInvoker(() => UpdatePerspectiveToolResults(success)));
+                return;
+            }
+
+            if (display.Image != null)
+            {
+                // The Euler order is set before Pan and Tilt are read, so the displayed angles use
+                // that convention.
+                Calibrator.EulerOrder = ResourceStrings.StringLookup.mrRLEuaT3e(8094);
+                if (success)
+                {
+                    // Pan and tilt near parallel show a fixed text instead of a number.
+                    detailLabel7.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.mrRLEuaT3e(8104) : Calibrator.Pan.ToString("N");
+                    detailLabel11.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.mrRLEuaT3e(8104) : Calibrator.Tilt.ToString("N");
+                    detailLabel1.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.mrRLEuaT3e(54));
+                    AddCalibrationMarkers();
+                }
+                else
+                {
+                    detailLabel7.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+                    detailLabel11.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+                    detailLabel1.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+                }
+            }
+
+            // Raised even when no image is displayed, so listeners are notified after every tool
+            // run.
+            OnVisionToolRan(EventArgs.Empty);
+        }
+    }
+}

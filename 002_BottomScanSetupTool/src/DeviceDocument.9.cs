@@ -1,0 +1,106 @@
+using System;
+using System.Windows.Forms;
+using Cognex.VisionPro;
+using Cognex.VisionPro.Exceptions;
+using BottomScanCalibrator;
+using System.Threading.Tasks;
+
+namespace BottomScanSetupTool
+{
+    public partial class DeviceDocument : UserControl
+    {
+
+        /// <summary>
+        /// Reports the roll tool's failure by type. The button stays disabled for the whole run so
+        /// a second run cannot start while one is pending.
+        /// </summary>
+        private async void StartRollTool()
+        {
+            this.GapClearButton.Enabled = false;
+            Exception error = await RunRollTool(null, null);
+            var securityError = error as Cognex.VisionPro.Exceptions.CogSecurityViolationException;
+            if (securityError != null)
+            {
+                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35718) + securityError.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35884));
+            }
+            else
+            {
+                // Tool failures can arrive wrapped in an AggregateException. Only too-few-vertices
+                // fit errors are shown; any other inner exception is rethrown, which leaves the
+                // button disabled.
+                var e = error as AggregateException;
+                if (e != null)
+                {
+                    foreach (Exception i in e.InnerExceptions)
+                    {
+                        if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                        {
+                            MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(36064));
+                        }
+                        else
+                            throw (i);
+                    }
+                }
+                else if (error != null)
+                {
+                    MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(36064));
+                }
+            }
+            this.GapClearButton.Enabled = true;
+        }
+        /// <summary>
+        /// Same reporting as the roll path, except a timeout is handled first. An unwrapped error
+        /// that is none of the three cases is silently ignored here.
+        /// </summary>
+        private async void StartPerspectiveTool()
+        {
+            this.GapSetButton.Enabled = false;
+            Exception error = await RunPerspectiveTool(null, null);
+            if (error is TimeoutException)
+            {
+                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35522), ResourceStrings.StringLookup.mrRLEuaT3e(35644));
+            }
+            else
+            {
+                var securityError = error as Cognex.VisionPro.Exceptions.CogSecurityViolationException;
+                if (securityError != null)
+                {
+                    MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35718) + securityError.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35884));
+                }
+                else
+                {
+                    var e = error as AggregateException;
+                    if (e != null)
+                    {
+                        foreach (Exception i in e.InnerExceptions)
+                        {
+                            if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                            {
+                                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35644));
+                            }
+                            else
+                                throw (i);
+                        }
+                    }
+                }
+            }
+            this.GapSetButton.Enabled = true;
+        }
+        private async void LoadDeviceSettings()
+        {
+            this.firstButton.Enabled = false;
+            Task<int> restoreTask = RestoreCalibBgw(false, true, "", "");
+            // The dialog receives the restore task, and ShowDialog blocks this handler until the
+            // dialog closes.
+            var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(36124), this.DeviceName), restoreTask);
+            waitingDialog.ShowDialog();
+            // The controls are re-enabled only when the restore returns 0. Any other result leaves
+            // them as they were, but the button is always restored.
+            if (await restoreTask == 0)
+            {
+                PostEnabledState(true);
+            }
+            this.firstButton.Enabled = true;
+        }
+    }
+}

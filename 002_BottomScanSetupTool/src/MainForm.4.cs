@@ -1,0 +1,424 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Windows.Forms;
+using global::BottomScanCalibrator;
+using BottomScanSetupTool.AdvancedDeviceSettings;
+
+namespace BottomScanSetupTool
+{
+    public partial class MainForm : Form
+    {
+        #region "Handlers - Main Form"
+
+        /// <summary>
+        /// Backs up the settings of every device document and reports the outcome.
+        /// </summary>
+        /// <param name="sender">not used</param>
+        /// <param name="e">not used</param>
+        private void CheckDeviceDocuments(object sender, EventArgs e)
+        {
+            object message;
+            BackupContext context = new BackupContext();
+            context.form = this;
+            // The UTC time text is passed through SanitizeLineName because the default DateTime
+            // format can contain characters that are not valid in a path.
+            context.backupPath = (string)ConcatThreeStrings(this.installationParameters.MRSGroupName,
+                                                            GetResourceString(8456),
+                                                            SanitizeLineName(DateTime.UtcNow.ToString()));
+
+            // All stops at the first device whose backup fails, so later devices are not backed up
+            // and the failure message is shown.
+            if (!this.Documents.All(context.BackupDevice))
+            {
+                message = ResourceStrings.StringLookup.mrRLEuaT3e(15692);
+            }
+            else
+            {
+                message = GetResourceString(15772);
+            }
+
+            ShowMessageBoxWithIcon(message,
+                                   ResourceStrings.StringLookup.mrRLEuaT3e(15820),
+                                   MessageBoxButtons.OK,
+                                   MessageBoxIcon.Exclamation);
+        }
+
+        /// <summary>
+        /// Opens the advanced settings window
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        [SuppressMessage(
+            "Microsoft.Security",
+            "CA2000:Dispose objects before losing scope",
+            Justification = "Disposed during form closing")]
+        private void OnAdvancedSettingsLinkClicked(
+            object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            AdvancedDeviceSettingsForm advancedDeviceSettingsForm;
+
+            // Check if any device exists
+            if (!this.Documents.Any())
+            {
+                ShowMessage(GetResourceString(16188));
+
+                return;
+            }
+
+
+            // Pass the list of device documents
+            advancedDeviceSettingsForm = new AdvancedDeviceSettingsForm(this.Documents);
+
+            try
+            {
+                advancedDeviceSettingsForm.ShowDialog();
+            }
+            finally
+            {
+                if (advancedDeviceSettingsForm != null)
+                {
+                    ((IDisposable)advancedDeviceSettingsForm).Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Occurs when the go static button is clicked.
+        /// Asks whether the static setup should run, and puts all of the DeviceDocuments into static mode
+        /// </summary>
+        /// <param name="sender">not used</param>
+        /// <param name="e">not used</param>
+        private void goStaticButton_Click(object sender, EventArgs e)
+        {
+            bool result;
+            string macAddresses;
+
+            List<BSDmccManagerResultSet> deviceResultSets;
+
+            // The state is set to test before the prompt, so it is changed even when the user
+            // answers No or there are no devices.
+            ApplicationState = BSConstants.AppState.AppTest;
+
+            macAddresses = JoinStrings(this.SystemInfos
+                                           .Where(DelegateCache.Instance.IsSystemInfoValid)
+                                           .Select(DelegateCache.Instance.GetMacAddressText)
+                                           .ToList());
+
+            result = false;
+
+            // Ask only if there are devices
+            if (this.Documents.Any())
+            {
+                // With no devices the question is never asked and the static setup is skipped.
+                result = MessageBox.Show(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(16346),
+                                                       (string)GetNewLine(),
+                                                       ResourceStrings.StringLookup.mrRLEuaT3e(16532)),
+                                         "",
+                                         MessageBoxButtons.YesNo) == DialogResult.Yes;
+            }
+
+            if (result)
+            {
+                RunStaticSetup(macAddresses);
+
+                // Result sets are collected after RunStaticSetup so that they reflect the commands
+                // it issued.
+                deviceResultSets = this.Documents.Select(DelegateCache.Instance.GetDmccResultSetOf).ToList();
+
+                // Move to next step.
+                SettingsDialog.PopulatePreStaticCommands(deviceResultSets);
+                ShowChangedSettings(SettingsDialog, AppStep.PreStatic);
+            }
+
+            // This runs whether or not the user confirmed, so devices are left in static mode even
+            // after a No.
+            foreach (var device in this.Documents)
+            {
+                // The device document has to be in static mode while doing calibration
+                device.Mode = DeviceDocumentMode.Static;
+            }
+        }
+
+        /// <summary>
+        /// Starts the static scan when every device is ready for it,
+        /// otherwise tells the user why it cannot start
+        /// </summary>
+        /// <param name="sender">not used</param>
+        /// <param name="e">not used</param>
+        private void OnStartStaticScan(object sender, EventArgs e)
+        {
+            // The static state is entered only when every document already has a static run; with
+            // no documents All returns true.
+            if (AreAllDevicesConfigured())
+            {
+                ApplicationState = BSConstants.AppState.AppStatic;
+                BuildPreviewSheet();
+                return;
+            }
+
+            ShowMessage(ResourceStrings.StringLookup.mrRLEuaT3e(16656));
+        }
+
+        /// <summary>
+        /// Checks whether every device document has a static run.
+        /// </summary>
+        /// <returns>true if all devices are ready</returns>
+        private bool AreAllDevicesConfigured()
+        {
+            return this.Documents.All(DelegateCache.Instance.HasStaticRun);
+        }
+
+        /// <summary>
+        /// Selects the device page that belongs to the clicked thumbnail
+        /// </summary>
+        /// <param name="sender">the clicked thumbnail</param>
+        /// <param name="e">not used</param>
+        private void OnThumbnailClicked(object sender, EventArgs e)
+        {
+            int tabPageId;
+            // The thumbnail's position in the panel must match the tab index of its device page. A
+            // sender that is not a PictureBox gives -1, which clears the selection.
+            tabPageId = thumbnailPanel.Controls.IndexOf(sender as PictureBox);
+
+            DevicePages.SelectedIndex = tabPageId;
+        }        
+        #endregion
+        
+        #region "UserControl Handlers"
+        /// <summary>
+        /// Logic for when the Edit installation parameters button is pressed
+        /// </summary>
+        /// <returns>void</returns>
+        private void EditInstallationParameters(object sender, EventArgs e)
+        {
+            var applicationDialog = new ApplicationParametersDialog(false);
+
+            try
+            {
+                // The dialog is filled from the current parameters, so Cancel leaves them
+                // untouched.
+                UpdateApplicationParameters(applicationDialog, this.installationParameters);
+
+                if (ShowApplicationParametersDialog(applicationDialog, false, this.Units) == DialogResult.OK)
+                {
+                    // Update our Parameter set
+                    this.installationParameters = applicationDialog.InstallationParameters;
+
+                    // Update the measurement system setting
+                    this.Units = applicationDialog.GetUnitSystem();
+
+                    // convert the resolution text
+                    this.ApplyMeasurementSystem(this.Units);
+
+                    // The refresh must follow the units update, because it rewrites the resolution
+                    // text in the newly chosen units.
+                    RefreshDisplay();
+                }
+            }
+            finally
+            {
+                if (applicationDialog != null)
+                {
+                    ((IDisposable)applicationDialog).Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the limits and value of the exposure control from the installation parameters
+        /// and warns when the configured exposure is out of range
+        /// </summary>
+        private void UpdateExposureControls()
+        {
+            int maximumExposure = ComputeStepCount(this.installationParameters.BeltSpeed_mps,
+                                                   this.installationParameters.TargetResolution_dpmm);
+
+            if (this.installationParameters.Exposure == 0)
+            {
+                DefaultValue = MaxInt(15, Math.Min(maximumExposure, 50));
+                ExposureUpDown.Maximum = maximumExposure;
+                ExposureUpDown.Value = IntToDecimal(Math.Max(15, DefaultValue));
+                ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.AppTest;
+                // A zero exposure means none is configured: the control gets a default clamped to
+                // 15..50 and capped by the belt-derived maximum, and is editable only in test
+                // state. For example, a step count of 30 gives a default of 30, one of 80 gives
+                // 50.
+                return;
+            }
+
+            // With a configured exposure the upper limit is at least 100 even when the
+            // belt-derived maximum is lower, so an out-of-range stored value can still be shown
+            // before the warning below.
+            SetNumericMaximum(ExposureUpDown, IntToDecimal(MaxInt(100, maximumExposure)));
+            SetNumericMinimum(ExposureUpDown, new decimal(15));
+            DefaultValue = MaxInt(15, GetExposure2(this.installationParameters));
+            // The value is clamped into the control's range, because setting a NumericUpDown value
+            // outside Minimum..Maximum throws.
+            SetNumericValue(ExposureUpDown,
+                            Math.Min(Math.Max(ExposureUpDown.Minimum, IntToDecimal(DefaultValue)),
+                                     ExposureUpDown.Maximum));
+            ExposureUpDown.Enabled = false;
+
+            // The warning uses the belt-derived maximum, not the control's maximum, so a value of
+            // 90 with a maximum of 60 is displayed but still flagged.
+            if (this.installationParameters.Exposure > maximumExposure ||
+                this.installationParameters.Exposure < 15)
+            {
+                ShowMessageBoxWithIcon(ResourceStrings.StringLookup.mrRLEuaT3e(15850),
+                                       ResourceStrings.StringLookup.mrRLEuaT3e(16152),
+                                       MessageBoxButtons.OK,
+                                       MessageBoxIcon.Exclamation);
+            }
+        }
+
+        /// <summary>
+        /// Converts the resolution text to the given measurement system
+        /// and switches the angles display accordingly
+        /// </summary>
+        /// <param name="units">the measurement system to show</param>
+        private void ApplyMeasurementSystem(MeasurementSystem units)
+        {
+            double resolution;
+
+            if (units == MeasurementSystem.Imperial)
+            {
+                if (double.TryParse(SavedPath, out resolution))
+                {
+                    // Converting from per-millimetre to per-inch multiplies by 25.4, so 8 becomes
+                    // 203.2. Text that does not parse stays unchanged.
+                    SavedPath = (resolution * 25.4).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(44));
+                }
+
+                anglesDisplay.ToImperial();
+            }
+            else
+            {
+                if (double.TryParse(SavedPath, out resolution))
+                {
+                    // Converting back divides by 25.4, so 203.2 becomes 8. Calling this twice with
+                    // the same units converts the text twice, so it must run only when the unit
+                    // system changes.
+                    SavedPath = (resolution / 25.4).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(54));
+                }
+
+                anglesDisplay.ToMetric();
+            }
+
+            ShowAnglesText(anglesDisplay, SavedPath);
+        }
+
+        /// <summary>
+        /// Pushes the installation parameters to the devices and calibrators
+        /// and refreshes the resolution, gain and exposure controls
+        /// </summary>
+        private void RefreshDisplay()
+        {
+            // Each document and its stitching trainer receive the current parameters before the
+            // calibrators are updated.
+            foreach (DeviceDocument document in this.Documents)
+            {
+                document.Direction = this.installationParameters.Direction;
+                SetInstallationParameters(document, this.installationParameters);
+                SetPhysicalCheckerBoard(GetStitchingTrainer(document),
+                                        GetCalibrationCheckerboard(this.installationParameters));
+            }
+
+            if (this.Units != MeasurementSystem.Imperial)
+            {
+                SavedPath = this.installationParameters.TargetResolution_dpmm.ToString((string)GetResourceString(54));
+            }
+            else
+            {
+                SavedPath = GetTargetDpi(this.installationParameters).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(44));
+            }
+
+            foreach (BSCalibrator calibrator in this.Calibrators)
+            {
+                // Calibrators always work in DPI, whatever unit system is displayed.
+                SetTargetDpi(calibrator, GetTargetDpi(this.installationParameters));
+                calibrator.TargetDPIThreshold = this.installationParameters.TargetResolutionThreshold_dpi;
+            }
+
+            anglesDisplay.Reset(true);
+            ShowAnglesText(anglesDisplay, SavedPath);
+
+            Tolerance = GetGain(this.installationParameters);
+            // Gain is clamped into the control's range before it is assigned, to avoid an
+            // out-of-range exception.
+            SetNumericValue(GainUpDown,
+                            Math.Min(MaxDecimal(GetNumericMinimum(GainUpDown), ToDecimal(Tolerance)),
+                                     GainUpDown.Maximum));
+
+            // Exposure limits depend on belt speed and target resolution, so they are recomputed
+            // after every parameter change.
+            UpdateExposureControls();
+        }
+
+        /// <summary>
+        /// Asks for the installation parameters and then opens a dialog to edit the report information.
+        /// Closes the form when the parameters are not confirmed.
+        /// </summary>
+        /// <param name="sender">not used</param>
+        /// <param name="e">not used</param>
+        [SuppressMessage(
+           "Microsoft.Security",
+           "CA2000:Dispose objects before losing scope",
+           Justification = "Disposed upon closing")]
+        private void OnEditReportInfo(object sender, EventArgs e)
+        {
+            EditReportInfoDlg editReportInfoDlg;
+            ApplicationParametersDialog applicationDialog;
+            this.Activate();
+
+            applicationDialog = new ApplicationParametersDialog(true);
+
+            try
+            {
+                ShowApplicationParametersDialog(applicationDialog, true, MeasurementSystem.Metric);
+
+                // Anything other than OK closes the whole form, because no work can proceed
+                // without installation parameters.
+                if (applicationDialog.DialogResult != DialogResult.OK)
+                {
+                    CloseForm(this);
+                    return;
+                }
+
+                this.Units = applicationDialog.GetUnitSystem();
+                // The unit conversion runs before RefreshDisplay, which then rewrites the
+                // resolution text from the new parameters.
+                this.ApplyMeasurementSystem(this.Units);
+                this.installationParameters = (BSInstallationParameters)GetApplicationInstallationParameters(applicationDialog);
+                this.Report.ApplicationParameters = this.installationParameters;
+                RefreshDisplay();
+                // Exposure is pushed to the devices as a background task, so the report dialog
+                // opens without waiting for it.
+                RunTask(new Action(ApplyExposureToDocuments));
+
+                editReportInfoDlg = new EditReportInfoDlg(this.Report);
+
+                try
+                {
+                    editReportInfoDlg.ShowDialog();
+                }
+                finally
+                {
+                    if (editReportInfoDlg != null)
+                    {
+                        ((IDisposable)editReportInfoDlg).Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (applicationDialog != null)
+                {
+                    ((IDisposable)applicationDialog).Dispose();
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,107 @@
+using BottomScanCalibrator;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace BottomScanSetupTool
+{
+    public partial class MainForm : Form
+    {
+        private async void RunToolOnDevices(VisionTool tool)
+        {
+            if (!Documents.Any(x => x.HasImage))
+            {
+                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(36188));
+                return;
+            }
+
+            // Image updates are paused so that no new frame replaces a device's image while its
+            // tool is running.
+            Documents.ForEach(device => UnsubscribeImageArrived(device));
+
+            // Tasks start here and run in parallel. ToDictionary throws if two devices share a
+            // DeviceName.
+            var tasks = Documents.ToDictionary(x => x.DeviceName, device => RunToolAsync(device, tool));
+            var allTasks = Task.WhenAll(tasks.Values);
+
+            new WaitingDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36334), allTasks).ShowDialog();
+
+            await allTasks;
+
+            // Every task has finished by now, so reading Result cannot block. A non-null Exception
+            // marks that device as failed.
+            var failed = tasks.Keys.Where(name => tasks[name].Result != null);
+            if (failed.Any())
+            {
+                MessageBox.Show(string.Format(ResourceStrings.StringLookup.mrRLEuaT3e(36390), tool, Environment.NewLine,
+                        string.Join(ResourceStrings.StringLookup.mrRLEuaT3e(36460) + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(30234), failed))
+                    + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(36466),
+                    string.Format(ResourceStrings.StringLookup.mrRLEuaT3e(36582), tool));
+
+                anglesDisplay.Reset(true);
+                // On failure, no shifts are applied and nothing is saved. Image updates are
+                // restored before returning.
+                Documents.ForEach(device => SubscribeImageArrived(device));
+                return;
+            }
+
+            if (tool == VisionTool.Train)
+            {
+                var shifts = GetImageShifts().ToList();
+
+                // Shifts are matched to devices by position, so GetImageShifts must yield them in
+                // the same order as Documents.
+                for (int i = 0; i < shifts.Count; i++)
+                {
+                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftX = shifts[i].X;
+                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftY = shifts[i].Y;
+                }
+
+                await RunPendingAsync();
+            }
+            else
+            {
+                anglesDisplay.vew4yE7qmo(Documents);
+            }
+
+            Documents.ForEach(device => SubscribeAndFinish(device));
+        }
+
+        private async Task<Exception> RunToolAsync(DeviceDocument document, VisionTool tool)
+        {
+            // The error is returned rather than thrown, so a device without an image is reported
+            // as failed and the other devices still run.
+            if (!document.HasImage)
+                return new ArgumentNullException(ResourceStrings.StringLookup.mrRLEuaT3e(36618));
+
+            Task<Exception> task;
+            switch (tool)
+            {
+                case VisionTool.Perspective:
+                    task = document.RunPerspectiveTool(null, null);
+                    break;
+                case VisionTool.Roll:
+                    task = document.RunRollTool(null, null);
+                    break;
+                case VisionTool.Train:
+                    task = document.ParseSliceDetailsAndTrain(null, null);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException(ResourceStrings.StringLookup.mrRLEuaT3e(36658), tool, null);
+            }
+
+            await task;
+
+            if (task.IsFaulted)
+                return task.Exception;
+
+            if (task.Result != null)
+                return task.Result;
+
+            // Calibration values are cached only for devices whose tool succeeded.
+            ParameterCache[document.DeviceName] = document.GetCalibrationValues();
+            return null;
+        }
+    }
+}

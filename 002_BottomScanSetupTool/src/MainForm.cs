@@ -1,0 +1,420 @@
+using BottomScanCalibrator;
+using Cognex.DataMan.SDK;
+using Cognex.DataMan.SDK.Discovery;
+using Cognex.DataMan.SDK.Utils;
+using Cognex.VisionPro;
+using Cognex.VisionPro.CalibFix;
+using Cognex.VisionPro.Exceptions;
+using Cognex.VisionPro.ImageFile;
+using DevComponents.DotNetBar;
+using DevComponents.DotNetBar.Rendering;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using static BottomScanCalibrator.BSConstants;
+
+namespace BottomScanSetupTool
+{
+    public partial class MainForm : Form
+    {
+        private readonly ReportData Report = new ReportData();
+        private readonly ChangedSettingsDialog SettingsDialog = new ChangedSettingsDialog();
+        private string SavedPath = "";
+
+        private readonly Dictionary<string, Dictionary<string, string>> ParameterCache = new Dictionary<string, Dictionary<string, string>>();
+
+        private BackgroundWorker LoadWorker;
+        private int RetryCount;
+
+        private BSInstallationParameters installationParameters;
+
+        private bool IsScanRunning;
+        private bool IsSetupComplete;
+        private bool IsAborted;
+
+        private List<BSSystemInfoWrapper> SystemInfos = new List<BSSystemInfoWrapper>();
+        private WaitingDialog WaitDialog;
+        private readonly SemaphoreSlim ReadySignal = new SemaphoreSlim(1, 1);
+        private readonly SynchronizationContext UiContext = SynchronizationContext.Current;
+        private int DefaultValue = 50;
+        private double Tolerance = 2.0;
+        private string StatusText = "";
+        private bool IsDirty;
+        private bool IsClosing;
+        private readonly string DataFolderPath;
+
+        private AppState applicationState;
+
+        private MeasurementSystem measurementUnits;
+
+        private IContainer components;
+        private ButtonX ActionButton;
+        private BackgroundWorker ScanWorker;
+        private Button StartButton;
+        private Button NextButton;
+        private Button CancelButton;
+        private Button BackButton;
+        private Button StopButton;
+        private Button SaveButton;
+        private Button CalibrateButton;
+        private Button MeasureButton;
+        private Button ResetButton;
+        private Button RunButton;
+        private GroupBox SettingsGroup;
+        private GroupBox CameraGroup;
+        private GroupBox ResultsGroup;
+        private Label StatusLabel;
+        private Label InstructionLabel;
+        private ListView DeviceList;
+        private LinkLabel HelpLink;
+        private NumericUpDown ExposureUpDown;
+        private NumericUpDown GainUpDown;
+        private SetupAnglesDisplay anglesDisplay;
+        private System.Windows.Forms.TabControl DevicePages;
+        private ControlContainerItem ContainerItem;
+        private RollToolOptions RollOptions;
+        private GroupBox ToolGroup;
+        private Label TitleLabel;
+        private Label HintLabel;
+        private FlowLayoutPanel thumbnailPanel;
+        private GroupBox ActionsGroup;
+        private Button HelpButton;
+        private Button ExitButton;
+        private LinkLabel SupportLink;
+        private StyleManager styleManager;
+
+        /// <summary>
+        /// Every assignment, even of the same state, reapplies the button layout for that state.
+        /// </summary>
+        public AppState ApplicationState
+        {
+            get
+            {
+                return applicationState;
+            }
+            set
+            {
+                applicationState = value;
+                UpdateStateUi(applicationState);
+            }
+        }
+
+        private void UpdateStateUi(AppState state)
+        {
+            // States without a case leave the controls as they were.
+            switch (state)
+            {
+                case AppState.stInit:
+                    ApplyDisabledState();
+                    break;
+                case AppState.stConnected:
+                    ApplyIdleState();
+                    break;
+                case AppState.stCalibrationRequested:
+                    ApplyRunningState();
+                    break;
+                case AppState.stCalibrated:
+                    ApplyReadyState();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Ready and running states share the same enabled set except the reset button, which is
+        /// enabled only while running.
+        /// </summary>
+        private void ApplyReadyState()
+        {
+            MeasureButton.Text = (string)GetResourceString(13786);
+            StartButton.Enabled = false;
+            NextButton.Enabled = true;
+            CalibrateButton.Enabled = true;
+            MeasureButton.Enabled = true;
+            SaveButton.Enabled = false;
+            ActionButton.Enabled = false;
+            ExposureUpDown.Enabled = false;
+            GainUpDown.Enabled = false;
+            StopButton.Enabled = false;
+            RunButton.Text = (string)GetResourceString(13838);
+            RunButton.Enabled = true;
+            ResetButton.Enabled = false;
+            ExitButton.Enabled = true;
+        }
+
+        /// <summary>
+        /// The run button caption is changed only on the first entry into this state; IsAborted
+        /// then stays true, so later entries keep whatever caption the button has.
+        /// </summary>
+        private void ApplyRunningState()
+        {
+            IsDirty = false;
+            StartButton.Enabled = false;
+            NextButton.Enabled = true;
+            CalibrateButton.Enabled = true;
+            MeasureButton.Enabled = true;
+            MeasureButton.Text = (string)GetResourceString(13786);
+            SaveButton.Enabled = false;
+            ActionButton.Enabled = false;
+            ExposureUpDown.Enabled = false;
+            GainUpDown.Enabled = false;
+            StopButton.Enabled = false;
+            RunButton.Enabled = true;
+            ResetButton.Enabled = true;
+            if (!IsAborted)
+            {
+                RunButton.Text = (string)GetResourceString(13892);
+                IsAborted = true;
+            }
+        }
+
+        /// <summary>
+        /// The measure button caption is swapped only the first time the tool becomes idle;
+        /// IsSetupComplete stays true afterwards.
+        /// </summary>
+        private void ApplyIdleState()
+        {
+            IsDirty = false;
+            StartButton.Enabled = true;
+            NextButton.Enabled = true;
+            CalibrateButton.Enabled = true;
+            MeasureButton.Enabled = true;
+            SaveButton.Enabled = true;
+            ActionButton.Enabled = true;
+            ExposureUpDown.Enabled = true;
+            GainUpDown.Enabled = true;
+            RunButton.Enabled = true;
+            RunButton.Text = (string)GetResourceString(13838);
+            ResetButton.Enabled = false;
+            if (!IsSetupComplete)
+            {
+                IsSetupComplete = true;
+                MeasureButton.Text = (string)GetResourceString(13950);
+            }
+        }
+
+        /// <summary>
+        /// The exit button is disabled too, so the user cannot leave through it during
+        /// initialisation.
+        /// </summary>
+        private void ApplyDisabledState()
+        {
+            StartButton.Enabled = false;
+            NextButton.Enabled = false;
+            CalibrateButton.Enabled = false;
+            MeasureButton.Enabled = false;
+            SaveButton.Enabled = false;
+            ActionButton.Enabled = false;
+            ExposureUpDown.Enabled = false;
+            GainUpDown.Enabled = false;
+            StopButton.Enabled = false;
+            RunButton.Enabled = false;
+            ResetButton.Enabled = false;
+            ExitButton.Enabled = false;
+        }
+
+        public MainForm()
+        {
+            DataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), (string)GetResourceString(12622), (string)GetResourceString(12638), (string)GetResourceString(14006));
+
+            BuildLayout();
+            DoubleBuffered = true;
+            ApplyButtonTheme();
+
+            // Setting the property rather than the field runs UpdateStateUi, so every button
+            // starts disabled until a connection changes the state.
+            ApplicationState = AppState.stInit;
+
+            // Taken after BuildLayout, so the designed size becomes the smallest size the window
+            // can be shrunk to.
+            MinimumSize = Size;
+
+            // Maximum and Minimum are set before Value so the default of 50 falls inside the 15 to
+            // 100 range when assigned.
+            ExposureUpDown.Maximum = 100;
+            ExposureUpDown.Minimum = 15;
+            ExposureUpDown.Value = DefaultValue;
+
+            GainUpDown.Maximum = 2;
+            GainUpDown.Minimum = 1;
+            // Tolerance 2.0 is cast to decimal and equals the maximum of the 1 to 2 range.
+            GainUpDown.Value = (decimal)Tolerance;
+
+            // The vision tool loads on a worker thread while the splash screen blocks here
+            // modally; the splash is handed the task so it can close itself once loading ends.
+            Task<Exception> loadTask = Task.Run<Exception>(DelegateCache.Instance.RunPerspectiveToolSafely);
+            using (SplashScreen splash = new SplashScreen(loadTask))
+            {
+                splash.ShowDialog();
+            }
+
+            // Reading Result is safe only because the splash dialog has returned, so the task has
+            // finished; a null result means loading succeeded and no warning is shown.
+            if (loadTask.Result == null)
+                return;
+
+            Type errorType = loadTask.Result.GetType();
+            // The type is compared exactly, so a subclass of FileNotFoundException falls through
+            // both checks and is silently ignored.
+            if (errorType == typeof(FileNotFoundException))
+            {
+                MessageBox.Show((string)GetResourceString(14024) + Environment.NewLine + (string)GetResourceString(14102), (string)GetResourceString(14318), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                // After the message the load error is rethrown, so the constructor fails and no
+                // form is created when a component is missing.
+                throw loadTask.Result;
+            }
+
+            // A licence violation is not fatal: the user may continue with a reduced set of
+            // controls or close the form.
+            if (errorType == typeof(CogSecurityViolationException))
+            {
+                if (MessageBox.Show((string)GetResourceString(14348), (string)GetResourceString(14670), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+                {
+                    ResetControls();
+                }
+                else
+                {
+                    // Close is called from inside the constructor, before the form has been shown.
+                    Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// This edits the renderer's shared colour table for the BlueWithBackground style, so every
+        /// button of that style in the process is restyled, not only those on this form.
+        /// </summary>
+        private void ApplyButtonTheme()
+        {
+            Office2007ButtonItemColorTable colorTable = ((Office2007Renderer)GlobalManager.Renderer).ColorTable.ButtonItemColors[Enum.GetName(typeof(eButtonColor), eButtonColor.BlueWithBackground)];
+
+            Color defaultBackground = Color.FromArgb(255, 225, 225, 225);
+            Color mouseOverBackground = Color.FromArgb(255, 229, 241, 251);
+            Color mouseOverBorder = Color.FromArgb(255, 0, 120, 215);
+            Color pressedBackground = Color.FromArgb(255, 204, 228, 247);
+            Color pressedBorder = Color.FromArgb(255, 0, 84, 153);
+            Color disabledBackground = Color.FromArgb(255, 204, 204, 204);
+            Color disabledBorder = Color.FromArgb(255, 191, 191, 191);
+
+            colorTable.Default.Background = new LinearGradientColorTable(defaultBackground);
+            // Top and bottom backgrounds are cleared so that the single flat Background colour is
+            // drawn instead of a two-part gradient.
+            colorTable.Default.TopBackground = null;
+            colorTable.Default.BottomBackground = null;
+            colorTable.Default.Text = SystemColors.ControlText;
+
+            colorTable.MouseOver.TopBackground = null;
+            colorTable.MouseOver.BottomBackground = null;
+            colorTable.MouseOver.Background = new LinearGradientColorTable(mouseOverBackground);
+            colorTable.MouseOver.OuterBorder = new LinearGradientColorTable(mouseOverBorder);
+            colorTable.MouseOver.InnerBorder = new LinearGradientColorTable(Color.Transparent);
+            colorTable.MouseOver.Text = SystemColors.ControlText;
+
+            colorTable.Pressed.TopBackground = null;
+            colorTable.Pressed.BottomBackground = null;
+            colorTable.Pressed.Background = new LinearGradientColorTable(pressedBackground);
+            colorTable.Pressed.OuterBorder = new LinearGradientColorTable(pressedBorder);
+            colorTable.Pressed.OuterBorderWidth = 1;
+            colorTable.Pressed.InnerBorder = new LinearGradientColorTable(Color.Transparent);
+            colorTable.Pressed.Text = SystemColors.ControlText;
+
+            colorTable.Disabled.TopBackground = null;
+            colorTable.Disabled.BottomBackground = null;
+            colorTable.Disabled.Background = new LinearGradientColorTable(disabledBackground);
+            colorTable.Disabled.OuterBorder = new LinearGradientColorTable(disabledBorder);
+            colorTable.Disabled.OuterBorderWidth = 1;
+            colorTable.Disabled.InnerBorder = new LinearGradientColorTable(Color.Transparent);
+            colorTable.Disabled.Text = SystemColors.GrayText;
+        }
+
+        /// <summary>
+        /// Only these three controls are disabled; anything else keeps the state it already had.
+        /// </summary>
+        private void ResetControls()
+        {
+            SaveButton.Enabled = false;
+            ActionButton.Enabled = false;
+            ResetButton.Enabled = false;
+        }
+
+        /// <summary>
+        /// The list is rebuilt from the tab pages on every read, so callers receive a fresh list
+        /// that does not track later tab changes.
+        /// </summary>
+        private List<BSCalibrator> Calibrators
+        {
+            get
+            {
+                return Documents.Select(DelegateCache.Instance.GetCalibrator).ToList();
+            }
+        }
+
+        private List<DeviceDocument> Documents
+        {
+            get
+            {
+                // With no tab pages an empty list is returned, so the callers iterate nothing
+                // rather than failing.
+                if (DevicePages.TabPages.Count <= 0)
+                    return new List<DeviceDocument>();
+
+                // Each tab page's first control is cast to DeviceDocument; a page holding any
+                // other control type makes the cast throw.
+                return DevicePages.TabPages.Cast<TabPage>().ToList().Select(DelegateCache.Instance.GetFirstTabControl).Cast<DeviceDocument>().ToList();
+            }
+        }
+
+        public List<BSStoredCameraSettings> CurrentCameraSettings
+        {
+            get
+            {
+                return Documents.Select(DelegateCache.Instance.GetStoredCameraSettings).ToList();
+            }
+        }
+
+        private MeasurementSystem Units
+        {
+            get
+            {
+                return measurementUnits;
+            }
+            set
+            {
+                measurementUnits = value;
+            }
+        }
+
+        private void OnFormClosing(object sender, FormClosingEventArgs e)
+        {
+            // The report is saved only when the user closes the window and IsDirty is false;
+            // closes from code or Windows skip the report.
+            if (e.CloseReason == CloseReason.UserClosing && !IsDirty)
+            {
+                SaveReportHtml(Report);
+            }
+
+            // Every device document is cleaned up on each close, whatever the close reason, before
+            // the application exits.
+            foreach (var document in Documents)
+            {
+                document.Cleanup();
+            }
+
+            // Exit is called from inside the closing handler, which ends the whole message loop
+            // and not just this form.
+            Application.Exit();
+        }
+
+        private static string JoinStrings(IEnumerable<string> values)
+        {
+            // The prefixed values are joined with no separator between them.
+            return string.Join("", values.Select(DelegateCache.Instance.GetPrefix));
+        }
+    }
+}

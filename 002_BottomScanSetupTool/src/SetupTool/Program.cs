@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using System.Xml;
+using BottomScanCalibrator;
+using BottomScanSetupTool;
+using Bootstrap;
+using ExceptionReporting;
+using Newtonsoft.Json;
+using System.Globalization;
+
+namespace SetupTool
+{
+    static class SetupLauncher
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Invariant culture on this thread and as the default for new threads keeps number and
+            // date parsing independent of the machine's regional settings.
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
+            string cameraxml = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"EAGLE-360", @"BSSetupTool", @"DorsaRioCameraSettings.xml");
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            StartupState.Initialize();
+
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ExceptionHandler.OnUnhandledException);
+            Application.ThreadException += new ThreadExceptionEventHandler(ExceptionHandler.OnThreadException);
+
+            // A leftover file is read back and then deleted, so a file that fails to deserialize
+            // throws before the delete and remains on disk.
+            if (File.Exists(cameraxml))
+            {
+                XmlDocument XMLload1 = new XmlDocument();
+                XMLload1.Load(cameraxml);
+                using (StringReader stringReadload1 = new StringReader(XMLload1.OuterXml))
+                {
+                    XmlSerializer serializerload1 = new XmlSerializer(typeof(List<BSStoredCameraSettings>));
+                    using (XmlTextReader readerload1 = new XmlTextReader(stringReadload1))
+                    {
+                        // DTDs are refused when the stored settings are read back.
+                        readerload1.DtdProcessing = DtdProcessing.Prohibit;
+                        List<BSStoredCameraSettings> tempcs = (List<BSStoredCameraSettings>)serializerload1.Deserialize(readerload1);
+                    }
+                }
+                File.Delete(cameraxml);
+            }
+
+            MainForm mainForm = new MainForm();
+            // The form may close itself during construction; starting the message loop on a
+            // disposed form would fail.
+            if (mainForm.IsDisposed || mainForm.Disposing)
+                return;
+            try
+            {
+                Application.Run(mainForm);
+            }
+            catch (Exception)
+            {
+                // Settings are captured from the form after the crash so they survive on disk.
+                List<BSStoredCameraSettings> _gs = mainForm.CurrentCameraSettings;
+
+                XmlDocument XMLtosave = new XmlDocument();
+                XmlSerializer serializer = new XmlSerializer(_gs.GetType());
+                using (var stream = new MemoryStream())
+                {
+                    serializer.Serialize(stream, _gs);
+                    // The stream is rewound before loading, otherwise Load would start at the end
+                    // and find no XML.
+                    stream.Position = 0;
+                    XMLtosave.Load(stream);
+                    XMLtosave.Save(cameraxml);
+                }
+                // Rethrowing keeps the original exception and stack for the unhandled exception
+                // handlers.
+                throw;
+            }
+        }
+    }
+}
