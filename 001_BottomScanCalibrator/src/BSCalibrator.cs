@@ -1158,47 +1158,4 @@ namespace BottomScanCalibrator
 
         #endregion
     }
-
-    public struct BSCalibratorResult
-    {
-        public BSCalibratorAngleSet Angles;
-        public double CheckerboardRoll;
-        public double DPI;
-        public double TargetDPI;
-        public double TargetDPI_Tolerance;
-        public double TargetGapPosition;
-        public int StageCenter;
-        public List<int> UsableFov;
-        public bool ConveyorRollSuccessfullyDetected;
-
-        public BSCalibratorResult(
-            BSCalibratorAngleSet angles,
-            double checkerboard_roll,
-            double dpi,
-            double target_dpi,
-            double target_dpi_tolerance,
-            double target_gap_position,
-            int stage_center,
-            List<int> usable_fov,
-            bool conveyor_roll_success
-            )
-        {
-            Angles = angles;
-            CheckerboardRoll = checkerboard_roll;
-            DPI = dpi;
-            TargetDPI = target_dpi;
-            TargetDPI_Tolerance = target_dpi_tolerance;
-            TargetGapPosition = target_gap_position;
-            StageCenter = stage_center;
-            UsableFov = usable_fov;
-            ConveyorRollSuccessfullyDetected = conveyor_roll_success;
-        }
-    }
-
-    public struct BSCalibratorAngleSet
-    {
-        public double Pan;
-        public double Tilt;
-        public double ConveyorRoll;
-    }
 }

@@ -23,6 +23,13 @@ namespace BottomScanCalibrator
 
         #endregion
 
+        public BSDmccManager(DataManSystem dataManSystem, BSCamera camera)
+        {
+            _dataManSystem = dataManSystem;
+            _camera = camera;
+            _cmds = new List<BSDmccCommand>();
+        }
+
         ///////////////////////////////////////////////////////////////////////////
         // Accessors & Events
         ///////////////////////////////////////////////////////////////////////////

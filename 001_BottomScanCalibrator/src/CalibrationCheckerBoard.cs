@@ -14,10 +14,11 @@ namespace BottomScanCalibrator
     {
         protected bool Equals(CalibrationCheckerBoard other)
         {
-            // Equality compares all five board parameters, so two boards that differ only in code
+            // Equality compares all seven board parameters, so two boards that differ only in code
             // layout are treated as different targets.
             return GridPitch.Equals(other.GridPitch) && Width == other.Width && Height == other.Height &&
-                   CodePitch == other.CodePitch && CodeBlockSize == other.CodeBlockSize;
+                   CodePitch == other.CodePitch && CodeBlockSize == other.CodeBlockSize &&
+                   Offset.Equals(other.Offset) && ActualSize.Equals(other.ActualSize);
         }
 
         public override bool Equals(object obj)
@@ -86,5 +87,15 @@ namespace BottomScanCalibrator
         /// Size in grid spaces of each filler block
         /// </summary>
         public int CodeBlockSize { get; set; } = 2;
+
+        /// <summary>
+        /// Offset in mm of the first grid corner from the board edge
+        /// </summary>
+        public double Offset { get; set; }
+
+        /// <summary>
+        /// Printed size of the board in mm
+        /// </summary>
+        public double ActualSize { get; set; }
     }
 }

@@ -186,6 +186,13 @@ namespace BottomScanCalibrator
 		//  Fast systems have a hard time implementing BottomScanROICalculator.cs method.
 		/// </summary>
 		public const int FastSystemIntervalThreshold = 17;
+
+		/// <summary>
+		/// Setting numbers: the function of input line 0, the exposure and the gain.
+		/// </summary>
+		public const int TriggerInput = 2011;
+		public const int Exposure = 2100;
+		public const int Gain = 2101;
 		
 		
 		#region Calibration Checkerboard Definitions
@@ -193,9 +200,9 @@ namespace BottomScanCalibrator
 		/// These are shared static instances, so every caller sees the same board definition. The
 		/// readonly modifier fixes only the reference.
 		/// </summary>
-		public static readonly CalibrationCheckerBoard CalibrationBoard_4Camera = new CalibrationCheckerBoard { Offset = 4.5, Spacing = 20.0, ActualSize = 175.5 };
-		public static readonly CalibrationCheckerBoard CalibrationBoard_5Camera = new CalibrationCheckerBoard { Offset = 1.5, Spacing = 20.0, ActualSize = 237.5 };
-		public static readonly CalibrationCheckerBoard CalibrationBoard_6Camera = new CalibrationCheckerBoard { Offset = 4.5, Spacing = 20.5, ActualSize = 300.5 };
+		public static readonly CalibrationCheckerBoard CalibrationBoard_4Camera = new CalibrationCheckerBoard { Offset = 4.5, GridPitch = 20.0, ActualSize = 175.5 };
+		public static readonly CalibrationCheckerBoard CalibrationBoard_5Camera = new CalibrationCheckerBoard { Offset = 1.5, GridPitch = 20.0, ActualSize = 237.5 };
+		public static readonly CalibrationCheckerBoard CalibrationBoard_6Camera = new CalibrationCheckerBoard { Offset = 4.5, GridPitch = 20.5, ActualSize = 300.5 };
 		#endregion //Calibration Checkerboard Definitions
 
 		/// <summary>

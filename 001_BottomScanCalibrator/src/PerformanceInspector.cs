@@ -49,7 +49,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.AcquisitionTime,
-                Severity = lifeFactor < 1 ? lifeFactor < 0 ? CalibrationCheckSeverity.Bad : CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Good
+                Severity = lifeFactor < 1 ? lifeFactor < 0 ? CalibrationCheckSeverity.Fail : CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Pass
             };
         }
 
@@ -62,7 +62,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.StitcherTime,
-                Severity = lifeFactor < 1 ? lifeFactor < 0 ? CalibrationCheckSeverity.Bad : CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Good,
+                Severity = lifeFactor < 1 ? lifeFactor < 0 ? CalibrationCheckSeverity.Fail : CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Pass,
             };
         }
 
@@ -74,7 +74,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.DecoderTime,
-                Severity = decoderTimeout * 0.9 > minTime ? CalibrationCheckSeverity.Good : decoderTimeout > minTime ? CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Bad
+                Severity = decoderTimeout * 0.9 > minTime ? CalibrationCheckSeverity.Pass : decoderTimeout > minTime ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
             };
         }
 
@@ -87,8 +87,8 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.MaxCodeSize,
-                Severity = cameraParameters.DecoderImageOverlap < cognexCCDSize ? CalibrationCheckSeverity.Good :
-                    cameraParameters.DecoderImageOverlap * 0.8 < cognexCCDSize ? CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Bad
+                Severity = cameraParameters.DecoderImageOverlap < cognexCCDSize ? CalibrationCheckSeverity.Pass :
+                    cameraParameters.DecoderImageOverlap * 0.8 < cognexCCDSize ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
             };
         }
 
@@ -101,7 +101,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.ExposureTime,
-                Severity = parameters.Exposure_us >= 35 ? CalibrationCheckSeverity.Good : parameters.Exposure_us >= 15 ? CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Bad
+                Severity = parameters.Exposure_us >= 35 ? CalibrationCheckSeverity.Pass : parameters.Exposure_us >= 15 ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
             };
         }
 
@@ -117,7 +117,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.SliceOverlap,
-                Severity = overlap > recommendedMinFov ? CalibrationCheckSeverity.Good : overlap >= 64 ? CalibrationCheckSeverity.Warn : CalibrationCheckSeverity.Bad
+                Severity = overlap > recommendedMinFov ? CalibrationCheckSeverity.Pass : overlap >= 64 ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
             };
         }
     }

@@ -132,7 +132,7 @@ namespace BottomScanSetupTool
                     table.Controls.Add(new Label() { Text = check.Severity.ToString(), Font = new Font(FontFamily.GenericSansSerif, 9) }, 1, table.RowCount - 1);
                     // Only checks whose severity is not Ok get a fix button in column 2, so that
                     // column stays empty for passing checks.
-                    if (check.Severity != CalibrationCheckSeverity.Ok)
+                    if (check.Severity != CalibrationCheckSeverity.Pass)
                     {
                         var correctiveActionButton = new Button() { Text = "How to fix?", Margin = Padding.Empty };
                         // The lambda captures the loop variable; foreach gives a fresh variable

@@ -1,5 +1,4 @@
 using BottomScanCalibrator.Parameters;
-using BottomScanCalibrator.Vision;
 using Cognex.VisionPro.ImageProcessing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -50,5 +50,101 @@ namespace BottomScanCalibrator.Properties
                 return ResourceManager.GetString("TrainingFormattingScript", resourceCulture);
             }
         }
+
+        internal static string BarcodeReader
+        {
+            get
+            {
+                return ResourceManager.GetString("BarcodeReader", resourceCulture);
+            }
+        }
+
+        internal static string MockCameraName
+        {
+            get
+            {
+                return ResourceManager.GetString("MockCameraName", resourceCulture);
+            }
+        }
+
+        internal static string ReadStitchingParameters
+        {
+            get
+            {
+                return ResourceManager.GetString("ReadStitchingParameters", resourceCulture);
+            }
+        }
+
+        internal static string ScriptRead
+        {
+            get
+            {
+                return ResourceManager.GetString("ScriptRead", resourceCulture);
+            }
+        }
+
+        internal static string ActiveImageTypeRead
+        {
+            get
+            {
+                return ResourceManager.GetString("ActiveImageTypeRead", resourceCulture);
+            }
+        }
+
+        internal static string FormattingScript
+        {
+            get
+            {
+                return ResourceManager.GetString("FormattingScript", resourceCulture);
+            }
+        }
+
+        internal static string FormatFunction
+        {
+            get
+            {
+                return ResourceManager.GetString("FormatFunction", resourceCulture);
+            }
+        }
+
+        internal static string CommunicationsCommand
+        {
+            get
+            {
+                return ResourceManager.GetString("CommunicationsCommand", resourceCulture);
+            }
+        }
+
+        internal static string CommunicationsEnabled
+        {
+            get
+            {
+                return ResourceManager.GetString("CommunicationsEnabled", resourceCulture);
+            }
+        }
+
+        internal static string InvalidCamera
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidCamera", resourceCulture);
+            }
+        }
+
+        internal static string EncoderResolutionRead
+        {
+            get
+            {
+                return ResourceManager.GetString("EncoderResolutionRead", resourceCulture);
+            }
+        }
+
+        internal static string CameraIntervalRead
+        {
+            get
+            {
+                return ResourceManager.GetString("CameraIntervalRead", resourceCulture);
+            }
+        }
     }
 }
