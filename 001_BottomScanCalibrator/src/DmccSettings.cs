@@ -19,7 +19,7 @@ namespace BottomScanCalibrator
             "GET>IMAGE.BUFFER-SIZE", "IMAGE.BUFFER-SIZE"
         };
 
-        public static readonly string[] ScriptParams = { "SCRIPT.PARAMS", "GET>SCRIPT.PARAMS", "SCRIPT.ENABLE", "SCRIPT.LOAD" };
+        public static readonly string[] ScriptParams = { "{SET(1234)}", "{GET(1234)}", "SCRIPT.ENABLE", "SCRIPT.LOAD" };
 
         public static readonly string[] FormatComms =
         {

@@ -1,6 +1,3 @@
-using BottomScanInterfaces;
-using BottomScanTool;
-using BottomSideCalibrationTool;
 using System;
 using System.Data.SqlTypes;
 using System.Drawing;

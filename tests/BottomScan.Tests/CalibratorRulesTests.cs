@@ -60,7 +60,7 @@ namespace BottomScan.Tests
             Assert.Equal("SET>X 1 ", new BSDmccCommand(DmccType.Set, "X", 1, null).ToString());
             var script = new BSDmccCommand(DmccType.Set, DmccSettings.ScriptParams[0]);
             script.AddBinaryData(new byte[512]);
-            Assert.Equal("SET>SCRIPT.PARAMS 512", script.ToString());
+            Assert.Equal("SET>{SET(1234)} 512", script.ToString());
             Assert.Equal("GET>TRIGGER.TYPE", new BSDmccCommand(DmccType.Get, DmccSettings.Trigger[0]).ToString());
         }
 

@@ -175,6 +175,246 @@ namespace BottomScanSetupTool.Properties {
             }
         }
         
+        internal static string SettingsDialogGridColName {
+            get {
+                return ResourceManager.GetString("SettingsDialogGridColName", resourceCulture);
+            }
+        }
+        
+        internal static string PROGRESSBAR_ELEMENT {
+            get {
+                return ResourceManager.GetString("PROGRESSBAR_ELEMENT", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogConnectionStatus {
+            get {
+                return ResourceManager.GetString("SettingsDialogConnectionStatus", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogConnectionStatusDisconnected {
+            get {
+                return ResourceManager.GetString("SettingsDialogConnectionStatusDisconnected", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogStatusUnknown {
+            get {
+                return ResourceManager.GetString("SettingsDialogStatusUnknown", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogStatusSuccess {
+            get {
+                return ResourceManager.GetString("SettingsDialogStatusSuccess", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogStatusFailure {
+            get {
+                return ResourceManager.GetString("SettingsDialogStatusFailure", resourceCulture);
+            }
+        }
+        
+        internal static string SettingsDialogEncoderTicks {
+            get {
+                return ResourceManager.GetString("SettingsDialogEncoderTicks", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationInvalidCommand {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationInvalidCommand", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationInvalidResponse {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationInvalidResponse", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationParameterRejected {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationParameterRejected", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationTimeoutException {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationTimeoutException", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationUnknownError {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationUnknownError", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationOperationCanceled {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationOperationCanceled", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationDataManException {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationDataManException", resourceCulture);
+            }
+        }
+        
+        internal static string ExceptionExplanationUndefinedException {
+            get {
+                return ResourceManager.GetString("ExceptionExplanationUndefinedException", resourceCulture);
+            }
+        }
+        
+        internal static string TrainAllCamsFirst {
+            get {
+                return ResourceManager.GetString("TrainAllCamsFirst", resourceCulture);
+            }
+        }
+        
+        internal static string OptimizedAdjustmentsIgnored {
+            get {
+                return ResourceManager.GetString("OptimizedAdjustmentsIgnored", resourceCulture);
+            }
+        }
+        
+        internal static string OptimizedAdjustmentsAreAboveRecommendedRange {
+            get {
+                return ResourceManager.GetString("OptimizedAdjustmentsAreAboveRecommendedRange", resourceCulture);
+            }
+        }
+        
+        internal static string OptimizedAdjustmentsAreBelowMinimumRange {
+            get {
+                return ResourceManager.GetString("OptimizedAdjustmentsAreBelowMinimumRange", resourceCulture);
+            }
+        }
+        
+        internal static string Report_Required {
+            get {
+                return ResourceManager.GetString("Report_Required", resourceCulture);
+            }
+        }
+        
+        internal static string Report_EnterError {
+            get {
+                return ResourceManager.GetString("Report_EnterError", resourceCulture);
+            }
+        }
+        
+        internal static string MSG_HEADER_NOCALIBRATION {
+            get {
+                return ResourceManager.GetString("MSG_HEADER_NOCALIBRATION", resourceCulture);
+            }
+        }
+        
+        internal static string MSG_HEADER_CALIBRATION {
+            get {
+                return ResourceManager.GetString("MSG_HEADER_CALIBRATION", resourceCulture);
+            }
+        }
+        
+        internal static string MSG_HEADER_ERROR {
+            get {
+                return ResourceManager.GetString("MSG_HEADER_ERROR", resourceCulture);
+            }
+        }
+        
+        internal static string MSG_CREATECALIBRATION_TIMEOUT {
+            get {
+                return ResourceManager.GetString("MSG_CREATECALIBRATION_TIMEOUT", resourceCulture);
+            }
+        }
+        
+        internal static string MSG_CREATECALIBRATION_SUCCESS {
+            get {
+                return ResourceManager.GetString("MSG_CREATECALIBRATION_SUCCESS", resourceCulture);
+            }
+        }
+        
+        internal static string STATIC_CALIBRATION {
+            get {
+                return ResourceManager.GetString("STATIC_CALIBRATION", resourceCulture);
+            }
+        }
+        
+        internal static string STATIC_CALIBRATION_OCCURED {
+            get {
+                return ResourceManager.GetString("STATIC_CALIBRATION_OCCURED", resourceCulture);
+            }
+        }
+        
+        internal static string NO_STATIC_CALIBRATION_OCCURED {
+            get {
+                return ResourceManager.GetString("NO_STATIC_CALIBRATION_OCCURED", resourceCulture);
+            }
+        }
+        
+        internal static string INPUT_LINE_TOGGLE_SUCCESS {
+            get {
+                return ResourceManager.GetString("INPUT_LINE_TOGGLE_SUCCESS", resourceCulture);
+            }
+        }
+        
+        internal static string INPUT_LINE_TOGGLE_INTEREACT {
+            get {
+                return ResourceManager.GetString("INPUT_LINE_TOGGLE_INTEREACT", resourceCulture);
+            }
+        }
+        
+        internal static string INPUT_LINE_TOGGLE_FAILURE {
+            get {
+                return ResourceManager.GetString("INPUT_LINE_TOGGLE_FAILURE", resourceCulture);
+            }
+        }
+        
+        internal static string INPUT_LINE_TOGGLE_RIS {
+            get {
+                return ResourceManager.GetString("INPUT_LINE_TOGGLE_RIS", resourceCulture);
+            }
+        }
+        
+        internal static string ACQINT_INFOLBL {
+            get {
+                return ResourceManager.GetString("ACQINT_INFOLBL", resourceCulture);
+            }
+        }
+        
+        internal static string ENCRES_INFOLBL {
+            get {
+                return ResourceManager.GetString("ENCRES_INFOLBL", resourceCulture);
+            }
+        }
+        
+        internal static string DECTIMEOUT_INFOLBL {
+            get {
+                return ResourceManager.GetString("DECTIMEOUT_INFOLBL", resourceCulture);
+            }
+        }
+        
+        internal static string FOV_INFOLBL {
+            get {
+                return ResourceManager.GetString("FOV_INFOLBL", resourceCulture);
+            }
+        }
+        
+        internal static string ENCTICK_INFOLBL {
+            get {
+                return ResourceManager.GetString("ENCTICK_INFOLBL", resourceCulture);
+            }
+        }
+        
+        internal static string BottomScanResult {
+            get {
+                return ResourceManager.GetString("BottomScanResult", resourceCulture);
+            }
+        }
+        
         internal static bool IsInstanceNull() {
             return (cachedInstance == null);
         }

@@ -1,0 +1,14 @@
+// Stand-in for the string table the name-hiding tool added: it decodes nothing and gives each id back as its decimal text.
+namespace ResourceStrings
+{
+    internal static class StringLookup
+    {
+        internal static void orfLYULsiQ() { }
+
+        internal static void Initialize() { }
+
+        internal static string mrRLEuaT3e(int id) => id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+        internal static string GetString(int id) => mrRLEuaT3e(id);
+    }
+}
