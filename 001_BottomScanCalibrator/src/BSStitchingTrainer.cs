@@ -67,7 +67,7 @@ namespace BottomScanCalibrator
                 throw new ArgumentException("Invalid SDS Result file");
             }
 
-            var slicesString = xml.Substring(xml.IndexOf("Slices", StringComparison.Ordinal) + 4);
+            var slicesString = xml.Substring(xml.IndexOf("Slices", StringComparison.Ordinal) + "Slices".Length);
 
             _scanRowOffsets.Clear();
             _heightsPixels.Clear();

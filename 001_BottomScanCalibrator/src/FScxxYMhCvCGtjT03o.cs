@@ -193,6 +193,11 @@ namespace BottomScanCalibrator
 		public const int TriggerInput = 2011;
 		public const int Exposure = 2100;
 		public const int Gain = 2101;
+
+		/// <summary>
+		/// Default name of the multi-reader group the readers of one system join.
+		/// </summary>
+		public const string MRSGroupName = "BottomScan";
 		
 		
 		#region Calibration Checkerboard Definitions

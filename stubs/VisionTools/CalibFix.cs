@@ -34,13 +34,13 @@ namespace Cognex.VisionPro.CalibFix
             var found = Checkerboard.Find(im).Select(q => new[] { q[0], q[1], q[2] * PhysicalTileSizeX, q[3] * PhysicalTileSizeY }).ToList();
             double[] h = null;
             double rms = 0;
-            for (int it = 0; it < 4 && found.Count >= MinPoints; it++)
+            for (int it = 0; found.Count >= MinPoints; it++)
             {
                 h = Matrix.Homography(found.Select(q => new[] { q[2], q[3], q[0], q[1] }).ToList());
                 var err = found.Select(q => { Matrix.Map(h, q[2], q[3], out var x, out var y); return Math.Sqrt((x - q[0]) * (x - q[0]) + (y - q[1]) * (y - q[1])); }).ToList();
                 rms = Math.Sqrt(err.Average(e => e * e));
                 double lim = Math.Max(1, 4 * rms);
-                if (err.All(e => e <= lim)) break;
+                if (it == 3 || err.All(e => e <= lim)) break;
                 found = found.Where((q, i) => err[i] <= lim).ToList();
             }
             if (found.Count < MinPoints) throw new CogCalibFixTooFewVerticesException(string.Format("Found {0} checkerboard vertices, at least {1} are needed.", found.Count, MinPoints));

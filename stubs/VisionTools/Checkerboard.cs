@@ -54,9 +54,17 @@ namespace Cognex.VisionPro.Implementation
             grid.Fill(best);
 
             // Refine at full resolution: the corner is where the image gradients around it point away from it.
+            // Then keep only true X corners: opposite sectors alike, neighbouring sectors unlike.
             var f = Pixels.Gauss(Pixels.ToFloat(im), W, H, 1, 1);
             double spacing = best.Where(kv => best.ContainsKey(kv.Key + (1L << 32))).Select(kv => { PointD a = grid.P[kv.Value], b = grid.P[best[kv.Key + (1L << 32)]]; return Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y)); }).DefaultIfEmpty(10).Average();
             int rw = (int)Math.Max(2, Math.Min(15, Math.Round(spacing * 0.3)));
+            float At(double x, double y, int o)
+            {
+                int x0 = (int)x, y0 = (int)y, i = y0 * W + x0;
+                double fx = x - x0, fy = y - y0;
+                float V(int k) => o == 0 ? f[k] : o == 1 ? (f[k + 1] - f[k - 1]) / 2 : (f[k + W] - f[k - W]) / 2;
+                return (float)((V(i) * (1 - fx) + V(i + 1) * fx) * (1 - fy) + (V(i + W) * (1 - fx) + V(i + W + 1) * fx) * fy);
+            }
             var res = new List<double[]>();
             foreach (var kv in best)
             {
@@ -65,25 +73,27 @@ namespace Cognex.VisionPro.Implementation
                 bool ok = true;
                 for (int it = 0; it < 20 && ok; it++)
                 {
-                    int cx = (int)Math.Round(x), cy = (int)Math.Round(y);
-                    if (cx - rw < 1 || cy - rw < 1 || cx + rw > W - 2 || cy + rw > H - 2) { ok = false; break; }
+                    if (x - rw < 2 || y - rw < 2 || x + rw > W - 3 || y + rw > H - 3) { ok = false; break; }
                     double A = 0, B = 0, C = 0, bx = 0, by = 0;
                     for (int dy = -rw; dy <= rw; dy++)
                         for (int dx = -rw; dx <= rw; dx++)
                         {
-                            int px = cx + dx, py = cy + dy, i = py * W + px;
-                            double gx = (f[i + 1] - f[i - 1]) / 2, gy = (f[i + W] - f[i - W]) / 2, wt = Math.Exp(-(dx * dx + dy * dy) / (0.5 * rw * rw));
+                            double gx = At(x + dx, y + dy, 1), gy = At(x + dx, y + dy, 2), wt = Math.Exp(-(dx * dx + dy * dy) / (0.5 * rw * rw));
                             double a = gx * gx * wt, b = gx * gy * wt, c = gy * gy * wt;
-                            A += a; B += b; C += c; bx += a * px + b * py; by += b * px + c * py;
+                            A += a; B += b; C += c; bx += a * dx + b * dy; by += b * dx + c * dy;
                         }
                     double det = A * C - B * B;
                     if (det <= 1e-9 * (A + C) * (A + C)) { ok = false; break; }
-                    double nx = (C * bx - B * by) / det, ny = (A * by - B * bx) / det, mv = Math.Abs(nx - x) + Math.Abs(ny - y);
-                    x = nx; y = ny;
+                    double mx = (C * bx - B * by) / det, my = (A * by - B * bx) / det;
+                    x += mx; y += my;
                     if (Math.Abs(x - p.X) + Math.Abs(y - p.Y) > spacing * 0.3) ok = false;
-                    if (mv < 0.002) break;
+                    if (Math.Abs(mx) + Math.Abs(my) < 0.002) break;
                 }
-                if (ok) res.Add(new[] { x, y, (double)(int)(kv.Key >> 32), (double)(int)kv.Key });
+                double sym = 0, alt = 0, rr = Math.Max(3, spacing * 0.3);
+                if (!ok || x - rr < 2 || y - rr < 2 || x + rr > W - 3 || y + rr > H - 3) continue;
+                var v = Enumerable.Range(0, 16).Select(k => At(x + rr * Math.Cos(k * Math.PI / 8), y + rr * Math.Sin(k * Math.PI / 8), 0)).ToArray();
+                for (int k = 0; k < 16; k++) { sym += Math.Abs(v[k] - v[(k + 8) % 16]); alt += Math.Abs(v[k] - v[(k + 4) % 16]); }
+                if (sym < 0.5 * alt) res.Add(new[] { x, y, (double)(int)(kv.Key >> 32), (double)(int)kv.Key });
             }
             // Orient the grid: i along +x, j along +y, starting at 0.
             if (res.Count < 4) return res;

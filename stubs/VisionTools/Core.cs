@@ -220,7 +220,7 @@ namespace Cognex.VisionPro
 
     public class CogFitLineResult
     {
-        internal double X, Y, Rotation, RMSError;
+        internal double X, Y, Rotation;
         public CogLine GetLine() => new CogLine { X = X, Y = Y, Rotation = Rotation };
     }
 
@@ -232,11 +232,8 @@ namespace Cognex.VisionPro
         public CogFitLineResult Execute(string spaceName)
         {
             if (pts.Count < 2) throw new Exceptions.CogException("At least two points are needed to fit a line.");
-            double mx = pts.Average(p => p.X), my = pts.Average(p => p.Y), sxx = 0, syy = 0, sxy = 0;
-            foreach (var p in pts) { sxx += (p.X - mx) * (p.X - mx); syy += (p.Y - my) * (p.Y - my); sxy += (p.X - mx) * (p.Y - my); }
-            double a = 0.5 * Math.Atan2(2 * sxy, sxx - syy), c = Math.Cos(a), s = Math.Sin(a);
-            double rms = Math.Sqrt(pts.Average(p => Math.Pow(-(p.X - mx) * s + (p.Y - my) * c, 2)));
-            return new CogFitLineResult { X = mx, Y = my, Rotation = a, RMSError = rms };
+            Implementation.Pixels.FitLine(pts, out var x, out var y, out var a);
+            return new CogFitLineResult { X = x, Y = y, Rotation = a };
         }
     }
 
@@ -267,12 +264,7 @@ namespace Cognex.VisionPro
         internal CogTransform2DPerspectiveAndRadial(double[] h) { H = h; }
         public double PerspectiveDX => H[6];
         public double PerspectiveDY => H[7];
-        public void MapPoint(double x, double y, out double mappedX, out double mappedY)
-        {
-            double w = H[6] * x + H[7] * y + H[8];
-            mappedX = (H[0] * x + H[1] * y + H[2]) / w;
-            mappedY = (H[3] * x + H[4] * y + H[5]) / w;
-        }
+        public void MapPoint(double x, double y, out double mappedX, out double mappedY) => Implementation.Matrix.Map(H, x, y, out mappedX, out mappedY);
     }
 }
 

@@ -13,18 +13,22 @@ namespace Cognex.VisionPro.Display
     /// <summary>Graphics kept by a display, each under a group name, drawn in the order added.</summary>
     public class CogDisplayGraphics
     {
-        readonly Control owner;
-        internal readonly List<KeyValuePair<ICogGraphic, string>> Items = new List<KeyValuePair<ICogGraphic, string>>();
-        internal CogDisplayGraphics(Control owner) { this.owner = owner; }
-        void Redraw(object s, CogChangedEventArgs e) => owner.Invalidate();
+        readonly CogDisplay owner;
+        readonly List<KeyValuePair<ICogGraphic, string>> items = new List<KeyValuePair<ICogGraphic, string>>();
+        internal CogDisplayGraphics(CogDisplay owner) { this.owner = owner; }
+        void Redraw(object s, CogChangedEventArgs e) => owner.Redraw();
+        internal List<KeyValuePair<ICogGraphic, string>> Items { get { lock (items) return items.ToList(); } }
         public List<string> ZOrderGroups => Items.Select(i => i.Value).Distinct().ToList();
 
         public void Add(ICogGraphic graphic, string groupName, bool checkForDuplicates = false)
         {
-            if (checkForDuplicates && Items.Any(i => i.Key == graphic)) return;
-            Items.Add(new KeyValuePair<ICogGraphic, string>(graphic, groupName));
+            lock (items)
+            {
+                if (checkForDuplicates && items.Any(i => i.Key == graphic)) return;
+                items.Add(new KeyValuePair<ICogGraphic, string>(graphic, groupName));
+            }
             if (graphic is CogGraphic g) { g.Changed -= Redraw; g.Changed += Redraw; }
-            owner.Invalidate();
+            owner.Redraw();
         }
 
         public void AddList(CogGraphicCollection graphics, string groupName, bool checkForDuplicates = false)
@@ -33,20 +37,24 @@ namespace Cognex.VisionPro.Display
         }
 
         /// <summary>Index of the front-most (last drawn) or back-most item of the group, -1 when none.</summary>
-        public int FindItem(string groupName, CogDisplayZOrderConstants zOrder) =>
-            zOrder == CogDisplayZOrderConstants.Front ? Items.FindLastIndex(i => i.Value == groupName) : Items.FindIndex(i => i.Value == groupName);
+        public int FindItem(string groupName, CogDisplayZOrderConstants zOrder)
+        {
+            var l = Items;
+            return zOrder == CogDisplayZOrderConstants.Front ? l.FindLastIndex(i => i.Value == groupName) : l.FindIndex(i => i.Value == groupName);
+        }
 
         public void Remove(string groupName) => RemoveWhere(i => i.Value == groupName);
         public void Clear() => RemoveWhere(i => true);
 
         void RemoveWhere(Func<KeyValuePair<ICogGraphic, string>, bool> match)
         {
-            foreach (var i in Items.Where(match).ToList())
-            {
-                Items.Remove(i);
-                if (i.Key is CogGraphic g && Items.All(o => o.Key != g)) g.Changed -= Redraw;
-            }
-            owner.Invalidate();
+            lock (items)
+                foreach (var i in items.Where(match).ToList())
+                {
+                    items.Remove(i);
+                    if (i.Key is CogGraphic g && items.All(o => o.Key != g)) g.Changed -= Redraw;
+                }
+            owner.Redraw();
         }
     }
 
@@ -56,6 +64,7 @@ namespace Cognex.VisionPro.Display
         ICogImage image;
         Bitmap bitmap;
         float zoom = 1;
+        bool drawing = true;
 
         public CogDisplay()
         {
@@ -67,7 +76,7 @@ namespace Cognex.VisionPro.Display
 
         public CogDisplayGraphics StaticGraphics { get; }
         public CogDisplayGraphics InteractiveGraphics { get; }
-        public bool DrawingEnabled { get; set; } = true;
+        public bool DrawingEnabled { get => drawing; set { drawing = value; Redraw(); } }
         public CogDisplayMouseWheelModeConstants MouseWheelMode { get; set; } = CogDisplayMouseWheelModeConstants.Zoom;
         public double MouseWheelSensitivity { get; set; } = 1;
 
@@ -77,11 +86,17 @@ namespace Cognex.VisionPro.Display
             set
             {
                 image = value;
-                bitmap?.Dispose();
                 bitmap = value?.ToBitmap();
                 zoom = 1;
-                Invalidate();
+                Redraw();
             }
+        }
+
+        /// <summary>Repaints later, from any thread.</summary>
+        internal void Redraw()
+        {
+            if (InvokeRequired) BeginInvoke(new Action(Invalidate));
+            else Invalidate();
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
@@ -102,7 +117,7 @@ namespace Cognex.VisionPro.Display
             g.TranslateTransform((Width - b.Width * s) / 2, (Height - b.Height * s) / 2);
             g.ScaleTransform(s, s);
             g.DrawImage(b, 0, 0, b.Width, b.Height);
-            foreach (var i in StaticGraphics.Items.Concat(InteractiveGraphics.Items).ToList())
+            foreach (var i in StaticGraphics.Items.Concat(InteractiveGraphics.Items))
                 if (i.Key is CogGraphic c && c.Visible) c.Draw(g, s, b.Size);
         }
     }

@@ -9,6 +9,20 @@ namespace Cognex.VisionPro.Implementation
     {
         public static float[] ToFloat(CogImage8Grey im) => Array.ConvertAll(im.Pix, b => (float)b);
 
+        /// <summary>Pixels of the pixel-aligned box around the region (whole image when null), cut to the image.</summary>
+        public static float[] Crop(CogImage8Grey im, CogRectangle r, out int w, out int h) => Crop(im, r, out w, out h, out _, out _);
+        public static float[] Crop(CogImage8Grey im, CogRectangle r, out int w, out int h, out int x0, out int y0)
+        {
+            x0 = r == null ? 0 : Math.Max(0, (int)Math.Floor(r.X));
+            y0 = r == null ? 0 : Math.Max(0, (int)Math.Floor(r.Y));
+            int x1 = r == null ? im.Width : Math.Min(im.Width, (int)Math.Ceiling(r.X + r.Width)), y1 = r == null ? im.Height : Math.Min(im.Height, (int)Math.Ceiling(r.Y + r.Height));
+            w = x1 - x0; h = y1 - y0;
+            if (w < 1 || h < 1) throw new Exceptions.CogException("The region lies outside the image.");
+            var a = new float[w * h];
+            for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) a[y * w + x] = im.Pix[(y + y0) * im.Width + x + x0];
+            return a;
+        }
+
         /// <summary>Mean over a (2r+1) window along rows or columns, edges repeated.</summary>
         public static float[] Box(float[] a, int w, int h, int r, bool alongX)
         {
