@@ -396,6 +396,17 @@ namespace BottomScanCalibrator
                 return new Tuple<int, int>(horizontal_midpoint, vertical_midpoint);
             }
         }
+
+        /// <summary>
+        /// True when the conveyor roll exceeds the tolerance. A NaN roll is not out of tolerance.
+        /// </summary>
+        public bool IsRollOutOfTolerance => Abs(ConveyorRoll) > BSConstants.Rollmax;
+
+        /// <summary>
+        /// X (Item1) and Y (Item2) pixel positions of the points of the last
+        /// CountRelativeEdgePointsInTwo.
+        /// </summary>
+        public Tuple<List<double>, List<double>> ExpectedEdgePixelPosition { get; private set; }
         #endregion
 
         #region Public Methods
@@ -505,6 +516,21 @@ namespace BottomScanCalibrator
                 return CalculateConveyorRoll();
 
             return false;
+        }
+
+        /// <summary>
+        /// Places count points on the centre line between the two gap lines, evenly spaced from
+        /// LeftClip to RightClip within the image. Throws when the gap lines are not set.
+        /// </summary>
+        public CogPointMarker[] CountRelativeEdgePointsInTwo(CogImage8Grey image, int count)
+        {
+            if (TopGapLine == null || BottomGapLine == null)
+                throw new InvalidOperationException("No gap lines");
+            double left = Max(LeftClip, 0), right = Min(RightClip, image.Width - 1);
+            var xs = Enumerable.Range(0, count).Select(i => left + (right - left) * i / (count - 1d)).ToList();
+            double LineY(CogLineSegment l, double x) => l.StartY + (x - l.StartX) * (l.EndY - l.StartY) / (l.EndX - l.StartX);
+            ExpectedEdgePixelPosition = Tuple.Create(xs, xs.Select(x => (LineY(TopGapLine, x) + LineY(BottomGapLine, x)) / 2).ToList());
+            return xs.Select((x, i) => new CogPointMarker { X = x, Y = ExpectedEdgePixelPosition.Item2[i] }).ToArray();
         }
         #endregion
 

@@ -194,6 +194,8 @@ namespace BottomScanCalibrator
 
         public event EventHandler ImageUpdated;
 
+        public bool MrsImageReceivedEventSubscribed => ImageUpdated != null;
+
         protected virtual void OnImageUpdated()
         {
             EventHandler imageUpdated = ImageUpdated;

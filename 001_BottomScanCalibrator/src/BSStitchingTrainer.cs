@@ -142,6 +142,7 @@ namespace BottomScanCalibrator
                 }
             }
 
+            points.ForEach(p => p.GridPositionY = (int)Math.Floor(p.Y_pixel * 3 / inputImage.Height));
             return points;
         }
 

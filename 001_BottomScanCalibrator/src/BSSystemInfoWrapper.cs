@@ -16,6 +16,11 @@ namespace BottomScanCalibrator
             set { _info = value; }
         }
 
+        /// <summary>
+        /// Set when the reader was removed from the list of readers in use.
+        /// </summary>
+        public bool WasDeleted { get; set; }
+
         public long MacAddress {
             // Yields 0 when no SystemInfo is set.
             get { return SystemInfo?.MacAddress ?? 0; }

@@ -36,6 +36,11 @@ namespace BottomScanCalibrator
             set { _yPixel = value; }
         }
 
+        /// <summary>
+        /// Vertical third of the image the point lies in: 0 top, 1 middle, 2 bottom.
+        /// </summary>
+        public int GridPositionY { get; set; }
+
         public FoundStatus Found
         {
             get { return _foundStatus; }

@@ -51,6 +51,13 @@ namespace BottomScanSetupTool
         }
         #endregion
 
+        public AngleResultView()
+        {
+            InitializeComponent();
+            regularFont = Font;
+            boldFont = new Font(Font, FontStyle.Bold);
+        }
+
         /// <summary>
         /// The ref parameter is never reassigned, so passing by reference changes nothing for the
         /// caller.
@@ -143,17 +150,17 @@ namespace BottomScanSetupTool
             // Resets every value label to black and regular first; UpdateLabel then recolours each
             // one green or red, so no colour from an earlier result is left behind.
             ResetFonts();
-            UpdateLabel(ref labelPan, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.LeftRightBeltAngleOutOfTolerance));
-            UpdateLabel(ref labelTilt, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.FrontRearBeltAngleOutOfTolerance));
-            UpdateLabel(ref labelRoll, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.ConveyorRollOutOfTolerance));
-            UpdateLabel(ref labelDPU, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.DPUOutOfTolerance));
-            UpdateLabel(ref lblAngleResult, result.DeviceToleranceStatus != BottomScanCalibrator.BSToleranceStatus.Success);
+            UpdateLabel(ref labelPan, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.FailPan));
+            UpdateLabel(ref labelTilt, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.FailTilt));
+            UpdateLabel(ref labelRoll, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.FailRoll));
+            UpdateLabel(ref labelDPU, result.DeviceToleranceStatus.HasFlag(BottomScanCalibrator.BSToleranceStatus.FailResolution));
+            UpdateLabel(ref lblAngleResult, result.DeviceToleranceStatus != BottomScanCalibrator.BSToleranceStatus.Pass);
 
             // The default status value shows no text, although the line above already coloured the
             // label red because the default is not Success.
             lblAngleResult.Text = result.DeviceToleranceStatus == default(BottomScanCalibrator.BSToleranceStatus)
                 ? ""
-                : result.DeviceToleranceStatus == BottomScanCalibrator.BSToleranceStatus.Success ? "Success" : "Failed";
+                : result.DeviceToleranceStatus == BottomScanCalibrator.BSToleranceStatus.Pass ? "Success" : "Failed";
 
         }
 

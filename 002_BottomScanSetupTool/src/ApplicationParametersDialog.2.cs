@@ -23,7 +23,7 @@ namespace BottomScanSetupTool
             // This validates the control that has focus before all children are checked, so its
             // Validating handler runs first.
             Validate();
-            if (this.ValidateChildren())
+            if (this.ValidateChildren() && SaveChanges())
             {
                 DialogResult = DialogResult.OK;
                 Close();
@@ -48,7 +48,7 @@ namespace BottomScanSetupTool
 
             // Checked after the file is chosen, so invalid values still let the dialog open but
             // nothing is written.
-            if (!this.ValidateChildren())
+            if (!this.ValidateChildren() || !SaveChanges())
             {
                 _ = MessageBox.Show("One or more of your parameters are invalid, so they were not saved.");
                 return;
@@ -79,7 +79,7 @@ namespace BottomScanSetupTool
                 }
                 catch (Exception ex)
                 {
-                    using ErrorDialog ed = new ErrorDialog("An error occurred attempting to read your file.", ex.StackTrace, BSConstants.ErrorSeverity.Major);
+                    using ErrorDialog ed = new ErrorDialog("An error occurred attempting to read your file.", ex.StackTrace, BSConstants.ErrorSeverity.Critical);
                     _ = ed.ShowDialog();
                 }
                 finally
@@ -87,7 +87,7 @@ namespace BottomScanSetupTool
                     // Runs even when reading fails, so the fields are refilled from whatever
                     // InstallationParameters holds after the attempt: the new values on success,
                     // the earlier ones on an exception.
-                    PopulateFrom(InstallationParameters);
+                    UpdateParameters(InstallationParameters);
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace BottomScanSetupTool
             {
                 return;
             }
-            TableLayoutPanel container = (TableLayoutPanel)panel.Controls[0];
+            Control container = panel.Controls[0];
             // Stretches the first child across the panel's client width minus the panel's
             // horizontal margins.
             container.Width = panel.ClientSize.Width - panel.Margin.Left - panel.Margin.Right;
@@ -145,13 +145,13 @@ namespace BottomScanSetupTool
             }
             iParams.CalibrationCheckerboard = newBoard;
 
-            UpdateBoardDetails();
+            SetCheckerboardControlsFromConfig();
 
             // The last entry in the board list counts as the custom board, so a custom entry must
             // stay last. Only then can the camera pose controls be edited.
             bool customBoard = calibrationBoardComboBox.SelectedIndex == calibrationBoardComboBox.Items.Count - 1;
             cameraHeightUpDown.Enabled = customBoard;
-            mBrugD9Fdu.Enabled = customBoard;
+            cameraDistanceUpDown.Enabled = customBoard;
             cameraTiltUpDown.Enabled = customBoard;
             cameraYawUpDown.Enabled = customBoard;
             cameraRollUpDown.Enabled = customBoard;
@@ -174,16 +174,16 @@ namespace BottomScanSetupTool
             if (sender is not RadioButton rb || !rb.Checked) return;
             if (measurementSystem != MeasurementSystem.Imperial)
             {
-                SwitchToImperialUnits();
+                SetImperial();
             }
         }
 
         private void OnUnitRadioCheckedChanged(object sender, EventArgs e)
         {
             if (sender is not RadioButton rb || !rb.Checked) return;
-            if (measurementSystem != MeasurementSystem.si)
+            if (measurementSystem != MeasurementSystem.Metric)
             {
-                SwitchToMetricUnits();
+                SetMetric();
             }
         }
 
@@ -195,14 +195,14 @@ namespace BottomScanSetupTool
                 lengthTextBox.Enabled = false;
                 // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The default
                 // on line 187 follows the same rule: 8.24 × 25.4 = 209.296.
-                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.si ? 6.76 : 171.704);
+                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 6.76 : 171.704);
                 beltSpeedTextBox.Text = 3.0.ToString();
             }
             else
             if (hi == "Automatic")
             {
                 lengthTextBox.Enabled = false;
-                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.si ? 8.24 : 209.296);
+                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 8.24 : 209.296);
                 beltSpeedTextBox.Text = 2.0.ToString();
             }
             else

@@ -1,8 +1,7 @@
 using BottomScanCalibrator;
+using System.Linq;
 using System.Windows.Forms;
-using static BottomScanCalibrator.PLCMemoryMap;
 using BottomScanCalibrator.Parameters;
-using BottomScanCalibrator.Utilities;
 
 namespace BottomScanSetupTool
 {
@@ -11,6 +10,6 @@ namespace BottomScanSetupTool
         /// <summary>
         /// ErrorProvider.GetError returns an empty string when no error is set, never null.
         /// </summary>
-        bool HasError(Control c) => errorProvider.GetError(c) != "";
+        bool HasError(Control c) => errorProvider.GetError(c) != "" || c.Controls.Cast<Control>().Any(HasError);
     }
 }

@@ -1,5 +1,5 @@
 using BottomScanCalibrator;
-using BottomScanCalibrator.EncoderUtilities;
+using static BottomScanCalibrator.EncoderUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,9 +114,9 @@ namespace BottomScanSetupTool
                 MasterTriggerOffDelay_mm = 0,
                 MeasuredTriggerSourceDistance_mm = 0,
                 MRSGroupName = BSConstants.MRSGroupName,
-                InputType = BSInputType.Conveyor,
-                Direction = BSDirection.FarthestCameraFirst,
-                SetupMode = BSSetupMode.CalibrationCheckerboard,
+                InputType = BSInputType.Input0,
+                Direction = BSDirection.Upstream,
+                SetupMode = BSSetupMode.NewSystem,
 
                 CalibrationCheckerboard = new CalibrationCheckerBoard()
             };
@@ -127,9 +127,9 @@ namespace BottomScanSetupTool
 
             InitializeComponent();
 
-            inputTypeComboBox.DataSource = new List<BSInputType>() { BSInputType.Conveyor, BSInputType.Divert, BSInputType.ConveyorInspectOnlyUni, BSInputType.ConveyorInspectOnlyBoth };
+            inputTypeComboBox.DataSource = new List<BSInputType>() { BSInputType.Input0, BSInputType.Input1, BSInputType.Input2, BSInputType.Input3 };
 
-            encoderResolutionComboBox.DataSource = encoderResolutions.Select(x => x.ToFriendlyString()).ToList();
+            encoderResolutionComboBox.DataSource = encoderResolutions.Select(x => x.GetLabel()).ToList();
 
             // Runs after the data sources are bound so SelectedItem and SelectedIndex can be set.
             // The measurementSystem field starts at the enum's default here.
@@ -205,8 +205,8 @@ namespace BottomScanSetupTool
             masterTriggerOnDelayTextBox.Text = InstallationParameters.MasterTriggerOnDelay_mm.ToString();
             masterTriggerOffDelayTextBox.Text = InstallationParameters.MasterTriggerOffDelay_mm.ToString();
             triggerSourceDistanceTextBox.Text = InstallationParameters.MeasuredTriggerSourceDistance_mm.ToString();
-            directionForwardRadio.Checked = InstallationParameters.Direction == BSDirection.ClosestCameraFirst;
-            directionReverseRadio.Checked = InstallationParameters.Direction == BSDirection.FarthestCameraFirst;
+            directionForwardRadio.Checked = InstallationParameters.Direction == BSDirection.Downstream;
+            directionReverseRadio.Checked = InstallationParameters.Direction == BSDirection.Upstream;
 
             // Compares against the known board constants; anything else is treated as a custom
             // board and selects the last combo entry.
@@ -234,7 +234,7 @@ namespace BottomScanSetupTool
             exposureComboBox.SelectedIndex = InstallationParameters.Exposure == 0 ? 0 : 1;
             customOffsetTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
             // IndexOf returns -1 when MRSResolution is not in the list.
-            encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.MRSResolution);
+            encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.EncoderResolution);
             if (oldMeasurementSystem == MeasurementSystem.Imperial)
             {
                 SetImperial();
@@ -265,7 +265,7 @@ namespace BottomScanSetupTool
             cameraHeightUpDown.Value = 
                 (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).Width;
 
-            checkerboardHeightUpDown.Value = 
+            cameraDistanceUpDown.Value = 
                 (decimal) InstallationParameters.CalibrationCheckerboard.Height;
             
             cameraYawUpDown.Value = 
@@ -447,7 +447,7 @@ namespace BottomScanSetupTool
             {
                 // Throws if no encoder resolution is selected (index -1); the catch below reports
                 // it.
-                InstallationParameters.MRSResolution = encoderResolutions[encoderResolutionComboBox.SelectedIndex];
+                InstallationParameters.EncoderResolution = encoderResolutions[encoderResolutionComboBox.SelectedIndex];
 
                 int exposure = 0;
                 // Unparseable custom exposure text leaves exposure at 0 because TryParse sets its
@@ -457,7 +457,7 @@ namespace BottomScanSetupTool
                     int.TryParse(customOffsetTextBox.Text, out exposure);
                 }
                 InstallationParameters.Exposure = exposure;
-                InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.ClosestCameraFirst : BSDirection.FarthestCameraFirst;
+                InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.Downstream : BSDirection.Upstream;
                 InstallationParameters.InputType = (BSInputType) inputTypeComboBox.SelectedItem;
 
                 // Convert text to calibration setup tool settings.
@@ -474,7 +474,7 @@ namespace BottomScanSetupTool
                     (int) cameraHeightUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.Height = 
-                    (int) checkerboardHeightUpDown.Value;
+                    (int) cameraDistanceUpDown.Value;
 
                 ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch = 
                     (double) cameraTiltUpDown.Value;
@@ -487,7 +487,7 @@ namespace BottomScanSetupTool
             }
             catch (Exception ex)
             {
-                using (var errorDialog = new ErrorDialog("Configuration Error", ex.StackTrace, BSConstants.ErrorSeverity.Error))
+                using (var errorDialog = new ErrorDialog("Configuration Error", ex.StackTrace, BSConstants.ErrorSeverity.Critical))
                 {
                     errorDialog.ShowDialog();
                 }

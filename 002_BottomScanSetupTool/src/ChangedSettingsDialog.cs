@@ -191,13 +191,13 @@ namespace BottomScanSetupTool
             string resultString;
             switch (dmccCommand.Status)
             {
-                case DmccStatus.Uninitialized:
+                case DmccStatus.Unsent:
                     resultString = Resources.SettingsDialogStatusUnknown;
                     break;
-                case DmccStatus.Success:
+                case DmccStatus.OK:
                     resultString = Resources.SettingsDialogStatusSuccess;
                     break;
-                case DmccStatus.Exception:
+                case DmccStatus.Error:
                     resultString = string.Concat(Resources.SettingsDialogStatusFailure, ExceptionCodeString(dmccCommand.CaughtException));
                     break;
                 default:
@@ -217,11 +217,11 @@ namespace BottomScanSetupTool
             System.Drawing.Color backColor;
             switch (dmccCommand.Status)
             {
-                case DmccStatus.Uninitialized: //White - Not Started
+                case DmccStatus.Unsent: //White - Not Started
                     backColor = Color.White; break;
-                case DmccStatus.Success: //Green - Success
+                case DmccStatus.OK: //Green - Success
                     backColor = System.Drawing.Color.FromArgb(137, 240, 129); break;
-                case DmccStatus.Exception: //Red - Failure
+                case DmccStatus.Error: //Red - Failure
                     backColor = System.Drawing.Color.FromArgb(240, 129, 129); break;
                 default: //Undefined
                     backColor = Color.Empty; break;

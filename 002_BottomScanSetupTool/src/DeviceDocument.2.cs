@@ -52,6 +52,50 @@ namespace BottomScanSetupTool
             readerConnected?.Invoke(this, EventArgs.Empty);
         }
 
+        public enum ConnectionStatus { NOT_INITIALIZED, CONNECTED, DISCONNECTED }
+
+        private int setupResult;
+
+        /// <summary>
+        /// NOT_INITIALIZED when the camera connected but the last setup (storing its settings)
+        /// failed.
+        /// </summary>
+        public ConnectionStatus Status => !IsConnected ? ConnectionStatus.DISCONNECTED : setupResult < 0 ? ConnectionStatus.NOT_INITIALIZED : ConnectionStatus.CONNECTED;
+
+        /// <summary>
+        /// True when the reader lacks the core boost feature key.
+        /// </summary>
+        public bool NeedsCoreBoost => Camera != null && !Camera.HasCoreBoostKey();
+
+        public bool IsStaticCalibrationModeDone { get; set; }
+
+        public Task<Exception> RunPerspectiveTool(object sender = null, EventArgs e = null) => CalibrateWithTimeout();
+
+        /// <summary>
+        /// Cycles the camera's input line settings on a worker thread.
+        /// </summary>
+        public Task ToggleInputLines() => Task.Run(() => Camera?.ResetInputLines());
+
+        /// <summary>
+        /// Sets up the camera on a worker thread through CameraConnector: backup writes a backup to
+        /// folder/file after a fresh connection, useStoredSettings reconnects with the settings of
+        /// the previous connection. Returns 0 on success and -1 on failure.
+        /// </summary>
+        private Task<int> Backup(bool backup, bool useStoredSettings, string folder, string file) =>
+            Task.Run(() => setupResult = new CameraConnector { Owner = this, RestoreSettings = backup, UseStoredSettings = useStoredSettings, BackupFolder = folder, BackupFile = file }.SetupCamera());
+
+        private void PostEnabledState(bool connected) =>
+            syncContext.Post(new ConnectionStateUpdater { Owner = this, IsConnected2 = connected }.UpdateConnectionUi, null);
+
+        /// <summary>
+        /// The camera dropped: listeners are told, then it is reconnected with its stored settings.
+        /// </summary>
+        internal async void OnReaderStateChanged(object sender, EventArgs e)
+        {
+            RaiseReaderDisconnected();
+            PostEnabledState(await Backup(false, true, "", "") == 0);
+        }
+
         // Wait until the reader has been discovered. Gives up after 45 seconds.
         private bool WaitForDiscovery()
         {
@@ -60,12 +104,14 @@ namespace BottomScanSetupTool
             CancellationTokenSource ctsCancelSource = new CancellationTokenSource();
 
             var searchForCamera = new EthSystemDiscoverer();
-            var systemDiscoveredHandler = new EthSystemDiscoverer.SystemDiscoveredHandler(OnReaderDiscovered);
+            var state = new DiscoveryState { Owner = this, Discoverer = searchForCamera, CancelToken = ctsCancelSource.Token };
+            var systemDiscoveredHandler = new EthSystemDiscoverer.SystemDiscoveredHandler(state.OnReaderDiscovered);
             searchForCamera.SystemDiscovered += systemDiscoveredHandler;
             // The polling loop only exits when the discoverer stops on its own or bCancel is set;
             // cancelling the token does not stop a loop that is already running.
             Task tValue = Task.Run(() =>
             {
+                state.RunDiscoveryLoop();
                 while (searchForCamera.IsDiscovering)
                 {
                     if (bCancel)
@@ -107,7 +153,7 @@ namespace BottomScanSetupTool
 
         internal string GetCameraName()
         {
-            return Camera.SerialNumber;
+            return Camera.GetSerialNumber();
         }
 
         internal Boolean HasBottomScanFeatureKey()
@@ -118,7 +164,7 @@ namespace BottomScanSetupTool
 
         internal BSDmccManagerResultSet GetManagerResults()
         {
-            return Camera.Manager.ResultSet;
+            return Camera.Manager.GetResultSet();
         }
 
 
@@ -226,9 +272,9 @@ namespace BottomScanSetupTool
                     Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, (MSMode)(-1), (string)null, (Status)1, (Status)1, isMaster ? (Status)0 : (Status)1);
                 }
 
-                // Only a Bottom document sends the settings. Any other type returns 0 without
+                // Only a Real document sends the settings. Any other type returns 0 without
                 // sending, even though settings were queued.
-                if (DeviceDocumentType == DeviceDocumentType.Bottom)
+                if (DeviceDocumentType == DeviceDocumentType.Real)
                 {
                     Camera.Manager.SendAll();
                 }

@@ -31,9 +31,15 @@ namespace BottomScanSetupTool
             CalibrateAsync();
         }
 
+        private void CalibrateAsync() => OnGapLineChanged(null, null);
+
         /// <returns>Returns the exception if train error encountered, otherwise null</returns>
         public async Task<Exception> RunRollTool(object sender = null, EventArgs e = null)
         {
+            // The gap lines are found (or taken from the manual lines) first; the rulers measure
+            // between points on them.
+            var rollError = await UpdatePerspectiveToolResultsContinued();
+            if (rollError != null) return rollError;
             var combinedImage = display.Image;
             CogPointMarker[] points;
             try
@@ -151,21 +157,10 @@ namespace BottomScanSetupTool
             {
                 var combinedImage = display.Image;
                 var debugGraphics = new CogGraphicCollection();
-                try
-                {
-                    // Computing the edges image is kept only for its side effect of throwing on an
-                    // unusable image; the result itself is discarded.
-                    var combinedEdgesImageUsable = Calibrator.GetEdgesImage((CogImage8Grey)combinedImage);
-                }
-                catch (Exception exc)
-                {
-                    return exc;
-                }
-
                 StitcherCalibrationResult result;
                 try
                 {
-                    result = Calibrator.GetStitcherCalibrationResult((CogImage8Grey)combinedImage);
+                    result = (StitcherCalibrationResult)CalculateStitcherCalibration2(StitchingTrainer, combinedImage, SdsResult, null);
                 }
                 catch (Exception exc)
                 {
@@ -226,18 +221,18 @@ namespace BottomScanSetupTool
                 return collection;
             }
 
-            // In manual gap mode the NotFound points are kept as well, so they show as yellow
+            // In manual gap mode the Expected points are kept as well, so they show as yellow
             // crosses; otherwise they are hidden.
             IEnumerable<CalibrationPoint> calibrationPoints = UsingManualGap2
                 ? StitcherCalibrationResult.CalibrationPoints
-                : StitcherCalibrationResult.CalibrationPoints.Where(d => d.Found != FoundStatus.NotFound);
+                : StitcherCalibrationResult.CalibrationPoints.Where(d => d.Found != FoundStatus.Expected);
 
             foreach (var d in calibrationPoints)
             {
                 var p = new CogPointMarker
                 {
                     X = d.X_pixel,
-                    Y = GetCalibrationPointY(d)
+                    Y = d.Y_pixel
                 };
 
                 CogColorConstants color;
@@ -246,16 +241,16 @@ namespace BottomScanSetupTool
                     case FoundStatus.Found:
                         color = CogColorConstants.Green;
                         break;
-                    case FoundStatus.MeasureFail:
+                    case FoundStatus.NearFovEdge:
                         color = CogColorConstants.Red;
                         break;
-                    case FoundStatus.TrainFail:
+                    case FoundStatus.NearDataMatrix:
                         color = CogColorConstants.Blue;
                         break;
-                    case FoundStatus.NotFound:
+                    case FoundStatus.Expected:
                         color = CogColorConstants.Yellow;
                         break;
-                    case FoundStatus.Manual:
+                    case FoundStatus.OutsideImage:
                         color = CogColorConstants.Purple;
                         break;
                     default:
@@ -283,7 +278,7 @@ namespace BottomScanSetupTool
             {
                 Text = string.Format("{0},{1}%",
                     StitcherCalibrationResult.Pass ? "PASS" : "FAIL",
-                    GetFinalScore(StitcherCalibrationResult) * 100d),
+                    StitcherCalibrationResult.FinalScore * 100d),
                 X = display.Image.Width - 400,
                 Y = display.Image.Height + 100,
                 Color = StitcherCalibrationResult.Pass ? CogColorConstants.Green : CogColorConstants.Red
@@ -328,7 +323,7 @@ namespace BottomScanSetupTool
         {
             // The timestamp is used both as the folder name and inside the file name, so every
             // report run gets its own folder.
-            var folder = Path.Combine(reportData.FolderPath, (string)GetReportTimestamp(reportData));
+            var folder = Path.Combine(reportData.FolderPath, reportData.Timestamp);
             if (Directory.Exists(folder) == false)
             {
                 Directory.CreateDirectory(folder);
@@ -343,9 +338,9 @@ namespace BottomScanSetupTool
             }
 
             var fullname = filename
-                           + (string)GetCameraIdentifier(Camera)
+                           + Camera.GetSerialNumber()
                            + ResourceStrings.StringLookup.GetString(8456)
-                           + (string)GetReportTimestamp(reportData)
+                           + reportData.Timestamp
                            + ResourceStrings.StringLookup.GetString(8462);
             var imagePath = Path.Combine(folder, fullname);
             // Write mode replaces any existing file at this path; the file is closed right after
@@ -383,9 +378,9 @@ namespace BottomScanSetupTool
                     // the two do not overlap.
                     if (ConveyorBoundaryOne == null || !ConveyorBoundaryOne.Visible)
                     {
-                        ((CogLineSegment)GetTopGapLine(Calibrator)).Color = CogColorConstants.Magenta;
+                        Calibrator.TopGapLine.Color = CogColorConstants.Magenta;
                         Calibrator.BottomGapLine.Color = CogColorConstants.Magenta;
-                        display.StaticGraphics.Add((ICogGraphic)GetTopGapLine(Calibrator), ResourceStrings.StringLookup.GetString(8474));
+                        display.StaticGraphics.Add(Calibrator.TopGapLine, ResourceStrings.StringLookup.GetString(8474));
                         display.StaticGraphics.Add(Calibrator.BottomGapLine, ResourceStrings.StringLookup.GetString(8474));
                     }
 
@@ -413,7 +408,7 @@ namespace BottomScanSetupTool
 
             // The event is raised even when there is no image or the run failed, so listeners
             // always get notified.
-            RaiseVisionToolRan(this, EventArgs.Empty);
+            OnVisionToolRan(EventArgs.Empty);
         }
 
         private void ClearStaticGraphics()

@@ -11,6 +11,7 @@ using Cognex.VisionPro.CalibFix;
 using Cognex.VisionPro3D;
 using BottomScanCalibrator;
 using BottomScanCalibrator.Parameters;
+using BottomScanCalibrator.Resources;
 
 namespace BottomScanSetupTool
 {
@@ -33,14 +34,14 @@ namespace BottomScanSetupTool
             display.StaticGraphics.Clear();
             // The calibrator is reset before the new image is shown, so results from the previous
             // image never carry over to it, even when the new image is null.
-            Calibrator.Reset();
+            Calibrator.ResetCalibrator();
             display.Image = newImage;
 
             if (newImage == null)
             {
                 return;
             }
-            if (Mode != DeviceDocumentMode.Computed)
+            if (Mode != DeviceDocumentMode.Static)
             {
                 return;
             }
@@ -58,9 +59,9 @@ namespace BottomScanSetupTool
             leftClipLine.X = Calibrator.LeftClip;
             rightClipLine.X = Calibrator.RightClip;
 
-            wGAXS5j8AW.StartX = 0;
+            ConveyorBoundaryTwo.StartX = 0;
             ConveyorBoundaryOne.StartX = 0;
-            wGAXS5j8AW.EndX = newImage.Width;
+            ConveyorBoundaryTwo.EndX = newImage.Width;
             ConveyorBoundaryOne.EndX = newImage.Width;
 
             // The first boundary sits at a quarter of the image height and the second at half,
@@ -68,11 +69,11 @@ namespace BottomScanSetupTool
             // lines at 256 and 512.
             ConveyorBoundaryOne.EndY = newImage.Height / 4;
             ConveyorBoundaryOne.StartY = ConveyorBoundaryOne.EndY;
-            wGAXS5j8AW.EndY = newImage.Height / 2;
-            wGAXS5j8AW.StartY = wGAXS5j8AW.EndY;
+            ConveyorBoundaryTwo.EndY = newImage.Height / 2;
+            ConveyorBoundaryTwo.StartY = ConveyorBoundaryTwo.EndY;
 
             display.InteractiveGraphics.Add(ConveyorBoundaryOne, "ClassificationArea", false);
-            display.InteractiveGraphics.Add(wGAXS5j8AW, "ClassificationArea", false);
+            display.InteractiveGraphics.Add(ConveyorBoundaryTwo, "ClassificationArea", false);
             display.InteractiveGraphics.Add(leftClipLine, "ClassificationArea", false);
             display.InteractiveGraphics.Add(rightClipLine, "ClassificationArea", false);
         }
@@ -123,21 +124,21 @@ namespace BottomScanSetupTool
 
             Status decoderInterleaveOverride;
             Status decoderSearchDrivenOverride;
-            // Station1 and Station2 get opposite interleave and search-driven overrides; any other
+            // Upstream and Downstream get opposite interleave and search-driven overrides; any other
             // direction sends NA for both.
             switch (Direction)
             {
-                case BSDirection.Station1:
-                    decoderInterleaveOverride = Status.Enable;
-                    decoderSearchDrivenOverride = Status.Disable;
+                case BSDirection.Upstream:
+                    decoderInterleaveOverride = BottomScanCalibrator.Status.On;
+                    decoderSearchDrivenOverride = BottomScanCalibrator.Status.Off;
                     break;
-                case BSDirection.Station2:
-                    decoderInterleaveOverride = Status.Disable;
-                    decoderSearchDrivenOverride = Status.Enable;
+                case BSDirection.Downstream:
+                    decoderInterleaveOverride = BottomScanCalibrator.Status.Off;
+                    decoderSearchDrivenOverride = BottomScanCalibrator.Status.On;
                     break;
                 default:
-                    decoderInterleaveOverride = Status.NA;
-                    decoderSearchDrivenOverride = Status.NA;
+                    decoderInterleaveOverride = BottomScanCalibrator.Status.NoChange;
+                    decoderSearchDrivenOverride = BottomScanCalibrator.Status.NoChange;
                     break;
             }
 
@@ -157,17 +158,17 @@ namespace BottomScanSetupTool
                     DelayType.Distance,
                     systemParameters.TriggerStartDelay,
                     systemParameters.TriggerEndDelay,
-                    Status.Disable, Status.Disable);
-                ((BSDmccManager)Camera.Manager).AddImageSettings(Status.Enable, scalableFov,
-                      systemParameters.SystemGain,
-                      HDRMode.Off, ImageFormat.NA, ImageSize.NA, decoderInterleaveOverride, decoderSearchDrivenOverride, 67108864);
+                    BottomScanCalibrator.Status.Off, BottomScanCalibrator.Status.Off);
+                ((BSDmccManager)Camera.Manager).AddImageSettings(BottomScanCalibrator.Status.On, scalableFov,
+                      systemParameters.Gain,
+                      HDRMode.Off, ImageFormat.NoChange, ImageSize.NoChange, decoderInterleaveOverride, decoderSearchDrivenOverride, 67108864);
                 ((BSDmccManager)Camera.Manager).AddScriptSettings(
                             Camera.Parameters.GetJsonBytes(),
-                            Assembly.GetAssembly(typeof(BSCalibrator)).GetBytes("BottomScanCalibrator.mcc"),
-                            Status.Enable);
-                Camera.Manager.AddMSSettings(MSMode.Alternative, installationParameters.MRSGroupName);
-                Camera.Manager.AddPTPSettings(Status.Disable, Status.Disable, Status.NA);
-                Camera.Manager.SendAllCommands();
+                            Assembly.GetAssembly(typeof(BSCalibrator)).GetResourceFileBytes("WrapperFormattingScript.dmscript"),
+                            BottomScanCalibrator.Status.On);
+                Camera.Manager.AddMSSettings(MSMode.On, installationParameters.MRSGroupName);
+                Camera.Manager.AddPTPSettings(BottomScanCalibrator.Status.Off, BottomScanCalibrator.Status.Off, BottomScanCalibrator.Status.NoChange);
+                Camera.Manager.SendAll();
             }
             catch (Exception e)
             {
@@ -184,7 +185,7 @@ namespace BottomScanSetupTool
                 return ((BSDmccManager)Camera.Manager).ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
             }
 
-            Camera.SetStitchingParams(Camera.Parameters.GetJson());
+            Camera.SetStitchingParams();
             return 0;
         }
 
@@ -316,7 +317,7 @@ namespace BottomScanSetupTool
             {
                 Calibrator.CheckerboardTool.FiducialMark = NoFiducialMark;
             }
-            if (rollAlgorithm == BSConveyorRollAlgorithmConstants.ManualGap)
+            if (rollAlgorithm == BSConveyorRollAlgorithmConstants.Manual)
             {
                 ApplyManualGap();
             }
@@ -334,7 +335,7 @@ namespace BottomScanSetupTool
             UsingManualGap = false;
             GapClearButton.Enabled = true;
             ConveyorBoundaryOne.Visible = false;
-            wGAXS5j8AW.Visible = false;
+            ConveyorBoundaryTwo.Visible = false;
         }
 
         /// <summary>
@@ -346,7 +347,7 @@ namespace BottomScanSetupTool
             UsingManualGap = true;
             GapClearButton.Enabled = false;
             ConveyorBoundaryOne.Visible = true;
-            wGAXS5j8AW.Visible = true;
+            ConveyorBoundaryTwo.Visible = true;
             ClearStaticGraphics();
         }
     }

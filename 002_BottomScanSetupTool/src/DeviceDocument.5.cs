@@ -18,7 +18,7 @@ namespace BottomScanSetupTool
 			bool boundariesSet = Calibrator.ManualSetConveyorBoundaries(new List<CogLineSegment>
 			{
 				ConveyorBoundaryOne,
-				wGAXS5j8AW
+				ConveyorBoundaryTwo
 			});
 			// The overlay shows whether the calibrator accepted both boundary segments.
 			UpdateOverlay(boundariesSet);
@@ -51,7 +51,7 @@ namespace BottomScanSetupTool
 				// Returns 0 when no camera is attached, not an error.
 				return 0;
 			}
-			return GetCameraExposure(camera);
+			return camera.GetExposure();
 		}
 
 		public void SetGain(double gain)
@@ -61,7 +61,7 @@ namespace BottomScanSetupTool
 			{
 				return;
 			}
-			SetCameraGain(camera, gain);
+			camera.SetGain(gain);
 		}
 
 		public double GetGain()
@@ -71,7 +71,7 @@ namespace BottomScanSetupTool
 			{
 				return 0.0;
 			}
-			return GetCameraGain(camera);
+			return camera.GetGain();
 		}
 
 		public bool HasStaticBeenRun()
@@ -88,7 +88,7 @@ namespace BottomScanSetupTool
 			{
 				return false;
 			}
-			if (((BottomScanCalibrator.Parameters.BSCameraParameters)GetCameraParameters(Camera)).StaticTimestamp == null)
+			if (Camera.Parameters.StaticTimestamp == null)
 			{
 				return false;
 			}
@@ -97,7 +97,7 @@ namespace BottomScanSetupTool
 
 		private void OnHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			ShowMessage(ResourceStrings.StringLookup.mrRLEuaT3e(8998));
+			MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(8998));
 		}
 
 		public void AddReconnectionSubscriptions(WaitingDialog waitingDialog)

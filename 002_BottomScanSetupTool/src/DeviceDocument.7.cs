@@ -201,7 +201,7 @@ namespace BottomScanSetupTool
             RaiseReaderDisconnected();
 
             // A result of 0 means success, and only then are the controls enabled again.
-            int result = await LoadOrCaptureOrCreateImage(false, true, "", "");
+            int result = await Backup(false, true, "", "");
 
             PostEnabledState(result == 0);
         }
@@ -229,9 +229,9 @@ namespace BottomScanSetupTool
             {
                 EthSystemConnector esc = null;
 
-                // Document types other than BSC get a camera with no network connector and no
+                // Document types other than Real get a camera with no network connector and no
                 // stored settings. Its Connect result is taken as success without any discovery.
-                if (Owner.DeviceDocumentType != BSSoftwareDocumentType.BSC)
+                if (Owner.DeviceDocumentType != DeviceDocumentType.Real)
                 {
                     Owner.Camera = new BSCamera((EthSystemConnector)null, Owner.systemInfo, (BSStoredCameraSettings)null);
                     Owner.Camera.Connect();
@@ -261,7 +261,7 @@ namespace BottomScanSetupTool
 
                 Owner.Camera.Disconnected += new EventHandler(Owner.OnReaderStateChanged);
 
-                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.OnXmlResultArrived);
+                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.DmccClient_XmlResultArrivedEvent);
 
                 try
                 {

@@ -89,7 +89,7 @@ namespace BottomScanSetupTool
         private async void LoadDeviceSettings()
         {
             this.firstButton.Enabled = false;
-            Task<int> restoreTask = RestoreCalibBgw(false, true, "", "");
+            Task<int> restoreTask = Backup(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
             var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(36124), this.DeviceName), restoreTask);

@@ -138,7 +138,7 @@ namespace BottomScanSetupTool
             // is Standart.
             documentType = systemInfo == null
                 ? DeviceDocumentType.Virtual
-                : DeviceDocumentType.Standart;
+                : DeviceDocumentType.Real;
 
             InitializeComponent();
             // The virtual-only controls can be set only after InitializeComponent has created
@@ -198,7 +198,7 @@ namespace BottomScanSetupTool
 
             // The values are already multiples of 16 inside the sensor, so the int casts drop no
             // fraction.
-            SetHorizontalBoundaries2(Calibrator, (int)leftClipLine.X, (int)rightClipLine.X);
+            Calibrator.SetHorizontalBoundaries((int)leftClipLine.X, (int)rightClipLine.X);
             leftClipLine.Changed += OnClipLineChanged;
             rightClipLine.Changed += OnClipLineChanged;
         }
@@ -247,7 +247,7 @@ namespace BottomScanSetupTool
                         return "";
                     default:
                         // This is "" when the discovered info is null or has no Type.
-                        return ((EthSystemDiscoverer.SystemInfo)GetSystemInfo(systemInfo))?.Type ?? "";
+                        return systemInfo.SystemInfo?.Type ?? "";
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace BottomScanSetupTool
             }
         }
 
-        public string DeviceName => Camera?.Name ?? "Virtual Reader";
+        public string DeviceName => Camera?.DeviceName ?? "Virtual Reader";
 
         /// <summary>
         /// The camera's own sensor size is used when a camera is present. Otherwise the size comes
@@ -299,9 +299,9 @@ namespace BottomScanSetupTool
 
         public BSDirection Direction
         {
-            // Without a camera, the direction reads as LeftToRight, and setting it is silently
+            // Without a camera, the direction reads as Unknown, and setting it is silently
             // ignored.
-            get => Camera?.Direction ?? BSDirection.LeftToRight;
+            get => Camera?.Direction ?? BSDirection.Unknown;
             set
             {
                 switch (Camera)
@@ -332,10 +332,9 @@ namespace BottomScanSetupTool
         public BSStitchingTrainer StitchingTrainer => stitchingTrainer;
 
         /// <summary>
-        /// This is null when no camera is assigned. The cast throws if the camera settings are of
-        /// another type.
+        /// This is null when no camera is assigned.
         /// </summary>
-        public BSStoredCameraSettings StoredCameraSettings => (BSStoredCameraSettings)Camera?.CameraSettings;
+        public BSStoredCameraSettings StoredCameraSettings => Camera?.StoredSettings;
 
         public string SdsResult
         {

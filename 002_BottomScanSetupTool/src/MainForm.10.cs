@@ -14,6 +14,11 @@ namespace BottomScanSetupTool
             await Task.WhenAll(Documents.Select(document => StartDeviceWork(document, isStaticCalibrationModeDone)));
         }
 
+        private Task StartDeviceWork(DeviceDocument document, bool isStaticCalibrationModeDone)
+        {
+            return Task.Run(() => document.IsStaticCalibrationModeDone = isStaticCalibrationModeDone);
+        }
+
         private async void BackUpAll(bool backUp, bool reportSuccess)
         {
             // Each camera is handled on its own thread, so failures are collected in a thread-safe

@@ -1,10 +1,12 @@
 using BottomScanCalibrator;
+using BottomScanCalibrator.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BottomScanSetupTool.Properties;
 namespace BottomScanSetupTool
 {
     public partial class MainForm : Form
@@ -49,7 +51,7 @@ namespace BottomScanSetupTool
 					// scan is running.
 					mainForm.SettingsDialog.PopulatePostDynamicCommands(allTrainersReady && mainForm.IsScanRunning, sendScansCamCount, sendScansResults);
 					mainForm.SettingsDialog.ShowDialog(AppStep.PostDynamic);
-					await mainForm.RunPendingTasksAsync();
+					await mainForm.SaveCurrentTrainingAsync();
 					break;
 				}
 				case TrainingDialogResult.ApplyOptimizedAndContinueTraining:
@@ -75,7 +77,7 @@ namespace BottomScanSetupTool
 					List<BSDmccManagerResultSet> results = mainForm.Documents.Select(DelegateCache.Instance.GetDmccResults).ToList();
 					mainForm.SettingsDialog.PopulatePostDynamicCommands(mainForm.IsScanRunning, (int)mainForm.GetResolutionForDocuments(), results);
 					mainForm.SettingsDialog.ShowDialog(AppStep.PostDynamic);
-					await mainForm.RunPendingTasksAsync();
+					await mainForm.SaveCurrentTrainingAsync();
 					break;
 				}
 				}
@@ -91,7 +93,7 @@ namespace BottomScanSetupTool
 			// This call is not awaited, so the state change and the exit button below can happen
 			// before the save completes.
 			mainForm.SaveSettingsAsync(true, false);
-			mainForm.ApplicationState = BottomScanCalibrator.BSConstants.AppState.Trained;
+			mainForm.ApplicationState = BottomScanCalibrator.BSConstants.AppState.NothingInProgress;
 			mainForm.ExitButton.Enabled = true;
 		}
 
@@ -105,6 +107,39 @@ namespace BottomScanSetupTool
 				await Task.Run(new Func<Process>(mainForm.OpenOutputFolder));
 			}
 		}
+
+        private sealed class StatusLoadContext
+        {
+            public MainForm OwnerForm;
+            public string SetupKey;
+            public WaitingDialog Dialog;
+
+            /// <summary>
+            /// Runs on a worker thread; the outcome is shown, and the dialog closed, on the UI thread.
+            /// </summary>
+            internal StaticSetupStatus LoadSetupStatus()
+            {
+                StaticSetupStatus status = OwnerForm.ApplyCalibrationToDevices(SetupKey);
+                OwnerForm.BeginInvoke((Action)(() => Dialog.ShowSuccessMessage(status, OwnerForm.Documents)));
+                return status;
+            }
+        }
+
+        private sealed class CalibrationClosure
+        {
+            public MainForm Owner;
+            public BSSystemParameters SystemParameters;
+
+            internal bool CalculateDocumentCameraParams(DeviceDocument document)
+            {
+                return document.CalculateCameraParams(SystemParameters, Owner.installationParameters.MaxCodeLength_mm);
+            }
+
+            internal List<CalibrationCheck> InspectCameraPerformance(KeyValuePair<string, BSCameraParameters> readerParameters)
+            {
+                return PerformanceInspector.InspectPerformance(SystemParameters, readerParameters.Value);
+            }
+        }
 
         private sealed class BackupContext
         {

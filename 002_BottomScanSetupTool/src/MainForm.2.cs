@@ -50,7 +50,7 @@ namespace BottomScanSetupTool
                 JoinStrings(this.SystemInfos.Where(t => t.WasDeleted).Select(t => t.MacAddress.ToString()).ToList());
                 // The setup name is built once, so every device tab created in this edit shares
                 // the same name and timestamp.
-                string setupName = string.Concat(GetInstallationName(this.installationParameters), (string)GetResourceString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
+                string setupName = string.Concat(GetMrsGroupName(this.installationParameters), (string)GetResourceString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
 
                 foreach (var systemInfo in this.SystemInfos) // for every BDD system to use
                 {
@@ -73,11 +73,11 @@ namespace BottomScanSetupTool
                 // toolblock panel is refreshed.
                 if (!Documents.Any()) // if no devices are left
                 {
-                    this.ApplicationState = AppState.INITIAL; // set state back to initial
+                    this.ApplicationState = AppState.NothingInProgress; // set state back to initial
                     return;
                 }
 
-                this.ApplicationState = AppState.MULTIPLE_CONNECTED;
+                this.ApplicationState = AppState.ReadersConnected;
 
                 List<string> boostDevices = Documents.Where(t => t.NeedsCoreBoost).Select(t => t.DeviceName).ToList();
                 if (boostDevices.Any())

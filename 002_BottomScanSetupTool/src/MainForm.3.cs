@@ -1,8 +1,6 @@
-using BackwardsCompatibility;
 using BottomScanCalibrator;
 using BottomScanCalibrator.Parameters;
-using BottomScanCalibrator.Units;
-using Cognex.DataMan.Discovery;
+using BottomScanSetupTool.Properties;
 using Cognex.DataMan.SDK;
 using Cognex.VisionPro;
 using Cognex.VisionPro.CalibFix;
@@ -48,7 +46,7 @@ namespace BottomScanSetupTool
                     if (status == PTPStatus.Disabled)
                     {
                         connected = false;
-                        reader.Camera.EnablePtp();
+                        reader.Camera.RenewPtpEnable();
                     }
                     else if (status == PTPStatus.Master)
                     {
@@ -104,6 +102,14 @@ namespace BottomScanSetupTool
                 }), null);
         }
 
+        private void PerformImageArrived(ImageArrivedDeviceDocumentEventArgs e)
+        {
+            // The thumbnail at the document's position shows the new image.
+            int i = Documents.IndexOf(e.Document);
+            if (i >= 0)
+                ((PictureBox)thumbnailPanel.Controls[i]).Image = e.Image;
+        }
+
         private void AcquireFirstDocument(object sender, EventArgs e)
         {
             // Only the first document that has a camera acquires. Readers without a camera are
@@ -116,43 +122,24 @@ namespace BottomScanSetupTool
             reader.Acquire();
         }
 
-        private async void RunVisionTool(VisionTool tool)
-        {
-            Exception ex = await RunToolOnDocumentAsync(tool, null);
-            if (ex != null)
-            {
-                // A timeout shows the timeout message first. The general message with ex.Message
-                // is then shown as well.
-                if (ex is TimeoutException)
-                {
-                    MessageBox.Show(Resources.MSG_CREATECALIBRATION_TIMEOUT, Resources.MSG_HEADER_NOCALIBRATION);
-                }
-                MessageBox.Show(ex.Message, Resources.MSG_HEADER_NOCALIBRATION);
-            }
-            else
-            {
-                MessageBox.Show(Resources.MSG_CREATECALIBRATION_SUCCESS, Resources.MSG_HEADER_CALIBRATION);
-            }
-        }
-
         private void OnPerspectiveClicked(object sender, EventArgs e)
         {
-            RunVisionTool(VisionTool.Perspective);
+            RunToolOnDevices(VisionTool.Perspective);
         }
 
         private void OnRollClicked(object sender, EventArgs e)
         {
-            RunVisionTool(VisionTool.Roll);
+            RunToolOnDevices(VisionTool.Roll);
         }
 
         private void OnTrainClicked(object sender, EventArgs e)
         {
-            RunVisionTool(VisionTool.Train);
+            RunToolOnDevices(VisionTool.Train);
         }
 
         private IEnumerable<ImageShift> GetImageShifts()
         {
-            return BuildImageShifts(PairCalibrationPoints(Documents.Select(c => c.Calibrator.StitcherCalibrationResult).ToList()));
+            return BuildImageShifts(PairCalibrationPoints(Documents.Select(c => c.StitcherCalibrationResult).ToList()));
         }
 
         /// <summary>
@@ -214,19 +201,17 @@ namespace BottomScanSetupTool
         {
             // All controls stay disabled while the mode change runs, so no other operation can
             // start on the readers in the meantime.
-            cfgBtn.Enabled = presetBtn.Enabled = btnGotoRIS.Enabled = btnGetParams.Enabled =
-                btnSendParams.Enabled = btnTrain.Enabled = StopButton.Enabled =
-                btnPerspectiveCalibration.Enabled = btnAcquireAll.Enabled = btnPushParams.Enabled =
-                btnPullParams.Enabled = btnStaticCalibration.Enabled = btnApply.Enabled =
-                btnSave.Enabled = btnLoad.Enabled = btnAlgoSettings.Enabled = btnSetFSensorTrigger.Enabled =
-                btnSetEncoderTrigger.Enabled = btnReset.Enabled = false;
+            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
+                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
+                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
+                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
+                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = false;
             await SetStaticCalibrationModeAsync(true);
-            cfgBtn.Enabled = presetBtn.Enabled = btnGotoRIS.Enabled = btnGetParams.Enabled =
-                btnSendParams.Enabled = btnTrain.Enabled = StopButton.Enabled =
-                btnPerspectiveCalibration.Enabled = btnAcquireAll.Enabled = btnPushParams.Enabled =
-                btnPullParams.Enabled = btnStaticCalibration.Enabled = btnApply.Enabled =
-                btnSave.Enabled = btnLoad.Enabled = btnAlgoSettings.Enabled = btnSetFSensorTrigger.Enabled =
-                btnSetEncoderTrigger.Enabled = btnReset.Enabled = true;
+            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
+                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
+                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
+                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
+                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = true;
             // The field read here was set by the background thread before the awaited task
             // completed.
             MessageBox.Show(isStaticCalibrationModeDone ? Resources.STATIC_CALIBRATION_OCCURED : Resources.NO_STATIC_CALIBRATION_OCCURED,
@@ -258,12 +243,12 @@ namespace BottomScanSetupTool
         private Dictionary<string, string> BuildSettingsReport(BSSystemParameters systemParams, BSCameraParameters cameraParams)
         {
             return new Dictionary<string, string>() {
-                    { BottomScanCalibrator.Resources.ACQINT_INFOLBL, string.Format(Constants.INFO_VALUE_FORMAT, systemParams.AcqInterval_um / 1000.0) },
-                    { BottomScanCalibrator.Resources.ENCRES_INFOLBL, string.Format(Constants.INFO_VALUE_FORMAT, systemParams.EncoderResolution_um / 1000.0) },
+                    { Resources.ACQINT_INFOLBL, string.Format(Constants.INFO_VALUE_FORMAT, systemParams.AcqInterval_um / 1000.0) },
+                    { Resources.ENCRES_INFOLBL, string.Format(Constants.INFO_VALUE_FORMAT, systemParams.EncoderResolution_um / 1000.0) },
                     { Constants.EXPO_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, systemParams.Exposure_us) },
-                    { BottomScanCalibrator.Resources.DECTIMEOUT_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, systemParams.GetDecoderTimeout_ms(cameraParams.DecoderImageOverlap.GetValueOrDefault())) },
-                    { BottomScanCalibrator.Resources.FOV_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, systemParams.FoVHeight_px) },
-                    { BottomScanCalibrator.Resources.ENCTICK_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParams.EncoderResolution_mm)) },
+                    { Resources.DECTIMEOUT_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, systemParams.GetDecoderTimeout_ms(cameraParams.DecoderImageOverlap.GetValueOrDefault())) },
+                    { Resources.FOV_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, systemParams.FoVHeight_px) },
+                    { Resources.ENCTICK_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParams.EncoderResolution_mm)) },
                     { Constants.IMGHEIGHT_INFOLBL, string.Format(Constants.ASSIGN_VALUE_FORMAT, (int)Math.Round(systemParams.FoVHeight_px/systemParams.OpticalResolution_dpmm)) }
                 };
         }
@@ -320,14 +305,33 @@ namespace BottomScanSetupTool
             }
         }
 
+        /// <summary>
+        /// Gives each device a progress bar in validationMessage, runs the operation on all
+        /// devices at once and returns true when every one succeeds before the timeout.
+        /// </summary>
+        private async Task<bool> TryOperationWithTimeout(Action<int> preOperation, Action<int> postOperation, Func<int, Task<bool>> operation, TimeSpan timeout)
+        {
+            validationMessage.Controls.Clear();
+            for (int i = 0; i < Documents.Count; i++)
+                validationMessage.Controls.Add(new ProgressBar { Name = Resources.PROGRESSBAR_ELEMENT + i, Size = new System.Drawing.Size(220, 10) });
+            Task<bool[]> all = Task.WhenAll(Enumerable.Range(0, Documents.Count).Select(async i =>
+            {
+                preOperation(i);
+                bool ok = await operation(i);
+                postOperation(i);
+                return ok;
+            }));
+            return await Task.WhenAny(all, Task.Delay(timeout)) == all && all.Status == TaskStatus.RanToCompletion && all.Result.All(ok => ok);
+        }
+
         private void ResetApplicationState()
         {
-            ApplicationState = AppState.NotCalibrated;
+            ApplicationState = AppState.StaticInProgress;
         }
 
         private void MarkCalibrated()
         {
-            ApplicationState = AppState.Calibrated;
+            ApplicationState = AppState.DynamicInProgress;
         }
 
         private void RunTrainingSettingsWork(object sender, DoWorkEventArgs e)
@@ -396,7 +400,7 @@ namespace BottomScanSetupTool
         {
             // The result is sized for the worst case: the smallest usable FoV span and the highest
             // optical resolution. This throws if Calibrators is empty.
-            return GetNearestEncoderResolution(Calibrators.Select(c => c.UsableFoVSpan_px).Min(), Calibrators.Select(c => c.OpticalResolution_dpmm).Max());
+            return GetNearestEncoderResolution(Calibrators.Min(DelegateCache.Instance.GetUsableFovWidth), Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm));
         }
 
         private EncoderUtilities.EncoderResolution GetNearestEncoderResolution(int fovSpan_px, double resolution_dpmm)

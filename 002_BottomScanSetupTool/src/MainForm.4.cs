@@ -99,7 +99,7 @@ namespace BottomScanSetupTool
 
             // The state is set to test before the prompt, so it is changed even when the user
             // answers No or there are no devices.
-            ApplicationState = BSConstants.AppState.AppTest;
+            ApplicationState = BSConstants.AppState.ReadersConnected;
 
             macAddresses = JoinStrings(this.SystemInfos
                                            .Where(DelegateCache.Instance.IsSystemInfoValid)
@@ -153,7 +153,7 @@ namespace BottomScanSetupTool
             // no documents All returns true.
             if (AreAllDevicesConfigured())
             {
-                ApplicationState = BSConstants.AppState.AppStatic;
+                ApplicationState = BSConstants.AppState.StaticInProgress;
                 BuildPreviewSheet();
                 return;
             }
@@ -240,7 +240,7 @@ namespace BottomScanSetupTool
                 DefaultValue = MaxInt(15, Math.Min(maximumExposure, 50));
                 ExposureUpDown.Maximum = maximumExposure;
                 ExposureUpDown.Value = IntToDecimal(Math.Max(15, DefaultValue));
-                ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.AppTest;
+                ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
                 // state. For example, a step count of 30 gives a default of 30, one of 80 gives

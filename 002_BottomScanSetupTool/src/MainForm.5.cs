@@ -101,7 +101,7 @@ namespace BottomScanSetupTool
 
                 // Each camera's exposure is read back after all writes. A mismatch on any device
                 // brings up the error dialog, because the camera did not take the value.
-                if (Documents.Select(x => x.GetCurrentExposure()).Any(exposure => exposure != expectedExposure))
+                if (Documents.Select(x => x.GetExposure()).Any(exposure => exposure != expectedExposure))
                 {
                     ShowErrorDialog(null);
                 }
@@ -133,7 +133,7 @@ namespace BottomScanSetupTool
 
                 // Gains are compared with exact double equality. A device that stores a rounded
                 // gain will trigger the report even when the value is close.
-                if (Documents.Select(x => x.GetCurrentGain()).Any(gain => gain != referenceGain))
+                if (Documents.Select(x => x.GetGain()).Any(gain => gain != referenceGain))
                 {
                     ReportException(null);
                 }
@@ -162,7 +162,7 @@ namespace BottomScanSetupTool
             // twice with the same timestamp overwrites the file.
             var resultFolder = Path.Combine(DirectoryMgr.ReportRootDir, reportData.Timestamp);
             DirectoryMgr.CreateDir(resultFolder);
-            var camId = reportData.LineName.Replace('-', '_');
+            var camId = reportData.LineName?.Replace('-', '_');
             var filename=Path.Combine(resultFolder, $@"TD_{SanitizeLineName(reportData.LineName)}_{camId}_ResultReport.htm");
 
             var html = string.Format(Resources.BottomScanResult, Resources.hmtlBeg,

@@ -5,8 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BottomScanCalibrator;
-using BottomScanCalibrator.EncoderUtilities;
-using Cognex.DataMan.SDK.Discovery.PC;
+using static BottomScanCalibrator.EncoderUtilities;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using LinkLabel=System.Windows.Forms.LinkLabel;
@@ -40,7 +39,7 @@ namespace BottomScanSetupTool
 
             // Each document gets its reconnection subscriptions bound to the same WaitDialog. A
             // document added after this loop is not covered until this method runs again.
-            foreach (var document in get_Documents())
+            foreach (var document in Documents)
             {
                 AddReconnectionSubscriptions2(document, WaitDialog);
             }
@@ -75,7 +74,7 @@ namespace BottomScanSetupTool
                 using (var errorDialog = new ErrorDialog(
                     ResourceStrings.StringLookup.mrRLEuaT3e(20556),
                     exception.StackTrace,
-                    BSConstants.ErrorSeverity.HIGH
+                    BSConstants.ErrorSeverity.Critical
                 ))
                 {
                     // Modal, so this call returns only after the user closes the dialog.
@@ -107,7 +106,7 @@ namespace BottomScanSetupTool
             ErrorDialog errorDialog = new ErrorDialog(
                 (string)ResourceStrings.StringLookup.mrRLEuaT3e(20646),
                 (string)GetExceptionStackTrace(exception),
-                BSConstants.ErrorSeverity.HIGH
+                BSConstants.ErrorSeverity.Critical
             );
             try
             {

@@ -18,7 +18,7 @@ namespace BottomScanSetupTool
 
             // Image updates are paused so that no new frame replaces a device's image while its
             // tool is running.
-            Documents.ForEach(device => UnsubscribeImageArrived(device));
+            Documents.ForEach(device => device.UnsubscribeCameraUpdates());
 
             // Tasks start here and run in parallel. ToDictionary throws if two devices share a
             // DeviceName.
@@ -42,7 +42,7 @@ namespace BottomScanSetupTool
                 anglesDisplay.Reset(true);
                 // On failure, no shifts are applied and nothing is saved. Image updates are
                 // restored before returning.
-                Documents.ForEach(device => SubscribeImageArrived(device));
+                Documents.ForEach(device => device.SubscribeCameraUpdates());
                 return;
             }
 
@@ -58,14 +58,21 @@ namespace BottomScanSetupTool
                     ((BSCamera)Documents[i].Camera).Parameters.ImageShiftY = shifts[i].Y;
                 }
 
-                await RunPendingAsync();
+                await TrainCamerasAsync();
             }
             else
             {
-                anglesDisplay.vew4yE7qmo(Documents);
+                anglesDisplay.RefreshDevicesAsync(Documents);
             }
 
             Documents.ForEach(device => SubscribeAndFinish(device));
+        }
+
+        private void SubscribeAndFinish(DeviceDocument device)
+        {
+            // Image updates resume, and the tool's result image is kept for the report.
+            device.SubscribeCameraUpdates();
+            device.SaveReportImage(Report, true);
         }
 
         private async Task<Exception> RunToolAsync(DeviceDocument document, VisionTool tool)

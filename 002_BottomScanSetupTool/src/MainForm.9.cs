@@ -57,7 +57,7 @@ namespace BottomScanSetupTool
             // not calculated before the error is shown.
             if (!Documents.All(closure.CalculateDocumentCameraParams))
             {
-                new ErrorDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36758), "", BSConstants.ErrorSeverity.Error).ShowDialog();
+                new ErrorDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36758), "", BSConstants.ErrorSeverity.Critical).ShowDialog();
                 return;
             }
 

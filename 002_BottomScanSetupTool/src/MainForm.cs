@@ -111,16 +111,16 @@ namespace BottomScanSetupTool
             // States without a case leave the controls as they were.
             switch (state)
             {
-                case AppState.stInit:
+                case AppState.NothingInProgress:
                     ApplyDisabledState();
                     break;
-                case AppState.stConnected:
+                case AppState.ReadersConnected:
                     ApplyIdleState();
                     break;
-                case AppState.stCalibrationRequested:
+                case AppState.StaticInProgress:
                     ApplyRunningState();
                     break;
-                case AppState.stCalibrated:
+                case AppState.DynamicInProgress:
                     ApplyReadyState();
                     break;
             }
@@ -229,7 +229,7 @@ namespace BottomScanSetupTool
 
             // Setting the property rather than the field runs UpdateStateUi, so every button
             // starts disabled until a connection changes the state.
-            ApplicationState = AppState.stInit;
+            ApplicationState = AppState.NothingInProgress;
 
             // Taken after BuildLayout, so the designed size becomes the smallest size the window
             // can be shrunk to.
@@ -407,7 +407,8 @@ namespace BottomScanSetupTool
             }
 
             // Exit is called from inside the closing handler, which ends the whole message loop
-            // and not just this form.
+            // and not just this form. The handler is detached first: Exit raises FormClosing again.
+            FormClosing -= OnFormClosing;
             Application.Exit();
         }
 

@@ -18,7 +18,7 @@ namespace BottomScanSetupTool
             // combination of bits keeps it red.
             Color labelColor = Color.Red;
             // A null result leaves the status at None, which gives an empty verdict.
-            BSToleranceStatus bsat = BSToleranceStatus.None;
+            BSToleranceStatus bsat = BSToleranceStatus.Undefined;
             if (result != null)
             {
                 bsat = result.SystemToleranceStatus;
@@ -26,13 +26,13 @@ namespace BottomScanSetupTool
 
             // NotValid is tested as a flag before the exact Pass and None comparisons, so a status
             // that carries NotValid among other bits still reads as not valid.
-            if (bsat.HasFlag(BSToleranceStatus.NotValid)) labelText = GetText2(370);
+            if (bsat.HasFlag(BSToleranceStatus.Critical)) labelText = GetText2(370);
             else if (bsat == BSToleranceStatus.Pass)
             {
                 labelText = GetText2(120);
                 labelColor = Color.Green;
             }
-            else if (bsat == BSToleranceStatus.None) labelText = "";
+            else if (bsat == BSToleranceStatus.Undefined) labelText = "";
             else labelText = GetText2(108);
 
             // Fonts are reset before the out-of-tolerance labels are marked, so a flag from a
@@ -61,10 +61,10 @@ namespace BottomScanSetupTool
                     labelDPU.Text = "";
                 }
 
-                UpdateLabel(ref labelPan, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.PanOutOfTolerance));
-                UpdateLabel(ref labelTilt, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.TiltOutOfTolerance));
-                UpdateLabel(ref labelDPU, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.DpuOutOfTolerance));
-                UpdateLabel(ref labelRoll, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.RollOutOfTolerance));
+                UpdateLabel(ref labelPan, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailPan));
+                UpdateLabel(ref labelTilt, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailTilt));
+                UpdateLabel(ref labelDPU, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailResolution));
+                UpdateLabel(ref labelRoll, result.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailRoll));
 
                 lblAngleResult.Text = labelText;
                 lblAngleResult.Font = boldFont;
@@ -92,7 +92,7 @@ namespace BottomScanSetupTool
 
         internal static void InitializeLookAndFeel()
         {
-            Bootstrap2.StartupHelper.Initialize();
+            Bootstrap.StartupState.Initialize();
         }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BottomScanSetupTool
 {
@@ -15,6 +17,9 @@ namespace BottomScanSetupTool
             InitializeComponent();
 
             this.deviceDocuments = deviceDocuments;
+            // The cameras the message speaks of are listed below it.
+            if (deviceDocuments != null)
+                messageTextBox.Text += Environment.NewLine + string.Join(", ", deviceDocuments.Select(d => d.DeviceName));
         }
     }
 }

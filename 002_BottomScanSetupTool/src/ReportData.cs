@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Net;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using BottomScanCalibrator;
 using BottomScanCalibrator.Parameters;
 
@@ -137,8 +141,7 @@ namespace BottomScanSetupTool
             // subfolder; it is read-only, so it cannot be redirected afterwards.
             FolderPath = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.Personal),
-                HelperMethods.applicationReportLocation,
-                HelperMethods.reportFolderLocation,
+                DirectoryMgr.ReportRootDir,
                 "Pending"); //path where QC report is stored
 
             // The loop body always runs exactly once, so the timestamp is taken on the first pass.
@@ -154,5 +157,15 @@ namespace BottomScanSetupTool
                 break;
             }
         }
+
+        /// <summary>
+        /// The report body between Resources.hmtlBeg and htmlEnd: every serialized field as a table
+        /// row, nested objects as nested tables, enums by name.
+        /// </summary>
+        public string GetHtmlPage() => Html(JObject.FromObject(this, new JsonSerializer { Converters = { new StringEnumConverter() } }));
+
+        static string Html(JToken t) => t is JObject o
+            ? "<table border=\"1\">" + string.Concat(o.Properties().Select(p => "<tr><th>" + WebUtility.HtmlEncode(p.Name) + "</th><td>" + Html(p.Value) + "</td></tr>")) + "</table>"
+            : t is JArray a ? string.Concat(a.Select(x => Html(x) + "<br>")) : WebUtility.HtmlEncode(t.ToString());
     }
 }

@@ -149,16 +149,16 @@ namespace BottomScanSetupTool
                     bmp = (Bitmap)Properties.Resources.nopan;
                     break;
 
-                case BSRollDirection.Ok:
+                case BSRollDirection.None:
                     bmp = (Bitmap)(Properties.Resources.nopan);
                     break;
 
-                case BSRollDirection.Clockwise:
+                case BSRollDirection.CW:
                     bmp = Properties.Resources.cwpan;
                     break;
 
                 // Reader counter clockwise.
-                case BSRollDirection.Counterclockwise:
+                case BSRollDirection.CCW:
                     bmp = (Bitmap)(Properties.Resources.ccwpan);
                     break;
 
@@ -172,7 +172,7 @@ namespace BottomScanSetupTool
 
         public string GetLegCorrections()
         {
-            return lblPan.Text + Environment.NewLine + lblTilt.Text + Environment.NewLine + lblConveyorRoll.Text + Environment.NewLine + lblResultsSystemDPI.Text;
+            return lblPan.Text + "|" + lblTilt.Text + "|" + lblConveyorRoll.Text + "|" + lblResultsSystemDPI.Text;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace BottomScanSetupTool
             if (Result == null)
                 return "No results";
 
-            string toleranceStatus = Result.SystemToleranceStatus == BSToleranceStatus.Ok ? "True" : "False";
+            string toleranceStatus = Result.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False";
             string Log = "Tolerance Status: " + toleranceStatus + Environment.NewLine;
             Log += Environment.NewLine;
             Log += "==============Belt corrections result==============" + Environment.NewLine;
@@ -223,7 +223,7 @@ namespace BottomScanSetupTool
 
             // The file name embeds DateTime.Now in the current culture's format, which can contain
             // characters such as '/' or ':' in the suggested name.
-            var toleranceStatus = SystemOverallResult.SystemToleranceStatus == BSToleranceStatus.Ok ? "Valid" : "OutOfSpec";
+            var toleranceStatus = SystemOverallResult.SystemToleranceStatus == BSToleranceStatus.Pass ? "Valid" : "OutOfSpec";
             var saveFileDialog = new SaveFileDialog
             {
                 Filter = "Text File (.txt)|*.txt",
@@ -253,9 +253,9 @@ namespace BottomScanSetupTool
         /// </summary>
         void UpdateReaderStatus(BSToleranceStatus a)
         {
-            pbUpArrow.Visible = a.HasFlag(BSToleranceStatus.ReadyCollectionStageFailed);
-            pbDownArrow.Visible = a.HasFlag(BSToleranceStatus.ReadyCollectionMetricUnitsFailed);
-            lblCommunicationStatus.Visible = a.HasFlag(BSToleranceStatus.ReadyCollectionStageFailed) || a.HasFlag(BSToleranceStatus.ReadyCollectionMetricUnitsFailed);
+            pbUpArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp);
+            pbDownArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionDown);
+            lblCommunicationStatus.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp) || a.HasFlag(BSToleranceStatus.FailPositionDown);
         }
 
         /// <summary>
@@ -453,11 +453,11 @@ namespace BottomScanSetupTool
                     : "No Data");
 
                 var labelToleranceStatusSuperToolTipInfo = toleranceStatusSuperTooltip.GetSuperTooltip(labelToleranceStatus);
-                labelToleranceStatusSuperToolTipInfo.FooterText = "Tolerance Status OK: " + (SystemResult?.OverallResult?.SystemToleranceStatus == BSToleranceStatus.Ok ? "True" : "False");
+                labelToleranceStatusSuperToolTipInfo.FooterText = "Tolerance Status OK: " + (SystemResult?.OverallResult?.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False");
 
                 // An OK status leaves the body empty; otherwise the body lists one description per
                 // set flag.
-                if (SystemResult?.OverallResult?.SystemToleranceStatus == BSToleranceStatus.Ok)
+                if (SystemResult?.OverallResult?.SystemToleranceStatus == BSToleranceStatus.Pass)
                 {
                     labelToleranceStatusSuperToolTipInfo.BodyText = string.Empty;
                     return;

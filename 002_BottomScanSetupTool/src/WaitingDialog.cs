@@ -44,6 +44,19 @@ namespace BottomScanSetupTool
       Task.Delay(TimeSpan.FromSeconds((double) timeout)).ContinueWith(task => this.OnTimeout());
     }
 
+    // Closes once the last reconnecting reader has finished, releasing the semaphore.
+    public WaitingDialog(string message, SemaphoreSlim semaphore) : this(message)
+    {
+      this.setupSemaphore = semaphore;
+      this.syncContext = SynchronizationContext.Current;
+    }
+
+    // Closes when the task has ended.
+    public WaitingDialog(string message, Task task) : this(message)
+    {
+      this.setupTask = task;
+    }
+
     private void OnTimeout()
     {
       this.messageLabel.Text = "Setup timed out - marking installation as failed";

@@ -283,6 +283,8 @@ namespace Cognex.DataMan.SDK.Discovery
 
         public class SystemInfo
         {
+            public SystemInfo() { }
+
             public SystemInfo(string name, string type, long macAddress, IPAddress ipAddress, int port)
             {
                 Name = name; Type = type; MacAddress = macAddress; IPAddress = ipAddress; Port = port;

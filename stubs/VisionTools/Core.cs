@@ -92,6 +92,8 @@ namespace Cognex.VisionPro
         public bool Interactive { get; set; }
         public int LineWidthInScreenPixels { get; set; } = 1;
         public event CogChangedEventHandler Changed;
+        public event EventHandler DraggingStopped;
+        internal void StopDragging() => DraggingStopped?.Invoke(this, EventArgs.Empty);
         protected void Set<T>(ref T field, T value) { field = value; Changed?.Invoke(this, new CogChangedEventArgs()); }
         internal Pen Pen(float scale) => new Pen(System.Drawing.Color.FromName(color.ToString()), LineWidthInScreenPixels / scale);
         /// <summary>Draws in image coordinates; scale is screen pixels per image pixel.</summary>
@@ -136,7 +138,6 @@ namespace Cognex.VisionPro
         public double Width { get => w; set => Set(ref w, value); }
         public double Height { get => h; set => Set(ref h, value); }
         public CogRectangleDOFConstants GraphicDOFEnable { get; set; }
-        public event EventHandler DraggingStopped;
         internal override void Draw(Graphics g, float s, SizeF im) { using (var p = Pen(s)) g.DrawRectangle(p, (float)x, (float)y, (float)w, (float)h); }
     }
 

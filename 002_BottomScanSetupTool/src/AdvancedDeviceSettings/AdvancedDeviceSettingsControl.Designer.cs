@@ -13,6 +13,28 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
         private IContainer components = null;
 
         /// <summary>
+        /// Shows the stitching and camera settings of the document's camera; each edit is sent to
+        /// it.
+        /// </summary>
+        public AdvancedDeviceSettingsControl(DeviceDocument document)
+        {
+            this.document = document;
+            camera = document.Camera;
+            InitializeComponent();
+            var p = camera.Parameters;
+            textBoxEncoderResolution.Text = (camera.GetEncoderResolution() / 1000).ToString();
+            textBoxCameraInterval.Text = (camera.GetCameraInterval() / 1000).ToString();
+            textBoxTransY.Text = p.TransY.ToString();
+            textBoxDecoderImageOverlap.Text = p.DecoderImageOverlap.ToString();
+            textBoxCustomTimeout.Text = p.StitcherTimeoutMs.ToString();
+            // Each box shows the parameter its CheckedChanged handler writes.
+            checkBoxStitcherDiagnostics.Checked = p.ProcessDiagnostics == true;
+            checkBoxProcessDiagnostics.Checked = p.StitcherDiagnostics == true;
+            checkBoxEnableUploadSlice.Checked = p.EnableUploadSlice == true;
+            checkBoxCustomStitcherTimeout.Checked = document.UseCustomStitcherTimeout;
+        }
+
+        /// <summary>
         /// Clean up any resources being used.
         /// </summary>
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
@@ -453,7 +475,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
                 using (ErrorDialog errorDialog = new ErrorDialog(
                     "The scipt file failed to load; an empty script file was inserted instead",
                     ex.StackTrace,
-                    BottomScanCalibrator.BSConstants.ErrorSeverity.GROSS))
+                    BottomScanCalibrator.BSConstants.ErrorSeverity.Warn))
                 {
                     errorDialog.ShowDialog();
                 }
@@ -492,7 +514,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
                 using (ErrorDialog errorDialog = new ErrorDialog(
                     "The Device configuration is not valid",
                     ex.StackTrace,
-                    BottomScanCalibrator.BSConstants.ErrorSeverity.GUZZLING))
+                    BottomScanCalibrator.BSConstants.ErrorSeverity.Critical))
                 {
                     errorDialog.ShowDialog();
                 }

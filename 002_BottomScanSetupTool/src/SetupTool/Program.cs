@@ -55,6 +55,8 @@ namespace SetupTool
                 File.Delete(cameraxml);
             }
 
+            // The form's fields capture this context, so posts from reader threads reach the UI thread.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             MainForm mainForm = new MainForm();
             // The form may close itself during construction; starting the message loop on a
             // disposed form would fail.

@@ -59,6 +59,18 @@ namespace StringEncryption
         {
         }
 
+        /// <summary>
+        /// The log format: AES-256-CBC with PKCS7 padding, under this fixed key and IV.
+        /// </summary>
+        static StringCipher()
+        {
+            key = Encoding.UTF8.GetBytes("BottomScanSetupTool-ErrorLog-Key");
+            initVector = Encoding.UTF8.GetBytes("BSSetupTool-IV16");
+            Aes aes = Aes.Create();
+            encryptor = aes.CreateEncryptor(key, initVector);
+            decryptor = aes.CreateDecryptor(key, initVector);
+        }
+
         public static int FormatCode()
         {
             return 513;

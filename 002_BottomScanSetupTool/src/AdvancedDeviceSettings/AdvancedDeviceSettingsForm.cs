@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BottomScanSetupTool.AdvancedDeviceSettings
+{
+    /// <summary>
+    /// One tab with an AdvancedDeviceSettingsControl per reader.
+    /// </summary>
+    public class AdvancedDeviceSettingsForm : Form
+    {
+        public AdvancedDeviceSettingsForm(IEnumerable<DeviceDocument> documents)
+        {
+            var tabs = new TabControl { Dock = DockStyle.Fill };
+            foreach (DeviceDocument document in documents)
+            {
+                var page = new TabPage(document.DeviceName);
+                page.Controls.Add(new AdvancedDeviceSettingsControl(document) { Dock = DockStyle.Fill });
+                tabs.TabPages.Add(page);
+            }
+            Controls.Add(tabs);
+            Text = "Advanced Device Settings";
+            Icon = Properties.Resources.Icon;
+            ClientSize = new Size(400, 380);
+            StartPosition = FormStartPosition.CenterParent;
+        }
+    }
+}

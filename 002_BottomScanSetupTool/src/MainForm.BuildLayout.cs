@@ -1,0 +1,130 @@
+using DevComponents.DotNetBar;
+using DevComponents.DotNetBar.Metro.ColorTables;
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BottomScanSetupTool
+{
+    public partial class MainForm
+    {
+        internal static MainForm Instance;
+        private bool isStaticCalibrationModeDone;
+        private Button btnGotoRIS;
+        private Button btnStaticCalibration;
+        private Button btnSave;
+        private FlowLayoutPanel validationMessage;
+        private FlowLayoutPanel rightMostAnchoringPanel;
+
+        /// <summary>
+        /// Reader pages fill the window, thumbnails run along the bottom, the angle results and a
+        /// column of grouped controls sit on the right.
+        /// </summary>
+        private void BuildLayout()
+        {
+            Instance = this;
+            components = new Container();
+            ScanWorker = new BackgroundWorker();
+            styleManager = new StyleManager(components) { ManagerStyle = eStyle.Office2016, MetroColorParameters = new MetroColorGeneratorParameters(Color.White, Color.FromArgb(0, 120, 215)) };
+            SuspendLayout();
+
+            DevicePages = new System.Windows.Forms.TabControl { Dock = DockStyle.Fill };
+            thumbnailPanel = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 100, AutoScroll = true, BackColor = SystemColors.ControlLight };
+            anglesDisplay = new SetupAnglesDisplay { Dock = DockStyle.Fill };
+            ResultsGroup = new GroupBox { Dock = DockStyle.Right, Width = 510, Text = "Results" };
+            ResultsGroup.Controls.Add(anglesDisplay);
+
+            RollOptions = new RollToolOptions();
+            ContainerItem = new ControlContainerItem { Name = "ContainerItem", Control = RollOptions, MenuVisibility = eMenuVisibility.VisibleAlways };
+            // Without a split part any click on the button drops down the roll tool options.
+            ActionButton = new ButtonX { Text = "Roll tool options", ColorTable = eButtonColor.BlueWithBackground, FadeEffect = true };
+            ActionButton.SubItems.Add(ContainerItem);
+
+            // Ranges and values are set before the handlers are attached, so they send nothing.
+            ExposureUpDown = new NumericUpDown { Minimum = 15, Value = 50 };
+            ExposureUpDown.KeyPress += ExposureInputKeyPress;
+            ExposureUpDown.ValueChanged += ExposureValueChanged;
+            GainUpDown = new NumericUpDown { Maximum = 2, Minimum = 1, Value = 2, DecimalPlaces = 2, Increment = 0.1m };
+            GainUpDown.KeyPress += GainInputKeyPress;
+            GainUpDown.ValueChanged += GainValueChanged;
+            DeviceList = new ListView { View = View.List, HideSelection = false, Height = 80 };
+
+            TitleLabel = new Label { Text = "Bottom scan setup", Font = new Font(Font.FontFamily, 12f, FontStyle.Bold), Size = new Size(240, 26) };
+            HintLabel = new Label { Text = "Edit devices, go static, run the tools, run, then train.", Size = new Size(240, 32) };
+            StatusLabel = new Label { Text = "Conveyor roll out of tolerance", ForeColor = Color.Red, Visible = false, Size = new Size(240, 20) };
+            InstructionLabel = new Label { Text = "Level the conveyor and run the roll tool again.", ForeColor = Color.Red, Visible = false, Size = new Size(240, 32) };
+            validationMessage = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
+            HelpLink = new LinkLabel { Text = "Advanced device settings", Visible = false, AutoSize = true };
+            HelpLink.LinkClicked += OnAdvancedSettingsLinkClicked;
+            SupportLink = new LinkLabel { Text = "Open output folder", AutoSize = true };
+            SupportLink.LinkClicked += (s, e) => OpenOutputFolderInBackground();
+
+            rightMostAnchoringPanel = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 262, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
+            rightMostAnchoringPanel.Controls.AddRange(new Control[]
+            {
+                TitleLabel, HintLabel,
+                Group(SettingsGroup = new GroupBox(), "Setup",
+                    BackButton = NewButton("Edit devices", OnEditDevicesClick),
+                    CancelButton = NewButton("Installation parameters", EditInstallationParameters),
+                    HelpButton = NewButton("Report info", OnEditReportInfoClicked),
+                    DeviceList),
+                Group(CameraGroup = new GroupBox(), "Exposure (us) and gain",
+                    ExposureUpDown, GainUpDown),
+                Group(ToolGroup = new GroupBox(), "Static setup",
+                    StartButton = NewButton("Go static", goStaticButton_Click),
+                    NextButton = NewButton("Acquire", AcquireFirstDocument),
+                    CalibrateButton = NewButton("Perspective", OnPerspectiveClicked),
+                    MeasureButton = NewButton("Roll", OnRollClicked),
+                    ActionButton,
+                    StopButton = NewButton("Run", btnRun_Click),
+                    btnStaticCalibration = NewButton("Static calibration mode", OnCalibrateClicked),
+                    ResetButton = NewButton("Capture both sides", OnStartStaticScan)),
+                Group(ActionsGroup = new GroupBox(), "Dynamic setup and readers",
+                    RunButton = NewButton("Train", OnTrainClicked),
+                    SaveButton = NewButton("Backup all", CheckDeviceDocuments),
+                    btnSave = NewButton("Save, backup and reboot", (s, e) => BackUpAll(true, true)),
+                    btnGotoRIS = NewButton("Toggle input lines", OnToggleInputLinesClicked)),
+                StatusLabel, InstructionLabel, validationMessage, HelpLink, SupportLink,
+                ExitButton = NewButton("Exit", (s, e) => Close())
+            });
+            ExitButton.Size = new Size(240, 28);
+
+            Controls.AddRange(new Control[] { DevicePages, thumbnailPanel, ResultsGroup, rightMostAnchoringPanel });
+            Text = "Bottom Scan Setup Tool";
+            Icon = Properties.Resources.Icon;
+            ClientSize = new Size(1380, 860);
+            StartPosition = FormStartPosition.CenterScreen;
+            KeyPreview = true;
+            KeyDown += OnHelpToggleKeyDown;
+            FormClosing += OnFormClosing;
+            // The first installation parameters and report info are asked once the window shows.
+            Shown += OnEditReportInfo;
+            ResumeLayout(false);
+        }
+
+        private static Button NewButton(string text, EventHandler click)
+        {
+            Button button = new Button { Text = text };
+            button.Click += click;
+            return button;
+        }
+
+        /// <summary>
+        /// Stacks the controls down the group box, one full-width row each.
+        /// </summary>
+        private static GroupBox Group(GroupBox group, string text, params Control[] controls)
+        {
+            group.Text = text;
+            group.Size = new Size(240, 22);
+            foreach (Control control in controls)
+            {
+                control.SetBounds(8, group.Height, 224, control.Height);
+                group.Height += control.Height + 4;
+                group.Controls.Add(control);
+            }
+            group.Height += 6;
+            return group;
+        }
+    }
+}
