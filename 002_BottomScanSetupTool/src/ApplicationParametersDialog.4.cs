@@ -10,6 +10,6 @@ namespace BottomScanSetupTool
         /// <summary>
         /// ErrorProvider.GetError returns an empty string when no error is set, never null.
         /// </summary>
-        bool HasError(Control c) => errorProvider.GetError(c) != "" || c.Controls.Cast<Control>().Any(HasError);
+        bool HasError(Control c) => (c is TextBox && errorProvider.GetError(c) != "") || c.Controls.Cast<Control>().ToList().Any(HasError);
     }
 }
