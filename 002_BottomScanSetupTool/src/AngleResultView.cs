@@ -284,7 +284,6 @@ namespace BottomScanSetupTool
             // 
             this.AutoScaleDimensions = new SizeF(8F, 16F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.Controls.Add(this.tableLayoutPanel);
             this.Margin = new Padding(0);

@@ -38,6 +38,8 @@ namespace BottomScanSetupTool
         private Label lblPostDynamicCommandsCenter;
         private Label lbEncoderWarning;
 
+        public ChangedSettingsDialog() => InitializeComponent();
+
         public void PopulatePreStaticCommands(List<BSDmccManagerResultSet> dmccManagers)
         {
             // The list is kept in a field and then rendered at once. Calling this again rebuilds
@@ -86,6 +88,9 @@ namespace BottomScanSetupTool
             // The grid is made writable only while it is being filled and is locked again at the
             // end of this method.
             grid.ReadOnly = false;
+            // Mono sizes the columns before it gives the rows a cell for a new column, so sizing waits for the fill.
+            var autoSize = grid.AutoSizeColumnsMode;
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
 
             grid.Columns.Add(new DataGridViewTextBoxColumn { Name = Resources.SettingsDialogGridColName });
 
@@ -180,6 +185,7 @@ namespace BottomScanSetupTool
             // an editable blank row.
             grid.AllowUserToAddRows = false;
             grid.ReadOnly = true;
+            grid.AutoSizeColumnsMode = autoSize;
         }
 
         /// <summary>

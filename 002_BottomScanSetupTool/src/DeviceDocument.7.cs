@@ -205,6 +205,16 @@ namespace BottomScanSetupTool
 
             PostEnabledState(result == 0);
         }
+
+		/// <summary>Opens the slice processor on a connection of its own to this reader.</summary>
+		internal void OpenSliceProcessor(object sender, EventArgs e)
+		{
+			var info = systemInfo.SystemInfo;
+			var system = new DataManSystem(new EthSystemConnector(info.IPAddress, info.Port));
+			system.Connect();
+			using (var form = new SliceProcessor(system, info.IPAddress))
+				form.ShowDialog();
+		}
 		#endregion
 
         #region Connection helpers

@@ -24,8 +24,8 @@ namespace BottomScanSetupTool
             virtualOptionsGroup = new GroupBox { Dock = DockStyle.Right, Width = 280, Text = "Virtual reader", Visible = DeviceDocumentType == DeviceDocumentType.Virtual };
             headerLabel = new Label { Text = "Device:", AutoSize = true, Location = new Point(6, 10) };
             deviceNameLabel = new Label { AutoSize = true, Location = new Point(60, 10) };
-            GapSetButton = new Button { Text = "Perspective", Location = new Point(320, 5), Size = new Size(95, 26) };
-            GapClearButton = new Button { Text = "Roll", Location = new Point(420, 5), Size = new Size(95, 26) };
+            GapSetButton = new Button { Text = "Perspective", Location = new Point(320, 5), Size = new Size(95, 26), Visible = false };
+            GapClearButton = new Button { Text = "Roll", Location = new Point(420, 5), Size = new Size(95, 26), Visible = false };
             cbCapture = new Button { Text = "Capture", Location = new Point(520, 5), Size = new Size(95, 26) };
             firstButton = new Button { Text = "Reconnect", Dock = DockStyle.Left, Width = 100, Visible = false };
             helpLink = new LinkLabel { Text = "Help", Dock = DockStyle.Bottom };

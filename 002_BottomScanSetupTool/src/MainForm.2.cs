@@ -123,7 +123,6 @@ namespace BottomScanSetupTool
             // that closed even if WaitDialog is replaced later.
             WaitingDialog closedDialog = this.WaitDialog;
             this.UiContext.Post(ProcessAllDevices, null);
-            closedDialog.Dispose();
 
             if (Documents.Any(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED))
             {
@@ -147,6 +146,9 @@ namespace BottomScanSetupTool
     MessageBoxOptions.DefaultDesktopOnly
 );
             }
+            // Disposed after the message: under Mono a dialog disposed in its own FormClosed
+            // never leaves its modal loop, and a message shown then closes at once.
+            closedDialog.Dispose();
         }
 
         private void RunStaticSetup(string a)
@@ -219,6 +221,7 @@ namespace BottomScanSetupTool
             this.DevicePages.TabPages.Add(document.DeviceName); // create a new tab for DeviceDocument
             document.VisionToolRan += this.OnDeviceSelected;
             document.ImageArrived += OnImageArrived;
+            ApplyIncludeDebugData(document);
             // TabCount - 1 is the tab just added on the line above.
             this.DevicePages.TabPages[this.DevicePages.TabCount - 1].Controls.Add(document); // add DeviceDocument to it
 

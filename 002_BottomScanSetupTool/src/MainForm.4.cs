@@ -339,6 +339,7 @@ namespace BottomScanSetupTool
                 // Calibrators always work in DPI, whatever unit system is displayed.
                 SetTargetDpi(calibrator, GetTargetDpi(this.installationParameters));
                 calibrator.TargetDPIThreshold = this.installationParameters.TargetResolutionThreshold_dpi;
+                calibrator.GridPitch = this.installationParameters.CalibrationCheckerboard.GridPitch;
             }
 
             anglesDisplay.Reset(true);

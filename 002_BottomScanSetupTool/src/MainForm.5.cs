@@ -89,9 +89,10 @@ namespace BottomScanSetupTool
 
         private void ApplyExposureToDocuments()
         {
-            // This runs on a pool thread via Task.Run but reads the control's Text. Text that does
-            // not parse as an integer, such as "12.5", skips the update silently.
-            if (!int.TryParse(ExposureUpDown.Text, out var expectedExposure)) return;
+            // This runs on a pool thread via Task.Run; the control's Text is read on the UI thread,
+            // once the new value shows. Text that does not parse as an integer, such as "12.5",
+            // skips the update silently.
+            if (!int.TryParse((string)Invoke((Func<string>)(() => ExposureUpDown.Text)), out var expectedExposure)) return;
             try
             {
                 foreach (var doc in Documents)
@@ -124,7 +125,7 @@ namespace BottomScanSetupTool
 
         private void ApplyGainToDocuments()
         {
-            if (!double.TryParse(GainUpDown.Text, out var referenceGain)) return;
+            if (!double.TryParse((string)Invoke((Func<string>)(() => GainUpDown.Text)), out var referenceGain)) return;
             Tolerance = referenceGain;
             try
             {
@@ -162,7 +163,7 @@ namespace BottomScanSetupTool
             // twice with the same timestamp overwrites the file.
             var resultFolder = Path.Combine(DirectoryMgr.ReportRootDir, reportData.Timestamp);
             DirectoryMgr.CreateDir(resultFolder);
-            var camId = reportData.LineName?.Replace('-', '_');
+            var camId = SanitizeLineName(reportData.LineName).Replace('-', '_');
             var filename=Path.Combine(resultFolder, $@"TD_{SanitizeLineName(reportData.LineName)}_{camId}_ResultReport.htm");
 
             var html = string.Format(Resources.BottomScanResult, Resources.hmtlBeg,

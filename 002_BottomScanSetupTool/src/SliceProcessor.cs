@@ -74,7 +74,7 @@ namespace BottomScanSetupTool
             xmlFilterResultTextBox.ReadOnly = true;
             binFilePath.ReadOnly = true;
             goodFilePath.ReadOnly = true;
-            FileCurrentList = Directory.GetFiles(binFilePath.Text).ToList();
+            FileCurrentList = Directory.GetFiles(binFilePath.Text).OrderBy(f => f).ToList();
             progressBar1.Value = 0;
             progressBar1.Maximum = FileCurrentList.Count;
             Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
@@ -84,15 +84,15 @@ namespace BottomScanSetupTool
             // count leaves one file and indexing the second one throws.
             while (FileCurrentList.Any())
             {
-                // The saver starts before the files are sent so it is already waiting when the
-                // results come back; clearing both fields after Join lets the next pair be
+                // The saver starts once the pair is sent, so the name it saves under is set; it
+                // waits for the results, and clearing both fields after Join lets the next pair be
                 // awaited.
                 Thread Save_Thread = new Thread(SaveImage);
-                Save_Thread.Start();
                 Strart();
-                // Join blocks the UI thread for the whole pair, so the progress bar and label only
-                // repaint when the loop ends.
+                Save_Thread.Start();
+                // Join blocks the UI thread for the whole pair, so the progress is repainted here.
                 Save_Thread.Join();
+                Range.Refresh();
                 getImg = null;
                 goodMarkList = null;
             }

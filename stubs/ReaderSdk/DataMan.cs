@@ -79,6 +79,10 @@ namespace Cognex.DataMan.SDK
         public void Connect(int timeout = 0)
         {
             reader = Reader.At(Connector.Address, Connector.Port) ?? throw new System.Net.Sockets.SocketException(10061);
+            // A rebooting reader answers once it is up, if that is within the timeout.
+            TimeSpan boot = reader.Up - DateTime.Now;
+            if (boot.TotalMilliseconds > timeout) throw new System.Net.Sockets.SocketException(10060);
+            if (boot > TimeSpan.Zero) System.Threading.Thread.Sleep(boot);
             lock (reader) reader.Systems.Add(this);
             Connector.State = ConnectionState.Connected;
         }
@@ -134,6 +138,7 @@ namespace Cognex.DataMan.SDK
         internal string Name, Type, ImageFile;
         internal long Mac;
         internal int Port, resultId;
+        internal DateTime Up;
         internal Dictionary<string, object> Settings, Saved;
         internal readonly List<DataManSystem> Systems = new List<DataManSystem>();
 
@@ -189,7 +194,7 @@ namespace Cognex.DataMan.SDK
             if (data == null && value.Trim() == "") throw new InvalidParameterException(command);
             Settings[name] = (object)data ?? value.Trim();
             if (name == "9999") after = Reboot;
-            if (name == "2011" && value.Trim() == "6") after = () => Acquire(null);
+            if (name == "2011" && value.Trim() == "6") after = () => Group().ForEach(r => r.Acquire(null));
             return Ok("");
         }
 
@@ -229,11 +234,18 @@ namespace Cognex.DataMan.SDK
             lock (ByMac) return ByMac.Values.Where(r => r.On("PTP.ENABLE") && !r.On("PTP.SLAVE-ONLY")).Min(r => r.Mac) == Mac ? 6 : 9;
         }
 
-        /// <summary>A reboot drops every link and comes back with the saved configuration.</summary>
+        /// <summary>The reader a trigger fires and, when it is a multiscan master, the readers on in its group.</summary>
+        private List<Reader> Group()
+        {
+            object Get(Reader r, string key) { r.Settings.TryGetValue(key, out object v); return v; }
+            lock (ByMac) return ByMac.Values.Where(r => r == this || "2".Equals(Get(this, "MULTISCAN.MODE")) && "1".Equals(Get(r, "MULTISCAN.MODE")) && Equals(Get(r, "MULTISCAN.GROUP-NAME"), Get(this, "MULTISCAN.GROUP-NAME"))).ToList();
+        }
+
+        /// <summary>A reboot drops every link; the reader is back a second later with the saved configuration.</summary>
         private void Reboot()
         {
             DataManSystem[] dropped;
-            lock (this) { Settings = new Dictionary<string, object>(Saved, StringComparer.OrdinalIgnoreCase); dropped = Systems.ToArray(); Systems.Clear(); }
+            lock (this) { Settings = new Dictionary<string, object>(Saved, StringComparer.OrdinalIgnoreCase); Up = DateTime.Now.AddSeconds(1); dropped = Systems.ToArray(); Systems.Clear(); }
             foreach (DataManSystem s in dropped) s.Drop();
         }
 
@@ -270,12 +282,12 @@ namespace Cognex.DataMan.SDK.Discovery
         public event SystemDiscoveredHandler SystemDiscovered;
         public bool IsDiscovering { get; private set; }
 
-        /// <summary>Reports every listed reader, on the calling thread, before it returns.</summary>
+        /// <summary>Reports every listed reader that is up, on the calling thread, before it returns.</summary>
         public void Discover()
         {
             IsDiscovering = true;
             foreach (Reader r in Reader.All())
-                if (IsDiscovering) SystemDiscovered?.Invoke(new SystemInfo(r.Name, r.Type, r.Mac, IPAddress.Loopback, r.Port));
+                if (IsDiscovering && r.Up <= DateTime.Now) SystemDiscovered?.Invoke(new SystemInfo(r.Name, r.Type, r.Mac, IPAddress.Loopback, r.Port));
             IsDiscovering = false;
         }
 

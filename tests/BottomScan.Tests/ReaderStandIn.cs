@@ -8,6 +8,9 @@ using Cognex.DataMan.SDK;
 using Cognex.DataMan.SDK.Discovery;
 using Xunit;
 
+// The program's windows and the reader list are process-wide, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BottomScan.Tests
 {
     [CollectionDefinition("Readers", DisableParallelization = true)]

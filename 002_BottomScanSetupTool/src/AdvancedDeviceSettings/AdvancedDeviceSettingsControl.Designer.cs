@@ -32,6 +32,12 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             checkBoxProcessDiagnostics.Checked = p.StitcherDiagnostics == true;
             checkBoxEnableUploadSlice.Checked = p.EnableUploadSlice == true;
             checkBoxCustomStitcherTimeout.Checked = document.UseCustomStitcherTimeout;
+            if (document.DeviceDocumentType == DeviceDocumentType.Real)
+            {
+                var buttonSliceProcessor = new Button { Text = "Slice Processor", Location = new System.Drawing.Point(248, 274), Size = new System.Drawing.Size(134, 27) };
+                buttonSliceProcessor.Click += document.OpenSliceProcessor;
+                Controls.Add(buttonSliceProcessor);
+            }
         }
 
         /// <summary>
@@ -256,6 +262,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             this.textBoxCustomTimeout.Location = new System.Drawing.Point(248, 148);
             this.textBoxCustomTimeout.Name = "textBoxCustomTimeout";
             this.textBoxCustomTimeout.ReadOnly = true;
+            this.textBoxCustomTimeout.CausesValidation = false;
             this.textBoxCustomTimeout.Size = new System.Drawing.Size(108, 20);
             this.textBoxCustomTimeout.TabIndex = 45;
             this.textBoxCustomTimeout.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxCustomTimeout_Validating);

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BottomScanCalibrator;
+using BottomScanSetupTool;
+using ExceptionReporting;
+using StringEncryption;
+using Xunit;
+
+namespace BottomScan.Tests
+{
+    /// <summary>Installation parameters (J2), report info (J3), the report (J14), errors (J15) and the help toggle (J17).</summary>
+    [Collection("Readers")]
+    public class WindowJobsTests
+    {
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        static object Get(object o, string name, Type type = null) => (type ?? o.GetType()).GetField(name, All).GetValue(o);
+        static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, All).Invoke(o, args);
+        static void Click(object o, string handler) => Call(o, handler, null, EventArgs.Empty);
+        static TextBox Box(object o, string name) => (TextBox)Get(o, name);
+
+        /// <summary>
+        /// Gives the calling thread a WindowsFormsSynchronizationContext whose posts reach it: Mono sends every such
+        /// context's posts to one control, made on the first UI thread of the process, so a later UI thread takes it over.
+        /// </summary>
+        internal static void TakeOverUiPosts()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var target = new Control();
+            target.CreateControl();
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, target);
+        }
+
+        /// <summary>
+        /// A window on a UI thread of its own. Every other window that opens is noted (a message box by its text) and
+        /// handed once to Answer, outside the timer's tick (Mono's timer does not tick while its handler runs). One it
+        /// leaves is answered as a user on the way in would: parameters confirmed, report info filled, the listed
+        /// readers picked; others are closed, but the splash and the waits close themselves.
+        /// </summary>
+        sealed class Ui : IDisposable
+        {
+            public readonly List<string> Seen = new List<string>();
+            public Func<Form, bool> Answer;
+            public Form Window;
+            public MainForm Main => (MainForm)Window;
+            readonly HashSet<Form> handled = new HashSet<Form>();
+            readonly Thread thread;
+            readonly int readers;
+
+            public Ui(Func<Form> open, Func<Form, bool> answer = null, int readers = 0)
+            {
+                Answer = answer ?? (f => false);
+                this.readers = readers;
+                var ready = new ManualResetEvent(false);
+                thread = new Thread(() =>
+                {
+                    TakeOverUiPosts();
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != Window && handled.Add(f)) f.BeginInvoke((Action)(() => { if (!Handle(f)) handled.Remove(f); })); };
+                    timer.Start();
+                    Window = open();
+                    Window.HandleCreated += (s, e) => ready.Set();
+                    Application.Run(Window);
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                Assert.True(ready.WaitOne(60000));
+            }
+
+            bool Handle(Form f)
+            {
+                var list = f is EditDevicesDialog ? (CheckedListBox)Get(f, "readerList") : null;
+                if (list?.Items.Count <= readers) return false;
+                Seen.Add(f.GetType().Name == "MessageBoxForm" ? (string)Get(f, "msgbox_text") : f.GetType().Name);
+                if (Answer(f) || f is SplashScreen || f is WaitingDialog) return true;
+                if (f is ApplicationParametersDialog) Click(f, "buttonOK_Click");
+                else if (f is EditReportInfoDlg)
+                {
+                    foreach (var (box, text) in new[] { ("siteNameTextBox", "Plant A"), ("siteLocationTextBox", "Hall 3"), ("lineNameTextBox", "L-01/x"), ("lineLocationTextBox", "East"), ("usernameTextBox", "tester") })
+                        Box(f, box).Text = text;
+                    Click(f, "OkButton_Click");
+                }
+                else if (list != null)
+                {
+                    for (int i = 1; i < list.Items.Count; i++) list.SetItemChecked(i, true);
+                    f.DialogResult = DialogResult.OK;
+                }
+                else f.Close();
+                return true;
+            }
+
+            public void Do(Action action) => Window.Invoke(action);
+            public void Do(string handler) => Do(() => Click(Window, handler));
+            public T Read<T>(Func<T> read) => (T)Window.Invoke(read);
+            public List<DeviceDocument> Documents => Read(() => (List<DeviceDocument>)Main.GetType().GetProperty("Documents", All).GetValue(Main));
+            public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + string.Join("|", Seen)); }
+            public bool Ended(int seconds) => thread.Join(seconds * 1000);
+            public void Dispose() { if (thread.IsAlive) Window.BeginInvoke((Action)(() => { Window.Dispose(); Application.ExitThread(); })); thread.Join(20000); }
+        }
+
+        /// <summary>The main window once its first parameters and report info are in, with readers on these images picked.</summary>
+        static Ui MainWindow(Func<Form, bool> answer, params Bitmap[] images)
+        {
+            ReaderList.Write(images);
+            var ui = new Ui(() => new MainForm(), answer, images.Length);
+            ui.Until(() => ui.Seen.Contains("EditReportInfoDlg") && Application.OpenForms.Count == 1);
+            if (images.Length > 0) ui.Do("OnEditDevicesClick");
+            return ui;
+        }
+
+        [Fact]
+        public void InstallationParametersAreCheckedConvertedSavedLoadedAndReachReadersCalibratorsAndLimits()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"), error = null, imperial = null, loaded = null;
+            using (var ui = MainWindow(null, ReaderList.Grey(), ReaderList.Grey()))
+            {
+                ui.Answer = f =>
+                {
+                    if (f.GetType().Name == "DialogForm" && Get(f, "owner") is FileDialog d)
+                    {
+                        ((ComboBox)Get(d, "fileNameComboBox", typeof(FileDialog))).Text = file;
+                        ((Button)Get(d, "openSaveButton", typeof(FileDialog))).PerformClick();
+                        return true;
+                    }
+                    if (!(f is ApplicationParametersDialog)) return false;
+                    var belt = Box(f, "beltSpeedTextBox");
+                    belt.Text = "abc";
+                    Click(f, "buttonOK_Click");
+                    error = f.DialogResult + ((ErrorProvider)Get(f, "errorProvider")).GetError(belt);
+                    belt.Text = "1";
+                    ((RadioButton)Get(f, "imperialRadioButton")).Checked = true;
+                    imperial = belt.Text;
+                    Click(f, "SaveParametersToFile");
+                    belt.Text = "5";
+                    Click(f, "LoadParametersFromFile");
+                    loaded = belt.Text;
+                    Click(f, "buttonOK_Click");
+                    return true;
+                };
+                ui.Do("EditInstallationParameters");
+
+                Assert.Equal("NonePlease enter a valid number.", error);
+                Assert.Contains("There was an error in one or more of your parameters, please make sure that your values are valid.", ui.Seen);
+                Assert.Contains("Successfully saved parameters to file.", ui.Seen);
+                Assert.Equal(new[] { "196.85", "196.85" }, new[] { imperial, loaded });
+                Assert.Contains("\"BeltSpeed_mps\":1.0", File.ReadAllText(file));
+                Assert.All(ui.Documents, d => Assert.Equal(1.0, d.InstallationParameters.BeltSpeed_mps));
+                Assert.All(ui.Documents, d => Assert.Equal(6.76 * 25.4, d.Calibrator.TargetDPI, 6));
+                // 1000 / 6.76 px/mm / 1 m/s gives at most 148 us; the gain stays at 2.
+                Assert.Equal(new[] { 148m, 2m }, ui.Read(() => new[] { ((NumericUpDown)Get(ui.Main, "ExposureUpDown")).Maximum, ((NumericUpDown)Get(ui.Main, "GainUpDown")).Value }));
+            }
+        }
+
+        [Fact]
+        public void ReportInfoNeedsItsFieldsAndIsKeptForTheNextEdit()
+        {
+            string error = null, kept = null;
+            using (var ui = MainWindow(f =>
+            {
+                if (f is EditReportInfoDlg && error == null)
+                {
+                    Click(f, "OkButton_Click");
+                    error = f.DialogResult + ((ErrorProvider)Get(f, "errorProvider")).GetError(Box(f, "lineLocationTextBox"));
+                }
+                return false;
+            }))
+            {
+                ui.Answer = f =>
+                {
+                    if (!(f is EditReportInfoDlg)) return false;
+                    kept = Box(f, "siteNameTextBox").Text + Box(f, "usernameTextBox").Text;
+                    Box(f, "commentsTextBox").Text = "second visit";
+                    Click(f, "OkButton_Click");
+                    return true;
+                };
+                ui.Do("OnEditReportInfoClicked");
+
+                Assert.Equal("Cancel" + BottomScanSetupTool.Properties.Resources.Report_Required, error);
+                Assert.Contains(BottomScanSetupTool.Properties.Resources.Report_EnterError, ui.Seen);
+                Assert.Equal("Plant Atester", kept);
+                var report = (ReportData)Get(ui.Main, "Report");
+                Assert.Equal(new[] { "Plant A", "Hall 3", "L-01/x", "East", "tester", "second visit" }, new[] { report.SiteName, report.SiteLoc, report.LineName, report.LineLoc, report.Username, report.Comments });
+                Assert.True(report.UserDataValid && ui.Read(() => ((Button)Get(ui.Main, "HelpButton")).Enabled));
+            }
+        }
+
+        [Fact]
+        public void TheReportImageIsKeptAndClosingTheWindowWritesTheReportAndEndsTheProgram()
+        {
+            using (var ui = MainWindow(null, Boards.Checkerboard(1280, 1024, 6.76, 10)))
+            {
+                var report = (ReportData)Get(ui.Main, "Report");
+                string images = Path.Combine(report.FolderPath, report.Timestamp);
+                ui.Do("AcquireFirstDocument");
+                ui.Until(() => ui.Documents[0].HasImage);
+                ui.Do("OnPerspectiveClicked");
+                ui.Until(() => Directory.Exists(images) && Directory.GetFiles(images).Length == 1);
+
+                ui.Do(() => { ui.Main.ApplicationState = BSConstants.AppState.DynamicInProgress; ((Button)Get(ui.Main, "ExitButton")).PerformClick(); });
+
+                Assert.True(ui.Ended(20));
+                string html = File.ReadAllText((string)Get(ui.Main, "StatusText"));
+                Assert.Contains("<tr><th>SiteName</th><td>Plant A</td></tr>", html);
+                Assert.Contains("<th>LineName</th><td>L-01/x</td>", html);
+            }
+        }
+
+        [Fact]
+        public void ErrorsAreLoggedEncryptedAndShownAndThePtpDialogRebootsItsReaders()
+        {
+            var infos = ReaderList.Write(ReaderList.Grey(), ReaderList.Grey());
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Cognex", "BottomScanSetupTool", "ErrorLog"), listed = null;
+            Directory.CreateDirectory(dir);
+            var before = Directory.GetFiles(dir);
+            string[] New() => Directory.GetFiles(dir).Except(before).ToArray();
+            int dropped = 0;
+            using (var ui = new Ui(() => new Form(), f =>
+            {
+                if (!(f is PTPErrorDialog)) return false;
+                listed = Box(f, "messageTextBox").Text;
+                Click(f, "RebootButton_Click");
+                return true;
+            }))
+            {
+                string trace = Environment.StackTrace;
+                ui.Do(() => Click(new ErrorDialog("Configuration Error", trace, BSConstants.ErrorSeverity.Critical), "btnCopyToClipboard_Click"));
+                Assert.Contains(New(), p => p.Contains("BottomScanSetupTool_Error") && StringCipher.DecryptString(File.ReadAllText(p)) == trace);
+
+                var documents = ui.Read(() => infos.Select(i => new DeviceDocument(i, Path.GetTempPath(), "BottomScan")).ToList());
+                documents.ForEach(d => d.ReaderDisconnected += (s, e) => Interlocked.Increment(ref dropped));
+                ui.Do(() => new WaitingDialog("PTP").ShowSuccessMessage(StaticSetupStatus.PTPTimeout, documents));
+                ui.Until(() => dropped == 2 && documents.All(d => d.IsConnected));
+                Assert.EndsWith(Environment.NewLine + "Reader0, Reader1", listed);
+                ui.Do(() => documents.ForEach(d => d.Cleanup()));
+
+                // An unhandled error is logged, told, and ends the program.
+                ui.Do(() => ExceptionHandler.OnThreadException(null, new ThreadExceptionEventArgs(new InvalidOperationException("J15 failure"))));
+                Assert.True(ui.Ended(20));
+                string log = New().Single(p => ui.Seen.Any(s => s.StartsWith("An error has occurred") && s.Contains(p)));
+                Assert.Contains(File.ReadAllLines(log).Select(StringCipher.DecryptString), t => t.StartsWith("Product: BottomScanSetupTool") && t.Contains("System.InvalidOperationException: J15 failure"));
+            }
+        }
+
+        [Fact]
+        public void CtrlAltGTogglesTheHelpLinkAndManualGapControlsAndTheReaderHelpLinkShowsItsMessage()
+        {
+            using (var ui = MainWindow(null, ReaderList.Grey()))
+            {
+                var document = ui.Documents[0];
+                int Shown() => ui.Read(() => new[] { Get(ui.Main, "HelpLink"), Get(document, "GapSetButton"), Get(document, "GapClearButton") }.Count(c => ((Control)c).Visible));
+                void Toggle() => ui.Do(() => Call(ui.Main, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Alt | Keys.G)));
+
+                Assert.Equal(0, Shown());
+                Toggle();
+                Assert.Equal(3, Shown());
+                ui.Do(() => Call(Get(document, "helpLink"), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(null)));
+                Assert.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(8998), ui.Seen);
+                Toggle();
+                Assert.Equal(0, Shown());
+            }
+        }
+    }
+}
