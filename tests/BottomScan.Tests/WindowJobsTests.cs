@@ -19,8 +19,12 @@ namespace BottomScan.Tests
     public class WindowJobsTests
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-        static object Get(object o, string name, Type type = null) => (type ?? o.GetType()).GetField(name, All).GetValue(o);
-        static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, All).Invoke(o, args);
+        internal static object Get(object o, string name, Type type = null)
+        {
+            var field = (type ?? o.GetType()).GetField(name, All);
+            return field != null ? field.GetValue(o) : (type ?? o.GetType()).GetProperty(name, All).GetValue(o);
+        }
+        internal static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, All).Invoke(o, args);
         static void Click(object o, string handler) => Call(o, handler, null, EventArgs.Empty);
         static TextBox Box(object o, string name) => (TextBox)Get(o, name);
 
@@ -42,7 +46,7 @@ namespace BottomScan.Tests
         /// leaves is answered as a user on the way in would: parameters confirmed, report info filled, the listed
         /// readers picked; others are closed, but the splash and the waits close themselves.
         /// </summary>
-        sealed class Ui : IDisposable
+        internal sealed class Ui : IDisposable
         {
             public readonly List<string> Seen = new List<string>();
             public Func<Form, bool> Answer;
@@ -50,18 +54,20 @@ namespace BottomScan.Tests
             public MainForm Main => (MainForm)Window;
             readonly HashSet<Form> handled = new HashSet<Form>();
             readonly Thread thread;
-            readonly int readers;
+            public int Readers;
+            public bool PickVirtual;
 
             public Ui(Func<Form> open, Func<Form, bool> answer = null, int readers = 0)
             {
                 Answer = answer ?? (f => false);
-                this.readers = readers;
+                Readers = readers;
                 var ready = new ManualResetEvent(false);
                 thread = new Thread(() =>
                 {
                     TakeOverUiPosts();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                    timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != Window && handled.Add(f)) f.BeginInvoke((Action)(() => { if (!Handle(f)) handled.Remove(f); })); };
+                    // A dialog is handled once it shows (a close before that is lost), and again when shown again.
+                    timer.Tick += (s, e) => { handled.RemoveWhere(f => !Application.OpenForms.Cast<Form>().Contains(f)); foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != Window && f.IsHandleCreated && f.Visible && handled.Add(f)) f.BeginInvoke((Action)(() => { if (!Handle(f)) handled.Remove(f); })); };
                     timer.Start();
                     Window = open();
                     Window.HandleCreated += (s, e) => ready.Set();
@@ -75,7 +81,7 @@ namespace BottomScan.Tests
             bool Handle(Form f)
             {
                 var list = f is EditDevicesDialog ? (CheckedListBox)Get(f, "readerList") : null;
-                if (list?.Items.Count <= readers) return false;
+                if (list?.Items.Count <= Readers) return false;
                 Seen.Add(f.GetType().Name == "MessageBoxForm" ? (string)Get(f, "msgbox_text") : f.GetType().Name);
                 if (Answer(f) || f is SplashScreen || f is WaitingDialog) return true;
                 if (f is ApplicationParametersDialog) Click(f, "buttonOK_Click");
@@ -87,7 +93,7 @@ namespace BottomScan.Tests
                 }
                 else if (list != null)
                 {
-                    for (int i = 1; i < list.Items.Count; i++) list.SetItemChecked(i, true);
+                    for (int i = 0; i < list.Items.Count; i++) list.SetItemChecked(i, i > 0 || PickVirtual);
                     f.DialogResult = DialogResult.OK;
                 }
                 else f.Close();
@@ -95,16 +101,27 @@ namespace BottomScan.Tests
             }
 
             public void Do(Action action) => Window.Invoke(action);
-            public void Do(string handler) => Do(() => Click(Window, handler));
+            public void Do(string handler, params object[] args) => Do(() => Call(Window, handler, args.Length > 0 ? args : new object[] { null, EventArgs.Empty }));
             public T Read<T>(Func<T> read) => (T)Window.Invoke(read);
-            public List<DeviceDocument> Documents => Read(() => (List<DeviceDocument>)Main.GetType().GetProperty("Documents", All).GetValue(Main));
-            public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + string.Join("|", Seen)); }
+            public List<DeviceDocument> Documents => Read(() => (List<DeviceDocument>)Get(Main, "Documents"));
+            public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + Read(() => string.Join("|", Seen) + ", open: " + string.Join("|", Application.OpenForms.Cast<Form>().Select(f => f.Text)))); }
+            public Control.ControlCollection Thumbnails => ((Control)Get(Main, "thumbnailPanel")).Controls;
+
+            /// <summary>Answers a file dialog with the file.</summary>
+            public static bool Open(Form f, string file)
+            {
+                if (!(f.GetType().Name == "DialogForm" && Get(f, "owner") is FileDialog d)) return false;
+                ((ComboBox)Get(d, "fileNameComboBox", typeof(FileDialog))).Text = file;
+                ((Button)Get(d, "openSaveButton", typeof(FileDialog))).PerformClick();
+                return true;
+            }
+
             public bool Ended(int seconds) => thread.Join(seconds * 1000);
             public void Dispose() { if (thread.IsAlive) Window.BeginInvoke((Action)(() => { Window.Dispose(); Application.ExitThread(); })); thread.Join(20000); }
         }
 
         /// <summary>The main window once its first parameters and report info are in, with readers on these images picked.</summary>
-        static Ui MainWindow(Func<Form, bool> answer, params Bitmap[] images)
+        internal static Ui MainWindow(Func<Form, bool> answer, params Bitmap[] images)
         {
             ReaderList.Write(images);
             var ui = new Ui(() => new MainForm(), answer, images.Length);
@@ -121,12 +138,7 @@ namespace BottomScan.Tests
             {
                 ui.Answer = f =>
                 {
-                    if (f.GetType().Name == "DialogForm" && Get(f, "owner") is FileDialog d)
-                    {
-                        ((ComboBox)Get(d, "fileNameComboBox", typeof(FileDialog))).Text = file;
-                        ((Button)Get(d, "openSaveButton", typeof(FileDialog))).PerformClick();
-                        return true;
-                    }
+                    if (Ui.Open(f, file)) return true;
                     if (!(f is ApplicationParametersDialog)) return false;
                     var belt = Box(f, "beltSpeedTextBox");
                     belt.Text = "abc";

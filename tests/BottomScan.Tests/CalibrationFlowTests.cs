@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using BottomScanCalibrator;
+using BottomScanSetupTool;
+using Xunit;
+
+namespace BottomScan.Tests
+{
+    /// <summary>The calibration flow (J7 to J11) driven through the main window's own handlers.</summary>
+    [Collection("Readers")]
+    public class CalibrationFlowTests
+    {
+        static object Get(object o, string name) => WindowJobsTests.Get(o, name);
+
+        /// <summary>The first installation parameters: a 20 mm board at 8.24 px/mm. Every question is answered yes.</summary>
+        static bool Answer(Form f)
+        {
+            if (f is ApplicationParametersDialog)
+            {
+                ((NumericUpDown)Get(f, "cameraTiltUpDown")).Value = 20;
+                ((ComboBox)Get(f, "modelComboBox")).SelectedIndex = 1;
+                return false;
+            }
+            if (f.GetType().Name != "MessageBoxForm") return false;
+            f.DialogResult = DialogResult.Yes;
+            return true;
+        }
+
+        /// <summary>A 20 mm board at 8.24 px/mm lying over the conveyor gap (rows 700 to 1300 at the middle, turned 1 degree), seen with pan and tilt.</summary>
+        static Bitmap Board(double pan = 0, double tilt = 0)
+        {
+            Bitmap board = Boards.Checkerboard(2448, 2048, 8.24, 20, pan, tilt), gap = Boards.Gap(2448, 2048, 700, 1300, 1.0);
+            for (int y = 0; y < 2048; y++)
+                for (int x = 0; x < 2448; x++)
+                    if (board.GetPixel(x, y).R != 128) gap.SetPixel(x, y, board.GetPixel(x, y));
+            return gap;
+        }
+
+        /// <summary>Two readers, gone static, both images taken by one trigger of the first (the multiscan master).</summary>
+        static readonly Lazy<Bitmap[]> Pair = new Lazy<Bitmap[]>(() => new[] { Board(), Board(1.5, -1) });
+
+        static WindowJobsTests.Ui Static()
+        {
+            var w = WindowJobsTests.MainWindow(Answer, Pair.Value);
+            w.Do("goStaticButton_Click");
+            w.Do("AcquireFirstDocument");
+            w.Until(() => w.Documents.All(d => d.HasImage));
+            return w;
+        }
+
+        /// <summary>Perspective on every reader, then the roll tool with the ROI (roll tool options) narrowed to the left of the board.</summary>
+        static void PerspectiveAndRoll(WindowJobsTests.Ui w)
+        {
+            w.Do("OnPerspectiveClicked");
+            w.Until(() => w.Documents.All(d => d.Calibrator.IsPerspectiveReady));
+            w.Do(() => { ((CheckBox)Get(Get(w.Main, "RollOptions"), "checkBoxEnableSearchRegionFitting")).Checked = true; w.Documents.ForEach(d => d.Roi.Width = 350); });
+            w.Do("OnRollClicked");
+            w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady));
+        }
+
+        static List<string> Cells(ChangedSettingsDialog dialog, string grid, int column) =>
+            ((DataGridView)Get(dialog, grid)).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[column].Value + "").ToList();
+
+        [Fact]
+        public void GoStaticSendsTheCalibrationSettingsToEveryReaderAndShowsThem()
+        {
+            using (var w = Static())
+            {
+                Assert.Equal(new[] { "WaitingDialog", "ChangedSettingsDialog" }, w.Seen.Where(n => n.EndsWith("Dialog")).Skip(3));
+                var dialog = w.Read(() => (ChangedSettingsDialog)Get(w.Main, "SettingsDialog"));
+                Assert.Contains(Cells(dialog, "dgPreStaticCommands", 0), c => c.StartsWith("SET>LIGHT.EXPOSURE"));
+                Assert.Contains("SET>MULTISCAN.MODE 2", Cells(dialog, "dgPreStaticCommands", 0));
+                Assert.All(new[] { 1, 2 }, i => Assert.All(Cells(dialog, "dgPreStaticCommands", i), c => Assert.True(c == "OK" || c == "", c)));
+                Assert.All(w.Documents, d => Assert.Equal(DeviceDocumentMode.Static, d.Mode));
+            }
+        }
+
+        [Fact]
+        public void PerspectiveToolMeasuresEveryReaderAndTheSystem()
+        {
+            using (var w = Static())
+            {
+                w.Do("OnPerspectiveClicked");
+                var display = w.Read(() => (SetupAnglesDisplay)Get(w.Main, "anglesDisplay"));
+                w.Until(() => w.Documents.All(d => d.Calibrator.IsPerspectiveReady) && display.SystemResult.OverallResult != null);
+                BSCalibrator straight = w.Documents[0].Calibrator, turned = w.Documents[1].Calibrator;
+                Assert.Equal(0, straight.Pan, 1);
+                Assert.Equal(0, straight.Tilt, 1);
+                Assert.Equal(8.24, straight.DPMM, 2);
+                Assert.InRange(turned.Pan, 1.4, 1.6);
+                Assert.InRange(turned.Tilt, -1.1, -0.9);
+                var system = w.Read(() => display.SystemResult.OverallResult);
+                Assert.Equal((straight.Pan + turned.Pan) / 2, system.SystemPan, 3);
+                Assert.True(system.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailPan));
+                Assert.Equal(4, ((List<double>)Get(display, "readerCorrections")).Count);
+            }
+        }
+
+        [Fact]
+        public void RollToolFindsTheGapInTheRoiOnEveryReader()
+        {
+            using (var w = Static())
+            {
+                PerspectiveAndRoll(w);
+                Assert.All(w.Documents, d =>
+                {
+                    Assert.Equal(1.0, d.Calibrator.ConveyorRoll, 1);
+                    Assert.InRange(d.Calibrator.UsableFov[0], 725, 740);
+                    Assert.InRange(d.Calibrator.UsableFov[1], 1260, 1275);
+                    Assert.True(d.Calibrator.IsPerspectiveReady);
+                });
+                Assert.True(w.Read(() => ((Button)Get(w.Main, "StopButton")).Enabled));
+            }
+        }
+
+        [Fact]
+        public void TrainingTheVirtualReaderShowsItsResultAndAppliesTheOptimizedSettings()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            Pair.Value[0].Save(file);
+            using (var w = WindowJobsTests.MainWindow(Answer))
+            {
+                w.PickVirtual = true;
+                w.Do("OnEditDevicesClick");
+                var reader = w.Documents.Single();
+                w.Answer = f => WindowJobsTests.Ui.Open(f, file) || Answer(f);
+                w.Do(() => ((Button)Get(reader, "virtualButton")).PerformClick());
+                w.Until(() => reader.HasImage);
+                // Training comes after the static setup: the encoder resolution needs the measured resolution and FOV.
+                w.Do("OnPerspectiveClicked");
+                w.Until(() => reader.Calibrator.IsPerspectiveReady);
+                w.Do("OnRollClicked");
+                w.Until(() => reader.Calibrator.IsRollReady);
+                w.Do(() => ((TextBox)Get(reader, "SdsResultBox")).Text = "Slices 2048,1700,1352");
+                w.Answer = f =>
+                {
+                    if (!(f is TrainingResultsView)) return Answer(f);
+                    WindowJobsTests.Call(f, "UsePerformButton_Click", null, EventArgs.Empty);
+                    return true;
+                };
+                w.Do("OnTrainClicked");
+                w.Until(() => w.Seen.Contains("ChangedSettingsDialog") && w.Main.ApplicationState == BSConstants.AppState.NothingInProgress);
+
+                Assert.Equal(348, reader.StitcherCalibrationResult.RecommendedTransY);
+                Assert.True(reader.StitcherCalibrationResult.Pass);
+                Assert.Contains("TrainingResultsView", w.Seen);
+                Assert.Equal(0, reader.Camera.Parameters.ImageShiftY);
+                Assert.Equal(348, reader.Camera.Parameters.TransY);
+            }
+        }
+
+        [Fact]
+        public void RunSendsTheFinalSettingsAndCapturesBothSides()
+        {
+            using (var w = Static())
+            {
+                PerspectiveAndRoll(w);
+                w.Answer = f =>
+                {
+                    if (!(f is PreviewSettingsDialog)) return Answer(f);
+                    ((CheckBox)Get(f, "autoTuneCheckBox")).Checked = true;
+                    ((Button)Get(f, "okButton")).PerformClick();
+                    return true;
+                };
+                w.Do("btnRun_Click");
+                // Last, the static-calibration mode asks to capture both sides.
+                w.Until(() => w.Documents.All(d => d.Mode == DeviceDocumentMode.Dynamic) && w.Seen.Contains("Are you sure you want to capture both sides images?"));
+                Assert.Contains("PreviewSettingsDialog", w.Seen);
+                var report = (ReportData)w.Read(() => Get(w.Main, "Report"));
+                Assert.Equal(537, report.SystemParameters.FoVHeight_px);
+                Assert.Equal(50800, report.SystemParameters.AcqInterval_um);
+                Assert.Equal(CalibrationCheckSeverity.Pass, report.CalibrationChecks["Reader0"].First(c => c.Type == CalibrationCheckType.AcquisitionTime).Severity);
+                Assert.Equal(CalibrationCheckSeverity.Fail, report.CalibrationChecks["Reader0"].First(c => c.Type == CalibrationCheckType.DecoderTime).Severity);
+                var dialog = w.Read(() => (ChangedSettingsDialog)Get(w.Main, "SettingsDialog"));
+                Assert.Contains("SET>TRIGGER.TYPE 5", Cells(dialog, "dgPostStaticCommands", 0));
+                Assert.All(Cells(dialog, "dgPostStaticCommands", 2), c => Assert.Equal("OK", c));
+            }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using BottomScanCalibrator;
+using BottomScanSetupTool;
+using Xunit;
+
+namespace BottomScan.Tests
+{
+    [Collection("Readers")]
+    public class StartTests
+    {
+        [Fact]
+        public void LauncherReadsBackTheLeftoverSettingsAndOpensTheMainWindowInItsFirstState()
+        {
+            string leftover = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EAGLE-360", "BSSetupTool", "DorsaRioCameraSettings.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(leftover));
+            using (var stream = File.Create(leftover))
+                new XmlSerializer(typeof(List<BSStoredCameraSettings>)).Serialize(stream, new List<BSStoredCameraSettings> { new BSStoredCameraSettings { ImageSize = ImageSize.Full } });
+
+            var seen = new List<string>();
+            MainForm main = null;
+            var ui = new Thread(() =>
+            {
+                WindowJobsTests.TakeOverUiPosts();
+                // Each window the start opens is noted and closed once it shows.
+                var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    {
+                        if (form is MainForm m) { if (main == null && seen.Count >= 2 && !Application.OpenForms.Cast<Form>().Any(f => f is EditReportInfoDlg)) { main = m; m.Close(); Application.ExitThread(); } continue; }
+                        if (seen.Contains(form.GetType().Name)) continue;
+                        seen.Add(form.GetType().Name);
+                        // The parameters are confirmed with their defaults; anything else would close the program.
+                        if (form is ApplicationParametersDialog)
+                            form.GetType().GetMethod("buttonOK_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                        else
+                            form.Close();
+                    }
+                };
+                timer.Start();
+                typeof(MainForm).Assembly.GetType("SetupTool.SetupLauncher").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+
+            Assert.False(File.Exists(leftover));
+            Assert.Equal(new[] { "ApplicationParametersDialog", "EditReportInfoDlg" }, seen);
+            Assert.Equal(BSConstants.AppState.NothingInProgress, main.ApplicationState);
+        }
+    }
+}
