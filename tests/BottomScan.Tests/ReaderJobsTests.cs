@@ -84,10 +84,12 @@ namespace BottomScan.Tests
                 ui.PickVirtual = true;
                 ui.Do("OnEditDevicesClick");
                 var readers = ui.Documents.Where(d => d.DeviceDocumentType == DeviceDocumentType.Real).ToList();
-                ui.Do(() => { ((NumericUpDown)Get(ui.Main, "ExposureUpDown")).Value = 30; ((NumericUpDown)Get(ui.Main, "GainUpDown")).Value = 1.5m; });
-                ui.Until(() => readers.All(d => d.GetExposure() == 30 && d.GetGain() == 1.5));
-                // The virtual reader answers exposure 50 and gain 2 to anything.
-                ui.Until(() => ui.Seen.Contains(S(20556)) && ui.Seen.Contains(S(20646)));
+                // The virtual reader answers exposure 50 and gain 2 to anything. Each mismatch message is closed
+                // before the next change (Mono loses the close of one of two message boxes open at once).
+                ui.Do(() => ((NumericUpDown)Get(ui.Main, "ExposureUpDown")).Value = 30);
+                ui.Until(() => readers.All(d => d.GetExposure() == 30) && ui.Seen.Contains(S(20556)) && Application.OpenForms.Count == 1);
+                ui.Do(() => ((NumericUpDown)Get(ui.Main, "GainUpDown")).Value = 1.5m);
+                ui.Until(() => readers.All(d => d.GetGain() == 1.5) && ui.Seen.Contains(S(20646)) && Application.OpenForms.Count == 1);
             }
         }
 
