@@ -59,7 +59,7 @@ namespace BottomScan.Tests
             w.Until(() => w.Documents.All(d => d.Calibrator.IsPerspectiveReady));
             w.Do(() => { ((CheckBox)Get(Get(w.Main, "RollOptions"), "checkBoxEnableSearchRegionFitting")).Checked = true; w.Documents.ForEach(d => d.Roi.Width = 350); });
             w.Do("OnRollClicked");
-            w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady));
+            w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady) && ((Button)Get(w.Main, "StopButton")).Enabled);
         }
 
         static List<string> Cells(ChangedSettingsDialog dialog, string grid, int column) =>
@@ -113,7 +113,6 @@ namespace BottomScan.Tests
                     Assert.InRange(d.Calibrator.UsableFov[1], 1260, 1275);
                     Assert.True(d.Calibrator.IsPerspectiveReady);
                 });
-                Assert.True(w.Read(() => ((Button)Get(w.Main, "StopButton")).Enabled));
             }
         }
 
@@ -167,8 +166,10 @@ namespace BottomScan.Tests
                     return true;
                 };
                 w.Do("btnRun_Click");
-                // Last, the static-calibration mode asks to capture both sides.
-                w.Until(() => w.Documents.All(d => d.Mode == DeviceDocumentMode.Dynamic) && w.Seen.Contains("Are you sure you want to capture both sides images?"));
+                // Last, the static-calibration mode asks to capture both sides, and the capture pulses every reader's input lines.
+                var bars = ((Control)Get(w.Main, "validationMessage")).Controls;
+                w.Until(() => w.Documents.All(d => d.Mode == DeviceDocumentMode.Dynamic) && w.Seen.Contains("Are you sure you want to capture both sides images?")
+                    && bars.Count == 2 && bars.Cast<ProgressBar>().All(b => b.Value == 100));
                 Assert.Contains("PreviewSettingsDialog", w.Seen);
                 var report = (ReportData)w.Read(() => Get(w.Main, "Report"));
                 Assert.Equal(537, report.SystemParameters.FoVHeight_px);

@@ -47,6 +47,7 @@ namespace BottomScan.Tests
                 typeof(MainForm).Assembly.GetType("SetupTool.SetupLauncher").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
             });
             ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
             ui.Start();
             Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using BottomScanCalibrator;
@@ -74,6 +75,7 @@ namespace BottomScan.Tests
                     Application.Run(Window);
                 });
                 thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
                 thread.Start();
                 Assert.True(ready.WaitOne(60000));
             }
@@ -100,9 +102,19 @@ namespace BottomScan.Tests
                 return true;
             }
 
-            public void Do(Action action) => Window.Invoke(action);
+            public void Do(Action action) => Read(() => { action(); return 0; });
             public void Do(string handler, params object[] args) => Do(() => Call(Window, handler, args.Length > 0 ? args : new object[] { null, EventArgs.Empty }));
-            public T Read<T>(Func<T> read) => (T)Window.Invoke(read);
+            /// <summary>Like Invoke, but a window that does not answer fails the test instead of holding up the run.</summary>
+            public T Read<T>(Func<T> read)
+            {
+                if (!Window.InvokeRequired) return read();
+                T result = default;
+                Exception error = null;
+                var call = Window.BeginInvoke((Action)(() => { try { result = read(); } catch (Exception e) { error = e; } }));
+                Assert.True(call.AsyncWaitHandle.WaitOne(120000), "the window did not answer: " + string.Join("|", Seen));
+                if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+                return result;
+            }
             public List<DeviceDocument> Documents => Read(() => (List<DeviceDocument>)Get(Main, "Documents"));
             public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + Read(() => string.Join("|", Seen) + ", open: " + string.Join("|", Application.OpenForms.Cast<Form>().Select(f => f.Text)))); }
             public Control.ControlCollection Thumbnails => ((Control)Get(Main, "thumbnailPanel")).Controls;
