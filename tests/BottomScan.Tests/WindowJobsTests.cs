@@ -111,7 +111,7 @@ namespace BottomScan.Tests
                 T result = default;
                 Exception error = null;
                 var call = Window.BeginInvoke((Action)(() => { try { result = read(); } catch (Exception e) { error = e; } }));
-                Assert.True(call.AsyncWaitHandle.WaitOne(120000), "the window did not answer: " + string.Join("|", Seen));
+                if (!call.AsyncWaitHandle.WaitOne(120000)) throw new TimeoutException("the window did not answer");
                 if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
                 return result;
             }
