@@ -38,7 +38,7 @@ namespace BottomScan.Tests
                         seen.Add(form.GetType().Name);
                         // The parameters are confirmed with their defaults; anything else would close the program.
                         if (form is ApplicationParametersDialog)
-                            form.GetType().GetMethod("buttonOK_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                            WindowJobsTests.Call(form, "buttonOK_Click", null, EventArgs.Empty);
                         else
                             form.Close();
                     }
