@@ -137,12 +137,13 @@ namespace Cognex.DataMan.SDK
         private static readonly Regex Brace = new Regex(@"\{(GET|SET)\((\d+)(?:,([^)]*))?\)\}\s*(.*)"), Plain = new Regex(@"^(GET|SET)[> ]\s*(\S*)\s*(.*)$");
         internal string Name, Type, ImageFile;
         internal long Mac;
-        internal int Port, resultId;
+        internal int resultId;
+        internal IPAddress Address;
         internal DateTime Up;
         internal Dictionary<string, object> Settings, Saved;
         internal readonly List<DataManSystem> Systems = new List<DataManSystem>();
 
-        /// <summary>Reads the list (name;type;mac;image file a line, the file relative to the list); reader i answers on port 23 + i.</summary>
+        /// <summary>Reads the list (name;type;mac;image file a line, the file relative to the list); reader i answers at 127.0.0.(i+1) on port 23.</summary>
         internal static List<Reader> All()
         {
             string file = Environment.GetEnvironmentVariable("STANDIN_READERS");
@@ -157,13 +158,13 @@ namespace Cognex.DataMan.SDK
                         ByMac[mac] = r = new Reader { Mac = mac, Saved = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { ["600"] = mac.ToString("X12") } };
                         r.Settings = new Dictionary<string, object>(r.Saved, StringComparer.OrdinalIgnoreCase);
                     }
-                    r.Name = f[0].Trim(); r.Type = f[1].Trim(); r.ImageFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), f[3].Trim()); r.Port = DmccPort + list.Count;
+                    r.Name = f[0].Trim(); r.Type = f[1].Trim(); r.ImageFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), f[3].Trim()); r.Address = new IPAddress(new byte[] { 127, 0, 0, (byte)(list.Count + 1) });
                     list.Add(r);
                 }
             return list;
         }
 
-        internal static Reader At(IPAddress address, int port) => IPAddress.IsLoopback(address) ? All().FirstOrDefault(r => r.Port == port) : null;
+        internal static Reader At(IPAddress address, int port) => port == DmccPort ? All().FirstOrDefault(r => r.Address.Equals(address)) : null;
 
         internal static void Write(string path, Dictionary<string, object> settings) =>
             File.WriteAllLines(path, settings.Select(s => s.Key + "=" + (s.Value is byte[] b ? Convert.ToBase64String(b) : s.Value)));
@@ -287,7 +288,7 @@ namespace Cognex.DataMan.SDK.Discovery
         {
             IsDiscovering = true;
             foreach (Reader r in Reader.All())
-                if (IsDiscovering && r.Up <= DateTime.Now) SystemDiscovered?.Invoke(new SystemInfo(r.Name, r.Type, r.Mac, IPAddress.Loopback, r.Port));
+                if (IsDiscovering && r.Up <= DateTime.Now) SystemDiscovered?.Invoke(new SystemInfo(r.Name, r.Type, r.Mac, r.Address, Reader.DmccPort));
             IsDiscovering = false;
         }
 

@@ -16,7 +16,8 @@ namespace BottomScan.Tests
         [Fact]
         public void SendsTheFolderInPairsAndSavesTheImageEachPairBringsBack()
         {
-            var info = ReaderList.Write(ReaderList.Grey()).Single().SystemInfo;
+            // The second reader of two: its image connection must reach that reader, not the first.
+            var info = ReaderList.Write(ReaderList.Grey(), ReaderList.Grey())[1].SystemInfo;
             string dir = Path.Combine(Path.GetTempPath(), "bs-slices-" + Guid.NewGuid().ToString("N"));
             string bins = Directory.CreateDirectory(Path.Combine(dir, "bin")).FullName, good = Directory.CreateDirectory(Path.Combine(dir, "good")).FullName;
             for (int i = 3; i >= 0; i--)
