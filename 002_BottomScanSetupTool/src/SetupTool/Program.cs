@@ -35,6 +35,9 @@ namespace SetupTool
 
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ExceptionHandler.OnUnhandledException);
             Application.ThreadException += new ThreadExceptionEventHandler(ExceptionHandler.OnThreadException);
+            // When the handler has closed every form to exit, the process ends here: under Mono, an exit
+            // from inside a modal dialog ends only that dialog's loop and leaves the main loop waiting.
+            Application.ThreadException += (sender, args) => { if (Application.OpenForms.Count == 0) Environment.Exit(1); };
 
             // A leftover file is read back and then deleted, so a file that fails to deserialize
             // throws before the delete and remains on disk.
