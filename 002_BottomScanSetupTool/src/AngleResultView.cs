@@ -245,7 +245,7 @@ namespace BottomScanSetupTool
             // 
             // tableLayoutPanel
             // 
-            this.tableLayoutPanel.AutoSize = true;
+            this.tableLayoutPanel.AutoSize = false;
             this.tableLayoutPanel.CellBorderStyle = TableLayoutPanelCellBorderStyle.Single;
             this.tableLayoutPanel.ColumnCount = 6;
             this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 132F));

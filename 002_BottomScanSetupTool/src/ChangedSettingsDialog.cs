@@ -81,9 +81,8 @@ namespace BottomScanSetupTool
             // the name column is added back just below.
             grid.Columns.Clear();
             grid.Rows.Clear();
-            // Cloning grid.Rows[0] below needs at least one row to exist. On an empty grid, only
-            // the new-row placeholder gives one, and it exists only while AllowUserToAddRows is
-            // true.
+            // Rows are cloned below from the new-row placeholder, which holds no values and
+            // exists only while AllowUserToAddRows is true.
             grid.AllowUserToAddRows = true;
             // The grid is made writable only while it is being filled and is locked again at the
             // end of this method.
@@ -126,7 +125,7 @@ namespace BottomScanSetupTool
                 {
                     // The clone is taken after this device's column was added, so it has a cell at
                     // index i + 1.
-                    DataGridViewRow connectionRow = (DataGridViewRow)grid.Rows[0].Clone();
+                    DataGridViewRow connectionRow = (DataGridViewRow)grid.Rows[grid.NewRowIndex].Clone();
 
                     if (connectionRow != null)
                     {
@@ -157,7 +156,7 @@ namespace BottomScanSetupTool
 
                     if (!foundCommand)
                     {
-                        DataGridViewRow rowToAdd = (DataGridViewRow)grid.Rows[0].Clone();
+                        DataGridViewRow rowToAdd = (DataGridViewRow)grid.Rows[grid.NewRowIndex].Clone();
 
                         if (rowToAdd != null)
                         {
@@ -507,6 +506,7 @@ namespace BottomScanSetupTool
             this.flpPreStaticHeader.Name = "flpPreStaticHeader";
             this.flpPreStaticHeader.Size = new System.Drawing.Size(767, 28);
             this.flpPreStaticHeader.TabIndex = 10;
+            this.flpPreStaticHeader.WrapContents = false;
             // 
             // lblPreStaticCommands
             // 
@@ -566,6 +566,7 @@ namespace BottomScanSetupTool
             this.flpPostStaticHeader.Name = "flpPostStaticHeader";
             this.flpPostStaticHeader.Size = new System.Drawing.Size(767, 28);
             this.flpPostStaticHeader.TabIndex = 11;
+            this.flpPostStaticHeader.WrapContents = false;
             // 
             // lblPostStaticCommands
             // 
@@ -604,6 +605,7 @@ namespace BottomScanSetupTool
             this.flpPostDynamicHeader.Name = "flpPostDynamicHeader";
             this.flpPostDynamicHeader.Size = new System.Drawing.Size(767, 28);
             this.flpPostDynamicHeader.TabIndex = 12;
+            this.flpPostDynamicHeader.WrapContents = false;
             // 
             // lblPostDynamicCommands
             // 

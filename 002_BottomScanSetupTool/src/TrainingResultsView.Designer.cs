@@ -354,7 +354,7 @@ namespace BottomScanSetupTool
       this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.AutoSize = true;
-      this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+      this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowOnly;
       this.ClientSize = new System.Drawing.Size(966, 301);
       this.Controls.Add(this.TableLayoutPanel);
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;

@@ -62,6 +62,17 @@ namespace BottomScan.Tests
             w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady) && ((Button)Get(w.Main, "StopButton")).Enabled);
         }
 
+        /// <summary>Waits until every reader's row of the angles display shows its figures inside the results grid.</summary>
+        static void RowsInGrid(WindowJobsTests.Ui w, params string[] labels)
+        {
+            var display = w.Read(() => (SetupAnglesDisplay)Get(w.Main, "anglesDisplay"));
+            var grid = (Control)Get(display, "flowLayoutPanel");
+            var rows = new[] { "rvReader1", "rvReader2" }.Take(w.Documents.Count).Select(n => (Control)Get(display, n)).ToList();
+            w.Until(() => rows.All(r => r.Visible && grid.ClientRectangle.Contains(r.Bounds) && labels.All(l => ((Label)Get(r, l)).Text != "")));
+        }
+
+        static bool OkShown(ChangedSettingsDialog dialog) => ((Control)Get(dialog, "flpMain")).ClientRectangle.Contains(((Control)Get(dialog, "btnOk")).Bounds);
+
         static List<string> Cells(ChangedSettingsDialog dialog, string grid, int column) =>
             ((DataGridView)Get(dialog, grid)).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[column].Value + "").ToList();
 
@@ -75,6 +86,9 @@ namespace BottomScan.Tests
                 Assert.Contains(Cells(dialog, "dgPreStaticCommands", 0), c => c.StartsWith("SET>LIGHT.EXPOSURE"));
                 Assert.Contains("SET>MULTISCAN.MODE 2", Cells(dialog, "dgPreStaticCommands", 0));
                 Assert.All(new[] { 1, 2 }, i => Assert.All(Cells(dialog, "dgPreStaticCommands", i), c => Assert.True(c == "OK" || c == "", c)));
+                var sent = (List<BSDmccManagerResultSet>)Get(dialog, "m_preStaticDmccManagers");
+                Assert.All(new[] { 1, 2 }, i => Assert.Equal(Cells(dialog, "dgPreStaticCommands", 0).Select(c => sent[i - 1].Commands.Any(x => x.ToString() == c) ? "OK" : ""), Cells(dialog, "dgPreStaticCommands", i)));
+                Assert.True(w.Read(() => OkShown(dialog)));
                 Assert.All(w.Documents, d => Assert.Equal(DeviceDocumentMode.Static, d.Mode));
             }
         }
@@ -97,6 +111,7 @@ namespace BottomScan.Tests
                 Assert.Equal((straight.Pan + turned.Pan) / 2, system.SystemPan, 3);
                 Assert.True(system.SystemToleranceStatus.HasFlag(BSToleranceStatus.FailPan));
                 Assert.Equal(4, ((List<double>)Get(display, "readerCorrections")).Count);
+                RowsInGrid(w, "labelPan", "labelTilt", "lblAngleResult");
             }
         }
 
@@ -113,6 +128,7 @@ namespace BottomScan.Tests
                     Assert.InRange(d.Calibrator.UsableFov[1], 1260, 1275);
                     Assert.True(d.Calibrator.IsPerspectiveReady);
                 });
+                RowsInGrid(w, "labelPan", "labelTilt", "labelRoll", "lblAngleResult");
             }
         }
 
@@ -135,9 +151,11 @@ namespace BottomScan.Tests
                 w.Do("OnRollClicked");
                 w.Until(() => reader.Calibrator.IsRollReady);
                 w.Do(() => ((TextBox)Get(reader, "SdsResultBox")).Text = "Slices 2048,1700,1352");
+                Size view = Size.Empty;
                 w.Answer = f =>
                 {
                     if (!(f is TrainingResultsView)) return Answer(f);
+                    view = f.Size;
                     WindowJobsTests.Call(f, "UsePerformButton_Click", null, EventArgs.Empty);
                     return true;
                 };
@@ -147,6 +165,7 @@ namespace BottomScan.Tests
                 Assert.Equal(348, reader.StitcherCalibrationResult.RecommendedTransY);
                 Assert.True(reader.StitcherCalibrationResult.Pass);
                 Assert.Contains("TrainingResultsView", w.Seen);
+                Assert.True(view.Width >= 776 && view.Height >= 340, view.ToString());
                 Assert.Equal(0, reader.Camera.Parameters.ImageShiftY);
                 Assert.Equal(348, reader.Camera.Parameters.TransY);
             }
@@ -179,6 +198,7 @@ namespace BottomScan.Tests
                 var dialog = w.Read(() => (ChangedSettingsDialog)Get(w.Main, "SettingsDialog"));
                 Assert.Contains("SET>TRIGGER.TYPE 5", Cells(dialog, "dgPostStaticCommands", 0));
                 Assert.All(Cells(dialog, "dgPostStaticCommands", 2), c => Assert.Equal("OK", c));
+                Assert.True(w.Read(() => OkShown(dialog) && ((Control)Get(dialog, "flpMain")).ClientRectangle.Contains(((Control)Get(dialog, "dgPostStaticCommands")).Bounds)));
             }
         }
     }

@@ -105,6 +105,10 @@ namespace BottomScan.Tests
                     ui.Main.BeginInvoke((Action)(() => Call(ui.Main, "OnAdvancedSettingsLinkClicked", null, null)));
                     ui.Until(() => ui.Seen.Count(s => s == "AdvancedDeviceSettingsForm") > seen && !Application.OpenForms.OfType<AdvancedDeviceSettingsForm>().Any());
                 }
+                // Fresh readers (TransY and overlap unset): the window closes, sending nothing, when nothing was changed.
+                var fresh = documents.Select(d => d.Camera.StitchingParams).ToList();
+                Open();
+                Assert.Equal(fresh, documents.Select(d => d.Camera.StitchingParams));
                 ui.Answer = f =>
                 {
                     if (WindowJobsTests.Ui.Open(f, script) || !(f is AdvancedDeviceSettingsForm)) return f.GetType().Name == "DialogForm";

@@ -24,5 +24,9 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             ClientSize = new Size(400, 380);
             StartPosition = FormStartPosition.CenterParent;
         }
+
+        // Mono validates every box when the window closes, which sends each valid one and keeps
+        // the window open on an unset one; each box is already sent as it is left.
+        public override bool ValidateChildren() => true;
     }
 }
