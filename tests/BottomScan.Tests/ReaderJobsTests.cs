@@ -130,8 +130,11 @@ namespace BottomScan.Tests
                             ((CheckBox)Get(c, box)).Checked = true;
                         ((Button)Get(c, "buttonLoadScript")).PerformClick();
                     }
-                    // The last box a user passes is the second reader's empty, read-only timeout; the window still closes.
-                    ((Control)Get(tabs.TabPages[1].Controls[0], "textBoxCustomTimeout")).Focus();
+                    // The box being edited when the window closes is sent, as if it was left.
+                    var transY = (TextBox)Get(tabs.TabPages[1].Controls[0], "textBoxTransY");
+                    transY.Focus();
+                    transY.Text = "121";
+                    transY.Modified = true;
                     f.Close();
                     return true;
                 };
@@ -140,7 +143,7 @@ namespace BottomScan.Tests
                 Assert.All(documents, d =>
                 {
                     Assert.Equal(new[] { 250, 1200.0 }, new[] { d.Camera.GetEncoderResolution(), d.Camera.GetCameraInterval() });
-                    foreach (string value in new[] { "transY\": 120", "decoderImageOverlap\": 30", "stitcherDiagnostics\": true", "processDiagnostics\": true", "enableUploadSlice\": true" })
+                    foreach (string value in new[] { "transY\": " + (120 + documents.IndexOf(d)), "decoderImageOverlap\": 30", "stitcherDiagnostics\": true", "processDiagnostics\": true", "enableUploadSlice\": true" })
                         Assert.Contains(value, d.Camera.StitchingParams);
                     Assert.Equal("<script>decode();</script>", d.Camera.DecoderScript);
                 });

@@ -25,8 +25,16 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             StartPosition = FormStartPosition.CenterParent;
         }
 
-        // Mono validates every box when the window closes, which sends each valid one and keeps
-        // the window open on an unset one; each box is already sent as it is left.
-        public override bool ValidateChildren() => true;
+        // Mono validates every box when the window closes, which keeps the window open on an
+        // unset one. Each box is sent as it is left, so only the box being edited is left here:
+        // it is sent, or keeps the window open if its value is not valid.
+        public override bool ValidateChildren()
+        {
+            Control box = this;
+            while (box is ContainerControl container && container.ActiveControl != null) box = container.ActiveControl;
+            if (!(box is TextBox edited && edited.Modified)) return true;
+            Controls[0].Focus();
+            return !box.Focused;
+        }
     }
 }
