@@ -39,8 +39,9 @@ namespace BottomScanSetupTool
       this.InitializeComponent();
       this.deviceStates = new ConcurrentDictionary<string, DeviceStatus>();
       this.messageLabel.Text = message;
-      // The timeout is in milliseconds. The continuation runs off the UI thread.
-      Task.Delay(TimeSpan.FromMilliseconds((double) timeout)).ContinueWith(task => this.OnTimeout());
+      // The timeout value is treated as seconds, so the default 60000 waits 60000 seconds. The
+      // continuation runs off the UI thread.
+      Task.Delay(TimeSpan.FromSeconds((double) timeout)).ContinueWith(task => this.OnTimeout());
     }
 
     // Closes once the last reconnecting reader has finished, releasing the semaphore.
