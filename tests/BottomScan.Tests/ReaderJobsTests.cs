@@ -32,7 +32,7 @@ namespace BottomScan.Tests
                 ui.Answer = f =>
                 {
                     if (f is EditDevicesDialog) File.WriteAllLines(list, File.ReadAllLines(list).Take(2));
-                    if (f is CoreBoostDialog) ui.Seen.Add(((TextBox)Get(f, "serialNumbersTextBox")).Text);
+                    if (f is CoreBoostDialog) ui.Seen.Enqueue(((TextBox)Get(f, "serialNumbersTextBox")).Text);
                     return false;
                 };
                 ui.Do("OnEditDevicesClick");
@@ -103,7 +103,7 @@ namespace BottomScan.Tests
                 {
                     int seen = ui.Read(() => ui.Seen.Count(s => s == "AdvancedDeviceSettingsForm"));
                     ui.Main.BeginInvoke((Action)(() => Call(ui.Main, "OnAdvancedSettingsLinkClicked", null, null)));
-                    ui.Until(() => ui.Seen.Count(s => s == "AdvancedDeviceSettingsForm") > seen && !Application.OpenForms.OfType<AdvancedDeviceSettingsForm>().Any());
+                    ui.Until(() => ui.Seen.Count(s => s == "AdvancedDeviceSettingsForm") > seen && !WindowJobsTests.OpenForms().OfType<AdvancedDeviceSettingsForm>().Any());
                 }
                 // Fresh readers (TransY and overlap unset): the window closes, sending nothing, when nothing was changed.
                 var fresh = documents.Select(d => d.Camera.StitchingParams).ToList();
@@ -163,7 +163,7 @@ namespace BottomScan.Tests
                     return true;
                 };
                 Open();
-                ui.Until(() => ui.Seen.Contains("WaitingDialog") && !Application.OpenForms.OfType<WaitingDialog>().Any() && ui.Documents[1].IsConnected);
+                ui.Until(() => ui.Seen.Contains("WaitingDialog") && !WindowJobsTests.OpenForms().OfType<WaitingDialog>().Any() && ui.Documents[1].IsConnected);
                 Assert.Equal(77, documents[1].Camera.Parameters.TransY);
                 Assert.Equal("{\"transY\":77}", ui.Documents[1].Camera.StitchingParams);
             }

@@ -31,9 +31,9 @@ namespace BottomScan.Tests
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    foreach (Form form in Enumerable.Reverse(WindowJobsTests.OpenForms()))
                     {
-                        if (form is MainForm m) { if (main == null && seen.Count >= 2 && !Application.OpenForms.Cast<Form>().Any(f => f is EditReportInfoDlg)) { main = m; m.Close(); Application.ExitThread(); } continue; }
+                        if (form is MainForm m) { if (main == null && seen.Count >= 2 && !WindowJobsTests.OpenForms().Any(f => f is EditReportInfoDlg)) { main = m; m.Close(); Application.ExitThread(); } continue; }
                         if (seen.Contains(form.GetType().Name)) continue;
                         seen.Add(form.GetType().Name);
                         // The parameters are confirmed with their defaults; anything else would close the program.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -29,6 +30,9 @@ namespace BottomScan.Tests
         static void Click(object o, string handler) => Call(o, handler, null, EventArgs.Empty);
         static TextBox Box(object o, string name) => (TextBox)Get(o, name);
 
+        /// <summary>The open windows of every thread, read under the lock that Mono takes to add or remove one.</summary>
+        internal static Form[] OpenForms() { lock (Application.OpenForms) return Application.OpenForms.Cast<Form>().ToArray(); }
+
         /// <summary>
         /// Gives the calling thread a WindowsFormsSynchronizationContext whose posts reach it: Mono sends every such
         /// context's posts to one control, made on the first UI thread of the process, so a later UI thread takes it over.
@@ -49,7 +53,7 @@ namespace BottomScan.Tests
         /// </summary>
         internal sealed class Ui : IDisposable
         {
-            public readonly List<string> Seen = new List<string>();
+            public readonly ConcurrentQueue<string> Seen = new ConcurrentQueue<string>();
             public Func<Form, bool> Answer;
             public Form Window;
             public MainForm Main => (MainForm)Window;
@@ -68,7 +72,7 @@ namespace BottomScan.Tests
                     TakeOverUiPosts();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     // A dialog is handled once it shows (a close before that is lost), and again when shown again.
-                    timer.Tick += (s, e) => { handled.RemoveWhere(f => !Application.OpenForms.Cast<Form>().Contains(f)); foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != Window && f.IsHandleCreated && f.Visible && handled.Add(f)) f.BeginInvoke((Action)(() => { if (!Handle(f)) handled.Remove(f); })); };
+                    timer.Tick += (s, e) => { var open = OpenForms(); handled.RemoveWhere(f => !open.Contains(f)); foreach (Form f in open) if (f != Window && f.IsHandleCreated && f.Visible && handled.Add(f)) f.BeginInvoke((Action)(() => { if (!Handle(f)) handled.Remove(f); })); };
                     timer.Start();
                     Window = open();
                     Window.HandleCreated += (s, e) => ready.Set();
@@ -82,9 +86,11 @@ namespace BottomScan.Tests
 
             bool Handle(Form f)
             {
+                // A window that a modal one has disabled is left until a user could reach it: Mono loses a close given to it.
+                if (!f.Enabled) return false;
                 var list = f is EditDevicesDialog ? (CheckedListBox)Get(f, "readerList") : null;
                 if (list?.Items.Count <= Readers) return false;
-                Seen.Add(f.GetType().Name == "MessageBoxForm" ? (string)Get(f, "msgbox_text") : f.GetType().Name);
+                Seen.Enqueue(f.GetType().Name == "MessageBoxForm" ? (string)Get(f, "msgbox_text") : f.GetType().Name);
                 if (Answer(f) || f is SplashScreen || f is WaitingDialog) return true;
                 if (f is ApplicationParametersDialog) Click(f, "buttonOK_Click");
                 else if (f is EditReportInfoDlg)
@@ -116,7 +122,7 @@ namespace BottomScan.Tests
                 return result;
             }
             public List<DeviceDocument> Documents => Read(() => (List<DeviceDocument>)Get(Main, "Documents"));
-            public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + Read(() => string.Join("|", Seen) + ", open: " + string.Join("|", Application.OpenForms.Cast<Form>().Select(f => f.Text)))); }
+            public void Until(Func<bool> done) { for (var end = DateTime.Now.AddSeconds(60); !Read(done); Thread.Sleep(200)) Assert.True(DateTime.Now < end, "timed out: " + Read(() => string.Join("|", Seen) + ", open: " + string.Join("|", OpenForms().Select(f => f.Text)))); }
             public Control.ControlCollection Thumbnails => ((Control)Get(Main, "thumbnailPanel")).Controls;
 
             /// <summary>Answers a file dialog with the file.</summary>
