@@ -427,7 +427,7 @@ namespace BottomScanCalibrator
                 TargetGapCenterPosition,
                 UsableFovCenter.Item1,
                 UsableFov,
-                !_isManualSetConveyorBoundariesUsed
+                IsRollReady && !_isManualSetConveyorBoundariesUsed
             );
         }
 
@@ -509,7 +509,7 @@ namespace BottomScanCalibrator
             // Gap locations found
             IsRollReady = detectionResult == 0;
             // Automatic detection clears the manual flag even when it fails. GetCalibratorResult
-            // reports roll success as the inverse of this flag.
+            // reports roll success only when this detection found the gap lines.
             _isManualSetConveyorBoundariesUsed = false;
 
             if (IsRollReady)

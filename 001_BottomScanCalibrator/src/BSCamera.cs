@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -269,9 +270,14 @@ namespace BottomScanCalibrator
                 }
 
                 // Handlers are attached only when not already connected or connecting, so repeated
-                // Connect calls on a live link do not subscribe twice.
+                // Connect calls on a live link do not subscribe twice. Those of a failed attempt on
+                // the same system are detached first.
                 if (State != ConnectionState.Connected && State != ConnectionState.Connecting)
                 {
+                    DataManSystem.ImageArrived -= OnImageArrived;
+                    DataManSystem.XmlResultArrived -= OnSystemXmlResultArrived;
+                    DataManSystem.KeepAliveResponseMissed -= OnKeepAliveResponseMissed;
+                    DataManSystem.SystemDisconnected -= OnDisconnected;
                     DataManSystem.ImageArrived += OnImageArrived;
                     DataManSystem.XmlResultArrived += OnSystemXmlResultArrived;
                     DataManSystem.SetResultTypes(ResultTypes.ReadXml | ResultTypes.Image);
@@ -449,11 +455,12 @@ namespace BottomScanCalibrator
         }
 
         /// <summary>
-        /// NoChange sends nothing. Otherwise the trigger input is set to 6 for On and 0 for Off.
+        /// NoChange and a mock send nothing. Otherwise the trigger input is set to 6 for On and 0
+        /// for Off.
         /// </summary>
         private void SetTrigger(Status status)
         {
-            if (status == Status.NoChange)
+            if (IsMock || status == Status.NoChange)
             {
                 return;
             }
@@ -990,8 +997,7 @@ namespace BottomScanCalibrator
         }
 
         /// <summary>
-        /// The gain is formatted with the current culture, so a comma decimal separator would reach
-        /// the command string as is.
+        /// The gain is formatted with a decimal point in every culture, as the camera reads it.
         /// </summary>
         public void SetGain(double gain)
         {
@@ -1001,7 +1007,7 @@ namespace BottomScanCalibrator
             }
 
             Connect();
-            DataManSystem.SendCommand($"{{SET({BSConstants.Gain},{gain})}}");
+            DataManSystem.SendCommand($"{{SET({BSConstants.Gain},{gain.ToString(CultureInfo.InvariantCulture)})}}");
         }
 
         /// <summary>
@@ -1016,7 +1022,7 @@ namespace BottomScanCalibrator
 
             Connect();
             double result;
-            if (!double.TryParse(DataManSystem.SendCommand($"{{GET({BSConstants.Gain})}}").PayLoad, out result))
+            if (!double.TryParse(DataManSystem.SendCommand($"{{GET({BSConstants.Gain})}}").PayLoad, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
             {
                 return 0.0;
             }
@@ -1079,7 +1085,7 @@ namespace BottomScanCalibrator
         private void EnablePtpAndSave()
         {
             DataManSystem.SendCommand(@"{""CMD"":""PTP_ENABLE"",""VALUE"":true}");
-            DataManSystem.SendCommand(@"{""CMD"":""SAVE_CONFIG""}");
+            DataManSystem.SendCommand(@"{""CMD"":""SAVE_CONFIG""}", 20000);
         }
     }
 }

@@ -3,6 +3,7 @@ using Cognex.VisionPro3D;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading;
@@ -290,10 +291,10 @@ namespace BottomScanCalibrator
                 Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[6], new object[] { fov[0], fov[1], fov[2], fov[3] }));
                 Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[8], new object[] { fov[0], fov[1], fov[2], fov[3] }));
             }
-            // A gain of 0 or less means no change. The value is sent as text with one decimal, so
-            // 2.35 may round to "2.4" or "2.3" depending on the current culture and rounding.
+            // A gain of 0 or less means no change. The value is sent as text with one decimal and a
+            // decimal point in every culture, so 2.35 may round to "2.4" or "2.3".
             if (gain > 0.0)
-                Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[9], new object[] { gain.ToString("F1") }));
+                Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[9], new object[] { gain.ToString("F1", CultureInfo.InvariantCulture) }));
             if (hdrMode != HDRMode.NoChange)
                 Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[10], new object[] { (int)hdrMode }));
             if (imageFormat != ImageFormat.NoChange)

@@ -76,7 +76,7 @@ namespace BottomScanCalibrator
             {
                 // The list is reversed before pairing, so the last value in the string becomes the
                 // first entry. Any token that is not an integer throws. The catch then leaves both
-                // lists empty, and later scoring works on zero slices.
+                // lists empty and rejects the result, as when it names no slices.
                 var slices = slicesString.Split(',').Reverse().Select(int.Parse).ToList();
 
                 _heightsPixels.AddRange(slices.Skip(1));
@@ -90,6 +90,7 @@ namespace BottomScanCalibrator
                 Console.WriteLine("Unable to parse slices from SDS Result: " + xml);
                 _heightsPixels.Clear();
                 _scanRowOffsets.Clear();
+                throw new ArgumentException("Invalid SDS Result file");
             }
         }
 
@@ -243,8 +244,8 @@ namespace BottomScanCalibrator
                                                          point.Y_pixel >= (_heightsPixels[slice] -
                                                                            _heightsPixels[0]));
 
-                var nExpectedPoints = points.Count(point => point.Found == FoundStatus.Expected ||
-                                                            point.Found == FoundStatus.Found &&
+                var nExpectedPoints = points.Count(point => (point.Found == FoundStatus.Expected ||
+                                                             point.Found == FoundStatus.Found) &&
                                                             point.Y_pixel < _heightsPixels[slice - 1] &&
                                                             point.Y_pixel >= _heightsPixels[slice] -
                                                             _heightsPixels[0]);

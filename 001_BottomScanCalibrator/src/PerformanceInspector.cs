@@ -144,7 +144,7 @@ namespace BottomScanCalibrator
                     message = "Decoder time is too short.  Reduce decoder image overlap or adjust belt speed";
                     break;
                 case CalibrationCheckType.MaxCodeSize:
-                    message = "Decrease your transY parameter until yellow lines are centered on the light emitting window.  Alternately, increase FoV height";
+                    message = "Decoder image overlap is too large for the sensor.  Reduce the maximum code size";
                     break;
                 case CalibrationCheckType.ExposureTime:
                     message = "Increase exposure time.  Increased exposure results in blurrier images but can elliminate striping";

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -43,6 +44,25 @@ namespace BottomScan.Tests
         }
 
         [Fact]
+        public void GainIsSentWithADecimalPointInEveryCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                camera.SetGain(1.5);
+                Assert.Equal(1.5, camera.GetGain());
+                camera.AddBSCalibAcquisitionSettings(80, 2);
+                Assert.Contains(camera.Manager.Commands, c => c.ToString() == "SET>CAMERA.GAIN 2.0");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(1.5, camera.GetGain());
+        }
+
+        [Fact]
         public void StitchingParametersAndDecoderScriptRoundTrip()
         {
             camera.Parameters.TransY = 321;
@@ -68,6 +88,28 @@ namespace BottomScan.Tests
             Assert.Equal(1, updates);
             Assert.Equal(64, camera.Image.Width);
             Assert.Equal(30, camera.Image.ToBitmap().GetPixel(10, 10).R);
+        }
+
+        [Fact]
+        public void AConnectAfterAFailedOneDeliversEachImageOnce()
+        {
+            var info = ReaderList.Write(ReaderList.Grey()).Single();
+            var reader = new BSCamera(new EthSystemConnector(info.SystemInfo.IPAddress, info.SystemInfo.Port), info);
+            string list = Environment.GetEnvironmentVariable("STANDIN_READERS");
+            try
+            {
+                Environment.SetEnvironmentVariable("STANDIN_READERS", null);
+                Assert.ThrowsAny<Exception>(() => reader.Connect());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STANDIN_READERS", list);
+            }
+            reader.Connect();
+            int updates = 0;
+            reader.ImageUpdated += (s, e) => updates++;
+            reader.TriggerOn();
+            Assert.Equal(1, updates);
         }
 
         [Fact]
@@ -129,6 +171,8 @@ namespace BottomScan.Tests
             Assert.StartsWith("MockCamera-", mock.DeviceName);
             Assert.Equal(2048, mock.SensorHeight);
             Assert.Equal(PTPStatus.Slave, mock.RefreshPtpStatus());
+            mock.TriggerOn();
+            mock.TriggerOff();
         }
 
         [Fact]

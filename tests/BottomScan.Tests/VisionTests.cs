@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using BottomScanCalibrator;
 using Cognex.VisionPro;
@@ -69,9 +70,11 @@ namespace BottomScan.Tests
         public void RollToolWithoutGapLinesFailsAndManualLinesReplaceThem()
         {
             var calibrator = new BSCalibrator(BSCommon.DM475_DEVICE_TYPE);
+            Assert.False(calibrator.GetCalibratorResult().EnforcePosition);
             Assert.False(calibrator.RunRollTool(new CogImage8Grey(ReaderList.Grey(2448, 2048))));
             Assert.False(calibrator.IsRollReady);
             Assert.Equal(new[] { 0, 0, 0, 0 }, calibrator.UsableFov);
+            Assert.False(calibrator.GetCalibratorResult().EnforcePosition);
 
             var bottom = new CogLineSegment { StartX = 0, StartY = 1300, EndX = 2448, EndY = 1300 - 2448 * Math.Tan(0.01) };
             var top = new CogLineSegment { StartX = 0, StartY = 700, EndX = 2448, EndY = 700 - 2448 * Math.Tan(0.01) };
@@ -95,6 +98,11 @@ namespace BottomScan.Tests
             Assert.Contains(result.CalibrationPoints, p => p.Found == FoundStatus.OutsideImage);
 
             Assert.Throws<ArgumentException>(() => new BSStitchingTrainer().CalculateStitcherCalibration(image, "no slice list", board));
+
+            // Corners missed below the slice do not count against it.
+            var cut = Boards.Checkerboard(2448, 2048, 8.24, 20, 0, 0, fill: true);
+            using (var g = Graphics.FromImage(cut)) g.FillRectangle(Brushes.Gray, 0, 1800, 2448, 200);
+            Assert.Equal(new[] { 0, 1.0 }, new BSStitchingTrainer().CalculateStitcherCalibration(new CogImage8Grey(cut), "Slices 2048,1700,1352", board).SliceScores);
         }
     }
 }

@@ -53,7 +53,7 @@ namespace BottomScanCalibrator.Parameters
         /// <summary>
         /// Minimum movement interval of belt to trigger encoders(falling side of Pulse) in mm 
         /// </summary>
-        public  virtual double EncoderResolution_mm { get => EncoderResolution_um / 1000d; set => EncoderResolution_um = (int)(value * 1000d); }
+        public  virtual double EncoderResolution_mm { get => EncoderResolution_um / 1000d; set => EncoderResolution_um = (int)Math.Round(value * 1000d); }
 
         /// <summary>
         /// Exposure in micro second

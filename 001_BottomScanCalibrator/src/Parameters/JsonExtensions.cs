@@ -14,9 +14,9 @@ namespace BottomScanCalibrator.Parameters
                 // places, e.g. 1.23456 with two digits is written as 1.23; midpoints round away
                 // from zero.
                 var val = Math.Round((decimal)jToken.Value<double>(), numDigits, MidpointRounding.AwayFromZero);
-                // Writing by the token's path replaces the existing property under its stored
-                // casing instead of adding a second property with the requested casing.
-                jObject[jToken.Path] = val;
+                // Replacing the token itself keeps the existing property under its stored casing
+                // instead of adding a second property with the requested casing.
+                jToken.Replace(val);
             }
         }
     }
