@@ -286,8 +286,9 @@ namespace BottomScanSetupTool
             string maxCodeLengthAsInches;
             if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInInches))
             {
-                // For example, 140 mm / 25.4 = 5.51 in.
-                maxCodeLengthAsInches = System.Math.Round(lengthInInches / 25.4, 2).ToString();
+                // For example, 140 mm / 25.4 = 5.5118 in; four places bring the millimetres back
+                // unchanged.
+                maxCodeLengthAsInches = System.Math.Round(lengthInInches / 25.4, 4).ToString();
             }
             else
             {
@@ -302,8 +303,8 @@ namespace BottomScanSetupTool
             string beltSpeedAsImperial;
             if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInInchesPerSecond))
             {
-                // m/s to in/s: for example, 3 m/s / 0.00508 = 590.55 in/s. Rounding to two places
-                // means repeated unit switches can drift the stored value slightly.
+                // m/s to ft/min: for example, 3 m/s / 0.00508 = 590.55 ft/min. Rounding to two
+                // places means repeated unit switches can drift the stored value slightly.
                 beltSpeedAsImperial = System.Math.Round(beltSpeedInInchesPerSecond / 0.00508, 2).ToString();
             }
             else
@@ -312,7 +313,7 @@ namespace BottomScanSetupTool
             }
 
             beltSpeedTextBox.Text = beltSpeedAsImperial;
-            statusLabel.Text = "in/s";
+            statusLabel.Text = "ft/min";
 
             // Target resolution
             double resolutionInDotsPerInch;
@@ -336,7 +337,7 @@ namespace BottomScanSetupTool
             string mtsDistanceAsImperial;
             if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInInches))
             {
-                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInInches / 25.4, 2).ToString();
+                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInInches / 25.4, 4).ToString();
             }
             else
             {
@@ -360,8 +361,7 @@ namespace BottomScanSetupTool
             string maxCodeLengthAsMM;
             if (double.TryParse(maxCodeLengthTextBox.Text, out length))
             {
-                // For example, 5.51 in * 25.4 = 139.95 mm, so a metric/imperial round trip of 140
-                // mm does not return exactly 140.
+                // For example, 5.5118 in * 25.4 = 140 mm after rounding.
                 maxCodeLengthAsMM = System.Math.Round(length * 25.4, 2).ToString();
             }
             else
@@ -377,7 +377,7 @@ namespace BottomScanSetupTool
             string beltSpeedAsMetric;
             if (double.TryParse(beltSpeedTextBox.Text, out beltSpeed))
             {
-                // For example, 590.55 in/s * 0.00508 = 3 m/s after rounding.
+                // For example, 590.55 ft/min * 0.00508 = 3 m/s after rounding.
                 beltSpeedAsMetric = System.Math.Round( beltSpeed * 0.00508, 2).ToString();
             }
             else
@@ -422,7 +422,7 @@ namespace BottomScanSetupTool
         /// <summary>
         /// Writes the control values back into InstallationParameters in metric units. Returns
         /// false if any control has an error or a conversion fails. The displayed unit system is
-        /// restored before returning, except on the early error return.
+        /// restored before returning.
         /// </summary>
         private bool SaveChanges()
         {
@@ -438,8 +438,11 @@ namespace BottomScanSetupTool
 
             if (errorProvider.ContainerControl.Controls.Cast<Control>().Any(HasError))
             {
-                // Returns while the form may still be switched to metric even if it was imperial
-                // on entry.
+                if (oldMeasurementSystem == MeasurementSystem.Imperial)
+                {
+                    SetImperial();
+                }
+
                 return false;
             }
 
@@ -450,11 +453,10 @@ namespace BottomScanSetupTool
                 InstallationParameters.EncoderResolution = encoderResolutions[encoderResolutionComboBox.SelectedIndex];
 
                 int exposure = 0;
-                // Unparseable custom exposure text leaves exposure at 0 because TryParse sets its
-                // out value to 0 on failure.
+                // Unparseable custom exposure text throws; the catch below reports it.
                 if (exposureComboBox.SelectedIndex != 0)
                 {
-                    int.TryParse(customOffsetTextBox.Text, out exposure);
+                    exposure = int.Parse(customOffsetTextBox.Text);
                 }
                 InstallationParameters.Exposure = exposure;
                 InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.Downstream : BSDirection.Upstream;

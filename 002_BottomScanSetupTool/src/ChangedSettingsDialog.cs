@@ -272,8 +272,8 @@ namespace BottomScanSetupTool
 
         /// <summary>
         /// Sets which sections start expanded, then shows the dialog modally. PreStatic and
-        /// PostStatic expand only their own section. Values not listed expand only the post-dynamic
-        /// section.
+        /// PostStatic expand only their own section. PostDynamic and values not listed expand only
+        /// the post-dynamic section.
         /// </summary>
         public void ShowDialog(AppStep appStep)
         {
@@ -296,8 +296,6 @@ namespace BottomScanSetupTool
                     m_postDynamicVisible = false;
                     break;
                 case AppStep.PostDynamic:
-                    // Leaves all three expanded flags as they were before this call.
-                    break;
                 default:
                     if (!m_postDynamicVisible)
                     {

@@ -115,8 +115,7 @@ namespace BottomScanSetupTool
 				errorProvider.SetError(textBox, Resources.Report_Required);
 				return false;
 			}
-			// Clear removes the error icons from every control, not just this box.
-			errorProvider.Clear();
+			errorProvider.SetError(textBox, "");
 			return true;
 		}
 

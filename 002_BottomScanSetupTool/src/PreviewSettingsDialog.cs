@@ -44,9 +44,8 @@ namespace BottomScanSetupTool
             // texts below is rounded toward zero.
             int LineSpacerICam = (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParameters.EncoderResolution_mm);
 
-            // AcqInterval_um is divided by 1000.0 to show the value in thousandths, e.g. 2500
-            // becomes 2.5; the double division keeps the fraction.
-            ImageScanResolutionLabel.Text = (systemParameters.AcqInterval_um / 1000.0).ToString();
+            // AcqInterval_um is shown in micrometres, as its caption says.
+            ImageScanResolutionLabel.Text = systemParameters.AcqInterval_um.ToString();
             EncoderResLabel.Text = systemParameters.EncoderResolution_mm.ToString("N6");
             ExposureLabel.Text = systemParameters.Exposure_us.ToString();
             // Decoder overlap comes from whichever camera enumerates first; First() throws if

@@ -152,8 +152,10 @@ namespace BottomScan.Tests
                 w.Until(() => reader.Calibrator.IsRollReady);
                 w.Do(() => ((TextBox)Get(reader, "SdsResultBox")).Text = "Slices 2048,1700,1352");
                 Size view = Size.Empty;
+                bool postDynamicShown = false;
                 w.Answer = f =>
                 {
+                    if (f is ChangedSettingsDialog) postDynamicShown = ((Control)Get(f, "dgPostDynamicCommands")).Visible;
                     if (!(f is TrainingResultsView)) return Answer(f);
                     view = f.Size;
                     WindowJobsTests.Call(f, "UsePerformButton_Click", null, EventArgs.Empty);
@@ -165,6 +167,7 @@ namespace BottomScan.Tests
                 Assert.Equal(348, reader.StitcherCalibrationResult.RecommendedTransY);
                 Assert.True(reader.StitcherCalibrationResult.Pass);
                 Assert.Contains("TrainingResultsView", w.Seen);
+                Assert.True(postDynamicShown);
                 Assert.True(view.Width >= 776 && view.Height >= 340, view.ToString());
                 Assert.Equal(0, reader.Camera.Parameters.ImageShiftY);
                 Assert.Equal(348, reader.Camera.Parameters.TransY);
@@ -177,9 +180,11 @@ namespace BottomScan.Tests
             using (var w = Static())
             {
                 PerspectiveAndRoll(w);
+                string interval = null;
                 w.Answer = f =>
                 {
                     if (!(f is PreviewSettingsDialog)) return Answer(f);
+                    interval = ((Label)Get(f, "ImageScanResolutionLabel")).Text;
                     ((CheckBox)Get(f, "autoTuneCheckBox")).Checked = true;
                     ((Button)Get(f, "okButton")).PerformClick();
                     return true;
@@ -190,6 +195,7 @@ namespace BottomScan.Tests
                 w.Until(() => w.Documents.All(d => d.Mode == DeviceDocumentMode.Dynamic) && w.Seen.Contains("Are you sure you want to capture both sides images?")
                     && bars.Count == 2 && bars.Cast<ProgressBar>().All(b => b.Value == 100));
                 Assert.Contains("PreviewSettingsDialog", w.Seen);
+                Assert.Equal("50800", interval);
                 var report = (ReportData)w.Read(() => Get(w.Main, "Report"));
                 Assert.Equal(537, report.SystemParameters.FoVHeight_px);
                 Assert.Equal(50800, report.SystemParameters.AcqInterval_um);

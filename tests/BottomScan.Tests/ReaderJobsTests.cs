@@ -126,7 +126,7 @@ namespace BottomScan.Tests
                             Call(c, box + "_Validating", null, e);
                             if (!e.Cancel) Call(c, box + "_Validated", null, EventArgs.Empty);
                         }
-                        foreach (string box in new[] { "checkBoxProcessDiagnostics", "checkBoxStitcherDiagnostics", "checkBoxEnableUploadSlice" })
+                        foreach (string box in new[] { "checkBoxProcessDiagnostics", "checkBoxStitcherDiagnostics", "checkBoxEnableUploadSlice" }.Skip(first ? 0 : 1))
                             ((CheckBox)Get(c, box)).Checked = true;
                         ((Button)Get(c, "buttonLoadScript")).PerformClick();
                     }
@@ -143,11 +143,13 @@ namespace BottomScan.Tests
                 Assert.All(documents, d =>
                 {
                     Assert.Equal(new[] { 250, 1200.0 }, new[] { d.Camera.GetEncoderResolution(), d.Camera.GetCameraInterval() });
-                    foreach (string value in new[] { "transY\": " + (120 + documents.IndexOf(d)), "decoderImageOverlap\": 30", "stitcherDiagnostics\": true", "processDiagnostics\": true", "enableUploadSlice\": true" })
+                    foreach (string value in new[] { "transY\": " + (120 + documents.IndexOf(d)), "decoderImageOverlap\": 30", "stitcherDiagnostics\": true", "enableUploadSlice\": true" })
                         Assert.Contains(value, d.Camera.StitchingParams);
                     Assert.Equal("<script>decode();</script>", d.Camera.DecoderScript);
                 });
                 Assert.Contains("stitcherTimeoutMs\": 500.0", documents[0].Camera.StitchingParams);
+                // Only the first reader's processing box was checked.
+                Assert.Equal(new[] { true, false }, documents.Select(d => d.Camera.StitchingParams.Contains("processDiagnostics\": true")));
                 Assert.Equal(new[] { true, false }, documents.Select(d => d.UseCustomStitcherTimeout));
 
                 // The second reader loads a configuration file, then saves it and reboots.

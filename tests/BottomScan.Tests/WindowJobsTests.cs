@@ -164,7 +164,7 @@ namespace BottomScan.Tests
                     error = f.DialogResult + ((ErrorProvider)Get(f, "errorProvider")).GetError(belt);
                     belt.Text = "1";
                     ((RadioButton)Get(f, "imperialRadioButton")).Checked = true;
-                    imperial = belt.Text;
+                    imperial = belt.Text + " " + ((Label)Get(f, "statusLabel")).Text;
                     Click(f, "SaveParametersToFile");
                     belt.Text = "5";
                     Click(f, "LoadParametersFromFile");
@@ -177,7 +177,7 @@ namespace BottomScan.Tests
                 Assert.Equal("NonePlease enter a valid number.", error);
                 Assert.Contains("There was an error in one or more of your parameters, please make sure that your values are valid.", ui.Seen);
                 Assert.Contains("Successfully saved parameters to file.", ui.Seen);
-                Assert.Equal(new[] { "196.85", "196.85" }, new[] { imperial, loaded });
+                Assert.Equal(new[] { "196.85 ft/min", "196.85" }, new[] { imperial, loaded });
                 Assert.Contains("\"BeltSpeed_mps\":1.0", File.ReadAllText(file));
                 Assert.All(ui.Documents, d => Assert.Equal(1.0, d.InstallationParameters.BeltSpeed_mps));
                 Assert.All(ui.Documents, d => Assert.Equal(6.76 * 25.4, d.Calibrator.TargetDPI, 6));

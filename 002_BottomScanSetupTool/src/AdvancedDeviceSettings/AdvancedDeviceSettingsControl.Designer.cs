@@ -28,8 +28,8 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             textBoxDecoderImageOverlap.Text = p.DecoderImageOverlap.ToString();
             textBoxCustomTimeout.Text = p.StitcherTimeoutMs.ToString();
             // Each box shows the parameter its CheckedChanged handler writes.
-            checkBoxStitcherDiagnostics.Checked = p.ProcessDiagnostics == true;
-            checkBoxProcessDiagnostics.Checked = p.StitcherDiagnostics == true;
+            checkBoxStitcherDiagnostics.Checked = p.StitcherDiagnostics == true;
+            checkBoxProcessDiagnostics.Checked = p.ProcessDiagnostics == true;
             checkBoxEnableUploadSlice.Checked = p.EnableUploadSlice == true;
             checkBoxCustomStitcherTimeout.Checked = document.UseCustomStitcherTimeout;
             if (document.DeviceDocumentType == DeviceDocumentType.Real)
@@ -342,13 +342,13 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
 
         private void checkBoxStitcherDiagnostics_CheckedChanged(object sender, System.EventArgs e)
         {
-            camera.Parameters.ProcessDiagnostics = GetCheckValue(checkBoxStitcherDiagnostics);
+            camera.Parameters.StitcherDiagnostics = GetCheckValue(checkBoxStitcherDiagnostics);
             camera.SetStitchingParams();
         }
 
         private void checkBoxProcessDiagnostics_CheckedChanged(object sender, System.EventArgs e)
         {
-            camera.Parameters.StitcherDiagnostics = GetCheckValue(checkBoxProcessDiagnostics);
+            camera.Parameters.ProcessDiagnostics = GetCheckValue(checkBoxProcessDiagnostics);
             camera.SetStitchingParams();
         }
 
@@ -456,7 +456,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
 
         private void buttonLoadScript_Click(object sender, System.EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog {
+            using OpenFileDialog openFileDialog = new OpenFileDialog {
                 InitialDirectory = "c:\\dist\\data\\scripts",
                 RestoreDirectory = true,
                 Title = "Load Bronze Bottom decoder script",
@@ -492,7 +492,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
         private void buttonLoadConfiguration_Click(object sender, System.EventArgs e)
         {
             const int NotSet = -1;
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            using OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.InitialDirectory = "c:\\dist\\data\\scripts";
             openFileDialog.RestoreDirectory = true;
             openFileDialog.Title = "Load device configuration";
@@ -505,9 +505,9 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
                 return;
             }
 
-            byte[] someSetupCameraCalibrationTool = File.ReadAllBytes(openFileDialog.FileName);
             try
             {
+                byte[] someSetupCameraCalibrationTool = File.ReadAllBytes(openFileDialog.FileName);
                 camera.Manager.ClearAll();
                 camera.Manager.AddSettings((BottomScanCalibrator.TriggerType)NotSet, (System.Collections.Generic.List<int>)null, (BottomScanCalibrator.IntervalMode)NotSet, (BottomScanCalibrator.BSInputType)NotSet, (BottomScanCalibrator.DelayType)NotSet, -1, -1, 0, 0, 0, -1, 0, 0, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, 0.0, (BottomScanCalibrator.HDRMode)NotSet, (BottomScanCalibrator.ImageFormat)NotSet, (BottomScanCalibrator.ImageSize)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, 0, someSetupCameraCalibrationTool, (byte[])null, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.FormatMode)NotSet, (byte[])null, (BottomScanCalibrator.Status)NotSet, (byte[])null, (BottomScanCalibrator.MSMode)NotSet, (string)null, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet);
                 // Send them to camera
