@@ -221,23 +221,19 @@ namespace BottomScanSetupTool
                 return;
             }
 
-            // The file name embeds DateTime.Now in the current culture's format, which can contain
-            // characters such as '/' or ':' in the suggested name.
+            // The file name embeds DateTime.Now in a fixed format that holds no '/' or ':'.
             var toleranceStatus = SystemOverallResult.SystemToleranceStatus == BSToleranceStatus.Pass ? "Valid" : "OutOfSpec";
             var saveFileDialog = new SaveFileDialog
             {
                 Filter = "Text File (.txt)|*.txt",
                 Title = @"Export Belt Corrections Log",
-                FileName = string.Format("BottomScanToolLog-{0}-{1}", toleranceStatus, DateTime.Now)
+                FileName = string.Format("BottomScanToolLog-{0}-{1:yyyy-MM-dd_HH-mm-ss}", toleranceStatus, DateTime.Now)
             };
 
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                // The writer is closed only when Write succeeds; an exception while writing leaves
-                // the file handle open.
-                var sw = new StreamWriter(saveFileDialog.FileName);
-                sw.Write(CreateBeltCorrectionsLog());
-                sw.Close();
+                using (var sw = new StreamWriter(saveFileDialog.FileName))
+                    sw.Write(CreateBeltCorrectionsLog());
             }
         }
 

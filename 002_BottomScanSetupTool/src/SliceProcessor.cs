@@ -27,6 +27,8 @@ namespace BottomScanSetupTool
         private readonly FolderBrowserDialog folderBrowserDialog2;
         private Bitmap getImg;
         private List<string> goodMarkList;
+        private string goodFolderPath;
+        private string xmlFilter;
 
         public SliceProcessor(DataManSystem dataManSys, IPAddress ip)
         {
@@ -74,15 +76,17 @@ namespace BottomScanSetupTool
             xmlFilterResultTextBox.ReadOnly = true;
             binFilePath.ReadOnly = true;
             goodFilePath.ReadOnly = true;
+            // Read here on the UI thread; the save thread uses these copies, not the boxes.
+            goodFolderPath = goodFilePath.Text;
+            xmlFilter = xmlFilterResultTextBox.Text;
             FileCurrentList = Directory.GetFiles(binFilePath.Text).OrderBy(f => f).ToList();
             progressBar1.Value = 0;
             progressBar1.Maximum = FileCurrentList.Count;
             Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
                          ResourceStrings.StringLookup.mrRLEuaT3e(29124);
 
-            // Each pass sends two files, so the folder must hold an even number of files; an odd
-            // count leaves one file and indexing the second one throws.
-            while (FileCurrentList.Any())
+            // Each pass sends two files; with an odd count the last file has no pair and is not sent.
+            while (FileCurrentList.Count > 1)
             {
                 // The saver starts once the pair is sent, so the name it saves under is set; it
                 // waits for the results, and clearing both fields after Join lets the next pair be
@@ -93,6 +97,7 @@ namespace BottomScanSetupTool
                 // Join blocks the UI thread for the whole pair, so the progress is repainted here.
                 Save_Thread.Join();
                 Range.Refresh();
+                getImg?.Dispose();
                 getImg = null;
                 goodMarkList = null;
             }
@@ -178,10 +183,13 @@ namespace BottomScanSetupTool
             ResultGraphics result = default;
             Console.WriteLine("Save");
             // Both results arrive on the SDK's callback threads, so this thread polls every 100 ms
-            // until the raw image and the overlay strings are both set; if either never arrives,
-            // this loop and the Join on the UI thread never end.
+            // until the raw image and the overlay strings are both set; if either has not arrived
+            // within the reader's command timeout, the pair is not saved.
+            DateTime deadline = DateTime.Now.AddMilliseconds(dataManSystem.DefaultTimeout);
             while (getImg == null || goodMarkList == null)
             {
+                if (DateTime.Now > deadline)
+                    return;
                 System.Threading.Thread.Sleep(100);
             }
 
@@ -190,7 +198,7 @@ namespace BottomScanSetupTool
             // The last two characters of the file name are dropped so both files in a pair save
             // under one base name, e.g. "scan_01.bin" is saved as "scan_.bin" in the Good folder.
             string binAddress = Path.Combine(
-                goodFilePath.Text, Path.GetFileNameWithoutExtension(path).Substring(0,
+                goodFolderPath, Path.GetFileNameWithoutExtension(path).Substring(0,
                         Path.GetFileNameWithoutExtension(path).Length - 2) +
                     Path.GetExtension(path));
             // The raw copy is saved before any drawing, because the polygons are then drawn onto
@@ -198,7 +206,7 @@ namespace BottomScanSetupTool
             getImg.Save(binAddress, ImageFormat.Bmp);
 
             string markAddress = Path.Combine(
-                goodFilePath.Text, Path.GetFileNameWithoutExtension(path).Substring(0,
+                goodFolderPath, Path.GetFileNameWithoutExtension(path).Substring(0,
                         Path.GetFileNameWithoutExtension(path).Length - 2) +
                     ResourceStrings.StringLookup.mrRLEuaT3e(29562) +
                     Path.GetExtension(path));
@@ -212,7 +220,9 @@ namespace BottomScanSetupTool
                         getImg.Size.Width, getImg.Size.Height));
                     XmlDocument xml = new XmlDocument();
                     xml.LoadXml(result.OriginalSvgData);
-                    var streamList = xml.DocumentElement.SelectNodes("svg:g");
+                    var namespaces = new XmlNamespaceManager(xml.NameTable);
+                    namespaces.AddNamespace("svg", xml.DocumentElement.NamespaceURI);
+                    var streamList = xml.DocumentElement.SelectNodes("svg:g", namespaces);
 
                     for (int i = 0; i < result.Polygons.Count; i++)
                     {
@@ -230,13 +240,14 @@ namespace BottomScanSetupTool
                         // An empty filter highlights every polygon; otherwise only polygons whose
                         // title equals the filter keep their own colour, and the rest are drawn in
                         // OrangeRed.
-                        if (data == xmlFilterResultTextBox.Text || xmlFilterResultTextBox.Text == "")
+                        if (data == xmlFilter || xmlFilter == "")
                         {
-                            Pen tempPen = new Pen(polygon.Color, 3);
-                            graph.DrawPolygon(tempPen, polygon.Points);
+                            using (Pen tempPen = new Pen(polygon.Color, 3))
+                                graph.DrawPolygon(tempPen, polygon.Points);
                         }
                         else
-                            graph.DrawPolygon(new Pen(Color.OrangeRed, 3), polygon.Points);
+                            using (Pen tempPen = new Pen(Color.OrangeRed, 3))
+                                graph.DrawPolygon(tempPen, polygon.Points);
                     }
                 }
             }

@@ -39,8 +39,10 @@ namespace BottomScanSetupTool
       this.InitializeComponent();
       this.deviceStates = new ConcurrentDictionary<string, DeviceStatus>();
       this.messageLabel.Text = message;
+      // Captured on the creating (UI) thread, so the timeout and device events reach the dialog there.
+      this.syncContext = SynchronizationContext.Current;
       // The timeout value is treated as seconds, so the default 60000 waits 60000 seconds. The
-      // continuation runs off the UI thread.
+      // continuation runs off the UI thread and posts its changes to the dialog.
       Task.Delay(TimeSpan.FromSeconds((double) timeout)).ContinueWith(task => this.OnTimeout());
     }
 
@@ -48,7 +50,6 @@ namespace BottomScanSetupTool
     public WaitingDialog(string message, SemaphoreSlim semaphore) : this(message)
     {
       this.setupSemaphore = semaphore;
-      this.syncContext = SynchronizationContext.Current;
     }
 
     // Closes when the task has ended.
@@ -59,10 +60,10 @@ namespace BottomScanSetupTool
 
     private void OnTimeout()
     {
-      this.messageLabel.Text = "Setup timed out - marking installation as failed";
+      this.syncContext.Post(state => this.messageLabel.Text = "Setup timed out - marking installation as failed", null);
       // Keeps the timeout text visible for three seconds before closing.
       Thread.Sleep(3000);
-      this.Close();
+      this.syncContext.Post(state => this.Close(), null);
     }
 
     public void ShowSuccessMessage(StaticSetupStatus status, List<DeviceDocument> deviceDocuments)
@@ -75,7 +76,8 @@ namespace BottomScanSetupTool
           MessageBox.Show("An application error to the application has occured. Please close the application and proceed as described in the user manual." + Environment.NewLine + "The module coordinate calculation / camera calibration cannot be performed.");
           break;
         case StaticSetupStatus.PTPTimeout:
-          new PTPErrorDialog(deviceDocuments).ShowDialog();
+          using (PTPErrorDialog ptpErrorDialog = new PTPErrorDialog(deviceDocuments))
+            ptpErrorDialog.ShowDialog();
           break;
       }
       this.Close();
@@ -126,8 +128,7 @@ namespace BottomScanSetupTool
       if (this.setupSemaphore != null)
         this.setupSemaphore.Release();
       // Posted through the captured context so Close runs on the UI thread; device events may
-      // arrive on other threads. syncContext must be set before any device finishes, or this line
-      // throws.
+      // arrive on other threads.
       this.syncContext.Post(state => this.Close(), null);
     }
 

@@ -20,7 +20,8 @@ namespace BottomScan.Tests
             var info = ReaderList.Write(ReaderList.Grey(), ReaderList.Grey())[1].SystemInfo;
             string dir = Path.Combine(Path.GetTempPath(), "bs-slices-" + Guid.NewGuid().ToString("N"));
             string bins = Directory.CreateDirectory(Path.Combine(dir, "bin")).FullName, good = Directory.CreateDirectory(Path.Combine(dir, "good")).FullName;
-            for (int i = 3; i >= 0; i--)
+            // Five files: the last one has no pair and is not sent.
+            for (int i = 4; i >= 0; i--)
                 ReaderList.Grey(level: 40 * i + 20).Save(Path.Combine(bins, $"part{i / 2}_0{i % 2 + 1}.bin"));
             // As the advanced device settings open it: a connection of its own to the reader.
             var system = new DataManSystem(new EthSystemConnector(info.IPAddress, info.Port));

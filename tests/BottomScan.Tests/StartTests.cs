@@ -14,13 +14,18 @@ namespace BottomScan.Tests
     [Collection("Readers")]
     public class StartTests
     {
-        [Fact]
-        public void LauncherReadsBackTheLeftoverSettingsAndOpensTheMainWindowInItsFirstState()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LauncherReadsBackTheLeftoverSettingsAndOpensTheMainWindowInItsFirstState(bool whole)
         {
             string leftover = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EAGLE-360", "BSSetupTool", "DorsaRioCameraSettings.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(leftover));
             using (var stream = File.Create(leftover))
                 new XmlSerializer(typeof(List<BSStoredCameraSettings>)).Serialize(stream, new List<BSStoredCameraSettings> { new BSStoredCameraSettings { ImageSize = ImageSize.Full } });
+            // A file cut short by a crash while it was written is dropped as well.
+            if (!whole) File.WriteAllText(leftover, File.ReadAllText(leftover).Substring(0, 120));
+            Exception error = null;
 
             var seen = new List<string>();
             MainForm main = null;
@@ -44,12 +49,14 @@ namespace BottomScan.Tests
                     }
                 };
                 timer.Start();
-                typeof(MainForm).Assembly.GetType("SetupTool.SetupLauncher").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+                try { typeof(MainForm).Assembly.GetType("SetupTool.SetupLauncher").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null); }
+                catch (System.Reflection.TargetInvocationException e) { error = e.InnerException; }
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
             Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+            Assert.Null(error);
 
             Assert.False(File.Exists(leftover));
             Assert.Equal(new[] { "ApplicationParametersDialog", "EditReportInfoDlg" }, seen);

@@ -33,34 +33,63 @@ namespace SetupTool
             Application.SetCompatibleTextRenderingDefault(false);
             StartupState.Initialize();
 
+            MainForm mainForm = null;
+            List<BSStoredCameraSettings> settingsAtError = null;
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ExceptionHandler.OnUnhandledException);
+            // The camera settings are taken while the main form still holds its readers; the handler
+            // below may close it.
+            Application.ThreadException += (sender, args) => settingsAtError = mainForm?.CurrentCameraSettings;
             Application.ThreadException += new ThreadExceptionEventHandler(ExceptionHandler.OnThreadException);
-            // When the handler has closed every form to exit, the process ends here: under Mono, an exit
+            // When the handler has closed every form to exit, those settings are saved as after a crash
+            // (such an error never leaves Application.Run) and the process ends here: under Mono, an exit
             // from inside a modal dialog ends only that dialog's loop and leaves the main loop waiting.
-            Application.ThreadException += (sender, args) => { if (Application.OpenForms.Count == 0) Environment.Exit(1); };
+            Application.ThreadException += (sender, args) =>
+            {
+                if (Application.OpenForms.Count != 0)
+                    return;
+                try
+                {
+                    if (settingsAtError != null)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(cameraxml));
+                        using (var stream = File.Create(cameraxml))
+                            new XmlSerializer(typeof(List<BSStoredCameraSettings>)).Serialize(stream, settingsAtError);
+                    }
+                }
+                finally
+                {
+                    Environment.Exit(1);
+                }
+            };
 
-            // A leftover file is read back and then deleted, so a file that fails to deserialize
-            // throws before the delete and remains on disk.
+            // A leftover file is read back and then deleted; a corrupt or partly written file is
+            // deleted too, so it cannot stop every later start.
             if (File.Exists(cameraxml))
             {
-                XmlDocument XMLload1 = new XmlDocument();
-                XMLload1.Load(cameraxml);
-                using (StringReader stringReadload1 = new StringReader(XMLload1.OuterXml))
+                try
                 {
-                    XmlSerializer serializerload1 = new XmlSerializer(typeof(List<BSStoredCameraSettings>));
-                    using (XmlTextReader readerload1 = new XmlTextReader(stringReadload1))
+                    XmlDocument XMLload1 = new XmlDocument();
+                    XMLload1.Load(cameraxml);
+                    using (StringReader stringReadload1 = new StringReader(XMLload1.OuterXml))
                     {
-                        // DTDs are refused when the stored settings are read back.
-                        readerload1.DtdProcessing = DtdProcessing.Prohibit;
-                        List<BSStoredCameraSettings> tempcs = (List<BSStoredCameraSettings>)serializerload1.Deserialize(readerload1);
+                        XmlSerializer serializerload1 = new XmlSerializer(typeof(List<BSStoredCameraSettings>));
+                        using (XmlTextReader readerload1 = new XmlTextReader(stringReadload1))
+                        {
+                            // DTDs are refused when the stored settings are read back.
+                            readerload1.DtdProcessing = DtdProcessing.Prohibit;
+                            List<BSStoredCameraSettings> tempcs = (List<BSStoredCameraSettings>)serializerload1.Deserialize(readerload1);
+                        }
                     }
+                }
+                catch (Exception e) when (e is XmlException || e is InvalidOperationException)
+                {
                 }
                 File.Delete(cameraxml);
             }
 
             // The form's fields capture this context, so posts from reader threads reach the UI thread.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            MainForm mainForm = new MainForm();
+            mainForm = new MainForm();
             // The form may close itself during construction; starting the message loop on a
             // disposed form would fail.
             if (mainForm.IsDisposed || mainForm.Disposing)
@@ -83,6 +112,7 @@ namespace SetupTool
                     // and find no XML.
                     stream.Position = 0;
                     XMLtosave.Load(stream);
+                    Directory.CreateDirectory(Path.GetDirectoryName(cameraxml));
                     XMLtosave.Save(cameraxml);
                 }
                 // Rethrowing keeps the original exception and stack for the unhandled exception
