@@ -135,6 +135,8 @@ namespace BottomScanSetupTool
             if (Task.WhenAny(tValue, failure).Result == failure)
             {
                 ctsCancelSource.Cancel();
+                bCancel = true;
+                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
                 RaiseReaderConnectionFailed();
                 return false;
             }
@@ -144,8 +146,7 @@ namespace BottomScanSetupTool
                 // Short pause before detaching the handler so that discovery callbacks still in
                 // flight can reach OnReaderDiscovered.
                 Thread.Sleep(500);
-                // The handler is detached only on success; on timeout it stays attached to the
-                // discoverer.
+                // The handler is detached here, and on timeout above.
                 searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
                 return true;
             }

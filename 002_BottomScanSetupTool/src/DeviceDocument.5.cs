@@ -135,8 +135,8 @@ namespace BottomScanSetupTool
 				}
 			}
 
-			ReaderConnected += new EventHandler(waitingDialog.OnDeviceFailed);
-			ReaderConnectionfailed += new EventHandler(waitingDialog.OnDeviceCompleted);
+			ReaderConnected += new EventHandler(waitingDialog.OnDeviceCompleted);
+			ReaderConnectionfailed += new EventHandler(waitingDialog.OnDeviceFailed);
 			ReaderDisconnected += new EventHandler(waitingDialog.OnDeviceStarted);
 		}
 

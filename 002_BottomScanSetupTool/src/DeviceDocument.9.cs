@@ -25,9 +25,9 @@ namespace BottomScanSetupTool
             }
             else
             {
-                // Tool failures can arrive wrapped in an AggregateException. Only too-few-vertices
-                // fit errors are shown; any other inner exception is rethrown, which leaves the
-                // button disabled.
+                // Tool failures can arrive wrapped in an AggregateException. Too-few-vertices fit
+                // errors are shown with their message; any other inner exception gets the general
+                // failure message, as an unwrapped error does.
                 var e = error as AggregateException;
                 if (e != null)
                 {
@@ -38,7 +38,7 @@ namespace BottomScanSetupTool
                             MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(36064));
                         }
                         else
-                            throw (i);
+                            MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(36064));
                     }
                 }
                 else if (error != null)
@@ -79,7 +79,7 @@ namespace BottomScanSetupTool
                                 MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35644));
                             }
                             else
-                                throw (i);
+                                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(35644));
                         }
                     }
                 }
@@ -92,7 +92,7 @@ namespace BottomScanSetupTool
             Task<int> restoreTask = Backup(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
-            var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(36124), this.DeviceName), restoreTask);
+            using var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(36124), this.DeviceName), restoreTask);
             waitingDialog.ShowDialog();
             // The controls are re-enabled only when the restore returns 0. Any other result leaves
             // them as they were, but the button is always restored.

@@ -116,6 +116,20 @@ namespace BottomScan.Tests
         }
 
         [Fact]
+        public void PerspectiveToolOfAReaderReportsAFailedFitAndFreesItsButton()
+        {
+            // A board of about five tiles each way: enough corners, too few for the line fits.
+            using (var w = WindowJobsTests.MainWindow(Answer, Boards.Checkerboard(800, 800, 8.24, 20, fill: true)))
+            {
+                var reader = w.Documents[0];
+                w.Do("AcquireFirstDocument");
+                w.Until(() => reader.HasImage);
+                w.Do(() => WindowJobsTests.Call(reader, "StartPerspectiveTool"));
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(35938)) && ((Button)Get(reader, "GapSetButton")).Enabled);
+            }
+        }
+
+        [Fact]
         public void RollToolFindsTheGapInTheRoiOnEveryReader()
         {
             using (var w = Static())
@@ -129,6 +143,10 @@ namespace BottomScan.Tests
                     Assert.True(d.Calibrator.IsPerspectiveReady);
                 });
                 RowsInGrid(w, "labelPan", "labelTilt", "labelRoll", "lblAngleResult");
+                // A ROI narrowed to nothing: the reader's own roll tool reports the failure and frees its button.
+                var first = w.Documents[0];
+                w.Do(() => { first.Roi.Width = 0; WindowJobsTests.Call(first, "StartRollTool"); });
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(35938)) && ((Button)Get(first, "GapClearButton")).Enabled);
             }
         }
 
