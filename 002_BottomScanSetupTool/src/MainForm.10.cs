@@ -31,9 +31,10 @@ namespace BottomScanSetupTool
                 {
                     device.Camera.SaveConfig();
 
-                    if (backUp)
+                    // A failed backup names the camera like a failed reboot does.
+                    if (backUp && !device.BackupCamera(DataFolderPath, installationParameters.MRSGroupName + "_NoUpdateFile_" + SanitizeLineName(DateTime.UtcNow.ToString())))
                     {
-                        device.BackupCamera(DataFolderPath, installationParameters.MRSGroupName + "_NoUpdateFile_" + SanitizeLineName(DateTime.UtcNow.ToString()));
+                        cameraServiceFailures.Add(device.Camera.DeviceName);
                     }
 
                     if (!device.Camera.Reboot())

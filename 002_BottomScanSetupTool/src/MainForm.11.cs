@@ -90,9 +90,8 @@ namespace BottomScanSetupTool
 			// Static calibration mode is left before saving so the saved settings are not taken
 			// while it is on.
 			await mainForm.SetStaticCalibrationModeAsync(false);
-			// This call is not awaited, so the state change and the exit button below can happen
-			// before the save completes.
-			mainForm.SaveSettingsAsync(true, false);
+			// The save is awaited, so the state change and the exit button below follow its end.
+			await mainForm.SaveSettingsAsync(true, false);
 			mainForm.ApplicationState = BottomScanCalibrator.BSConstants.AppState.NothingInProgress;
 			mainForm.ExitButton.Enabled = true;
 		}

@@ -112,7 +112,9 @@ namespace BottomScanSetupTool
             {
                 this.UiContext.Post(ShowWaitingDialog, null);
                 // Subscribing here makes the device reprocessing in OnWaitDialogClosed follow this
-                // dialog's closing.
+                // dialog's closing; once only, though the signal may be freed and taken again
+                // before the dialog has closed and been replaced.
+                this.WaitDialog.FormClosed -= this.OnWaitDialogClosed;
                 this.WaitDialog.FormClosed += this.OnWaitDialogClosed;
             }
         }

@@ -25,9 +25,9 @@ namespace BottomScanSetupTool
     {
         /// <summary>
         /// Polls every reader until the PTP clock setup is settled or the timeout passes. Settled
-        /// means exactly one of them reports Master and all the others report Slave. A reader found
-        /// Disabled gets PTP switched on, and the pass counts as failed. Returns false if the
-        /// deadline passes first.
+        /// means each reports Slave or Master, with at most one Master: with none, every reader
+        /// follows a master outside this setup. A reader found Disabled gets PTP switched on, and
+        /// the pass counts as failed. Returns false if the deadline passes first.
         /// </summary>
         private bool WaitForMinutes(double timeout_min)
         {
@@ -76,8 +76,8 @@ namespace BottomScanSetupTool
                 // can run up to one pass plus 3 s past it.
                 Thread.Sleep(3000);
             }
-            // If no pass finds exactly one Master, this is false. With an empty Documents list the
-            // first pass leaves it true.
+            // If no pass settles, this is false. With an empty Documents list the first pass leaves
+            // it true.
             return connected;
         }
 
@@ -163,9 +163,9 @@ namespace BottomScanSetupTool
 
         /// <summary>
         /// For each neighbouring pair of results, takes the first point with GridPositionY 0 in the
-        /// first result that matches, by exact mm coordinates, a point with GridPositionY 2 in the
-        /// next result. A neighbour pair with no exact match adds no tuple. Later offsets then pair
-        /// with the wrong camera index in BuildImageShifts.
+        /// first result that matches, by mm coordinates equal to within 1e-6 mm, a point with
+        /// GridPositionY 2 in the next result. A neighbour pair with no match ends the list, so no
+        /// later camera is given an offset meant for another in BuildImageShifts.
         /// </summary>
         private static List<Tuple<CalibrationPoint, CalibrationPoint>> PairCalibrationPoints(IReadOnlyList<StitcherCalibrationResult> results)
         {
@@ -182,15 +182,19 @@ namespace BottomScanSetupTool
                     }
                     foreach (CalibrationPoint tailPoint in results[i + 1].CalibrationPoints.Where(c => c.GridPositionY == 2))
                     {
-                        // Exact double equality; the match only succeeds when both calibrations
-                        // report identical mm values.
-                        if (headPoint.X_mm == tailPoint.X_mm && headPoint.Y_mm == tailPoint.Y_mm)
+                        // The same corner's mm values can differ in the last bits between the
+                        // two calibrations, so they are compared within a small tolerance.
+                        if (Math.Abs(headPoint.X_mm - tailPoint.X_mm) < 1e-6 && Math.Abs(headPoint.Y_mm - tailPoint.Y_mm) < 1e-6)
                         {
                             shiftList.Add(new Tuple<CalibrationPoint, CalibrationPoint>(headPoint, tailPoint));
                             pointFound = true;
                             break;
                         }
                     }
+                }
+                if (!pointFound)
+                {
+                    break;
                 }
             }
 
@@ -253,7 +257,7 @@ namespace BottomScanSetupTool
                 };
         }
 
-        private async void SaveSettingsAsync(bool backUp = false, bool reportSuccess = false)
+        private async Task SaveSettingsAsync(bool backUp = false, bool reportSuccess = false)
         {
             // Runs per device under one timeout. Pre and post set that device's progress bar to 0
             // and 100.

@@ -238,13 +238,13 @@ namespace BottomScanSetupTool
             if (this.installationParameters.Exposure == 0)
             {
                 DefaultValue = MaxInt(15, Math.Min(maximumExposure, 50));
-                ExposureUpDown.Maximum = maximumExposure;
+                ExposureUpDown.Maximum = MaxInt(15, maximumExposure);
                 ExposureUpDown.Value = IntToDecimal(Math.Max(15, DefaultValue));
                 ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
                 // state. For example, a step count of 30 gives a default of 30, one of 80 gives
-                // 50.
+                // 50. The maximum stays at least 15, the control's minimum, so the default fits.
                 return;
             }
 

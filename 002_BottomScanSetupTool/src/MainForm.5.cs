@@ -90,8 +90,8 @@ namespace BottomScanSetupTool
         private void ApplyExposureToDocuments()
         {
             // This runs on a pool thread via Task.Run; the control's Text is read on the UI thread,
-            // once the new value shows. Text that does not parse as an integer, such as "12.5",
-            // skips the update silently.
+            // once the new value shows, and any dialog is shown there too. Text that does not parse
+            // as an integer, such as "12.5", skips the update silently.
             if (!int.TryParse((string)Invoke((Func<string>)(() => ExposureUpDown.Text)), out var expectedExposure)) return;
             try
             {
@@ -104,12 +104,12 @@ namespace BottomScanSetupTool
                 // brings up the error dialog, because the camera did not take the value.
                 if (Documents.Select(x => x.GetExposure()).Any(exposure => exposure != expectedExposure))
                 {
-                    ShowErrorDialog(null);
+                    Invoke((Action)(() => ShowErrorDialog(null)));
                 }
             }
             catch (Exception e)
             {
-                ShowExceptionReport(e);
+                Invoke((Action)(() => ShowExceptionReport(e)));
             }
         }
 
@@ -136,12 +136,12 @@ namespace BottomScanSetupTool
                 // gain will trigger the report even when the value is close.
                 if (Documents.Select(x => x.GetGain()).Any(gain => gain != referenceGain))
                 {
-                    ReportException(null);
+                    Invoke((Action)(() => ReportException(null)));
                 }
             }
             catch (Exception e)
             {
-                ReportException(e);
+                Invoke((Action)(() => ReportException(e)));
             }
         }
 
@@ -177,9 +177,9 @@ namespace BottomScanSetupTool
         private string SanitizeLineName(string name)
         {
             if (name == null) name = string.Empty;
-            // Every character that is invalid in a file name is escaped so it can sit inside a
-            // regex character class.
-            var forbidden = $"{Regex.Escape(new string (Path.GetInvalidFileNameChars()))}";
+            // Every character that is invalid in a file name, and both path separators, is escaped
+            // so it can sit inside a regex character class; no part can then leave its folder.
+            var forbidden = $"{Regex.Escape(new string (Path.GetInvalidFileNameChars().Concat(new[] { '\\', '/' }).ToArray()))}";
             var forbiddenRegExp = string.Format( @"[{0}]+", forbidden);
             // Each run of invalid characters collapses into a single underscore, so "A<>B" becomes
             // "A_B". Null input gives an empty string.

@@ -25,7 +25,10 @@ namespace BottomScanSetupTool
             var tasks = Documents.ToDictionary(x => x.DeviceName, device => RunToolAsync(device, tool));
             var allTasks = Task.WhenAll(tasks.Values);
 
-            new WaitingDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36334), allTasks).ShowDialog();
+            using (var waitingDialog = new WaitingDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36334), allTasks))
+            {
+                waitingDialog.ShowDialog();
+            }
 
             await allTasks;
 
@@ -98,7 +101,8 @@ namespace BottomScanSetupTool
                     throw new ArgumentOutOfRangeException(ResourceStrings.StringLookup.mrRLEuaT3e(36658), tool, null);
             }
 
-            await task;
+            // WhenAny waits without rethrowing, so a faulted task is reported below as a failure.
+            await Task.WhenAny(task);
 
             if (task.IsFaulted)
                 return task.Exception;

@@ -118,7 +118,7 @@ namespace BottomScanSetupTool
                     {
                         if (MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(37338), "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
-                            SaveSettingsAsync(false, false);
+                            await SaveSettingsAsync(false, false);
                         }
                         ResetApplicationState();
                     }

@@ -172,6 +172,24 @@ namespace BottomScan.Tests
         }
 
         [Fact]
+        public void ImageShiftsChainEveryNeighbourPairOfAHalfInchBoard()
+        {
+            // The corner two readers share comes out 76.2 mm on one and 6 x 12.7 mm on the other.
+            CalibrationPoint P(double x, double y, int row, double xPx, double yPx) => new CalibrationPoint { X_mm = x, Y_mm = y, GridPositionY = row, X_pixel = xPx, Y_pixel = yPx };
+            var results = new List<StitcherCalibrationResult>
+            {
+                new StitcherCalibrationResult { CalibrationPoints = new List<CalibrationPoint> { P(12.7, 76.2, 0, 100, 50) } },
+                new StitcherCalibrationResult { CalibrationPoints = new List<CalibrationPoint> { P(12.7, 6 * 12.7, 2, 90, 950), P(25.4, 25.4, 0, 200, 40) } },
+                new StitcherCalibrationResult { CalibrationPoints = new List<CalibrationPoint> { P(25.4, 25.4, 2, 195, 960) } },
+            };
+            var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+            object pairs = typeof(MainForm).GetMethod("PairCalibrationPoints", flags).Invoke(null, new object[] { results });
+            var shifts = ((IEnumerable<BottomScanCalibrator.Parameters.ImageShift>)typeof(MainForm).GetMethod("BuildImageShifts", flags).Invoke(null, new[] { pairs })).ToList();
+            Assert.Equal(new[] { 0, 10, 15 }, shifts.Select(s => s.X));
+            Assert.Equal(new[] { 0, -900, -1820 }, shifts.Select(s => s.Y));
+        }
+
+        [Fact]
         public void RunSendsTheFinalSettingsAndCapturesBothSides()
         {
             using (var w = Static())
@@ -199,6 +217,32 @@ namespace BottomScan.Tests
                 Assert.Contains("SET>TRIGGER.TYPE 5", Cells(dialog, "dgPostStaticCommands", 0));
                 Assert.All(Cells(dialog, "dgPostStaticCommands", 2), c => Assert.Equal("OK", c));
                 Assert.True(w.Read(() => OkShown(dialog) && ((Control)Get(dialog, "flpMain")).ClientRectangle.Contains(((Control)Get(dialog, "dgPostStaticCommands")).Bounds)));
+            }
+        }
+
+        [Fact]
+        public void RunThatStaysStaticSavesBeforeTheStaticStepOpensAgain()
+        {
+            using (var w = Static())
+            {
+                PerspectiveAndRoll(w);
+                w.Answer = f =>
+                {
+                    if (f is PreviewSettingsDialog)
+                    {
+                        ((CheckBox)Get(f, "autoTuneCheckBox")).Checked = true;
+                        ((Button)Get(f, "okButton")).PerformClick();
+                        return true;
+                    }
+                    // The run is not confirmed as calibrated, but its settings are saved.
+                    if (f.GetType().Name != "MessageBoxForm" || (string)Get(f, "msgbox_text") != ResourceStrings.StringLookup.mrRLEuaT3e(37184)) return Answer(f);
+                    f.DialogResult = DialogResult.No;
+                    return true;
+                };
+                w.Do("btnRun_Click");
+                var bars = ((Control)Get(w.Main, "validationMessage")).Controls;
+                w.Until(() => w.Main.ApplicationState == BSConstants.AppState.StaticInProgress);
+                Assert.True(w.Read(() => bars.Count == 2 && bars.Cast<ProgressBar>().All(b => b.Value == 100)));
             }
         }
     }

@@ -83,10 +83,21 @@ namespace BottomScan.Tests
                 var readers = ui.Documents.Where(d => d.DeviceDocumentType == DeviceDocumentType.Real).ToList();
                 // The virtual reader answers exposure 50 and gain 2 to anything. Each mismatch message is closed
                 // before the next change (Mono loses the close of one of two message boxes open at once).
+                // The messages are shown on the window's own thread.
+                bool offThread = false;
+                ui.Answer = f => { offThread |= ui.Main.InvokeRequired; return false; };
                 ui.Do(() => ((NumericUpDown)Get(ui.Main, "ExposureUpDown")).Value = 30);
                 ui.Until(() => readers.All(d => d.GetExposure() == 30) && ui.Seen.Contains(S(20556)) && Application.OpenForms.Count == 1);
                 ui.Do(() => ((NumericUpDown)Get(ui.Main, "GainUpDown")).Value = 1.5m);
                 ui.Until(() => readers.All(d => d.GetGain() == 1.5) && ui.Seen.Contains(S(20646)) && Application.OpenForms.Count == 1);
+                Assert.False(offThread);
+
+                // A belt so fast that fewer than 15 us fit (1000 / 6.76 px/mm / 12 m/s): the least exposure, 15, is taken.
+                int told = ui.Read(() => ui.Seen.Count(s => s == S(20556)));
+                ui.Answer = f => { if (f is ApplicationParametersDialog) ((TextBox)Get(f, "beltSpeedTextBox")).Text = "12"; return false; };
+                ui.Do("EditInstallationParameters");
+                ui.Until(() => readers.All(d => d.GetExposure() == 15) && ui.Seen.Count(s => s == S(20556)) > told && Application.OpenForms.Count == 1);
+                Assert.Equal(15m, ui.Read(() => ((NumericUpDown)Get(ui.Main, "ExposureUpDown")).Maximum));
             }
         }
 

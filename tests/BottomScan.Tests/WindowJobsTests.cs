@@ -231,12 +231,15 @@ namespace BottomScan.Tests
                 ui.Do("OnPerspectiveClicked");
                 ui.Until(() => Directory.Exists(images) && Directory.GetFiles(images).Length == 1);
 
+                // A line name with either path separator still names a report inside the report's folder.
+                ui.Do(() => report.LineName = @"L-01/x\y");
                 ui.Do(() => { ui.Main.ApplicationState = BSConstants.AppState.DynamicInProgress; ((Button)Get(ui.Main, "ExitButton")).PerformClick(); });
 
                 Assert.True(ui.Ended(20));
                 string html = File.ReadAllText((string)Get(ui.Main, "StatusText"));
+                Assert.Equal(Path.Combine(DirectoryMgr.ReportRootDir, report.Timestamp), Path.GetDirectoryName((string)Get(ui.Main, "StatusText")));
                 Assert.Contains("<tr><th>SiteName</th><td>Plant A</td></tr>", html);
-                Assert.Contains("<th>LineName</th><td>L-01/x</td>", html);
+                Assert.Contains("<th>LineName</th><td>L-01/x\\y</td>", html);
             }
         }
 
