@@ -192,10 +192,10 @@ namespace BottomScanSetupTool
             this.labelRoll.AutoSize = true;
             this.labelRoll.Dock = DockStyle.Fill;
             this.labelRoll.Location = new Point(265, 1);
-            this.labelRoll.Name = ResourceStrings.StringLookup.mrRLEuaT3e(132);
+            this.labelRoll.Name = ResourceStrings.StringLookup.GetString(132);
             this.labelRoll.Size = new Size(57, 28);
             this.labelRoll.TabIndex = 48;
-            this.labelRoll.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+            this.labelRoll.Text = ResourceStrings.StringLookup.GetString(154);
             this.labelRoll.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // labelTilt
@@ -203,10 +203,10 @@ namespace BottomScanSetupTool
             this.labelTilt.AutoSize = true;
             this.labelTilt.Dock = DockStyle.Fill;
             this.labelTilt.Location = new Point(201, 1);
-            this.labelTilt.Name = ResourceStrings.StringLookup.mrRLEuaT3e(164);
+            this.labelTilt.Name = ResourceStrings.StringLookup.GetString(164);
             this.labelTilt.Size = new Size(57, 28);
             this.labelTilt.TabIndex = 47;
-            this.labelTilt.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+            this.labelTilt.Text = ResourceStrings.StringLookup.GetString(154);
             this.labelTilt.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // labelPan
@@ -214,22 +214,22 @@ namespace BottomScanSetupTool
             this.labelPan.AutoSize = true;
             this.labelPan.Dock = DockStyle.Fill;
             this.labelPan.Location = new Point(137, 1);
-            this.labelPan.Name = ResourceStrings.StringLookup.mrRLEuaT3e(186);
+            this.labelPan.Name = ResourceStrings.StringLookup.GetString(186);
             this.labelPan.Size = new Size(57, 28);
             this.labelPan.TabIndex = 46;
-            this.labelPan.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+            this.labelPan.Text = ResourceStrings.StringLookup.GetString(154);
             this.labelPan.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // labelTitle
             // 
             this.labelTitle.AutoSize = true;
             this.labelTitle.Dock = DockStyle.Fill;
-            this.labelTitle.Font = new Font(ResourceStrings.StringLookup.mrRLEuaT3e(0), 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.labelTitle.Font = new Font(ResourceStrings.StringLookup.GetString(0), 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
             this.labelTitle.Location = new Point(4, 1);
-            this.labelTitle.Name = ResourceStrings.StringLookup.mrRLEuaT3e(206);
+            this.labelTitle.Name = ResourceStrings.StringLookup.GetString(206);
             this.labelTitle.Size = new Size(126, 28);
             this.labelTitle.TabIndex = 42;
-            this.labelTitle.Text = ResourceStrings.StringLookup.mrRLEuaT3e(226);
+            this.labelTitle.Text = ResourceStrings.StringLookup.GetString(226);
             this.labelTitle.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // labelDPU
@@ -237,10 +237,10 @@ namespace BottomScanSetupTool
             this.labelDPU.AutoSize = true;
             this.labelDPU.Dock = DockStyle.Fill;
             this.labelDPU.Location = new Point(329, 1);
-            this.labelDPU.Name = ResourceStrings.StringLookup.mrRLEuaT3e(240);
+            this.labelDPU.Name = ResourceStrings.StringLookup.GetString(240);
             this.labelDPU.Size = new Size(57, 28);
             this.labelDPU.TabIndex = 50;
-            this.labelDPU.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+            this.labelDPU.Text = ResourceStrings.StringLookup.GetString(154);
             this.labelDPU.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // tableLayoutPanel
@@ -264,7 +264,7 @@ namespace BottomScanSetupTool
             this.tableLayoutPanel.GrowStyle = TableLayoutPanelGrowStyle.AddColumns;
             this.tableLayoutPanel.Location = new Point(0, 0);
             this.tableLayoutPanel.Margin = new Padding(0);
-            this.tableLayoutPanel.Name = ResourceStrings.StringLookup.mrRLEuaT3e(260);
+            this.tableLayoutPanel.Name = ResourceStrings.StringLookup.GetString(260);
             this.tableLayoutPanel.RowCount = 1;
             this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             this.tableLayoutPanel.Size = new Size(452, 30);
@@ -276,7 +276,7 @@ namespace BottomScanSetupTool
             this.lblAngleResult.TextAlign = ContentAlignment.MiddleCenter;
             this.lblAngleResult.Location = new Point(393, 1);
             this.lblAngleResult.Dock = DockStyle.Fill;
-            this.lblAngleResult.Name = ResourceStrings.StringLookup.mrRLEuaT3e(304);
+            this.lblAngleResult.Name = ResourceStrings.StringLookup.GetString(304);
             this.lblAngleResult.Size = new Size(0, 17);
             this.lblAngleResult.TabIndex = 51;
             // 
@@ -288,7 +288,7 @@ namespace BottomScanSetupTool
             this.Controls.Add(this.tableLayoutPanel);
             this.Margin = new Padding(0);
             this.MinimumSize = new Size(451, 30);
-            this.Name = ResourceStrings.StringLookup.mrRLEuaT3e(336);
+            this.Name = ResourceStrings.StringLookup.GetString(336);
             this.Size = new Size(452, 30);
             this.tableLayoutPanel.ResumeLayout(false);
             this.tableLayoutPanel.PerformLayout();

@@ -21,7 +21,7 @@ namespace BottomScanSetupTool
         private void copyButton_Click(object sender, EventArgs e)
         {
             Clipboard.SetText(serialNumbersTextBox.Text);
-            MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(2274));
+            MessageBox.Show(ResourceStrings.StringLookup.GetString(2274));
             Close();
         }
 
@@ -52,28 +52,28 @@ namespace BottomScanSetupTool
             SuspendLayout();
             messageLabel.AutoSize = true;
             messageLabel.Location = new System.Drawing.Point(55, 49);
-            messageLabel.Name = ResourceStrings.StringLookup.mrRLEuaT3e(2346);
+            messageLabel.Name = ResourceStrings.StringLookup.GetString(2346);
             messageLabel.Size = new System.Drawing.Size(397, 17);
             messageLabel.TabIndex = 0;
-            messageLabel.Text = ResourceStrings.StringLookup.mrRLEuaT3e(2362);
+            messageLabel.Text = ResourceStrings.StringLookup.GetString(2362);
             copyButton.Location = new System.Drawing.Point(58, 211);
-            copyButton.Name = ResourceStrings.StringLookup.mrRLEuaT3e(2488);
+            copyButton.Name = ResourceStrings.StringLookup.GetString(2488);
             copyButton.Size = new System.Drawing.Size(135, 31);
             copyButton.TabIndex = 1;
-            copyButton.Text = ResourceStrings.StringLookup.mrRLEuaT3e(2528);
+            copyButton.Text = ResourceStrings.StringLookup.GetString(2528);
             copyButton.UseVisualStyleBackColor = true;
             copyButton.Click += new System.EventHandler(copyButton_Click);
             closeButton.Location = new System.Drawing.Point(332, 211);
-            closeButton.Name = ResourceStrings.StringLookup.mrRLEuaT3e(2566);
+            closeButton.Name = ResourceStrings.StringLookup.GetString(2566);
             closeButton.Size = new System.Drawing.Size(120, 31);
             closeButton.TabIndex = 2;
-            closeButton.Text = ResourceStrings.StringLookup.mrRLEuaT3e(2584);
+            closeButton.Text = ResourceStrings.StringLookup.GetString(2584);
             closeButton.UseVisualStyleBackColor = true;
             closeButton.Click += new System.EventHandler(closeButton_Click);
             serialNumbersTextBox.Enabled = false;
             serialNumbersTextBox.Location = new System.Drawing.Point(58, 87);
             serialNumbersTextBox.Multiline = true;
-            serialNumbersTextBox.Name = ResourceStrings.StringLookup.mrRLEuaT3e(2596);
+            serialNumbersTextBox.Name = ResourceStrings.StringLookup.GetString(2596);
             serialNumbersTextBox.Size = new System.Drawing.Size(394, 100);
             serialNumbersTextBox.TabIndex = 3;
             AutoScaleDimensions = new System.Drawing.SizeF(8f, 16f);
@@ -83,9 +83,9 @@ namespace BottomScanSetupTool
             Controls.Add(closeButton);
             Controls.Add(copyButton);
             Controls.Add(messageLabel);
-            Name = ResourceStrings.StringLookup.mrRLEuaT3e(2624);
+            Name = ResourceStrings.StringLookup.GetString(2624);
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            Text = ResourceStrings.StringLookup.mrRLEuaT3e(2658);
+            Text = ResourceStrings.StringLookup.GetString(2658);
             ResumeLayout(false);
             PerformLayout();
         }

@@ -26,7 +26,7 @@ namespace BottomScanSetupTool
         internal readonly Func<DeviceDocument, BSCalibrator> GetCalibrator = d => d.Calibrator;
         internal readonly Func<TabPage, Control> GetFirstTabControl = p => p.Controls[0];
         internal readonly Func<DeviceDocument, BSStoredCameraSettings> GetStoredCameraSettings = d => d.Camera.StoredSettings;
-        internal readonly Func<string, string> GetPrefix = s => ResourceStrings.StringLookup.mrRLEuaT3e(8456) + s;
+        internal readonly Func<string, string> GetPrefix = s => ResourceStrings.StringLookup.GetString(8456) + s;
         internal readonly Func<BSSystemInfoWrapper, bool> IsSystemInfoValid = s => s.SystemInfo != null;
         internal readonly Func<BSSystemInfoWrapper, string> GetMacAddressText = s => s.MacAddress.ToString();
         internal readonly Func<DeviceDocument, BSDmccManagerResultSet> GetDmccResultSetOf = d => d.GetManagerResults(), GetDmccResultSet = d => d.GetManagerResults(), GetDmccResults = d => d.GetManagerResults(), GetResultSet = d => d.GetManagerResults();

@@ -175,7 +175,7 @@ namespace BottomScanSetupTool
             var encoded = ExtractSdsResult(e.XmlResult);
             // SdsResult is kept only when the decoded text contains the expected marker; otherwise
             // it is cleared to null.
-            if (encoded.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(7532))) SdsResult = encoded; else SdsResult = null;
+            if (encoded.Contains(ResourceStrings.StringLookup.GetString(7532))) SdsResult = encoded; else SdsResult = null;
         }
 
         private string ExtractSdsResult(string xmlResult)
@@ -193,7 +193,7 @@ namespace BottomScanSetupTool
             searchXml.XmlResolver = null;
             searchXml.LoadXml(xmlResult);
 
-            xmlNodes = searchXml.SelectNodes(ResourceStrings.StringLookup.mrRLEuaT3e(7544));
+            xmlNodes = searchXml.SelectNodes(ResourceStrings.StringLookup.GetString(7544));
 
             // With no matching node the result is an empty string, which the caller treats as no
             // SDS result.
@@ -203,8 +203,8 @@ namespace BottomScanSetupTool
             }
 
             XmlNode node = xmlNodes[0];
-            xmlData = node.SelectSingleNode(ResourceStrings.StringLookup.mrRLEuaT3e(7576));
-            xmlID = node.SelectSingleNode(ResourceStrings.StringLookup.mrRLEuaT3e(7602));
+            xmlData = node.SelectSingleNode(ResourceStrings.StringLookup.GetString(7576));
+            xmlID = node.SelectSingleNode(ResourceStrings.StringLookup.GetString(7602));
 
             Console.WriteLine(xmlID.InnerText);
 
@@ -214,8 +214,8 @@ namespace BottomScanSetupTool
                 // naming another system are ignored.
                 if (string.Equals(systemInfo.SystemInfo.Name, xmlID.InnerText))
                 {
-                    xmlAttr = xmlData.Attributes[ResourceStrings.StringLookup.mrRLEuaT3e(7632)];
-                    if (xmlAttr != null && xmlAttr.InnerText == ResourceStrings.StringLookup.mrRLEuaT3e(7652))
+                    xmlAttr = xmlData.Attributes[ResourceStrings.StringLookup.GetString(7632)];
+                    if (xmlAttr != null && xmlAttr.InnerText == ResourceStrings.StringLookup.GetString(7652))
                     {
                         if (!string.IsNullOrEmpty(xmlData.InnerText))
                         {
@@ -286,7 +286,7 @@ namespace BottomScanSetupTool
             }
             catch (DataManException ex)
             {
-                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.mrRLEuaT3e(7668) + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(7788), ex));
+                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.GetString(7668) + Environment.NewLine + ResourceStrings.StringLookup.GetString(7788), ex));
             }
             // Reached after a successful send or after a DataManException. The count of failed
             // plus unsent commands is the error total, and it is 0 when everything was written.
@@ -304,7 +304,7 @@ namespace BottomScanSetupTool
             }
             catch (DataManException ex)
             {
-                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.mrRLEuaT3e(7952), ex));
+                MessageBox.Show(MessageFromException(ResourceStrings.StringLookup.GetString(7952), ex));
             }
         }
 
@@ -331,10 +331,10 @@ namespace BottomScanSetupTool
 
             return new Dictionary<string, string>()
             {
-                [ResourceStrings.StringLookup.mrRLEuaT3e(8024)] = Calibrator.Pan.ToString("N"),
-                [ResourceStrings.StringLookup.mrRLEuaT3e(8046)] = Calibrator.Tilt.ToString("N"),
-                [ResourceStrings.StringLookup.mrRLEuaT3e(8058)] = Calibrator.ConveyorRoll.ToString("N"),
-                [ResourceStrings.StringLookup.mrRLEuaT3e(8070)] = Calibrator.DPMM.ToString("N")
+                [ResourceStrings.StringLookup.GetString(8024)] = Calibrator.Pan.ToString("N"),
+                [ResourceStrings.StringLookup.GetString(8046)] = Calibrator.Tilt.ToString("N"),
+                [ResourceStrings.StringLookup.GetString(8058)] = Calibrator.ConveyorRoll.ToString("N"),
+                [ResourceStrings.StringLookup.GetString(8070)] = Calibrator.DPMM.ToString("N")
             };
         }
 
@@ -355,7 +355,7 @@ namespace BottomScanSetupTool
             // before the exception message.
             if (reasonsWhyExtraInfoIsNotUseful.Contains(ex.GetType()))
             {
-                message = message + Environment.NewLine + ex.GetType().GetProperty(ResourceStrings.StringLookup.mrRLEuaT3e(534)).GetValue(ex)?.ToString();
+                message = message + Environment.NewLine + ex.GetType().GetProperty(ResourceStrings.StringLookup.GetString(534)).GetValue(ex)?.ToString();
             }
             message = message + Environment.NewLine + ex.Message;
             return message;
@@ -389,20 +389,20 @@ namespace BottomScanSetupTool
             {
                 // The Euler order is set before Pan and Tilt are read, so the displayed angles use
                 // that convention.
-                Calibrator.EulerOrder = ResourceStrings.StringLookup.mrRLEuaT3e(8094);
+                Calibrator.EulerOrder = ResourceStrings.StringLookup.GetString(8094);
                 if (success)
                 {
                     // Pan and tilt near parallel show a fixed text instead of a number.
-                    detailLabel7.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.mrRLEuaT3e(8104) : Calibrator.Pan.ToString("N");
-                    detailLabel11.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.mrRLEuaT3e(8104) : Calibrator.Tilt.ToString("N");
-                    detailLabel1.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.mrRLEuaT3e(54));
+                    detailLabel7.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Pan.ToString("N");
+                    detailLabel11.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Tilt.ToString("N");
+                    detailLabel1.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.GetString(54));
                     AddCalibrationMarkers();
                 }
                 else
                 {
-                    detailLabel7.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
-                    detailLabel11.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
-                    detailLabel1.Text = ResourceStrings.StringLookup.mrRLEuaT3e(154);
+                    detailLabel7.Text = ResourceStrings.StringLookup.GetString(154);
+                    detailLabel11.Text = ResourceStrings.StringLookup.GetString(154);
+                    detailLabel1.Text = ResourceStrings.StringLookup.GetString(154);
                 }
             }
 

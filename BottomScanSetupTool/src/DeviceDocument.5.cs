@@ -97,7 +97,7 @@ namespace BottomScanSetupTool
 
 		private void OnHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(8998));
+			MessageBox.Show(ResourceStrings.StringLookup.GetString(8998));
 		}
 
 		public void AddReconnectionSubscriptions(WaitingDialog waitingDialog)

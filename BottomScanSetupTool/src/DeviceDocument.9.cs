@@ -21,7 +21,7 @@ namespace BottomScanSetupTool
             var securityError = error as Cognex.VisionPro.Exceptions.CogSecurityViolationException;
             if (securityError != null)
             {
-                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35718) + securityError.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35884));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(35718) + securityError.Message, ResourceStrings.StringLookup.GetString(35884));
             }
             else
             {
@@ -35,15 +35,15 @@ namespace BottomScanSetupTool
                     {
                         if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                         {
-                            MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(36064));
+                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(36064));
                         }
                         else
-                            MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(36064));
+                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(36064));
                     }
                 }
                 else if (error != null)
                 {
-                    MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(36064));
+                    MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(36064));
                 }
             }
             this.GapClearButton.Enabled = true;
@@ -58,14 +58,14 @@ namespace BottomScanSetupTool
             Exception error = await RunPerspectiveTool(null, null);
             if (error is TimeoutException)
             {
-                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35522), ResourceStrings.StringLookup.mrRLEuaT3e(35644));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(35522), ResourceStrings.StringLookup.GetString(35644));
             }
             else
             {
                 var securityError = error as Cognex.VisionPro.Exceptions.CogSecurityViolationException;
                 if (securityError != null)
                 {
-                    MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35718) + securityError.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35884));
+                    MessageBox.Show(ResourceStrings.StringLookup.GetString(35718) + securityError.Message, ResourceStrings.StringLookup.GetString(35884));
                 }
                 else
                 {
@@ -76,10 +76,10 @@ namespace BottomScanSetupTool
                         {
                             if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                             {
-                                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938) + i.Message, ResourceStrings.StringLookup.mrRLEuaT3e(35644));
+                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(35644));
                             }
                             else
-                                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(35938), ResourceStrings.StringLookup.mrRLEuaT3e(35644));
+                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(35644));
                         }
                     }
                 }
@@ -92,7 +92,7 @@ namespace BottomScanSetupTool
             Task<int> restoreTask = Backup(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
-            using var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(36124), this.DeviceName), restoreTask);
+            using var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.GetString(36124), this.DeviceName), restoreTask);
             waitingDialog.ShowDialog();
             // The controls are re-enabled only when the restore returns 0. Any other result leaves
             // them as they were, but the button is always restored.

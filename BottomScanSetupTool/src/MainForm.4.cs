@@ -32,7 +32,7 @@ namespace BottomScanSetupTool
             // and the failure message is shown.
             if (!this.Documents.All(context.BackupDevice))
             {
-                message = ResourceStrings.StringLookup.mrRLEuaT3e(15692);
+                message = ResourceStrings.StringLookup.GetString(15692);
             }
             else
             {
@@ -40,7 +40,7 @@ namespace BottomScanSetupTool
             }
 
             ShowMessageBoxWithIcon(message,
-                                   ResourceStrings.StringLookup.mrRLEuaT3e(15820),
+                                   ResourceStrings.StringLookup.GetString(15820),
                                    MessageBoxButtons.OK,
                                    MessageBoxIcon.Exclamation);
         }
@@ -112,9 +112,9 @@ namespace BottomScanSetupTool
             if (this.Documents.Any())
             {
                 // With no devices the question is never asked and the static setup is skipped.
-                result = MessageBox.Show(string.Concat(ResourceStrings.StringLookup.mrRLEuaT3e(16346),
+                result = MessageBox.Show(string.Concat(ResourceStrings.StringLookup.GetString(16346),
                                                        (string)GetNewLine(),
-                                                       ResourceStrings.StringLookup.mrRLEuaT3e(16532)),
+                                                       ResourceStrings.StringLookup.GetString(16532)),
                                          "",
                                          MessageBoxButtons.YesNo) == DialogResult.Yes;
             }
@@ -158,7 +158,7 @@ namespace BottomScanSetupTool
                 return;
             }
 
-            ShowMessage(ResourceStrings.StringLookup.mrRLEuaT3e(16656));
+            ShowMessage(ResourceStrings.StringLookup.GetString(16656));
         }
 
         /// <summary>
@@ -266,8 +266,8 @@ namespace BottomScanSetupTool
             if (this.installationParameters.Exposure > maximumExposure ||
                 this.installationParameters.Exposure < 15)
             {
-                ShowMessageBoxWithIcon(ResourceStrings.StringLookup.mrRLEuaT3e(15850),
-                                       ResourceStrings.StringLookup.mrRLEuaT3e(16152),
+                ShowMessageBoxWithIcon(ResourceStrings.StringLookup.GetString(15850),
+                                       ResourceStrings.StringLookup.GetString(16152),
                                        MessageBoxButtons.OK,
                                        MessageBoxIcon.Exclamation);
             }
@@ -288,7 +288,7 @@ namespace BottomScanSetupTool
                 {
                     // Converting from per-millimetre to per-inch multiplies by 25.4, so 8 becomes
                     // 203.2. Text that does not parse stays unchanged.
-                    SavedPath = (resolution * 25.4).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(44));
+                    SavedPath = (resolution * 25.4).ToString(ResourceStrings.StringLookup.GetString(44));
                 }
 
                 anglesDisplay.ToImperial();
@@ -300,7 +300,7 @@ namespace BottomScanSetupTool
                     // Converting back divides by 25.4, so 203.2 becomes 8. Calling this twice with
                     // the same units converts the text twice, so it must run only when the unit
                     // system changes.
-                    SavedPath = (resolution / 25.4).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(54));
+                    SavedPath = (resolution / 25.4).ToString(ResourceStrings.StringLookup.GetString(54));
                 }
 
                 anglesDisplay.ToMetric();
@@ -331,7 +331,7 @@ namespace BottomScanSetupTool
             }
             else
             {
-                SavedPath = GetTargetDpi(this.installationParameters).ToString(ResourceStrings.StringLookup.mrRLEuaT3e(44));
+                SavedPath = GetTargetDpi(this.installationParameters).ToString(ResourceStrings.StringLookup.GetString(44));
             }
 
             foreach (BSCalibrator calibrator in this.Calibrators)

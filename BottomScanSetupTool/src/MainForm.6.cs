@@ -33,7 +33,7 @@ namespace BottomScanSetupTool
         private void ProcessAllDevices(object sender)
         {
             WaitDialog = new WaitingDialog(
-                (string)ResourceStrings.StringLookup.mrRLEuaT3e(15094),
+                (string)ResourceStrings.StringLookup.GetString(15094),
                 ReadySignal
             );
 
@@ -72,7 +72,7 @@ namespace BottomScanSetupTool
                 // The using block disposes the dialog after its modal run ends, including when
                 // ShowDialog throws.
                 using (var errorDialog = new ErrorDialog(
-                    ResourceStrings.StringLookup.mrRLEuaT3e(20556),
+                    ResourceStrings.StringLookup.GetString(20556),
                     exception.StackTrace,
                     BSConstants.ErrorSeverity.Critical
                 ))
@@ -82,7 +82,7 @@ namespace BottomScanSetupTool
                 }
             }
             else
-                System.Windows.Forms.MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(20556));
+                System.Windows.Forms.MessageBox.Show(ResourceStrings.StringLookup.GetString(20556));
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace BottomScanSetupTool
             if (exception == null)
             {
                 System.Windows.Forms.MessageBox.Show(
-                    (string)ResourceStrings.StringLookup.mrRLEuaT3e(20646)
+                    (string)ResourceStrings.StringLookup.GetString(20646)
                 );
                 return;
             }
@@ -104,7 +104,7 @@ namespace BottomScanSetupTool
             // disposes in try/finally rather than a using block. The effect is the same: the
             // dialog is disposed whether or not showing it throws.
             ErrorDialog errorDialog = new ErrorDialog(
-                (string)ResourceStrings.StringLookup.mrRLEuaT3e(20646),
+                (string)ResourceStrings.StringLookup.GetString(20646),
                 (string)GetExceptionStackTrace(exception),
                 BSConstants.ErrorSeverity.Critical
             );
@@ -145,7 +145,7 @@ namespace BottomScanSetupTool
 
         internal static object GetResourceString(int id)
         {
-            return ResourceStrings.StringLookup.mrRLEuaT3e(id);
+            return ResourceStrings.StringLookup.GetString(id);
         }
 
         internal static void SetControlEnabled(object control, bool enabled)
@@ -155,7 +155,7 @@ namespace BottomScanSetupTool
 
         internal static void ResetLocalizationState()
         {
-            ResourceStrings.StringLookup.orfLYULsiQ();
+            ResourceStrings.StringLookup.Initialize();
         }
 
         internal static void InvokeBootstrapStep()

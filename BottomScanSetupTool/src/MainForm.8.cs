@@ -12,7 +12,7 @@ namespace BottomScanSetupTool
         {
             if (!Documents.Any(x => x.HasImage))
             {
-                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(36188));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(36188));
                 return;
             }
 
@@ -25,7 +25,7 @@ namespace BottomScanSetupTool
             var tasks = Documents.ToDictionary(x => x.DeviceName, device => RunToolAsync(device, tool));
             var allTasks = Task.WhenAll(tasks.Values);
 
-            using (var waitingDialog = new WaitingDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36334), allTasks))
+            using (var waitingDialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(36334), allTasks))
             {
                 waitingDialog.ShowDialog();
             }
@@ -37,10 +37,10 @@ namespace BottomScanSetupTool
             var failed = tasks.Keys.Where(name => tasks[name].Result != null);
             if (failed.Any())
             {
-                MessageBox.Show(string.Format(ResourceStrings.StringLookup.mrRLEuaT3e(36390), tool, Environment.NewLine,
-                        string.Join(ResourceStrings.StringLookup.mrRLEuaT3e(36460) + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(30234), failed))
-                    + Environment.NewLine + ResourceStrings.StringLookup.mrRLEuaT3e(36466),
-                    string.Format(ResourceStrings.StringLookup.mrRLEuaT3e(36582), tool));
+                MessageBox.Show(string.Format(ResourceStrings.StringLookup.GetString(36390), tool, Environment.NewLine,
+                        string.Join(ResourceStrings.StringLookup.GetString(36460) + Environment.NewLine + ResourceStrings.StringLookup.GetString(30234), failed))
+                    + Environment.NewLine + ResourceStrings.StringLookup.GetString(36466),
+                    string.Format(ResourceStrings.StringLookup.GetString(36582), tool));
 
                 anglesDisplay.Reset(true);
                 // On failure, no shifts are applied and nothing is saved. Image updates are
@@ -83,7 +83,7 @@ namespace BottomScanSetupTool
             // The error is returned rather than thrown, so a device without an image is reported
             // as failed and the other devices still run.
             if (!document.HasImage)
-                return new ArgumentNullException(ResourceStrings.StringLookup.mrRLEuaT3e(36618));
+                return new ArgumentNullException(ResourceStrings.StringLookup.GetString(36618));
 
             Task<Exception> task;
             switch (tool)
@@ -98,7 +98,7 @@ namespace BottomScanSetupTool
                     task = document.ParseSliceDetailsAndTrain(null, null);
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException(ResourceStrings.StringLookup.mrRLEuaT3e(36658), tool, null);
+                    throw new ArgumentOutOfRangeException(ResourceStrings.StringLookup.GetString(36658), tool, null);
             }
 
             // WhenAny waits without rethrowing, so a faulted task is reported below as a failure.

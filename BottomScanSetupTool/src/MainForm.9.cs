@@ -16,7 +16,7 @@ namespace BottomScanSetupTool
             closure.Owner = this;
             if (!CanStartCalibration())
             {
-                MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(36670));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(36670));
                 return;
             }
 
@@ -57,7 +57,7 @@ namespace BottomScanSetupTool
             // not calculated before the error is shown.
             if (!Documents.All(closure.CalculateDocumentCameraParams))
             {
-                new ErrorDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36758), "", BSConstants.ErrorSeverity.Critical).ShowDialog();
+                new ErrorDialog(ResourceStrings.StringLookup.GetString(36758), "", BSConstants.ErrorSeverity.Critical).ShowDialog();
                 return;
             }
 
@@ -80,7 +80,7 @@ namespace BottomScanSetupTool
                 // Cancelling the preview returns before any settings reach the readers.
                 if (previewSettingsDialog.ShowDialog() != DialogResult.OK) return;
 
-                using (var waitingDialog = new WaitingDialog(ResourceStrings.StringLookup.mrRLEuaT3e(36884), 60000))
+                using (var waitingDialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(36884), 60000))
                 {
                     LoadWorker = new BackgroundWorker { WorkerReportsProgress = true };
                     LoadWorker.DoWork += RunReaderSettingsWork;
@@ -99,7 +99,7 @@ namespace BottomScanSetupTool
                     // The stored parameters are still updated below.
                     if (RetryCount != 0 || !Documents.All(DelegateCache.Instance.IsDeviceConnected))
                     {
-                        MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(36928));
+                        MessageBox.Show(ResourceStrings.StringLookup.GetString(36928));
                     }
 
                     installationParameters.EncoderResolution = encoderResolution;
@@ -109,14 +109,14 @@ namespace BottomScanSetupTool
                     // it.
                     await SetStaticCalibrationModeAsync(true);
 
-                    if (MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(37184), ResourceStrings.StringLookup.mrRLEuaT3e(37282), MessageBoxButtons.YesNo) == DialogResult.Yes)
+                    if (MessageBox.Show(ResourceStrings.StringLookup.GetString(37184), ResourceStrings.StringLookup.GetString(37282), MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
                         MarkCalibrated();
                         BuildPreviewSheet();
                     }
                     else
                     {
-                        if (MessageBox.Show(ResourceStrings.StringLookup.mrRLEuaT3e(37338), "", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        if (MessageBox.Show(ResourceStrings.StringLookup.GetString(37338), "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             await SaveSettingsAsync(false, false);
                         }

@@ -83,7 +83,7 @@ namespace BottomScanSetupTool
             progressBar1.Value = 0;
             progressBar1.Maximum = FileCurrentList.Count;
             Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.mrRLEuaT3e(29124);
+                         ResourceStrings.StringLookup.GetString(29124);
 
             // Each pass sends two files; with an odd count the last file has no pair and is not sent.
             while (FileCurrentList.Count > 1)
@@ -115,7 +115,7 @@ namespace BottomScanSetupTool
             dataManSystem.SendCommand("SET " + data.Length, data);
             progressBar1.PerformStep();
             Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.mrRLEuaT3e(29124);
+                         ResourceStrings.StringLookup.GetString(29124);
 
             path = FileCurrentList[1];
             data = File.ReadAllBytes(path);
@@ -126,7 +126,7 @@ namespace BottomScanSetupTool
                 Range.Text = "";
             else
                 Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                             ResourceStrings.StringLookup.mrRLEuaT3e(29124);
+                             ResourceStrings.StringLookup.GetString(29124);
 
             // Only the second file's path is kept, and it names both saved images.
             currentBinAddress = path;
@@ -145,7 +145,7 @@ namespace BottomScanSetupTool
             dataManSystem.SendCommand("SET " + data.Length, data);
             progressBar1.PerformStep();
             Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.mrRLEuaT3e(29124);
+                         ResourceStrings.StringLookup.GetString(29124);
         }
 
         private void DataManSystem_ResultCompleted(object sender, ComplexResult result)
@@ -158,7 +158,7 @@ namespace BottomScanSetupTool
             // buttonStart_Click clears goodMarkList.
             if (goodMarkList != null)
                 return;
-            Console.WriteLine(ResourceStrings.StringLookup.mrRLEuaT3e(29368));
+            Console.WriteLine(ResourceStrings.StringLookup.GetString(29368));
             goodMarkList = markList;
         }
 
@@ -169,7 +169,7 @@ namespace BottomScanSetupTool
             // finishes.
             if (getImg != null)
                 return;
-            Console.WriteLine(ResourceStrings.StringLookup.mrRLEuaT3e(29286));
+            Console.WriteLine(ResourceStrings.StringLookup.GetString(29286));
             getImg = Gui.BytesToBitmap(result.SimpleResults[0].Data);
         }
 
@@ -208,7 +208,7 @@ namespace BottomScanSetupTool
             string markAddress = Path.Combine(
                 goodFolderPath, Path.GetFileNameWithoutExtension(path).Substring(0,
                         Path.GetFileNameWithoutExtension(path).Length - 2) +
-                    ResourceStrings.StringLookup.mrRLEuaT3e(29562) +
+                    ResourceStrings.StringLookup.GetString(29562) +
                     Path.GetExtension(path));
 
             Graphics graph = Graphics.FromImage(getImg);
@@ -396,7 +396,7 @@ namespace BottomScanSetupTool
             xmlFilterResultTextBox.Name = "xmlFilterResultTextBox";
             xmlFilterResultTextBox.Size = new System.Drawing.Size(161, 22);
             xmlFilterResultTextBox.TabIndex = 9;
-            xmlFilterResultTextBox.Text = ResourceStrings.StringLookup.mrRLEuaT3e(29962);
+            xmlFilterResultTextBox.Text = ResourceStrings.StringLookup.GetString(29962);
             //
             // xmlFilterResult
             //

@@ -125,7 +125,7 @@ namespace BottomScan.Tests
                 w.Do("AcquireFirstDocument");
                 w.Until(() => reader.HasImage);
                 w.Do(() => WindowJobsTests.Call(reader, "StartPerspectiveTool"));
-                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(35938)) && ((Button)Get(reader, "GapSetButton")).Enabled);
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(reader, "GapSetButton")).Enabled);
             }
         }
 
@@ -146,7 +146,7 @@ namespace BottomScan.Tests
                 // A ROI narrowed to nothing: the reader's own roll tool reports the failure and frees its button.
                 var first = w.Documents[0];
                 w.Do(() => { first.Roi.Width = 0; WindowJobsTests.Call(first, "StartRollTool"); });
-                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(35938)) && ((Button)Get(first, "GapClearButton")).Enabled);
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(first, "GapClearButton")).Enabled);
             }
         }
 
@@ -259,7 +259,7 @@ namespace BottomScan.Tests
                         return true;
                     }
                     // The run is not confirmed as calibrated, but its settings are saved.
-                    if (f.GetType().Name != "MessageBoxForm" || (string)Get(f, "msgbox_text") != ResourceStrings.StringLookup.mrRLEuaT3e(37184)) return Answer(f);
+                    if (f.GetType().Name != "MessageBoxForm" || (string)Get(f, "msgbox_text") != ResourceStrings.StringLookup.GetString(37184)) return Answer(f);
                     f.DialogResult = DialogResult.No;
                     return true;
                 };

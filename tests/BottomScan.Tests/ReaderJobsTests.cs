@@ -18,7 +18,7 @@ namespace BottomScan.Tests
     {
         static object Get(object o, string name) => WindowJobsTests.Get(o, name);
         static object Call(object o, string name, params object[] args) => WindowJobsTests.Call(o, name, args);
-        static string S(int id) => ResourceStrings.StringLookup.mrRLEuaT3e(id);
+        static string S(int id) => ResourceStrings.StringLookup.GetString(id);
 
         [Fact]
         public void EditDevicesConnectsThePickedReadersDropsTheOneThatFailsAndNamesThoseWithoutCoreBoost()

@@ -292,7 +292,7 @@ namespace BottomScan.Tests
                 Toggle();
                 Assert.Equal(3, Shown());
                 ui.Do(() => Call(Get(document, "helpLink"), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(null)));
-                Assert.Contains(ResourceStrings.StringLookup.mrRLEuaT3e(8998), ui.Seen);
+                Assert.Contains(ResourceStrings.StringLookup.GetString(8998), ui.Seen);
                 Toggle();
                 Assert.Equal(0, Shown());
             }

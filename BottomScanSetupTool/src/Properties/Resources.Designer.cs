@@ -16,7 +16,7 @@ namespace BottomScanSetupTool.Properties {
         internal static Resources cachedInstance;
         
         internal Resources() {
-            ResourceStrings.StringLookup.orfLYULsiQ();
+            ResourceStrings.StringLookup.Initialize();
             Bootstrap.StartupState.Initialize();
         }
         
@@ -52,7 +52,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap BSCUpload {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32648), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32648), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -62,7 +62,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap BSSave {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32670), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32670), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -72,7 +72,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap ccwpan {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32686), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32686), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -82,7 +82,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap cwpan {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32702), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32702), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -92,7 +92,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap down_arrow {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32716), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32716), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -102,7 +102,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap downstream {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32740), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32740), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -112,7 +112,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static string hmtlBeg {
             get {
-                return ResourceManager.GetString(ResourceStrings.StringLookup.mrRLEuaT3e(32764), resourceCulture);
+                return ResourceManager.GetString(ResourceStrings.StringLookup.GetString(32764), resourceCulture);
             }
         }
         
@@ -121,7 +121,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static string htmlEnd {
             get {
-                return ResourceManager.GetString(ResourceStrings.StringLookup.mrRLEuaT3e(32782), resourceCulture);
+                return ResourceManager.GetString(ResourceStrings.StringLookup.GetString(32782), resourceCulture);
             }
         }
         
@@ -130,7 +130,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Icon Icon {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32800), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32800), resourceCulture);
                 return ((global::System.Drawing.Icon)(obj));
             }
         }
@@ -140,7 +140,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap nopan {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32812), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32812), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -150,7 +150,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap splash_screen_with_logo {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32826), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32826), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -160,7 +160,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap up_arrow {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32876), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32876), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -170,7 +170,7 @@ namespace BottomScanSetupTool.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap upstream {
             get {
-                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.mrRLEuaT3e(32896), resourceCulture);
+                object obj = ResourceManager.GetObject(ResourceStrings.StringLookup.GetString(32896), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -428,7 +428,7 @@ namespace BottomScanSetupTool.Properties {
         }
         
         internal static object ResolveKey(int a) {
-            return ResourceStrings.StringLookup.mrRLEuaT3e(a);
+            return ResourceStrings.StringLookup.GetString(a);
         }
         
         internal static object GetResourceManager() {

@@ -25,7 +25,7 @@ namespace BottomScanSetupTool.Properties {
         }
         
         internal static void InitializeComponents() {
-            ResourceStrings.StringLookup.orfLYULsiQ();
+            ResourceStrings.StringLookup.Initialize();
         }
         
         internal static void InitializeSettingsTypes() {

@@ -3,12 +3,8 @@ namespace ResourceStrings
 {
     internal static class StringLookup
     {
-        internal static void orfLYULsiQ() { }
-
         internal static void Initialize() { }
 
-        internal static string mrRLEuaT3e(int id) => id.ToString(System.Globalization.CultureInfo.InvariantCulture);
-
-        internal static string GetString(int id) => mrRLEuaT3e(id);
+        internal static string GetString(int id) => id.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }
