@@ -99,8 +99,7 @@ namespace BottomScanCalibrator
                     return _cachedMockConnectionState;
                 }
 
-                var s = DataManSystem;
-                return s?.State ?? ConnectionState.Disconnected;
+                return DataManSystem?.State ?? ConnectionState.Disconnected;
             }
         }
 
@@ -181,7 +180,7 @@ namespace BottomScanCalibrator
                 {
                     using (var read = new StreamReader(
                         DataManSystem.SendCommandWithExpectedBinaryResult(JackdawResources.ScriptRead)
-                            .BinaryData, System.Text.Encoding.UTF8))
+                            .BinaryData, Encoding.UTF8))
                     {
                         return read.ReadToEnd();
                     }
@@ -199,11 +198,7 @@ namespace BottomScanCalibrator
 
         protected virtual void OnImageUpdated()
         {
-            EventHandler imageUpdated = ImageUpdated;
-            if (imageUpdated == null)
-                return;
-
-            imageUpdated(this, EventArgs.Empty);
+            ImageUpdated?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -219,12 +214,7 @@ namespace BottomScanCalibrator
         {
             Console.WriteLine("CAMERA DISCONNECTED");
 
-            var disconnected = Disconnected;
-
-            if (disconnected != null)
-            {
-                disconnected(this, EventArgs.Empty);
-            }
+            Disconnected?.Invoke(this, EventArgs.Empty);
 
             CleanupConnection();
         }
@@ -236,11 +226,7 @@ namespace BottomScanCalibrator
 
         protected virtual void InternalOnXmlResultArrived(object sender, XmlResultArrivedEventArgs args)
         {
-            XmlResultArrivedHandler xmlResultArrived = XmlResultArrived;
-            if (xmlResultArrived == null)
-                return;
-
-            xmlResultArrived(this, args);
+            XmlResultArrived?.Invoke(this, args);
         }
 
         /// <summary>
@@ -351,10 +337,10 @@ namespace BottomScanCalibrator
                     continue;
                 }
 
-                commandList.Add($"{{SET({2011},{i})}}");
-                commandList.Add($"{{SET({2012},{i})}}");
-                commandList.Add($@"{{SET({2013},{i})}}");
-                commandList.Add($@"{{SET({2014},{i})}}");
+                commandList.Add($"{{SET({BSConstants.TriggerInput},{i})}}");
+                commandList.Add($"{{SET(2012,{i})}}");
+                commandList.Add($"{{SET(2013,{i})}}");
+                commandList.Add($"{{SET(2014,{i})}}");
             }
 
             var failed = new List<string>();
@@ -401,15 +387,15 @@ namespace BottomScanCalibrator
                 ? Path.Combine(backupPath, backupFolderName)
                 : backupPath;
 
-            var json = Path.Combine(folder, DeviceName);
+            var deviceFolder = Path.Combine(folder, DeviceName);
 
-            Directory.CreateDirectory(json);
-            var oldBackups = new DirectoryInfo(json);
+            Directory.CreateDirectory(deviceFolder);
+            var oldBackups = new DirectoryInfo(deviceFolder);
 
             oldBackups.EnumerateFiles().ToList().ForEach(fileInfo => fileInfo.Delete());
 
-            DataManSystem.Backup(Path.Combine(json, @"backup_image_files.dmsave"));
-            DataManSystem.GetConfig(Path.Combine(json, @"CameraConfig.dcfg"));
+            DataManSystem.Backup(Path.Combine(deviceFolder, @"backup_image_files.dmsave"));
+            DataManSystem.GetConfig(Path.Combine(deviceFolder, @"CameraConfig.dcfg"));
 
             var zipPath = Path.Combine(folder, $@"{DeviceName}_BACKUP.zip");
 
@@ -421,11 +407,11 @@ namespace BottomScanCalibrator
             }
 
             //files must be stored and compressed after the directory is finished writing to disk
-            ZipFile.CreateFromDirectory(json, zipPath);
+            ZipFile.CreateFromDirectory(deviceFolder, zipPath);
 
-            if (File.GetAttributes(json).HasFlag(FileAttributes.Directory))
+            if (File.GetAttributes(deviceFolder).HasFlag(FileAttributes.Directory))
             {
-                Directory.Delete(json, true);
+                Directory.Delete(deviceFolder, true);
             }
         }
 
@@ -444,7 +430,7 @@ namespace BottomScanCalibrator
 
             try
             {
-                serial = (string)DataManSystem.SendCommand("{GET(600)}").PayLoad;
+                serial = DataManSystem.SendCommand("{GET(600)}").PayLoad;
             }
             catch (Exception)
             {
@@ -509,13 +495,13 @@ namespace BottomScanCalibrator
         /// </summary>
         public List<int> GetSettableFov(int fovHeight, List<int> usableFov)
         {
-            var temp = GetCenteredFov(fovHeight, usableFov);
+            var centeredFov = GetCenteredFov(fovHeight, usableFov);
             return new List<int>
             {
-                Math.Max(0, ((int) (Math.Round(temp[2] / 4.0, 0))) * 4),
-                Math.Min(SensorWidth, ((int) (Math.Round(temp[3] / 4.0, 0))) * 4),
-                Math.Max(0, ((int) (Math.Round(temp[0] / 4.0, 0))) * 4),
-                Math.Min(SensorHeight - 1, ((int) (Math.Round(temp[1] / 4.0, 0))) * 4)
+                Math.Max(0, ((int) (Math.Round(centeredFov[2] / 4.0, 0))) * 4),
+                Math.Min(SensorWidth, ((int) (Math.Round(centeredFov[3] / 4.0, 0))) * 4),
+                Math.Max(0, ((int) (Math.Round(centeredFov[0] / 4.0, 0))) * 4),
+                Math.Min(SensorHeight - 1, ((int) (Math.Round(centeredFov[1] / 4.0, 0))) * 4)
             };
         }
 
@@ -544,7 +530,7 @@ namespace BottomScanCalibrator
                 StoredSettings.FormatMode =
                     (FormatMode) int.Parse(DataManSystem.SendCommand(JackdawResources.FormatFunction).PayLoad);
                 StoredSettings.CommScript =
-                    (byte[]) DataManSystem.SendCommandWithExpectedBinaryResult(JackdawResources.CommunicationsCommand)
+                    DataManSystem.SendCommandWithExpectedBinaryResult(JackdawResources.CommunicationsCommand)
                         .BinaryData.ToArray();
                 StoredSettings.CommScriptEnabled =
                     DataManSystem.SendCommand(JackdawResources.CommunicationsEnabled).PayLoad == "1"
@@ -649,7 +635,7 @@ namespace BottomScanCalibrator
         /// </summary>
         public void SetIntervalDependentBehavior(double interval_ms)
         {
-            if (interval_ms <= 17)
+            if (interval_ms <= BSConstants.FastSystemIntervalThreshold)
             {
                 Parameters.MatchingSearchMode = MatchingSearchMode.ExhaustiveThenLocal;
                 Parameters.MaxNumberOfMatches = 5;
@@ -694,7 +680,7 @@ namespace BottomScanCalibrator
 
             try
             {
-                return ((string) DataManSystem.SendCommand(@"{""CMD"":""USER_STATE""}").PayLoad)
+                return DataManSystem.SendCommand(@"{""CMD"":""USER_STATE""}").PayLoad
                     .Contains(@"BottomScan");
             }
             catch
@@ -961,7 +947,7 @@ namespace BottomScanCalibrator
             Connect();
             // SIZE must be the UTF-8 byte count, not the string length, because non-ASCII
             // characters take more than one byte.
-            var bytes = (byte[]) Encoding.UTF8.GetBytes(decoderScript);
+            var bytes = Encoding.UTF8.GetBytes(decoderScript);
             DataManSystem.SendCommand($@"{{""CMD"":""LOAD_SCRIPT"",""SIZE"":{bytes.Length}}}", bytes);
         }
 
@@ -1032,23 +1018,23 @@ namespace BottomScanCalibrator
 
         private void ApplyRuntimeSettingsCore()
         {
-            Status forcedBinning, ptp;
+            Status mirrorVertical, mirrorHorizontal;
 
-            // Upstream mounting forces binning and turns this flag off, Downstream does the
-            // opposite, and any other direction leaves both untouched.
+            // Upstream mounting mirrors the image vertically, Downstream horizontally, and any
+            // other direction leaves both untouched.
             switch (Direction)
             {
                 case BSDirection.Upstream:
-                    forcedBinning = Status.On;
-                    ptp = Status.Off;
+                    mirrorVertical = Status.On;
+                    mirrorHorizontal = Status.Off;
                     break;
                 case BSDirection.Downstream:
-                    forcedBinning = Status.Off;
-                    ptp = Status.On;
+                    mirrorVertical = Status.Off;
+                    mirrorHorizontal = Status.On;
                     break;
                 default:
-                    forcedBinning = Status.NoChange;
-                    ptp = Status.NoChange;
+                    mirrorVertical = Status.NoChange;
+                    mirrorHorizontal = Status.NoChange;
                     break;
             }
 
@@ -1064,10 +1050,9 @@ namespace BottomScanCalibrator
             Manager.AddFormatCommsSettings(StoredSettings.FormatScript, StoredSettings.FormatMode, null,
                 Status.NoChange);
 
-            // Binning and the upstream/downstream flag follow Direction. Format and size restore
-            // what StoreSettings captured.
+            // The mirroring follows Direction. Format and size restore what StoreSettings captured.
             Manager.AddImageSettings(Status.NoChange, null, 0, HDRMode.Global, StoredSettings.ImageFormat,
-                StoredSettings.ImageSize, forcedBinning, ptp, 0x04000000);
+                StoredSettings.ImageSize, mirrorVertical, mirrorHorizontal, BSConstants.ImageBufferSize_b);
 
             Manager.AddScriptSettings(Parameters.GetJsonBytes(),
                 Utilities.GetResourceFileBytes(Assembly.GetAssembly(typeof(BSCalibrator)),
@@ -1075,8 +1060,6 @@ namespace BottomScanCalibrator
 
             Manager.AddMSSettings(MSMode.On, null);
 
-            // This runs after the image settings, so the PTP-related settings sent last are the
-            // ones left in effect.
             Manager.AddPTPSettings(Status.Off, Status.Off, Status.NoChange);
 
             Manager.SendAll();

@@ -41,9 +41,9 @@ namespace BottomScanCalibrator
         /// Each of these filters creates a new snapshot list, so changes to it do not affect the
         /// queue. A status that changes during a send will not show up in a snapshot taken earlier.
         /// </summary>
-        public List<BSDmccCommand> UnsentCommands => Commands.Where(c => { return (c.Status == DmccStatus.Unsent); }).ToList();
-        public List<BSDmccCommand> ErrorCommands => Commands.Where(c => { return (c.Status == DmccStatus.Error); }).ToList();
-        public List<BSDmccCommand> OKCommands => Commands.Where(c => { return (c.Status == DmccStatus.OK); }).ToList();
+        public List<BSDmccCommand> UnsentCommands => Commands.Where(c => c.Status == DmccStatus.Unsent).ToList();
+        public List<BSDmccCommand> ErrorCommands => Commands.Where(c => c.Status == DmccStatus.Error).ToList();
+        public List<BSDmccCommand> OKCommands => Commands.Where(c => c.Status == DmccStatus.OK).ToList();
         public string CameraDeviceName => _camera.DeviceName;
 
         public event EventHandler<CommandSentEventArgs> CommandSent
@@ -281,7 +281,7 @@ namespace BottomScanCalibrator
             if (fovEnabled != Status.NoChange)
             {
                 // Check and see if the current setting is the same as what's being sent
-                if ((int)fovEnabled != ((_dataManSystem.SendCommand(DmccSettings.Image[0])).PayLoad.ToLower() == "on" ? 1 : 0))
+                if ((int)fovEnabled != (_dataManSystem.SendCommand(DmccSettings.Image[0]).PayLoad.ToLower() == "on" ? 1 : 0))
                     Commands.Add(new BSDmccCommand(DmccType.Set, DmccSettings.Image[7], new object[] { fovEnabled == Status.On ? "on" : "off" }));
             }
             if (fov != null && fov.Count == 4)

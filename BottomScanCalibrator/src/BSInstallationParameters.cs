@@ -64,10 +64,10 @@ namespace BottomScanCalibrator
         public double TargetResolution_dpmm
         {
             // Converts via 25.4 mm per inch; 254 dpi reads as 10 dots per mm.
-            get { return this.TargetResolution_dpi / 25.4; }
+            get { return this.TargetResolution_dpi / BSConstants.ResolutionConversionParam; }
             // Stores only the dpi value, so setting 10 dpmm stores 254 dpi and both views stay in
             // step.
-            set { this.TargetResolution_dpi = value * 25.4; }
+            set { this.TargetResolution_dpi = value * BSConstants.ResolutionConversionParam; }
         }
 
         public double TargetResolutionThreshold_dpi
@@ -81,8 +81,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetResolutionThreshold_dpmm
         {
-            get { return this.TargetResolutionThreshold_dpi / 25.4; }
-            set { this.TargetResolutionThreshold_dpi = value * 25.4; }
+            get { return this.TargetResolutionThreshold_dpi / BSConstants.ResolutionConversionParam; }
+            set { this.TargetResolutionThreshold_dpi = value * BSConstants.ResolutionConversionParam; }
         }
 
         public double BeltSpeed_mps

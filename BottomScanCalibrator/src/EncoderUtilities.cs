@@ -62,12 +62,11 @@ namespace BottomScanCalibrator
 
         public static EncoderResolution GetNearestLargerEncoderTickSetting(double maxInterval_mm)
         {
-            EncoderResolution[] encoderResolutions = _allResolutions;
             // Automatic converts to infinity and never passes the test, so the first hit is the
             // lowest PPR whose pulse spacing is below the limit.
-            for (var i = 0; i < encoderResolutions.Length; i++)
+            for (var i = 0; i < _allResolutions.Length; i++)
             {
-                EncoderResolution encoderRes = encoderResolutions[i];
+                EncoderResolution encoderRes = _allResolutions[i];
                 if (encoderRes.ConvertToMm() < maxInterval_mm)
                     return encoderRes;
             }

@@ -31,10 +31,10 @@ namespace BottomScanCalibrator
             double rowTime_us = BSConstants.GetSensorRowTime_us(parameters.DeviceType);
             double overHeadTime_us = BSConstants.GetAcquisitionOverheadTime_us(parameters.DeviceType);
             //Acq / row / parms
-            double acqTime_ms = rowTime_us * parameters.FoVHeight_px + overHeadTime_us;
+            double acqTime_us = rowTime_us * parameters.FoVHeight_px + overHeadTime_us;
             // Acquisition time in microseconds, then exposure plus 10 us converted to ms, then a
             // fixed 2 ms added; the result is in ms.
-            return acqTime_ms / 1000 + (parameters.Exposure_us + 10d) / 1000 + 2;
+            return acqTime_us / 1000 + (parameters.Exposure_us + 10d) / 1000 + BSConstants.AcquisitionOverhead_ms;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace BottomScanCalibrator
             return new CalibrationCheck
             {
                 Type = CalibrationCheckType.ExposureTime,
-                Severity = parameters.Exposure_us >= 35 ? CalibrationCheckSeverity.Pass : parameters.Exposure_us >= 15 ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
+                Severity = parameters.Exposure_us >= 35 ? CalibrationCheckSeverity.Pass : parameters.Exposure_us >= BSConstants.MinExposure_us ? CalibrationCheckSeverity.Marginal : CalibrationCheckSeverity.Fail
             };
         }
 

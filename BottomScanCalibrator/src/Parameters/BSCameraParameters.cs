@@ -48,10 +48,10 @@ namespace BottomScanCalibrator.Parameters
         private bool? _perspective;
         private MatchingSearchMode? _matchingSearchMode;
         private int? _maxNumberOfMatches;
-        private int? _svSearchSizeX;
-        private int? _svSearchSizeY;
-        private int? _svExSearchSizeX;
-        private int? _svExSearchSizeY;
+        private int? _localMatchingSearchSizeX;
+        private int? _localMatchingSearchSizeY;
+        private int? _exhaustiveMatchingSearchSizeX;
+        private int? _exhaustiveMatchingSearchSizeY;
         private string _staticTimestamp;
         private bool? _doTraining;
         private int? _imageShiftX;
@@ -185,30 +185,27 @@ namespace BottomScanCalibrator.Parameters
             set { _maxNumberOfMatches = value; }
         }
 
-        /// <summary>
-        /// The JSON name follows the property name, not the backing field name.
-        /// </summary>
         public int? LocalMatchingSearchSizeX
         {
-            get { return _svSearchSizeX; }
-            set { _svSearchSizeX = value; }
+            get { return _localMatchingSearchSizeX; }
+            set { _localMatchingSearchSizeX = value; }
         }
 
         public int? LocalMatchingSearchSizeY
         {
-            get { return _svSearchSizeY; }
-            set { _svSearchSizeY = value; }
+            get { return _localMatchingSearchSizeY; }
+            set { _localMatchingSearchSizeY = value; }
         }
 
         public int? ExhaustiveMatchingSearchSizeX
         {
-            get { return _svExSearchSizeX; }
-            set { _svExSearchSizeX = value; }
+            get { return _exhaustiveMatchingSearchSizeX; }
+            set { _exhaustiveMatchingSearchSizeX = value; }
         }
         public int? ExhaustiveMatchingSearchSizeY
         {
-            get { return _svExSearchSizeY; }
-            set { _svExSearchSizeY = value; }
+            get { return _exhaustiveMatchingSearchSizeY; }
+            set { _exhaustiveMatchingSearchSizeY = value; }
         }
 
         public string StaticTimestamp

@@ -80,7 +80,7 @@ namespace BottomScanCalibrator.Parameters
         /// </summary>
         /// <param name="decoderImageOverlap_px">Size of the overlapp between decoded images in pixels</param>
         /// <returns>The timeout for decoding the slice in milliseconds</returns>
-        public int GetDecoderTimeout_ms(int decoderImageOverlap_px) => (int)Math.Round(((2448 - FoVHeight_px) - decoderImageOverlap_px) / OpticalResolution_dpmm / BeltSpeed_mps - 20);
+        public int GetDecoderTimeout_ms(int decoderImageOverlap_px) => (int)Math.Round(((BSConstants.RoiHeight - FoVHeight_px) - decoderImageOverlap_px) / OpticalResolution_dpmm / BeltSpeed_mps - BSConstants.DecoderTimeoutOverhead_ms);
 
     }
 
