@@ -28,7 +28,7 @@ namespace SetupTool
             Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
-            string cameraxml = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"EAGLE-360", @"BSSetupTool", @"DorsaRioCameraSettings.xml");
+            string cameraSettingsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"EAGLE-360", @"BSSetupTool", @"DorsaRioCameraSettings.xml");
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             StartupState.Initialize();
@@ -51,8 +51,8 @@ namespace SetupTool
                 {
                     if (settingsAtError != null)
                     {
-                        Directory.CreateDirectory(Path.GetDirectoryName(cameraxml));
-                        using (var stream = File.Create(cameraxml))
+                        Directory.CreateDirectory(Path.GetDirectoryName(cameraSettingsPath));
+                        using (var stream = File.Create(cameraSettingsPath))
                             new XmlSerializer(typeof(List<BSStoredCameraSettings>)).Serialize(stream, settingsAtError);
                     }
                 }
@@ -64,27 +64,27 @@ namespace SetupTool
 
             // A leftover file is read back and then deleted; a corrupt or partly written file is
             // deleted too, so it cannot stop every later start.
-            if (File.Exists(cameraxml))
+            if (File.Exists(cameraSettingsPath))
             {
                 try
                 {
-                    XmlDocument XMLload1 = new XmlDocument();
-                    XMLload1.Load(cameraxml);
-                    using (StringReader stringReadload1 = new StringReader(XMLload1.OuterXml))
+                    XmlDocument leftoverDocument = new XmlDocument();
+                    leftoverDocument.Load(cameraSettingsPath);
+                    using (StringReader leftoverText = new StringReader(leftoverDocument.OuterXml))
                     {
-                        XmlSerializer serializerload1 = new XmlSerializer(typeof(List<BSStoredCameraSettings>));
-                        using (XmlTextReader readerload1 = new XmlTextReader(stringReadload1))
+                        XmlSerializer leftoverSerializer = new XmlSerializer(typeof(List<BSStoredCameraSettings>));
+                        using (XmlTextReader leftoverReader = new XmlTextReader(leftoverText))
                         {
                             // DTDs are refused when the stored settings are read back.
-                            readerload1.DtdProcessing = DtdProcessing.Prohibit;
-                            List<BSStoredCameraSettings> tempcs = (List<BSStoredCameraSettings>)serializerload1.Deserialize(readerload1);
+                            leftoverReader.DtdProcessing = DtdProcessing.Prohibit;
+                            leftoverSerializer.Deserialize(leftoverReader);
                         }
                     }
                 }
                 catch (Exception e) when (e is XmlException || e is InvalidOperationException)
                 {
                 }
-                File.Delete(cameraxml);
+                File.Delete(cameraSettingsPath);
             }
 
             // The form's fields capture this context, so posts from reader threads reach the UI thread.
@@ -101,19 +101,19 @@ namespace SetupTool
             catch (Exception)
             {
                 // Settings are captured from the form after the crash so they survive on disk.
-                List<BSStoredCameraSettings> _gs = mainForm.CurrentCameraSettings;
+                List<BSStoredCameraSettings> crashSettings = mainForm.CurrentCameraSettings;
 
-                XmlDocument XMLtosave = new XmlDocument();
-                XmlSerializer serializer = new XmlSerializer(_gs.GetType());
+                XmlDocument crashDocument = new XmlDocument();
+                XmlSerializer serializer = new XmlSerializer(crashSettings.GetType());
                 using (var stream = new MemoryStream())
                 {
-                    serializer.Serialize(stream, _gs);
+                    serializer.Serialize(stream, crashSettings);
                     // The stream is rewound before loading, otherwise Load would start at the end
                     // and find no XML.
                     stream.Position = 0;
-                    XMLtosave.Load(stream);
-                    Directory.CreateDirectory(Path.GetDirectoryName(cameraxml));
-                    XMLtosave.Save(cameraxml);
+                    crashDocument.Load(stream);
+                    Directory.CreateDirectory(Path.GetDirectoryName(cameraSettingsPath));
+                    crashDocument.Save(cameraSettingsPath);
                 }
                 // Rethrowing keeps the original exception and stack for the unhandled exception
                 // handlers.
