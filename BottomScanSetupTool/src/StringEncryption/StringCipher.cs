@@ -17,8 +17,7 @@ namespace StringEncryption
         {
             // The shuffle runs on the plain bytes before encryption, so DecryptBytes must undo it
             // after decryption, in the reverse order.
-            byte[] input = ShuffleBytes(data, 256);
-            return Transform(input, encryptor);
+            return Transform(ShuffleBytes(data, 256), encryptor);
         }
 
         public static string DecryptString(string text)
@@ -28,8 +27,7 @@ namespace StringEncryption
 
         public static byte[] DecryptBytes(byte[] data)
         {
-            byte[] decrypted = Transform(data, decryptor);
-            return ShuffleBytes(decrypted, 256);
+            return ShuffleBytes(Transform(data, decryptor), 256);
         }
 
         /// <summary>
@@ -48,7 +46,7 @@ namespace StringEncryption
             {
                 if (cryptoStream != null)
                 {
-                    ((IDisposable)cryptoStream).Dispose();
+                    cryptoStream.Dispose();
                 }
             }
             // ToArray still works after the MemoryStream has been closed by the CryptoStream.
