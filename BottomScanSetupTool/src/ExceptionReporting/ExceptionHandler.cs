@@ -22,9 +22,9 @@ namespace ExceptionReporting
         }
 
         public static void OnThreadException(object sender,
-                   ThreadExceptionEventArgs t)
+                   ThreadExceptionEventArgs args)
         {
-            MSCSUnhandledExceptionHandler(t.Exception);
+            MSCSUnhandledExceptionHandler(args.Exception);
         }
 
         private static void MSCSUnhandledExceptionHandler(Exception e)
@@ -45,19 +45,19 @@ namespace ExceptionReporting
             {
                 MessageBox.Show("Something is wrong with the image types provided, could not perform operation");
             }
-            else if (e.Message.ToString().Contains("XPM3"))
+            else if (e.Message.Contains("XPM3"))
             {
                 MessageBox.Show("An error has occurred when trying to find XPM3." + Environment.NewLine
                   + "Please make sure XPM3 is installed and the minimum version required for this application is running.");
             }
             else
             {
-                string myDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-                string myFolderDirectoryPath = System.IO.Path.Combine(myDirectory, @"Cognex", @"BottomScanSetupTool", @"ErrorLog");
-                System.IO.Directory.CreateDirectory(myFolderDirectoryPath);
+                string documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                string errorLogDirectory = System.IO.Path.Combine(documentsPath, @"Cognex", @"BottomScanSetupTool", @"ErrorLog");
+                System.IO.Directory.CreateDirectory(errorLogDirectory);
                 // Second-resolution timestamp; two failures in the same second share a file, which
                 // WriteErrToLog then appends to.
-                string logFilePath = System.IO.Path.Combine(myFolderDirectoryPath, String.Format("MultisideCalibrationSoftware_Error_Log {0:yyyy-MM-dd_HH-mm-ss}.log", DateTime.Now));
+                string logFilePath = System.IO.Path.Combine(errorLogDirectory, String.Format("MultisideCalibrationSoftware_Error_Log {0:yyyy-MM-dd_HH-mm-ss}.log", DateTime.Now));
 
                 string msscErrDetails = String.Format("Product: {0}{2}Revision: {1}{2}{2}{3}", Application.ProductName, Application.ProductVersion, Environment.NewLine, e);
                 // The whole block, including product and version, is encrypted before writing.
