@@ -147,12 +147,10 @@ namespace BottomScanSetupTool
             // The loop body always runs exactly once, so the timestamp is taken on the first pass.
             while (true)
             {
-                var now = DateTime.Now;
-
                 // Invariant culture with dashes and an underscore keeps the text free of
                 // path-illegal characters, e.g. 03-07-2024_14-05-09. Two reports created within
                 // the same second get identical stamps.
-                Timestamp = now.ToString("MM-dd-yyyy_HH-mm-ss", CultureInfo.InvariantCulture);
+                Timestamp = DateTime.Now.ToString("MM-dd-yyyy_HH-mm-ss", CultureInfo.InvariantCulture);
 
                 break;
             }
