@@ -14,34 +14,18 @@ namespace BottomScanSetupTool.Properties {
         }
         
         public Settings() {
-            InitializeComponents();
-            InitializeSettingsTypes();
+            ResourceStrings.StringLookup.Initialize();
+            Bootstrap.StartupState.Initialize();
         }
         
         static Settings() {
-            InitializeComponents();
-            InitializeSettingsTypes();
-            defaultInstance = ((Settings)(SynchronizeSettings(new Settings())));
-        }
-        
-        internal static void InitializeComponents() {
             ResourceStrings.StringLookup.Initialize();
-        }
-        
-        internal static void InitializeSettingsTypes() {
             Bootstrap.StartupState.Initialize();
+            defaultInstance = ((Settings)(global::System.Configuration.SettingsBase.Synchronized(new Settings())));
         }
         
         internal static bool IsInstanceNull() {
             return (instance == null);
-        }
-        
-        internal static Settings GetInstance() {
-            return instance;
-        }
-        
-        internal static object SynchronizeSettings(object a) {
-            return global::System.Configuration.SettingsBase.Synchronized(((global::System.Configuration.SettingsBase)(a)));
         }
     }
 }
