@@ -418,25 +418,5 @@ namespace BottomScanSetupTool.Properties {
         internal static bool IsInstanceNull() {
             return (cachedInstance == null);
         }
-        
-        internal static Resources GetInstance() {
-            return cachedInstance;
-        }
-        
-        internal static object GetResourceObject(object a, object b, object c) {
-            return ((global::System.Resources.ResourceManager)(a)).GetObject(((string)(b)), ((global::System.Globalization.CultureInfo)(c)));
-        }
-        
-        internal static object ResolveKey(int a) {
-            return ResourceStrings.StringLookup.GetString(a);
-        }
-        
-        internal static object GetResourceManager() {
-            return ResourceManager;
-        }
-        
-        internal static object GetResourceString(object a, object b, object c) {
-            return ((global::System.Resources.ResourceManager)(a)).GetString(((string)(b)), ((global::System.Globalization.CultureInfo)(c)));
-        }
     }
 }
