@@ -17,10 +17,10 @@ namespace BottomScanSetupTool
 {
     public class SliceProcessor : Form
     {
-        private readonly ResultCollector collector;
-        private readonly ResultCollector collectorImg;
+        private readonly ResultCollector imageCollector;
+        private readonly ResultCollector graphicsCollector;
         private readonly DataManSystem dataManSystem;
-        private readonly DataManSystem dataManSystemImg;
+        private readonly DataManSystem graphicsDataManSystem;
         private string currentBinAddress;
         private readonly FolderBrowserDialog folderBrowserDialog1;
         private List<string> FileCurrentList;
@@ -36,20 +36,19 @@ namespace BottomScanSetupTool
             folderBrowserDialog2 = new FolderBrowserDialog();
             dataManSystem = dataManSys;
             // The first connection delivers plain images, the second, opened here on the same
-            // address, delivers image graphics; the handler names are swapped relative to what
-            // each collector returns.
-            collector = new ResultCollector(dataManSystem, ResultTypes.Image);
+            // address, delivers image graphics.
+            imageCollector = new ResultCollector(dataManSystem, ResultTypes.Image);
             dataManSystem.SetResultTypes(ResultTypes.Image);
-            collector.ComplexResultCompleted += DataManSystemImg_ResultCompleted;
-            collector.SimpleResultDropped += Collector_SimpleResultDropped;
+            imageCollector.ComplexResultCompleted += OnImageResultCompleted;
+            imageCollector.SimpleResultDropped += Collector_SimpleResultDropped;
 
-            dataManSystemImg = new DataManSystem(new EthSystemConnector(ip));
-            dataManSystemImg.SetResultTypes(ResultTypes.ImageGraphics);
+            graphicsDataManSystem = new DataManSystem(new EthSystemConnector(ip));
+            graphicsDataManSystem.SetResultTypes(ResultTypes.ImageGraphics);
             // Keep-alive holds the second connection open between pairs.
-            dataManSystemImg.SetKeepAliveOptions(true, 5000, 1000);
-            dataManSystemImg.Connect();
-            collectorImg = new ResultCollector(dataManSystemImg, ResultTypes.ImageGraphics);
-            collectorImg.ComplexResultCompleted += DataManSystem_ResultCompleted;
+            graphicsDataManSystem.SetKeepAliveOptions(true, 5000, 1000);
+            graphicsDataManSystem.Connect();
+            graphicsCollector = new ResultCollector(graphicsDataManSystem, ResultTypes.ImageGraphics);
+            graphicsCollector.ComplexResultCompleted += OnGraphicsResultCompleted;
             InitializeComponent();
         }
 
@@ -148,7 +147,7 @@ namespace BottomScanSetupTool
                          ResourceStrings.StringLookup.GetString(29124);
         }
 
-        private void DataManSystem_ResultCompleted(object sender, ComplexResult result)
+        private void OnGraphicsResultCompleted(object sender, ComplexResult result)
         {
             Console.WriteLine("DataMan_ResultCompleted !!");
             var markList =
@@ -162,7 +161,7 @@ namespace BottomScanSetupTool
             goodMarkList = markList;
         }
 
-        private void DataManSystemImg_ResultCompleted(object sender, ComplexResult result)
+        private void OnImageResultCompleted(object sender, ComplexResult result)
         {
             Console.WriteLine("DataManImg_ResultCompleted !!");
             // Only the first image per pair is kept; the field is cleared after the save thread
