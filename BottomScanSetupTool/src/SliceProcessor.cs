@@ -21,19 +21,19 @@ namespace BottomScanSetupTool
         private readonly ResultCollector graphicsCollector;
         private readonly DataManSystem dataManSystem;
         private readonly DataManSystem graphicsDataManSystem;
-        private string currentBinAddress;
-        private readonly FolderBrowserDialog folderBrowserDialog1;
-        private List<string> FileCurrentList;
-        private readonly FolderBrowserDialog folderBrowserDialog2;
-        private Bitmap getImg;
+        private string currentBinPath;
+        private readonly FolderBrowserDialog goodFolderBrowserDialog;
+        private List<string> pendingFiles;
+        private readonly FolderBrowserDialog binFolderBrowserDialog;
+        private Bitmap receivedImage;
         private List<string> goodMarkList;
         private string goodFolderPath;
         private string xmlFilter;
 
         public SliceProcessor(DataManSystem dataManSys, IPAddress ip)
         {
-            folderBrowserDialog1 = new FolderBrowserDialog();
-            folderBrowserDialog2 = new FolderBrowserDialog();
+            goodFolderBrowserDialog = new FolderBrowserDialog();
+            binFolderBrowserDialog = new FolderBrowserDialog();
             dataManSystem = dataManSys;
             // The first connection delivers plain images, the second, opened here on the same
             // address, delivers image graphics.
@@ -52,21 +52,21 @@ namespace BottomScanSetupTool
             InitializeComponent();
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void buttonBinFolder_Click(object sender, EventArgs e)
         {
-            if (folderBrowserDialog2.ShowDialog() == DialogResult.OK)
+            if (binFolderBrowserDialog.ShowDialog() == DialogResult.OK)
             {
-                if (!string.IsNullOrWhiteSpace(folderBrowserDialog2.SelectedPath))
-                    binFilePath.Text = folderBrowserDialog2.SelectedPath;
+                if (!string.IsNullOrWhiteSpace(binFolderBrowserDialog.SelectedPath))
+                    binFilePath.Text = binFolderBrowserDialog.SelectedPath;
             }
         }
 
-        private void buttonOpenFile_Click(object sender, EventArgs e)
+        private void buttonGoodFolder_Click(object sender, EventArgs e)
         {
-            if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+            if (goodFolderBrowserDialog.ShowDialog() == DialogResult.OK)
             {
-                if (!string.IsNullOrWhiteSpace(folderBrowserDialog1.SelectedPath))
-                    goodFilePath.Text = folderBrowserDialog1.SelectedPath;
+                if (!string.IsNullOrWhiteSpace(goodFolderBrowserDialog.SelectedPath))
+                    goodFilePath.Text = goodFolderBrowserDialog.SelectedPath;
             }
         }
 
@@ -78,26 +78,26 @@ namespace BottomScanSetupTool
             // Read here on the UI thread; the save thread uses these copies, not the boxes.
             goodFolderPath = goodFilePath.Text;
             xmlFilter = xmlFilterResultTextBox.Text;
-            FileCurrentList = Directory.GetFiles(binFilePath.Text).OrderBy(f => f).ToList();
+            pendingFiles = Directory.GetFiles(binFilePath.Text).OrderBy(f => f).ToList();
             progressBar1.Value = 0;
-            progressBar1.Maximum = FileCurrentList.Count;
-            Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.GetString(29124);
+            progressBar1.Maximum = pendingFiles.Count;
+            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+                              ResourceStrings.StringLookup.GetString(29124);
 
             // Each pass sends two files; with an odd count the last file has no pair and is not sent.
-            while (FileCurrentList.Count > 1)
+            while (pendingFiles.Count > 1)
             {
                 // The saver starts once the pair is sent, so the name it saves under is set; it
                 // waits for the results, and clearing both fields after Join lets the next pair be
                 // awaited.
-                Thread Save_Thread = new Thread(SaveImage);
-                Strart();
-                Save_Thread.Start();
+                Thread saveThread = new Thread(SaveImage);
+                SendNextPair();
+                saveThread.Start();
                 // Join blocks the UI thread for the whole pair, so the progress is repainted here.
-                Save_Thread.Join();
-                Range.Refresh();
-                getImg?.Dispose();
-                getImg = null;
+                saveThread.Join();
+                rangeLabel.Refresh();
+                receivedImage?.Dispose();
+                receivedImage = null;
                 goodMarkList = null;
             }
 
@@ -107,29 +107,29 @@ namespace BottomScanSetupTool
             goodFilePath.ReadOnly = false;
         }
 
-        private void Strart()
+        private void SendNextPair()
         {
-            string path = FileCurrentList[0];
+            string path = pendingFiles[0];
             byte[] data = File.ReadAllBytes(path);
             dataManSystem.SendCommand("SET " + data.Length, data);
             progressBar1.PerformStep();
-            Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.GetString(29124);
+            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+                              ResourceStrings.StringLookup.GetString(29124);
 
-            path = FileCurrentList[1];
+            path = pendingFiles[1];
             data = File.ReadAllBytes(path);
             dataManSystem.SendCommand("SET " + data.Length, data);
             progressBar1.PerformStep();
             // The label is cleared once the last file has been sent.
             if (progressBar1.Value == progressBar1.Maximum)
-                Range.Text = "";
+                rangeLabel.Text = "";
             else
-                Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                             ResourceStrings.StringLookup.GetString(29124);
+                rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+                                  ResourceStrings.StringLookup.GetString(29124);
 
             // Only the second file's path is kept, and it names both saved images.
-            currentBinAddress = path;
-            FileCurrentList.RemoveRange(0, 2);
+            currentBinPath = path;
+            pendingFiles.RemoveRange(0, 2);
         }
 
         /// <summary>
@@ -139,12 +139,12 @@ namespace BottomScanSetupTool
         private void SendFile(string path)
         {
             var data = File.ReadAllBytes(path);
-            currentBinAddress = path;
-            FileCurrentList.RemoveAt(0);
+            currentBinPath = path;
+            pendingFiles.RemoveAt(0);
             dataManSystem.SendCommand("SET " + data.Length, data);
             progressBar1.PerformStep();
-            Range.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
-                         ResourceStrings.StringLookup.GetString(29124);
+            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+                              ResourceStrings.StringLookup.GetString(29124);
         }
 
         private void OnGraphicsResultCompleted(object sender, ComplexResult result)
@@ -152,7 +152,7 @@ namespace BottomScanSetupTool
             Console.WriteLine("DataMan_ResultCompleted !!");
             var markList =
                 result.SimpleResults.Select(simpleResult =>
-                    (string)simpleResult.GetDataAsString()).ToList();
+                    simpleResult.GetDataAsString()).ToList();
             // Only the first overlay per pair is kept; later results are ignored until
             // buttonStart_Click clears goodMarkList.
             if (goodMarkList != null)
@@ -166,10 +166,10 @@ namespace BottomScanSetupTool
             Console.WriteLine("DataManImg_ResultCompleted !!");
             // Only the first image per pair is kept; the field is cleared after the save thread
             // finishes.
-            if (getImg != null)
+            if (receivedImage != null)
                 return;
             Console.WriteLine(ResourceStrings.StringLookup.GetString(29286));
-            getImg = Gui.BytesToBitmap(result.SimpleResults[0].Data);
+            receivedImage = Gui.BytesToBitmap(result.SimpleResults[0].Data);
         }
 
         private static void Collector_SimpleResultDropped(object sender, SimpleResult result)
@@ -185,7 +185,7 @@ namespace BottomScanSetupTool
             // until the raw image and the overlay strings are both set; if either has not arrived
             // within the reader's command timeout, the pair is not saved.
             DateTime deadline = DateTime.Now.AddMilliseconds(dataManSystem.DefaultTimeout);
-            while (getImg == null || goodMarkList == null)
+            while (receivedImage == null || goodMarkList == null)
             {
                 if (DateTime.Now > deadline)
                     return;
@@ -193,35 +193,35 @@ namespace BottomScanSetupTool
             }
 
             Console.WriteLine("SetgoodMarkList");
-            string path = currentBinAddress;
+            string path = currentBinPath;
             // The last two characters of the file name are dropped so both files in a pair save
             // under one base name, e.g. "scan_01.bin" is saved as "scan_.bin" in the Good folder.
-            string binAddress = Path.Combine(
+            string rawImagePath = Path.Combine(
                 goodFolderPath, Path.GetFileNameWithoutExtension(path).Substring(0,
                         Path.GetFileNameWithoutExtension(path).Length - 2) +
                     Path.GetExtension(path));
             // The raw copy is saved before any drawing, because the polygons are then drawn onto
             // this same bitmap.
-            getImg.Save(binAddress, ImageFormat.Bmp);
+            receivedImage.Save(rawImagePath, ImageFormat.Bmp);
 
-            string markAddress = Path.Combine(
+            string markedImagePath = Path.Combine(
                 goodFolderPath, Path.GetFileNameWithoutExtension(path).Substring(0,
                         Path.GetFileNameWithoutExtension(path).Length - 2) +
                     ResourceStrings.StringLookup.GetString(29562) +
                     Path.GetExtension(path));
 
-            Graphics graph = Graphics.FromImage(getImg);
+            Graphics graph = Graphics.FromImage(receivedImage);
             try
             {
                 foreach (var resultString in goodMarkList)
                 {
                     result = GraphicsResultParser.Parse(resultString, new Rectangle(0, 0,
-                        getImg.Size.Width, getImg.Size.Height));
+                        receivedImage.Size.Width, receivedImage.Size.Height));
                     XmlDocument xml = new XmlDocument();
                     xml.LoadXml(result.OriginalSvgData);
                     var namespaces = new XmlNamespaceManager(xml.NameTable);
                     namespaces.AddNamespace("svg", xml.DocumentElement.NamespaceURI);
-                    var streamList = xml.DocumentElement.SelectNodes("svg:g", namespaces);
+                    var groups = xml.DocumentElement.SelectNodes("svg:g", namespaces);
 
                     for (int i = 0; i < result.Polygons.Count; i++)
                     {
@@ -234,19 +234,19 @@ namespace BottomScanSetupTool
                         // The SVG's first two "g" groups hold no polygon titles, so polygon i maps
                         // to group i + 2; changing the group order in the overlay breaks this
                         // pairing.
-                        var data =
-                            streamList[i + 2]["title"].InnerText;
+                        var title =
+                            groups[i + 2]["title"].InnerText;
                         // An empty filter highlights every polygon; otherwise only polygons whose
                         // title equals the filter keep their own colour, and the rest are drawn in
                         // OrangeRed.
-                        if (data == xmlFilter || xmlFilter == "")
+                        if (title == xmlFilter || xmlFilter == "")
                         {
-                            using (Pen tempPen = new Pen(polygon.Color, 3))
-                                graph.DrawPolygon(tempPen, polygon.Points);
+                            using (Pen pen = new Pen(polygon.Color, 3))
+                                graph.DrawPolygon(pen, polygon.Points);
                         }
                         else
-                            using (Pen tempPen = new Pen(Color.OrangeRed, 3))
-                                graph.DrawPolygon(tempPen, polygon.Points);
+                            using (Pen pen = new Pen(Color.OrangeRed, 3))
+                                graph.DrawPolygon(pen, polygon.Points);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace BottomScanSetupTool
                     graph.Dispose();
             }
 
-            getImg.Save(markAddress, ImageFormat.Bmp);
+            receivedImage.Save(markedImagePath, ImageFormat.Bmp);
         }
 
         protected override void Dispose(bool disposing)
@@ -272,20 +272,19 @@ namespace BottomScanSetupTool
 
         private void InitializeComponent()
         {
-            var resources = new System.ComponentModel.ComponentResourceManager(typeof(SliceProcessor));
             binFilePath = new System.Windows.Forms.TextBox();
-            buttonSavePath = new System.Windows.Forms.Button();
-            label1 = new System.Windows.Forms.Label();
-            label2 = new System.Windows.Forms.Label();
-            buttonOpenFile = new System.Windows.Forms.Button();
+            buttonBinFolder = new System.Windows.Forms.Button();
+            binFilePathLabel = new System.Windows.Forms.Label();
+            goodFilePathLabel = new System.Windows.Forms.Label();
+            buttonGoodFolder = new System.Windows.Forms.Button();
             goodFilePath = new System.Windows.Forms.TextBox();
-            groupBox1 = new System.Windows.Forms.GroupBox();
-            Range = new System.Windows.Forms.Label();
+            progressGroupBox = new System.Windows.Forms.GroupBox();
+            rangeLabel = new System.Windows.Forms.Label();
             progressBar1 = new System.Windows.Forms.ProgressBar();
             buttonStart = new System.Windows.Forms.Button();
             xmlFilterResultTextBox = new System.Windows.Forms.TextBox();
-            xmlFilterResult = new System.Windows.Forms.Label();
-            groupBox1.SuspendLayout();
+            xmlFilterResultLabel = new System.Windows.Forms.Label();
+            progressGroupBox.SuspendLayout();
             SuspendLayout();
             //
             // binFilePath
@@ -298,45 +297,45 @@ namespace BottomScanSetupTool
             //
             // buttonSavePath
             //
-            buttonSavePath.Location = new System.Drawing.Point(904, 15);
-            buttonSavePath.Margin = new System.Windows.Forms.Padding(4);
-            buttonSavePath.Name = "buttonSavePath";
-            buttonSavePath.Size = new System.Drawing.Size(147, 28);
-            buttonSavePath.TabIndex = 1;
-            buttonSavePath.Text = "Good 파일 열기";
-            buttonSavePath.UseVisualStyleBackColor = true;
-            buttonSavePath.Click += new System.EventHandler(button3_Click);
+            buttonBinFolder.Location = new System.Drawing.Point(904, 15);
+            buttonBinFolder.Margin = new System.Windows.Forms.Padding(4);
+            buttonBinFolder.Name = "buttonSavePath";
+            buttonBinFolder.Size = new System.Drawing.Size(147, 28);
+            buttonBinFolder.TabIndex = 1;
+            buttonBinFolder.Text = "Good 파일 열기";
+            buttonBinFolder.UseVisualStyleBackColor = true;
+            buttonBinFolder.Click += new System.EventHandler(buttonBinFolder_Click);
             //
             // label1
             //
-            label1.AutoSize = true;
-            label1.Location = new System.Drawing.Point(47, 21);
-            label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            label1.Name = "label1";
-            label1.Size = new System.Drawing.Size(97, 17);
-            label1.TabIndex = 2;
-            label1.Text = "Bin File Path";
+            binFilePathLabel.AutoSize = true;
+            binFilePathLabel.Location = new System.Drawing.Point(47, 21);
+            binFilePathLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            binFilePathLabel.Name = "label1";
+            binFilePathLabel.Size = new System.Drawing.Size(97, 17);
+            binFilePathLabel.TabIndex = 2;
+            binFilePathLabel.Text = "Bin File Path";
             //
             // label2
             //
-            label2.AutoSize = true;
-            label2.Location = new System.Drawing.Point(47, 66);
-            label2.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            label2.Name = "label2";
-            label2.Size = new System.Drawing.Size(85, 17);
-            label2.TabIndex = 5;
-            label2.Text = "Good-Array Folder Path";
+            goodFilePathLabel.AutoSize = true;
+            goodFilePathLabel.Location = new System.Drawing.Point(47, 66);
+            goodFilePathLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            goodFilePathLabel.Name = "label2";
+            goodFilePathLabel.Size = new System.Drawing.Size(85, 17);
+            goodFilePathLabel.TabIndex = 5;
+            goodFilePathLabel.Text = "Good-Array Folder Path";
             //
             // buttonOpenFile
             //
-            buttonOpenFile.Location = new System.Drawing.Point(904, 60);
-            buttonOpenFile.Margin = new System.Windows.Forms.Padding(4);
-            buttonOpenFile.Name = "buttonOpenFile";
-            buttonOpenFile.Size = new System.Drawing.Size(147, 28);
-            buttonOpenFile.TabIndex = 4;
-            buttonOpenFile.Text = "Good 파일 열기";
-            buttonOpenFile.UseVisualStyleBackColor = true;
-            buttonOpenFile.Click += new System.EventHandler(buttonOpenFile_Click);
+            buttonGoodFolder.Location = new System.Drawing.Point(904, 60);
+            buttonGoodFolder.Margin = new System.Windows.Forms.Padding(4);
+            buttonGoodFolder.Name = "buttonOpenFile";
+            buttonGoodFolder.Size = new System.Drawing.Size(147, 28);
+            buttonGoodFolder.TabIndex = 4;
+            buttonGoodFolder.Text = "Good 파일 열기";
+            buttonGoodFolder.UseVisualStyleBackColor = true;
+            buttonGoodFolder.Click += new System.EventHandler(buttonGoodFolder_Click);
             //
             // goodFilePath
             //
@@ -348,25 +347,25 @@ namespace BottomScanSetupTool
             //
             // groupBox1
             //
-            groupBox1.Controls.Add(Range);
-            groupBox1.Controls.Add(progressBar1);
-            groupBox1.Location = new System.Drawing.Point(16, 137);
-            groupBox1.Margin = new System.Windows.Forms.Padding(4);
-            groupBox1.Name = "groupBox1";
-            groupBox1.Padding = new System.Windows.Forms.Padding(4);
-            groupBox1.Size = new System.Drawing.Size(1035, 89);
-            groupBox1.TabIndex = 7;
-            groupBox1.TabStop = false;
-            groupBox1.Text = "Progress Bar";
+            progressGroupBox.Controls.Add(rangeLabel);
+            progressGroupBox.Controls.Add(progressBar1);
+            progressGroupBox.Location = new System.Drawing.Point(16, 137);
+            progressGroupBox.Margin = new System.Windows.Forms.Padding(4);
+            progressGroupBox.Name = "groupBox1";
+            progressGroupBox.Padding = new System.Windows.Forms.Padding(4);
+            progressGroupBox.Size = new System.Drawing.Size(1035, 89);
+            progressGroupBox.TabIndex = 7;
+            progressGroupBox.TabStop = false;
+            progressGroupBox.Text = "Progress Bar";
             //
             // Range
             //
-            Range.AutoSize = true;
-            Range.Location = new System.Drawing.Point(9, 62);
-            Range.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            Range.Name = "Range";
-            Range.Size = new System.Drawing.Size(0, 17);
-            Range.TabIndex = 1;
+            rangeLabel.AutoSize = true;
+            rangeLabel.Location = new System.Drawing.Point(9, 62);
+            rangeLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            rangeLabel.Name = "Range";
+            rangeLabel.Size = new System.Drawing.Size(0, 17);
+            rangeLabel.TabIndex = 1;
             //
             // progressBar1
             //
@@ -399,35 +398,35 @@ namespace BottomScanSetupTool
             //
             // xmlFilterResult
             //
-            xmlFilterResult.AutoSize = true;
-            xmlFilterResult.Location = new System.Drawing.Point(47, 108);
-            xmlFilterResult.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            xmlFilterResult.Name = "xmlFilterResult";
-            xmlFilterResult.Size = new System.Drawing.Size(98, 17);
-            xmlFilterResult.TabIndex = 10;
-            xmlFilterResult.Text = "XML Filter Result";
+            xmlFilterResultLabel.AutoSize = true;
+            xmlFilterResultLabel.Location = new System.Drawing.Point(47, 108);
+            xmlFilterResultLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            xmlFilterResultLabel.Name = "xmlFilterResult";
+            xmlFilterResultLabel.Size = new System.Drawing.Size(98, 17);
+            xmlFilterResultLabel.TabIndex = 10;
+            xmlFilterResultLabel.Text = "XML Filter Result";
             //
             // SliceProcessor
             //
             AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(1056, 281);
-            Controls.Add(xmlFilterResult);
+            Controls.Add(xmlFilterResultLabel);
             Controls.Add(xmlFilterResultTextBox);
             Controls.Add(buttonStart);
-            Controls.Add(groupBox1);
-            Controls.Add(label2);
-            Controls.Add(buttonOpenFile);
+            Controls.Add(progressGroupBox);
+            Controls.Add(goodFilePathLabel);
+            Controls.Add(buttonGoodFolder);
             Controls.Add(goodFilePath);
-            Controls.Add(label1);
-            Controls.Add(buttonSavePath);
+            Controls.Add(binFilePathLabel);
+            Controls.Add(buttonBinFolder);
             Controls.Add(binFilePath);
             Icon = Resources.Icon;
             Margin = new System.Windows.Forms.Padding(4);
             Name = "SliceProcessor";
             Text = "Slice 파일 재구성";
-            groupBox1.ResumeLayout(false);
-            groupBox1.PerformLayout();
+            progressGroupBox.ResumeLayout(false);
+            progressGroupBox.PerformLayout();
             ResumeLayout(false);
             PerformLayout();
         }
@@ -436,14 +435,14 @@ namespace BottomScanSetupTool
         private System.ComponentModel.IContainer components;
         private TextBox goodFilePath;
         private Button buttonStart;
-        private Label label1;
-        private Label label2;
-        private Button buttonOpenFile;
+        private Label binFilePathLabel;
+        private Label goodFilePathLabel;
+        private Button buttonGoodFolder;
         private TextBox binFilePath;
-        private GroupBox groupBox1;
-        private Label Range;
-        private Label xmlFilterResult;
-        private Button buttonSavePath;
+        private GroupBox progressGroupBox;
+        private Label rangeLabel;
+        private Label xmlFilterResultLabel;
+        private Button buttonBinFolder;
         private TextBox xmlFilterResultTextBox;
 
         #endregion
