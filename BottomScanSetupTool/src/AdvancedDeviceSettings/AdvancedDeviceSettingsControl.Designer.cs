@@ -21,16 +21,16 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
             this.document = document;
             camera = document.Camera;
             InitializeComponent();
-            var p = camera.Parameters;
+            var parameters = camera.Parameters;
             textBoxEncoderResolution.Text = (camera.GetEncoderResolution() / 1000).ToString();
             textBoxCameraInterval.Text = (camera.GetCameraInterval() / 1000).ToString();
-            textBoxTransY.Text = p.TransY.ToString();
-            textBoxDecoderImageOverlap.Text = p.DecoderImageOverlap.ToString();
-            textBoxCustomTimeout.Text = p.StitcherTimeoutMs.ToString();
+            textBoxTransY.Text = parameters.TransY.ToString();
+            textBoxDecoderImageOverlap.Text = parameters.DecoderImageOverlap.ToString();
+            textBoxCustomTimeout.Text = parameters.StitcherTimeoutMs.ToString();
             // Each box shows the parameter its CheckedChanged handler writes.
-            checkBoxStitcherDiagnostics.Checked = p.StitcherDiagnostics == true;
-            checkBoxProcessDiagnostics.Checked = p.ProcessDiagnostics == true;
-            checkBoxEnableUploadSlice.Checked = p.EnableUploadSlice == true;
+            checkBoxStitcherDiagnostics.Checked = parameters.StitcherDiagnostics == true;
+            checkBoxProcessDiagnostics.Checked = parameters.ProcessDiagnostics == true;
+            checkBoxEnableUploadSlice.Checked = parameters.EnableUploadSlice == true;
             checkBoxCustomStitcherTimeout.Checked = document.UseCustomStitcherTimeout;
             if (document.DeviceDocumentType == DeviceDocumentType.Real)
             {
@@ -474,8 +474,7 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
 
             try
             {
-                string config = File.ReadAllText(openFileDialog.FileName);
-                camera.SetDecoderScript(config);
+                camera.SetDecoderScript(File.ReadAllText(openFileDialog.FileName));
             }
             catch (Exception ex)
             {
@@ -491,7 +490,6 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
 
         private void buttonLoadConfiguration_Click(object sender, System.EventArgs e)
         {
-            const int NotSet = -1;
             using OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.InitialDirectory = "c:\\dist\\data\\scripts";
             openFileDialog.RestoreDirectory = true;
@@ -507,9 +505,9 @@ namespace BottomScanSetupTool.AdvancedDeviceSettings
 
             try
             {
-                byte[] someSetupCameraCalibrationTool = File.ReadAllBytes(openFileDialog.FileName);
+                byte[] configuration = File.ReadAllBytes(openFileDialog.FileName);
                 camera.Manager.ClearAll();
-                camera.Manager.AddSettings((BottomScanCalibrator.TriggerType)NotSet, (System.Collections.Generic.List<int>)null, (BottomScanCalibrator.IntervalMode)NotSet, (BottomScanCalibrator.BSInputType)NotSet, (BottomScanCalibrator.DelayType)NotSet, -1, -1, 0, 0, 0, -1, 0, 0, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, 0.0, (BottomScanCalibrator.HDRMode)NotSet, (BottomScanCalibrator.ImageFormat)NotSet, (BottomScanCalibrator.ImageSize)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, 0, someSetupCameraCalibrationTool, (byte[])null, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.FormatMode)NotSet, (byte[])null, (BottomScanCalibrator.Status)NotSet, (byte[])null, (BottomScanCalibrator.MSMode)NotSet, (string)null, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet, (BottomScanCalibrator.Status)NotSet);
+                camera.Manager.AddSettings(BottomScanCalibrator.TriggerType.NoChange, null, BottomScanCalibrator.IntervalMode.NoChange, BottomScanCalibrator.BSInputType.NoChange, BottomScanCalibrator.DelayType.NoChange, -1, -1, 0, 0, 0, -1, 0, 0, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0.0, BottomScanCalibrator.HDRMode.NoChange, BottomScanCalibrator.ImageFormat.NoChange, BottomScanCalibrator.ImageSize.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0, configuration, null, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.FormatMode.NoChange, null, BottomScanCalibrator.Status.NoChange, null, BottomScanCalibrator.MSMode.NoChange, null, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange);
                 // Send them to camera
                 camera.Manager.SendAll();
                 camera.Parameters = new BottomScanCalibrator.Parameters.BSCameraParameters();
