@@ -17,8 +17,8 @@ namespace BottomScanSetupTool
         private readonly string DetailedErrorStackTrace;
         private System.ComponentModel.IContainer components = null;
         private TextBox txtMessage;
-        private Button btnCopyToClipboard;
-        private Button btnMoreInfo;
+        private Button btnSaveErrorLog;
+        private Button btnClose;
 
         public ErrorDialog(string userFriendlyErrorMessage, string stackTrace, BSConstants.ErrorSeverity severity)
         {
@@ -35,9 +35,9 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// Despite its name, this button is labelled Close and only closes the dialog.
+        /// This button is labelled Close and only closes the dialog.
         /// </summary>
-        private void btnMoreInfo_Click(object sender, EventArgs e)
+        private void btnClose_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -52,9 +52,9 @@ namespace BottomScanSetupTool
             // CreateDirectory does nothing if the folder exists, so repeated saves are fine.
             Directory.CreateDirectory(dirPath);
 
-            string errMessage = StringCipher.EncryptString(DetailedErrorStackTrace);
+            string encryptedTrace = StringCipher.EncryptString(DetailedErrorStackTrace);
             // WriteAllText overwrites, so saving twice from one dialog replaces the same file.
-            File.WriteAllText(Path.Combine(dirPath, "BottomScanSetupTool_Error" + DateTimeString + ".log"), errMessage);
+            File.WriteAllText(Path.Combine(dirPath, "BottomScanSetupTool_Error" + DateTimeString + ".log"), encryptedTrace);
             Close();
         }
 
@@ -70,8 +70,8 @@ namespace BottomScanSetupTool
         private void InitializeComponent()
         {
             this.txtMessage = new TextBox();
-            this.btnCopyToClipboard = new Button();
-            this.btnMoreInfo = new Button();
+            this.btnSaveErrorLog = new Button();
+            this.btnClose = new Button();
             this.SuspendLayout();
             // 
             // txtMessage
@@ -87,31 +87,31 @@ namespace BottomScanSetupTool
             // 
             // btnCopyToClipboard
             // 
-            this.btnCopyToClipboard.Location = new Point(12, 148);
-            this.btnCopyToClipboard.Name = "btnCopyToClipboard";
-            this.btnCopyToClipboard.Size = new Size(160, 33);
-            this.btnCopyToClipboard.TabIndex = 1;
-            this.btnCopyToClipboard.Text = "Save Error Log";
-            this.btnCopyToClipboard.UseVisualStyleBackColor = true;
-            this.btnCopyToClipboard.Click += new EventHandler(this.btnCopyToClipboard_Click);
+            this.btnSaveErrorLog.Location = new Point(12, 148);
+            this.btnSaveErrorLog.Name = "btnCopyToClipboard";
+            this.btnSaveErrorLog.Size = new Size(160, 33);
+            this.btnSaveErrorLog.TabIndex = 1;
+            this.btnSaveErrorLog.Text = "Save Error Log";
+            this.btnSaveErrorLog.UseVisualStyleBackColor = true;
+            this.btnSaveErrorLog.Click += new EventHandler(this.btnCopyToClipboard_Click);
             // 
             // btnMoreInfo
             // 
-            this.btnMoreInfo.Location = new Point(210, 148);
-            this.btnMoreInfo.Name = "btnMoreInfo";
-            this.btnMoreInfo.Size = new Size(150, 33);
-            this.btnMoreInfo.TabIndex = 2;
-            this.btnMoreInfo.Text = "Close";
-            this.btnMoreInfo.UseVisualStyleBackColor = true;
-            this.btnMoreInfo.Click += new EventHandler(this.btnMoreInfo_Click);
+            this.btnClose.Location = new Point(210, 148);
+            this.btnClose.Name = "btnMoreInfo";
+            this.btnClose.Size = new Size(150, 33);
+            this.btnClose.TabIndex = 2;
+            this.btnClose.Text = "Close";
+            this.btnClose.UseVisualStyleBackColor = true;
+            this.btnClose.Click += new EventHandler(this.btnClose_Click);
             // 
             // ErrorDialog
             // 
             this.AutoScaleDimensions = new SizeF(8F, 16F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(373, 188);
-            this.Controls.Add(this.btnMoreInfo);
-            this.Controls.Add(this.btnCopyToClipboard);
+            this.Controls.Add(this.btnClose);
+            this.Controls.Add(this.btnSaveErrorLog);
             this.Controls.Add(this.txtMessage);
             this.Icon = Properties.Resources.Icon;
             this.Name = "ErrorDialog";
