@@ -101,15 +101,15 @@ namespace BottomScanSetupTool
                 return;
             }
 
-            foreach (var device in deviceDocuments.Select(x => x.Camera))
+            foreach (var camera in deviceDocuments.Select(x => x.Camera))
             {
                 try
                 {
-                    device.Reboot();
+                    camera.Reboot();
                 }
                 catch (Exception)
                 {
-                    rebootFailList.Add(device.DeviceName);
+                    rebootFailList.Add(camera.DeviceName);
                 }
             }
 
