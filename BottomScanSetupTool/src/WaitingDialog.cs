@@ -43,7 +43,7 @@ namespace BottomScanSetupTool
       this.syncContext = SynchronizationContext.Current;
       // The timeout value is treated as seconds, so the default 60000 waits 60000 seconds. The
       // continuation runs off the UI thread and posts its changes to the dialog.
-      Task.Delay(TimeSpan.FromSeconds((double) timeout)).ContinueWith(task => this.OnTimeout());
+      Task.Delay(TimeSpan.FromSeconds(timeout)).ContinueWith(task => this.OnTimeout());
     }
 
     // Closes once the last reconnecting reader has finished, releasing the semaphore.
