@@ -92,17 +92,17 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnOffsetModeChanged(object sender, EventArgs e)
+        private void OnExposureModeChanged(object sender, EventArgs e)
         {
             // Index 0 means no custom offset, so the text is cleared along with disabling the box.
             if (exposureComboBox.SelectedIndex != 0)
             {
-                customOffsetTextBox.Enabled = true;
+                customExposureTextBox.Enabled = true;
             }
             else
             {
-                customOffsetTextBox.Text = "";
-                customOffsetTextBox.Enabled = false;
+                customExposureTextBox.Text = "";
+                customExposureTextBox.Enabled = false;
             }
         }
 
@@ -120,7 +120,7 @@ namespace BottomScanSetupTool
             container.Width = panel.ClientSize.Width - panel.Margin.Left - panel.Margin.Right;
         }
 
-        private void CollectInstallationParameters(object sender, EventArgs e)
+        private void OnCalibrationBoardChanged(object sender, EventArgs e)
         {
             BSInstallationParameters iParams = InstallationParameters;
 
@@ -150,11 +150,11 @@ namespace BottomScanSetupTool
             // The last entry in the board list counts as the custom board, so a custom entry must
             // stay last. Only then can the camera pose controls be edited.
             bool customBoard = calibrationBoardComboBox.SelectedIndex == calibrationBoardComboBox.Items.Count - 1;
-            cameraHeightUpDown.Enabled = customBoard;
-            cameraDistanceUpDown.Enabled = customBoard;
+            boardWidthUpDown.Enabled = customBoard;
+            boardHeightUpDown.Enabled = customBoard;
             cameraTiltUpDown.Enabled = customBoard;
-            cameraYawUpDown.Enabled = customBoard;
-            cameraRollUpDown.Enabled = customBoard;
+            codeBlockSizeUpDown.Enabled = customBoard;
+            codePitchUpDown.Enabled = customBoard;
         }
 
         public MeasurementSystem GetUnitSystem()
@@ -167,7 +167,7 @@ namespace BottomScanSetupTool
             Close();
         }
 
-        private void ApplyUnitSelection(object sender, EventArgs e)
+        private void OnImperialRadioCheckedChanged(object sender, EventArgs e)
         {
             // CheckedChanged fires on both the button being cleared and the one being set. Only
             // the newly checked button acts, and only when the unit system actually changes.
@@ -178,7 +178,7 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnUnitRadioCheckedChanged(object sender, EventArgs e)
+        private void OnMetricRadioCheckedChanged(object sender, EventArgs e)
         {
             if (sender is not RadioButton rb || !rb.Checked) return;
             if (measurementSystem != MeasurementSystem.Metric)
@@ -187,29 +187,29 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnUnitSystemChanged(object sender, EventArgs e)
+        private void OnModelChanged(object sender, EventArgs e)
         {
             string hi = (string)modelComboBox.SelectedItem;
             if (hi == "Custom")
             {
-                lengthTextBox.Enabled = false;
+                targetResolutionTextBox.Enabled = false;
                 // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The default
                 // on line 187 follows the same rule: 8.24 × 25.4 = 209.296.
-                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 6.76 : 171.704);
+                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 6.76 : 171.704);
                 beltSpeedTextBox.Text = 3.0.ToString();
             }
             else
             if (hi == "Automatic")
             {
-                lengthTextBox.Enabled = false;
-                lengthTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 8.24 : 209.296);
+                targetResolutionTextBox.Enabled = false;
+                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 8.24 : 209.296);
                 beltSpeedTextBox.Text = 2.0.ToString();
             }
             else
             {
                 // Models other than these two let the user enter a length. The text box keeps its
                 // current text and gets no default here.
-                lengthTextBox.Enabled = true;
+                targetResolutionTextBox.Enabled = true;
             }
         }
 

@@ -21,79 +21,79 @@ namespace BottomScanSetupTool
         private System.ComponentModel.IContainer components;
         private Label statusLabel;
         private ToolTip toolTip;
-        private Label warningLabel;
+        private Label maxCodeLengthUnitLabel;
         private Label beltSpeedLabel;
         private TextBox beltSpeedTextBox;
-        private Label beltSpeedUnitLabel;
+        private Label maxCodeLengthLabel;
         private TextBox maxCodeLengthTextBox;
-        private TextBox lengthTextBox;
+        private TextBox targetResolutionTextBox;
         private Label targetResolutionLabel;
         private TextBox mrsGroupNameTextBox;
         private Label mrsGroupNameLabel;
         private TextBox triggerSourceDistanceTextBox;
         private Label triggerSourceDistanceLabel;
-        private Label noteLabel;
-        private Label headingLabel;
+        private Label targetResolutionUnitLabel;
+        private Label triggerSourceDistanceUnitLabel;
         private Button okButton;
-        private Button cancelButton;
+        private Button loadButton;
         private ErrorProvider errorProvider;
         private Label firstTimeNoteLabel;
         private ComboBox inputTypeComboBox;
         private Label inputTypeLabel;
-        private PictureBox inputTypeDiagram;
-        private PictureBox directionDiagram;
+        private PictureBox downstreamDiagram;
+        private PictureBox upstreamDiagram;
         private ComboBox modelComboBox;
-        private Label resolutionLabel;
-        private Label thresholdLabel;
+        private Label triggerOnDelayUnitLabel;
+        private Label triggerOnDelayLabel;
         private TextBox masterTriggerOnDelayTextBox;
-        private GroupBox directionGroupBox;
-        private Label checkerboardLabel;
+        private GroupBox triggerGroupBox;
+        private Label loadParametersLabel;
         private GroupBox measurementGroupBox;
-        private GroupBox exposureGroupBox;
-        private RadioButton directionForwardRadio;
-        private Label directionLabel;
+        private GroupBox directionGroupBox;
+        private RadioButton downstreamRadioButton;
+        private Label downstreamLabel;
         private Label directionHintLabel;
-        private RadioButton directionReverseRadio;
+        private RadioButton upstreamRadioButton;
         private GroupBox unitsGroupBox;
         private RadioButton metricRadioButton;
         private RadioButton imperialRadioButton;
-        private Button firstTimeButton;
-        private Label beltSpeedHintLabel;
+        private Button cancelButton;
+        private Label triggerOffDelayUnitLabel;
         private TextBox masterTriggerOffDelayTextBox;
         private Label triggerOffDelayLabel;
-        private Label triggerOnDelayLabel;
+        private Label encoderResolutionLabel;
         private Label exposureLabel;
-        private Label codeBlockLabel;
-        private Label pitchLabel;
+        private Label customExposureUnitLabel;
+        private Label encoderResolutionUnitLabel;
         private ComboBox encoderResolutionComboBox;
         private ComboBox exposureComboBox;
-        private Label encoderResolutionLabel;
-        private TextBox customOffsetTextBox;
+        private Label customExposureLabel;
+        private TextBox customExposureTextBox;
         private TableLayoutPanel mainLayoutPanel;
         private TableLayoutPanel measurementLayoutPanel;
         private TableLayoutPanel unitsLayoutPanel;
-        private Label unitsLabel;
-        private Button helpButton;
-        private FlowLayoutPanel buttonPanel;
-        private TableLayoutPanel parametersLayoutPanel;
+        private Label saveParametersLabel;
+        private Button saveButton;
+        private FlowLayoutPanel parametersFlowPanel;
+        private TableLayoutPanel buttonLayoutPanel;
         private Panel contentPanel;
-        private GroupBox codeGroupBox;
-        private TableLayoutPanel codeLayoutPanel;
-        private Label checkerboardRowsLabel;
-        private Label checkerboardColumnsLabel;
+        private GroupBox checkerboardGroupBox;
+        private TableLayoutPanel checkerboardLayoutPanel;
+        private Label boardWidthUnitLabel;
+        private Label boardHeightUnitLabel;
+        private Label gridPitchUnitLabel;
+        private Label boardWidthLabel;
+        private Label boardHeightLabel;
+        private Label codeBlockSizeUnitLabel;
+        private Label codePitchUnitLabel;
         private Label gridPitchLabel;
-        private Label codePitchLabel;
         private Label codeBlockSizeLabel;
-        private Label widthLabel;
-        private Label heightLabel;
-        private Label calibrationLabel;
-        private Label masterTriggerLabel;
         private Label calibrationNoteLabel;
-        private NumericUpDown cameraHeightUpDown;
+        private NumericUpDown boardWidthUpDown;
         private NumericUpDown checkerboardHeightUpDown;
         private NumericUpDown cameraTiltUpDown;
-        private NumericUpDown cameraYawUpDown;
-        private NumericUpDown cameraRollUpDown;
+        private NumericUpDown codeBlockSizeUpDown;
+        private NumericUpDown codePitchUpDown;
         private ComboBox calibrationBoardComboBox;
         private Label checkerboardTypeLabel;
 
@@ -121,8 +121,8 @@ namespace BottomScanSetupTool
                 CalibrationCheckerboard = new CalibrationCheckerBoard()
             };
 
-            // Assigned before InitializeComponent and ApplyLanguage because ApplyLanguage reads
-            // InstallationParameters.
+            // Assigned before InitializeComponent and LoadParametersIntoControls because
+            // LoadParametersIntoControls reads InstallationParameters.
             currentParameters = p;
 
             InitializeComponent();
@@ -133,11 +133,11 @@ namespace BottomScanSetupTool
 
             // Runs after the data sources are bound so SelectedItem and SelectedIndex can be set.
             // The measurementSystem field starts at the enum's default here.
-            ApplyLanguage();
+            LoadParametersIntoControls();
 
             if (firstTime)
             {
-                firstTimeButton.Visible = false;
+                cancelButton.Visible = false;
 
                 measurementSystem = MeasurementSystem.Metric;
             }
@@ -180,7 +180,7 @@ namespace BottomScanSetupTool
         {
             InstallationParameters = appParams;
            
-            ApplyLanguage();
+            LoadParametersIntoControls();
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace BottomScanSetupTool
         /// form is first switched to metric, then switched back to imperial if it was imperial
         /// before, which converts the freshly loaded values.
         /// </summary>
-        private void ApplyLanguage()
+        private void LoadParametersIntoControls()
         {
             var oldMeasurementSystem = measurementSystem;
 
@@ -200,13 +200,13 @@ namespace BottomScanSetupTool
 
             maxCodeLengthTextBox.Text = InstallationParameters.MaxCodeLength_mm.ToString();
             beltSpeedTextBox.Text = InstallationParameters.BeltSpeed_mps.ToString();
-            lengthTextBox.Text = InstallationParameters.TargetResolution_dpmm.ToString();
+            targetResolutionTextBox.Text = InstallationParameters.TargetResolution_dpmm.ToString();
             mrsGroupNameTextBox.Text = InstallationParameters.MRSGroupName;
             masterTriggerOnDelayTextBox.Text = InstallationParameters.MasterTriggerOnDelay_mm.ToString();
             masterTriggerOffDelayTextBox.Text = InstallationParameters.MasterTriggerOffDelay_mm.ToString();
             triggerSourceDistanceTextBox.Text = InstallationParameters.MeasuredTriggerSourceDistance_mm.ToString();
-            directionForwardRadio.Checked = InstallationParameters.Direction == BSDirection.Downstream;
-            directionReverseRadio.Checked = InstallationParameters.Direction == BSDirection.Upstream;
+            downstreamRadioButton.Checked = InstallationParameters.Direction == BSDirection.Downstream;
+            upstreamRadioButton.Checked = InstallationParameters.Direction == BSDirection.Upstream;
 
             // Compares against the known board constants; anything else is treated as a custom
             // board and selects the last combo entry.
@@ -232,7 +232,7 @@ namespace BottomScanSetupTool
             // An Exposure of 0 selects the first exposure option and leaves the custom text empty.
             // Any other value selects the second option and shows the number.
             exposureComboBox.SelectedIndex = InstallationParameters.Exposure == 0 ? 0 : 1;
-            customOffsetTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
+            customExposureTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
             // IndexOf returns -1 when MRSResolution is not in the list.
             encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.EncoderResolution);
             if (oldMeasurementSystem == MeasurementSystem.Imperial)
@@ -256,19 +256,19 @@ namespace BottomScanSetupTool
         /// </summary>
         private void SetCheckerboardControlsFromConfig()
         {
-            cameraRollUpDown.Value = 
+            codePitchUpDown.Value = 
                 (decimal) InstallationParameters.CalibrationCheckerboard.CodePitch;
 
             cameraTiltUpDown.Value = 
                 (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch;
 
-            cameraHeightUpDown.Value = 
+            boardWidthUpDown.Value = 
                 (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).Width;
 
-            cameraDistanceUpDown.Value = 
+            boardHeightUpDown.Value = 
                 (decimal) InstallationParameters.CalibrationCheckerboard.Height;
             
-            cameraYawUpDown.Value = 
+            codeBlockSizeUpDown.Value = 
                 (decimal) InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
         }        
 
@@ -296,7 +296,7 @@ namespace BottomScanSetupTool
             }
 
             maxCodeLengthTextBox.Text = maxCodeLengthAsInches;
-            warningLabel.Text = "in";
+            maxCodeLengthUnitLabel.Text = "in";
 
             // Belt speed
             double beltSpeedInInchesPerSecond;
@@ -318,7 +318,7 @@ namespace BottomScanSetupTool
             // Target resolution
             double resolutionInDotsPerInch;
             string resolutionAsImperial;
-            if (double.TryParse(lengthTextBox.Text, out resolutionInDotsPerInch))
+            if (double.TryParse(targetResolutionTextBox.Text, out resolutionInDotsPerInch))
             {
                 // Dots per mm times 25.4 gives dots per inch: for example, 6.76 dpmm becomes 171.7
                 // dpi.
@@ -326,11 +326,11 @@ namespace BottomScanSetupTool
             }
             else
             {
-                resolutionAsImperial = lengthTextBox.Text;
+                resolutionAsImperial = targetResolutionTextBox.Text;
             }
 
-            lengthTextBox.Text = resolutionAsImperial;
-            noteLabel.Text = "dpi";
+            targetResolutionTextBox.Text = resolutionAsImperial;
+            targetResolutionUnitLabel.Text = "dpi";
 
             // Trigger source to camera 1 distance
             double mtsDistanceInInches;
@@ -345,7 +345,7 @@ namespace BottomScanSetupTool
             }
 
             triggerSourceDistanceTextBox.Text = mtsDistanceAsImperial;
-            headingLabel.Text = "in";
+            triggerSourceDistanceUnitLabel.Text = "in";
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace BottomScanSetupTool
             }
 
             maxCodeLengthTextBox.Text = maxCodeLengthAsMM;
-            warningLabel.Text = "mm";
+            maxCodeLengthUnitLabel.Text = "mm";
 
             // Belt speed
             double beltSpeed;
@@ -391,17 +391,17 @@ namespace BottomScanSetupTool
             // Target resolution
             double resolution;
             string resolutionAsMetric;
-            if (double.TryParse(lengthTextBox.Text, out resolution))
+            if (double.TryParse(targetResolutionTextBox.Text, out resolution))
             {
                 resolutionAsMetric = System.Math.Round(resolution / 25.4, 2).ToString();
             }
             else
             {
-                resolutionAsMetric = lengthTextBox.Text;
+                resolutionAsMetric = targetResolutionTextBox.Text;
             }
 
-            lengthTextBox.Text = resolutionAsMetric;
-            noteLabel.Text = "dpmm";
+            targetResolutionTextBox.Text = resolutionAsMetric;
+            targetResolutionUnitLabel.Text = "dpmm";
 
             // Trigger source to camera 1 distance
             double mtsDistance;
@@ -416,7 +416,7 @@ namespace BottomScanSetupTool
             }
 
             triggerSourceDistanceTextBox.Text = mtsDistanceAsMetric;
-            headingLabel.Text = "mm";
+            triggerSourceDistanceUnitLabel.Text = "mm";
         }
 
         /// <summary>
@@ -456,16 +456,16 @@ namespace BottomScanSetupTool
                 // Unparseable custom exposure text throws; the catch below reports it.
                 if (exposureComboBox.SelectedIndex != 0)
                 {
-                    exposure = int.Parse(customOffsetTextBox.Text);
+                    exposure = int.Parse(customExposureTextBox.Text);
                 }
                 InstallationParameters.Exposure = exposure;
-                InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.Downstream : BSDirection.Upstream;
+                InstallationParameters.Direction = downstreamRadioButton.Checked ? BSDirection.Downstream : BSDirection.Upstream;
                 InstallationParameters.InputType = (BSInputType) inputTypeComboBox.SelectedItem;
 
                 // Convert text to calibration setup tool settings.
                 InstallationParameters.MaxCodeLength_mm = Convert.ToDouble(maxCodeLengthTextBox.Text);
                 InstallationParameters.BeltSpeed_mps = Convert.ToDouble(beltSpeedTextBox.Text);
-                InstallationParameters.TargetResolution_dpmm = Convert.ToDouble(lengthTextBox.Text);
+                InstallationParameters.TargetResolution_dpmm = Convert.ToDouble(targetResolutionTextBox.Text);
                 InstallationParameters.MRSGroupName = mrsGroupNameTextBox.Text;
                 InstallationParameters.MeasuredTriggerSourceDistance_mm = Convert.ToDouble(triggerSourceDistanceTextBox.Text);
                 InstallationParameters.MasterTriggerOnDelay_mm = Convert.ToDouble(masterTriggerOnDelayTextBox.Text);
@@ -473,19 +473,19 @@ namespace BottomScanSetupTool
 
                 // Decimal to int casts truncate any fractional part of the numeric controls.
                 InstallationParameters.CalibrationCheckerboard.Width = 
-                    (int) cameraHeightUpDown.Value;
+                    (int) boardWidthUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.Height = 
-                    (int) cameraDistanceUpDown.Value;
+                    (int) boardHeightUpDown.Value;
 
                 ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch = 
                     (double) cameraTiltUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodeBlockSize = 
-                    (int) cameraYawUpDown.Value;
+                    (int) codeBlockSizeUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodePitch = 
-                    (int) cameraRollUpDown.Value;
+                    (int) codePitchUpDown.Value;
             }
             catch (Exception ex)
             {
