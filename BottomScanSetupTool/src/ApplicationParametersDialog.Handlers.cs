@@ -38,8 +38,8 @@ namespace BottomScanSetupTool
         private void SaveParametersToFile(object sender, EventArgs e)
         {
             SaveFileDialog fileDialog = new SaveFileDialog();
-            _ = fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
-            _ = fileDialog.Title = "Save Parameters";
+            fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
+            fileDialog.Title = "Save Parameters";
 
             if (fileDialog.ShowDialog() != DialogResult.OK)
             {
@@ -62,8 +62,8 @@ namespace BottomScanSetupTool
         private void LoadParametersFromFile(object sender, EventArgs e)
         {
             OpenFileDialog fileDialog = new OpenFileDialog();
-            _ = fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
-            _ = fileDialog.Title = "Load Parameters";
+            fileDialog.Filter = "JSON files (*.json)|*.json*|All Files (*.*)|*.*";
+            fileDialog.Title = "Load Parameters";
 
             if (fileDialog.ShowDialog() != DialogResult.OK)
             {
@@ -122,8 +122,6 @@ namespace BottomScanSetupTool
 
         private void OnCalibrationBoardChanged(object sender, EventArgs e)
         {
-            BSInstallationParameters iParams = InstallationParameters;
-
             CalibrationCheckerBoard newBoard;
 
             switch (calibrationBoardComboBox.SelectedIndex)
@@ -143,7 +141,7 @@ namespace BottomScanSetupTool
                     newBoard = InstallationParameters.CalibrationCheckerboard;
                     break;
             }
-            iParams.CalibrationCheckerboard = newBoard;
+            InstallationParameters.CalibrationCheckerboard = newBoard;
 
             SetCheckerboardControlsFromConfig();
 
@@ -189,17 +187,17 @@ namespace BottomScanSetupTool
 
         private void OnModelChanged(object sender, EventArgs e)
         {
-            string hi = (string)modelComboBox.SelectedItem;
-            if (hi == "Custom")
+            string model = (string)modelComboBox.SelectedItem;
+            if (model == "Custom")
             {
                 targetResolutionTextBox.Enabled = false;
-                // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The default
-                // on line 187 follows the same rule: 8.24 × 25.4 = 209.296.
+                // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The Automatic
+                // default below follows the same rule: 8.24 × 25.4 = 209.296.
                 targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 6.76 : 171.704);
                 beltSpeedTextBox.Text = 3.0.ToString();
             }
             else
-            if (hi == "Automatic")
+            if (model == "Automatic")
             {
                 targetResolutionTextBox.Enabled = false;
                 targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 8.24 : 209.296);

@@ -104,7 +104,9 @@ namespace BottomScanSetupTool
         {
             encoderResolutions = Enum.GetValues(typeof(EncoderResolution)).Cast<EncoderResolution>().ToList();
 
-            var p = new BSInstallationParameters
+            // Assigned before InitializeComponent and LoadParametersIntoControls because
+            // LoadParametersIntoControls reads InstallationParameters.
+            currentParameters = new BSInstallationParameters
             {
                 TargetResolution_dpmm = 6.76,
                 TargetResolutionThreshold_dpi = 2,
@@ -120,10 +122,6 @@ namespace BottomScanSetupTool
 
                 CalibrationCheckerboard = new CalibrationCheckerBoard()
             };
-
-            // Assigned before InitializeComponent and LoadParametersIntoControls because
-            // LoadParametersIntoControls reads InstallationParameters.
-            currentParameters = p;
 
             InitializeComponent();
 
@@ -233,7 +231,7 @@ namespace BottomScanSetupTool
             // Any other value selects the second option and shows the number.
             exposureComboBox.SelectedIndex = InstallationParameters.Exposure == 0 ? 0 : 1;
             customExposureTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
-            // IndexOf returns -1 when MRSResolution is not in the list.
+            // IndexOf returns -1 when EncoderResolution is not in the list.
             encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.EncoderResolution);
             if (oldMeasurementSystem == MeasurementSystem.Imperial)
             {
@@ -251,25 +249,24 @@ namespace BottomScanSetupTool
 
         /// <summary>
         /// Copies the checkerboard dimensions into the numeric controls. Assigning a value outside
-        /// a control's Minimum/Maximum throws, and the casts require the board to be a
-        /// CalibrationCheckerBoard.
+        /// a control's Minimum/Maximum throws.
         /// </summary>
         private void SetCheckerboardControlsFromConfig()
         {
             codePitchUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.CodePitch;
+                InstallationParameters.CalibrationCheckerboard.CodePitch;
 
             cameraTiltUpDown.Value = 
-                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch;
+                (decimal) InstallationParameters.CalibrationCheckerboard.GridPitch;
 
             boardWidthUpDown.Value = 
-                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).Width;
+                InstallationParameters.CalibrationCheckerboard.Width;
 
             boardHeightUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.Height;
+                InstallationParameters.CalibrationCheckerboard.Height;
             
             codeBlockSizeUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
+                InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
         }        
 
         /// <summary>
@@ -282,13 +279,13 @@ namespace BottomScanSetupTool
             measurementSystem = MeasurementSystem.Imperial;
 
             // Max code length
-            double lengthInInches;
+            double lengthInMillimetres;
             string maxCodeLengthAsInches;
-            if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInInches))
+            if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInMillimetres))
             {
                 // For example, 140 mm / 25.4 = 5.5118 in; four places bring the millimetres back
                 // unchanged.
-                maxCodeLengthAsInches = System.Math.Round(lengthInInches / 25.4, 4).ToString();
+                maxCodeLengthAsInches = System.Math.Round(lengthInMillimetres / 25.4, 4).ToString();
             }
             else
             {
@@ -299,13 +296,13 @@ namespace BottomScanSetupTool
             maxCodeLengthUnitLabel.Text = "in";
 
             // Belt speed
-            double beltSpeedInInchesPerSecond;
+            double beltSpeedInMetresPerSecond;
             string beltSpeedAsImperial;
-            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInInchesPerSecond))
+            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInMetresPerSecond))
             {
                 // m/s to ft/min: for example, 3 m/s / 0.00508 = 590.55 ft/min. Rounding to two
                 // places means repeated unit switches can drift the stored value slightly.
-                beltSpeedAsImperial = System.Math.Round(beltSpeedInInchesPerSecond / 0.00508, 2).ToString();
+                beltSpeedAsImperial = System.Math.Round(beltSpeedInMetresPerSecond / 0.00508, 2).ToString();
             }
             else
             {
@@ -316,13 +313,13 @@ namespace BottomScanSetupTool
             statusLabel.Text = "ft/min";
 
             // Target resolution
-            double resolutionInDotsPerInch;
+            double resolutionInDotsPerMillimetre;
             string resolutionAsImperial;
-            if (double.TryParse(targetResolutionTextBox.Text, out resolutionInDotsPerInch))
+            if (double.TryParse(targetResolutionTextBox.Text, out resolutionInDotsPerMillimetre))
             {
                 // Dots per mm times 25.4 gives dots per inch: for example, 6.76 dpmm becomes 171.7
                 // dpi.
-                resolutionAsImperial = System.Math.Round(resolutionInDotsPerInch * 25.4, 2).ToString();
+                resolutionAsImperial = System.Math.Round(resolutionInDotsPerMillimetre * 25.4, 2).ToString();
             }
             else
             {
@@ -333,11 +330,11 @@ namespace BottomScanSetupTool
             targetResolutionUnitLabel.Text = "dpi";
 
             // Trigger source to camera 1 distance
-            double mtsDistanceInInches;
+            double mtsDistanceInMillimetres;
             string mtsDistanceAsImperial;
-            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInInches))
+            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInMillimetres))
             {
-                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInInches / 25.4, 4).ToString();
+                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInMillimetres / 25.4, 4).ToString();
             }
             else
             {
@@ -478,7 +475,7 @@ namespace BottomScanSetupTool
                 InstallationParameters.CalibrationCheckerboard.Height = 
                     (int) boardHeightUpDown.Value;
 
-                ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch = 
+                InstallationParameters.CalibrationCheckerboard.GridPitch = 
                     (double) cameraTiltUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodeBlockSize = 
