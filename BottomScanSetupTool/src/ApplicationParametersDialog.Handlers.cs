@@ -193,15 +193,15 @@ namespace BottomScanSetupTool
                 targetResolutionTextBox.Enabled = false;
                 // The two defaults differ by a factor of 25.4: 6.76 × 25.4 = 171.704. The Automatic
                 // default below follows the same rule: 8.24 × 25.4 = 209.296.
-                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 6.76 : 171.704);
-                beltSpeedTextBox.Text = 3.0.ToString();
+                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? BSConstants.DM474TargetDpmm : 171.704);
+                beltSpeedTextBox.Text = BSConstants.DM474DefaultBeltSpeed.ToString();
             }
             else
             if (model == "Automatic")
             {
                 targetResolutionTextBox.Enabled = false;
-                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? 8.24 : 209.296);
-                beltSpeedTextBox.Text = 2.0.ToString();
+                targetResolutionTextBox.Text = string.Format("{0}", measurementSystem == MeasurementSystem.Metric ? BSConstants.DM475TargetDpmm : 209.296);
+                beltSpeedTextBox.Text = BSConstants.DM475DefaultBeltSpeed.ToString();
             }
             else
             {

@@ -108,9 +108,9 @@ namespace BottomScanSetupTool
             // LoadParametersIntoControls reads InstallationParameters.
             currentParameters = new BSInstallationParameters
             {
-                TargetResolution_dpmm = 6.76,
+                TargetResolution_dpmm = BSConstants.DM474TargetDpmm,
                 TargetResolutionThreshold_dpi = 2,
-                BeltSpeed_mps = 3,
+                BeltSpeed_mps = BSConstants.DM474DefaultBeltSpeed,
                 MaxCodeLength_mm = 140,
                 MasterTriggerOnDelay_mm = 0,
                 MasterTriggerOffDelay_mm = 0,
@@ -241,7 +241,7 @@ namespace BottomScanSetupTool
             var targetResolution = InstallationParameters.TargetResolution_dpmm;
             // Exact double comparison against the stored resolution. Any value other than 6.76 or
             // 8.24 selects the third model entry.
-            modelComboBox.SelectedIndex = targetResolution == 6.76 ? 0 : targetResolution == 8.24 ? 1 : 2;
+            modelComboBox.SelectedIndex = targetResolution == BSConstants.DM474TargetDpmm ? 0 : targetResolution == BSConstants.DM475TargetDpmm ? 1 : 2;
 
             // Runs the controls' validation so any error markers reflect the loaded values.
             ValidateChildren();
@@ -319,7 +319,7 @@ namespace BottomScanSetupTool
             {
                 // Dots per mm times 25.4 gives dots per inch: for example, 6.76 dpmm becomes 171.7
                 // dpi.
-                resolutionAsImperial = System.Math.Round(resolutionInDotsPerMillimetre * 25.4, 2).ToString();
+                resolutionAsImperial = System.Math.Round(resolutionInDotsPerMillimetre * BSConstants.ResolutionConversionParam, 2).ToString();
             }
             else
             {
@@ -390,7 +390,7 @@ namespace BottomScanSetupTool
             string resolutionAsMetric;
             if (double.TryParse(targetResolutionTextBox.Text, out resolution))
             {
-                resolutionAsMetric = System.Math.Round(resolution / 25.4, 2).ToString();
+                resolutionAsMetric = System.Math.Round(resolution / BSConstants.ResolutionConversionParam, 2).ToString();
             }
             else
             {
