@@ -350,8 +350,8 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// Clicking the header label toggles its section. The flag and the controls must change
-        /// together so a later ResetButtons call stays in sync.
+        /// Clicking the header label, or the arrow label next to it, toggles its section. The flag
+        /// and the controls must change together so a later ResetButtons call stays in sync.
         /// </summary>
         private void LblPreStaticCommands_Click(object sender, EventArgs e)
         {
@@ -369,25 +369,6 @@ namespace BottomScanSetupTool
         {
             m_postDynamicVisible = !m_postDynamicVisible;
             ResetShowButton(m_postDynamicVisible, lblPostDynamicCommands, dgPostDynamicCommands, lblPostDynamicCommandsCenter);
-        }
-
-        /// <summary>
-        /// The arrow label next to each header is wired to this wrapper, so clicking the arrow
-        /// toggles the same section as clicking the header.
-        /// </summary>
-        private void LblPreStaticCommands_OnClick(object sender, EventArgs e)
-        {
-            LblPreStaticCommands_Click(sender, e);
-        }
-
-        private void LblPostStaticCommands_OnClick(object sender, EventArgs e)
-        {
-            LblPostStaticCommands_Click(sender, e);
-        }
-
-        private void LblPostDynamicCommand_OnClick(object sender, EventArgs e)
-        {
-            LblPostDynamicCommands_Click(sender, e);
         }
 
         protected override void Dispose(bool disposing)
@@ -530,7 +511,7 @@ namespace BottomScanSetupTool
             this.lblPreStaticCommandsCenter.TabIndex = 6;
             this.lblPreStaticCommandsCenter.Text = "▼";
             this.lblPreStaticCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPreStaticCommandsCenter.Click += new System.EventHandler(this.LblPreStaticCommands_OnClick);
+            this.lblPreStaticCommandsCenter.Click += new System.EventHandler(this.LblPreStaticCommands_Click);
             // 
             // dgPreStaticCommands
             // 
@@ -590,7 +571,7 @@ namespace BottomScanSetupTool
             this.lblPostStaticCommandsCenter.TabIndex = 8;
             this.lblPostStaticCommandsCenter.Text = "▼";
             this.lblPostStaticCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPostStaticCommandsCenter.Click += new System.EventHandler(this.LblPostStaticCommands_OnClick);
+            this.lblPostStaticCommandsCenter.Click += new System.EventHandler(this.LblPostStaticCommands_Click);
             // 
             // flpPostDynamicHeader
             // 
@@ -629,7 +610,7 @@ namespace BottomScanSetupTool
             this.lblPostDynamicCommandsCenter.TabIndex = 10;
             this.lblPostDynamicCommandsCenter.Text = "▼";
             this.lblPostDynamicCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPostDynamicCommandsCenter.Click += new System.EventHandler(this.LblPostDynamicCommand_OnClick);
+            this.lblPostDynamicCommandsCenter.Click += new System.EventHandler(this.LblPostDynamicCommands_Click);
             // 
             // dgPostDynamicCommands
             // 
