@@ -31,11 +31,11 @@ namespace BottomScanSetupTool
         private DataGridViewTextBoxColumn colPostDynamicName;
         private FlowLayoutPanel flpPreStaticHeader;
         private Label lblPreStaticCommands;
-        private Label lblPreStaticCommandsCenter;
+        private Label lblPreStaticCommandsArrow;
         private FlowLayoutPanel flpPostStaticHeader;
-        private Label lblPostStaticCommandsCenter;
+        private Label lblPostStaticCommandsArrow;
         private FlowLayoutPanel flpPostDynamicHeader;
-        private Label lblPostDynamicCommandsCenter;
+        private Label lblPostDynamicCommandsArrow;
         private Label lbEncoderWarning;
 
         public ChangedSettingsDialog() => InitializeComponent();
@@ -308,37 +308,37 @@ namespace BottomScanSetupTool
 
             // Control state has to match the flags before the form is shown, because designer
             // defaults and earlier toggles may differ from them.
-            ResetButtons();
+            ApplySectionStates();
             ShowDialog();
         }
 
-        private void ResetButtons()
+        private void ApplySectionStates()
         {
-            ResetShowButton(m_preStaticVisible, lblPreStaticCommands, dgPreStaticCommands, lblPreStaticCommandsCenter);
-            ResetShowButton(m_postStaticVisible, lblPostStaticCommands, dgPostStaticCommands, lblPostStaticCommandsCenter);
-            ResetShowButton(m_postDynamicVisible, lblPostDynamicCommands, dgPostDynamicCommands, lblPostDynamicCommandsCenter);
+            ApplySectionState(m_preStaticVisible, lblPreStaticCommands, dgPreStaticCommands, lblPreStaticCommandsArrow);
+            ApplySectionState(m_postStaticVisible, lblPostStaticCommands, dgPostStaticCommands, lblPostStaticCommandsArrow);
+            ApplySectionState(m_postDynamicVisible, lblPostDynamicCommands, dgPostDynamicCommands, lblPostDynamicCommandsArrow);
         }
 
         /// <summary>
         /// Applies one section's expanded state to its header label, arrow label and grid. An
         /// expanded section shows ▲ and a collapsed one shows ▼.
         /// </summary>
-        private static void ResetShowButton(bool visible, Label toggleButton, DataGridView associatedGrid,
-            Label showCenterLabel)
+        private static void ApplySectionState(bool visible, Label headerLabel, DataGridView associatedGrid,
+            Label arrowLabel)
         {
             if (visible)
             {
-                toggleButton.BackColor = System.Drawing.SystemColors.ActiveCaption;
+                headerLabel.BackColor = System.Drawing.SystemColors.ActiveCaption;
                 associatedGrid.Visible = true;
-                showCenterLabel.Text = @"▲";
-                showCenterLabel.BackColor = System.Drawing.SystemColors.ActiveCaption;
+                arrowLabel.Text = @"▲";
+                arrowLabel.BackColor = System.Drawing.SystemColors.ActiveCaption;
             }
             else
             {
-                toggleButton.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
+                headerLabel.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
                 associatedGrid.Visible = false;
-                showCenterLabel.Text = @"▼";
-                showCenterLabel.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
+                arrowLabel.Text = @"▼";
+                arrowLabel.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
             }
         }
 
@@ -351,24 +351,24 @@ namespace BottomScanSetupTool
 
         /// <summary>
         /// Clicking the header label, or the arrow label next to it, toggles its section. The flag
-        /// and the controls must change together so a later ResetButtons call stays in sync.
+        /// and the controls must change together so a later ApplySectionStates call stays in sync.
         /// </summary>
         private void LblPreStaticCommands_Click(object sender, EventArgs e)
         {
             m_preStaticVisible = !m_preStaticVisible;
-            ResetShowButton(m_preStaticVisible, lblPreStaticCommands, dgPreStaticCommands, lblPreStaticCommandsCenter);
+            ApplySectionState(m_preStaticVisible, lblPreStaticCommands, dgPreStaticCommands, lblPreStaticCommandsArrow);
         }
 
         private void LblPostStaticCommands_Click(object sender, EventArgs e)
         {
             m_postStaticVisible = !m_postStaticVisible;
-            ResetShowButton(m_postStaticVisible, lblPostStaticCommands, dgPostStaticCommands, lblPostStaticCommandsCenter);
+            ApplySectionState(m_postStaticVisible, lblPostStaticCommands, dgPostStaticCommands, lblPostStaticCommandsArrow);
         }
 
         private void LblPostDynamicCommands_Click(object sender, EventArgs e)
         {
             m_postDynamicVisible = !m_postDynamicVisible;
-            ResetShowButton(m_postDynamicVisible, lblPostDynamicCommands, dgPostDynamicCommands, lblPostDynamicCommandsCenter);
+            ApplySectionState(m_postDynamicVisible, lblPostDynamicCommands, dgPostDynamicCommands, lblPostDynamicCommandsArrow);
         }
 
         protected override void Dispose(bool disposing)
@@ -390,15 +390,15 @@ namespace BottomScanSetupTool
             this.flpMain = new System.Windows.Forms.FlowLayoutPanel();
             this.flpPreStaticHeader = new System.Windows.Forms.FlowLayoutPanel();
             this.lblPreStaticCommands = new System.Windows.Forms.Label();
-            this.lblPreStaticCommandsCenter = new System.Windows.Forms.Label();
+            this.lblPreStaticCommandsArrow = new System.Windows.Forms.Label();
             this.dgPreStaticCommands = new System.Windows.Forms.DataGridView();
             this.colPreStaticName = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.flpPostStaticHeader = new System.Windows.Forms.FlowLayoutPanel();
             this.lblPostStaticCommands = new System.Windows.Forms.Label();
-            this.lblPostStaticCommandsCenter = new System.Windows.Forms.Label();
+            this.lblPostStaticCommandsArrow = new System.Windows.Forms.Label();
             this.flpPostDynamicHeader = new System.Windows.Forms.FlowLayoutPanel();
             this.lblPostDynamicCommands = new System.Windows.Forms.Label();
-            this.lblPostDynamicCommandsCenter = new System.Windows.Forms.Label();
+            this.lblPostDynamicCommandsArrow = new System.Windows.Forms.Label();
             this.dgPostDynamicCommands = new System.Windows.Forms.DataGridView();
             this.colPostDynamicName = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.lbEncoderWarning = new System.Windows.Forms.Label();
@@ -479,7 +479,7 @@ namespace BottomScanSetupTool
             this.flpPreStaticHeader.AutoSize = true;
             this.flpPreStaticHeader.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.flpPreStaticHeader.Controls.Add(this.lblPreStaticCommands);
-            this.flpPreStaticHeader.Controls.Add(this.lblPreStaticCommandsCenter);
+            this.flpPreStaticHeader.Controls.Add(this.lblPreStaticCommandsArrow);
             this.flpPreStaticHeader.Location = new System.Drawing.Point(4, 4);
             this.flpPreStaticHeader.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.flpPreStaticHeader.Name = "flpPreStaticHeader";
@@ -500,18 +500,18 @@ namespace BottomScanSetupTool
             this.lblPreStaticCommands.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblPreStaticCommands.Click += new System.EventHandler(this.LblPreStaticCommands_Click);
             // 
-            // lblPreStaticCommandsCenter
+            // lblPreStaticCommandsArrow
             // 
-            this.lblPreStaticCommandsCenter.BackColor = System.Drawing.SystemColors.ActiveCaption;
-            this.lblPreStaticCommandsCenter.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblPreStaticCommandsCenter.Location = new System.Drawing.Point(707, 0);
-            this.lblPreStaticCommandsCenter.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPreStaticCommandsCenter.Name = "lblPreStaticCommandsCenter";
-            this.lblPreStaticCommandsCenter.Size = new System.Drawing.Size(60, 28);
-            this.lblPreStaticCommandsCenter.TabIndex = 6;
-            this.lblPreStaticCommandsCenter.Text = "▼";
-            this.lblPreStaticCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPreStaticCommandsCenter.Click += new System.EventHandler(this.LblPreStaticCommands_Click);
+            this.lblPreStaticCommandsArrow.BackColor = System.Drawing.SystemColors.ActiveCaption;
+            this.lblPreStaticCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblPreStaticCommandsArrow.Location = new System.Drawing.Point(707, 0);
+            this.lblPreStaticCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
+            this.lblPreStaticCommandsArrow.Name = "lblPreStaticCommandsCenter";
+            this.lblPreStaticCommandsArrow.Size = new System.Drawing.Size(60, 28);
+            this.lblPreStaticCommandsArrow.TabIndex = 6;
+            this.lblPreStaticCommandsArrow.Text = "▼";
+            this.lblPreStaticCommandsArrow.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblPreStaticCommandsArrow.Click += new System.EventHandler(this.LblPreStaticCommands_Click);
             // 
             // dgPreStaticCommands
             // 
@@ -539,7 +539,7 @@ namespace BottomScanSetupTool
             this.flpPostStaticHeader.AutoSize = true;
             this.flpPostStaticHeader.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.flpPostStaticHeader.Controls.Add(this.lblPostStaticCommands);
-            this.flpPostStaticHeader.Controls.Add(this.lblPostStaticCommandsCenter);
+            this.flpPostStaticHeader.Controls.Add(this.lblPostStaticCommandsArrow);
             this.flpPostStaticHeader.Location = new System.Drawing.Point(4, 351);
             this.flpPostStaticHeader.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.flpPostStaticHeader.Name = "flpPostStaticHeader";
@@ -560,25 +560,25 @@ namespace BottomScanSetupTool
             this.lblPostStaticCommands.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblPostStaticCommands.Click += new System.EventHandler(this.LblPostStaticCommands_Click);
             // 
-            // lblPostStaticCommandsCenter
+            // lblPostStaticCommandsArrow
             // 
-            this.lblPostStaticCommandsCenter.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
-            this.lblPostStaticCommandsCenter.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblPostStaticCommandsCenter.Location = new System.Drawing.Point(707, 0);
-            this.lblPostStaticCommandsCenter.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPostStaticCommandsCenter.Name = "lblPostStaticCommandsCenter";
-            this.lblPostStaticCommandsCenter.Size = new System.Drawing.Size(60, 28);
-            this.lblPostStaticCommandsCenter.TabIndex = 8;
-            this.lblPostStaticCommandsCenter.Text = "▼";
-            this.lblPostStaticCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPostStaticCommandsCenter.Click += new System.EventHandler(this.LblPostStaticCommands_Click);
+            this.lblPostStaticCommandsArrow.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
+            this.lblPostStaticCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblPostStaticCommandsArrow.Location = new System.Drawing.Point(707, 0);
+            this.lblPostStaticCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
+            this.lblPostStaticCommandsArrow.Name = "lblPostStaticCommandsCenter";
+            this.lblPostStaticCommandsArrow.Size = new System.Drawing.Size(60, 28);
+            this.lblPostStaticCommandsArrow.TabIndex = 8;
+            this.lblPostStaticCommandsArrow.Text = "▼";
+            this.lblPostStaticCommandsArrow.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblPostStaticCommandsArrow.Click += new System.EventHandler(this.LblPostStaticCommands_Click);
             // 
             // flpPostDynamicHeader
             // 
             this.flpPostDynamicHeader.AutoSize = true;
             this.flpPostDynamicHeader.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.flpPostDynamicHeader.Controls.Add(this.lblPostDynamicCommands);
-            this.flpPostDynamicHeader.Controls.Add(this.lblPostDynamicCommandsCenter);
+            this.flpPostDynamicHeader.Controls.Add(this.lblPostDynamicCommandsArrow);
             this.flpPostDynamicHeader.Location = new System.Drawing.Point(4, 698);
             this.flpPostDynamicHeader.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.flpPostDynamicHeader.Name = "flpPostDynamicHeader";
@@ -599,18 +599,18 @@ namespace BottomScanSetupTool
             this.lblPostDynamicCommands.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblPostDynamicCommands.Click += new System.EventHandler(this.LblPostDynamicCommands_Click);
             // 
-            // lblPostDynamicCommandsCenter
+            // lblPostDynamicCommandsArrow
             // 
-            this.lblPostDynamicCommandsCenter.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
-            this.lblPostDynamicCommandsCenter.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblPostDynamicCommandsCenter.Location = new System.Drawing.Point(707, 0);
-            this.lblPostDynamicCommandsCenter.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPostDynamicCommandsCenter.Name = "lblPostDynamicCommandsCenter";
-            this.lblPostDynamicCommandsCenter.Size = new System.Drawing.Size(60, 28);
-            this.lblPostDynamicCommandsCenter.TabIndex = 10;
-            this.lblPostDynamicCommandsCenter.Text = "▼";
-            this.lblPostDynamicCommandsCenter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.lblPostDynamicCommandsCenter.Click += new System.EventHandler(this.LblPostDynamicCommands_Click);
+            this.lblPostDynamicCommandsArrow.BackColor = System.Drawing.SystemColors.GradientInactiveCaption;
+            this.lblPostDynamicCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblPostDynamicCommandsArrow.Location = new System.Drawing.Point(707, 0);
+            this.lblPostDynamicCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
+            this.lblPostDynamicCommandsArrow.Name = "lblPostDynamicCommandsCenter";
+            this.lblPostDynamicCommandsArrow.Size = new System.Drawing.Size(60, 28);
+            this.lblPostDynamicCommandsArrow.TabIndex = 10;
+            this.lblPostDynamicCommandsArrow.Text = "▼";
+            this.lblPostDynamicCommandsArrow.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblPostDynamicCommandsArrow.Click += new System.EventHandler(this.LblPostDynamicCommands_Click);
             // 
             // dgPostDynamicCommands
             // 
