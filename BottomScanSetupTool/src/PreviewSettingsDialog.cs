@@ -13,21 +13,21 @@ namespace BottomScanSetupTool
     public class PreviewSettingsDialog : Form
     {
         private System.ComponentModel.IContainer components = null;
-        private Label AcqIntervalMsLabel;
+        private Label AcqIntervalUmLabel;
         private Label EncoderResolutionLabel;
         private Label ExposureUsLabel;
-        private Label LineSpacerICamCalLabel;
+        private Label DecoderTimeoutMsLabel;
         private Label FovHeightPxLabel;
         private Label MaxEncoderRateLabel;
-        private Label FovHeightLabel;
+        private Label FovHeightValueLabel;
         private Label ImageScanResolutionLabel;
-        private Label EncoderResLabel;
-        private Label ExposureLabel;
-        private Label LineSpacerICamLabel;
-        private Label tabPageLabel;
+        private Label EncoderResolutionValueLabel;
+        private Label ExposureValueLabel;
+        private Label DecoderTimeoutValueLabel;
+        private Label DecoderSettingsLabel;
         private Button cancelButton;
         private Button okButton;
-        private Label CalibrationScanResolutionLabel;
+        private Label MinEncoderPosLabel;
         private TabControl PreviewTab;
         private TabPage DecoderTab;
         private CheckBox autoTuneCheckBox;
@@ -40,21 +40,21 @@ namespace BottomScanSetupTool
             // tabs built below are shown.
             PreviewTab.TabPages.Clear();
 
-            // The cast to int truncates any fractional tick count, so the value shown in both
-            // texts below is rounded toward zero.
-            int LineSpacerICam = (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParameters.EncoderResolution_mm);
+            // ConvertMmToEncoderTicks truncates any fractional tick count, so the value shown in
+            // both texts below is rounded toward zero; the cast to int shows it as a number.
+            int encoderTicks = (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParameters.EncoderResolution_mm);
 
             // AcqInterval_um is shown in micrometres, as its caption says.
             ImageScanResolutionLabel.Text = systemParameters.AcqInterval_um.ToString();
-            EncoderResLabel.Text = systemParameters.EncoderResolution_mm.ToString("N6");
-            ExposureLabel.Text = systemParameters.Exposure_us.ToString();
+            EncoderResolutionValueLabel.Text = systemParameters.EncoderResolution_mm.ToString("N6");
+            ExposureValueLabel.Text = systemParameters.Exposure_us.ToString();
             // Decoder overlap comes from whichever camera enumerates first; First() throws if
             // cameraParameters is empty, and a null overlap falls back to the type's default.
-            var DecoderOverlap = cameraParameters.First().Value.DecoderImageOverlap;
-            LineSpacerICamLabel.Text = systemParameters.GetDecoderTimeout_ms(DecoderOverlap.GetValueOrDefault()).ToString();
-            FovHeightLabel.Text = systemParameters.FoVHeight_px.ToString();
-            CalibrationScanResolutionLabel.Text = $"Min Encoder Pos To Resume Capture (Encoder Ticks) = {LineSpacerICam}";
-            autoTuneCheckBox.Text = $"Auto Adjust Freerun Encoder Ticks To Pause Capture (Max Missed Encoder Ticks = {LineSpacerICam}";
+            var decoderOverlap = cameraParameters.First().Value.DecoderImageOverlap;
+            DecoderTimeoutValueLabel.Text = systemParameters.GetDecoderTimeout_ms(decoderOverlap.GetValueOrDefault()).ToString();
+            FovHeightValueLabel.Text = systemParameters.FoVHeight_px.ToString();
+            MinEncoderPosLabel.Text = $"Min Encoder Pos To Resume Capture (Encoder Ticks) = {encoderTicks}";
+            autoTuneCheckBox.Text = $"Auto Adjust Freerun Encoder Ticks To Pause Capture (Max Missed Encoder Ticks = {encoderTicks}";
 
 
             //Create a tab for each camera
@@ -129,7 +129,7 @@ namespace BottomScanSetupTool
                     table.RowStyles.Add(new RowStyle(SizeType.Percent, 50f));
                     table.Controls.Add(new Label() { Text = check.Type.ToString(), Font = new Font(FontFamily.GenericSansSerif, 9) }, 0, table.RowCount - 1);
                     table.Controls.Add(new Label() { Text = check.Severity.ToString(), Font = new Font(FontFamily.GenericSansSerif, 9) }, 1, table.RowCount - 1);
-                    // Only checks whose severity is not Ok get a fix button in column 2, so that
+                    // Only checks whose severity is not Pass get a fix button in column 2, so that
                     // column stays empty for passing checks.
                     if (check.Severity != CalibrationCheckSeverity.Pass)
                     {
@@ -193,37 +193,37 @@ namespace BottomScanSetupTool
         /// </summary>
         private void InitializeComponent()
         {
-            this.AcqIntervalMsLabel = new System.Windows.Forms.Label();
+            this.AcqIntervalUmLabel = new System.Windows.Forms.Label();
             this.EncoderResolutionLabel = new System.Windows.Forms.Label();
             this.ExposureUsLabel = new System.Windows.Forms.Label();
-            this.LineSpacerICamCalLabel = new System.Windows.Forms.Label();
+            this.DecoderTimeoutMsLabel = new System.Windows.Forms.Label();
             this.FovHeightPxLabel = new System.Windows.Forms.Label();
             this.MaxEncoderRateLabel = new System.Windows.Forms.Label();
-            this.FovHeightLabel = new System.Windows.Forms.Label();
+            this.FovHeightValueLabel = new System.Windows.Forms.Label();
             this.ImageScanResolutionLabel = new System.Windows.Forms.Label();
-            this.EncoderResLabel = new System.Windows.Forms.Label();
-            this.ExposureLabel = new System.Windows.Forms.Label();
-            this.LineSpacerICamLabel = new System.Windows.Forms.Label();
-            this.tabPageLabel = new System.Windows.Forms.Label();
+            this.EncoderResolutionValueLabel = new System.Windows.Forms.Label();
+            this.ExposureValueLabel = new System.Windows.Forms.Label();
+            this.DecoderTimeoutValueLabel = new System.Windows.Forms.Label();
+            this.DecoderSettingsLabel = new System.Windows.Forms.Label();
             this.cancelButton = new System.Windows.Forms.Button();
             this.okButton = new System.Windows.Forms.Button();
-            this.CalibrationScanResolutionLabel = new System.Windows.Forms.Label();
+            this.MinEncoderPosLabel = new System.Windows.Forms.Label();
             this.PreviewTab = new System.Windows.Forms.TabControl();
             this.DecoderTab = new System.Windows.Forms.TabPage();
             this.autoTuneCheckBox = new System.Windows.Forms.CheckBox();
             this.PreviewTab.SuspendLayout();
             this.SuspendLayout();
             // 
-            // AcqIntervalMsLabel
+            // AcqIntervalUmLabel
             // 
-            this.AcqIntervalMsLabel.AutoSize = true;
-            this.AcqIntervalMsLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.AcqIntervalMsLabel.Location = new System.Drawing.Point(11, 34);
-            this.AcqIntervalMsLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.AcqIntervalMsLabel.Name = "AcqIntervalMsLabel";
-            this.AcqIntervalMsLabel.Size = new System.Drawing.Size(166, 17);
-            this.AcqIntervalMsLabel.TabIndex = 1;
-            this.AcqIntervalMsLabel.Text = "Acq Interval Um (um/pulse)";
+            this.AcqIntervalUmLabel.AutoSize = true;
+            this.AcqIntervalUmLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.AcqIntervalUmLabel.Location = new System.Drawing.Point(11, 34);
+            this.AcqIntervalUmLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.AcqIntervalUmLabel.Name = "AcqIntervalMsLabel";
+            this.AcqIntervalUmLabel.Size = new System.Drawing.Size(166, 17);
+            this.AcqIntervalUmLabel.TabIndex = 1;
+            this.AcqIntervalUmLabel.Text = "Acq Interval Um (um/pulse)";
             // 
             // EncoderResolutionLabel
             // 
@@ -247,16 +247,16 @@ namespace BottomScanSetupTool
             this.ExposureUsLabel.TabIndex = 3;
             this.ExposureUsLabel.Text = "Exposure Time (us/px)";
             // 
-            // LineSpacerICamCalLabel
+            // DecoderTimeoutMsLabel
             // 
-            this.LineSpacerICamCalLabel.AutoSize = true;
-            this.LineSpacerICamCalLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.LineSpacerICamCalLabel.Location = new System.Drawing.Point(11, 118);
-            this.LineSpacerICamCalLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.LineSpacerICamCalLabel.Name = "LineSpacerICamCalLabel";
-            this.LineSpacerICamCalLabel.Size = new System.Drawing.Size(143, 17);
-            this.LineSpacerICamCalLabel.TabIndex = 4;
-            this.LineSpacerICamCalLabel.Text = "Decoder Timeout (ms)";
+            this.DecoderTimeoutMsLabel.AutoSize = true;
+            this.DecoderTimeoutMsLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.DecoderTimeoutMsLabel.Location = new System.Drawing.Point(11, 118);
+            this.DecoderTimeoutMsLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.DecoderTimeoutMsLabel.Name = "LineSpacerICamCalLabel";
+            this.DecoderTimeoutMsLabel.Size = new System.Drawing.Size(143, 17);
+            this.DecoderTimeoutMsLabel.TabIndex = 4;
+            this.DecoderTimeoutMsLabel.Text = "Decoder Timeout (ms)";
             // 
             // FovHeightPxLabel
             // 
@@ -282,17 +282,17 @@ namespace BottomScanSetupTool
             this.MaxEncoderRateLabel.TabIndex = 10;
             this.MaxEncoderRateLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // FovHeightLabel
+            // FovHeightValueLabel
             // 
-            this.FovHeightLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.FovHeightLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.FovHeightLabel.Location = new System.Drawing.Point(317, 146);
-            this.FovHeightLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.FovHeightLabel.Name = "FovHeightLabel";
-            this.FovHeightLabel.Size = new System.Drawing.Size(58, 17);
-            this.FovHeightLabel.TabIndex = 11;
-            this.FovHeightLabel.Text = "-";
-            this.FovHeightLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.FovHeightValueLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.FovHeightValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.FovHeightValueLabel.Location = new System.Drawing.Point(317, 146);
+            this.FovHeightValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.FovHeightValueLabel.Name = "FovHeightLabel";
+            this.FovHeightValueLabel.Size = new System.Drawing.Size(58, 17);
+            this.FovHeightValueLabel.TabIndex = 11;
+            this.FovHeightValueLabel.Text = "-";
+            this.FovHeightValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
             // ImageScanResolutionLabel
             // 
@@ -306,52 +306,52 @@ namespace BottomScanSetupTool
             this.ImageScanResolutionLabel.Text = "-";
             this.ImageScanResolutionLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // EncoderResLabel
+            // EncoderResolutionValueLabel
             // 
-            this.EncoderResLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.EncoderResLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.EncoderResLabel.Location = new System.Drawing.Point(317, 62);
-            this.EncoderResLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.EncoderResLabel.Name = "EncoderResLabel";
-            this.EncoderResLabel.Size = new System.Drawing.Size(58, 17);
-            this.EncoderResLabel.TabIndex = 13;
-            this.EncoderResLabel.Text = "-";
-            this.EncoderResLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.EncoderResolutionValueLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.EncoderResolutionValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.EncoderResolutionValueLabel.Location = new System.Drawing.Point(317, 62);
+            this.EncoderResolutionValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.EncoderResolutionValueLabel.Name = "EncoderResLabel";
+            this.EncoderResolutionValueLabel.Size = new System.Drawing.Size(58, 17);
+            this.EncoderResolutionValueLabel.TabIndex = 13;
+            this.EncoderResolutionValueLabel.Text = "-";
+            this.EncoderResolutionValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // ExposureLabel
+            // ExposureValueLabel
             // 
-            this.ExposureLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.ExposureLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ExposureLabel.Location = new System.Drawing.Point(317, 90);
-            this.ExposureLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.ExposureLabel.Name = "ExposureLabel";
-            this.ExposureLabel.Size = new System.Drawing.Size(58, 17);
-            this.ExposureLabel.TabIndex = 14;
-            this.ExposureLabel.Text = "-";
-            this.ExposureLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.ExposureValueLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.ExposureValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.ExposureValueLabel.Location = new System.Drawing.Point(317, 90);
+            this.ExposureValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.ExposureValueLabel.Name = "ExposureLabel";
+            this.ExposureValueLabel.Size = new System.Drawing.Size(58, 17);
+            this.ExposureValueLabel.TabIndex = 14;
+            this.ExposureValueLabel.Text = "-";
+            this.ExposureValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // LineSpacerICamLabel
+            // DecoderTimeoutValueLabel
             // 
-            this.LineSpacerICamLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.LineSpacerICamLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.LineSpacerICamLabel.Location = new System.Drawing.Point(317, 118);
-            this.LineSpacerICamLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.LineSpacerICamLabel.Name = "LineSpacerICamLabel";
-            this.LineSpacerICamLabel.Size = new System.Drawing.Size(58, 17);
-            this.LineSpacerICamLabel.TabIndex = 15;
-            this.LineSpacerICamLabel.Text = "-";
-            this.LineSpacerICamLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.DecoderTimeoutValueLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.DecoderTimeoutValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.DecoderTimeoutValueLabel.Location = new System.Drawing.Point(317, 118);
+            this.DecoderTimeoutValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.DecoderTimeoutValueLabel.Name = "LineSpacerICamLabel";
+            this.DecoderTimeoutValueLabel.Size = new System.Drawing.Size(58, 17);
+            this.DecoderTimeoutValueLabel.TabIndex = 15;
+            this.DecoderTimeoutValueLabel.Text = "-";
+            this.DecoderTimeoutValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // tabPageLabel
+            // DecoderSettingsLabel
             // 
-            this.tabPageLabel.AutoSize = true;
-            this.tabPageLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.tabPageLabel.Location = new System.Drawing.Point(11, 174);
-            this.tabPageLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.tabPageLabel.Name = "tabPageLabel";
-            this.tabPageLabel.Size = new System.Drawing.Size(125, 17);
-            this.tabPageLabel.TabIndex = 18;
-            this.tabPageLabel.Text = "Decoder Settings";
+            this.DecoderSettingsLabel.AutoSize = true;
+            this.DecoderSettingsLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.DecoderSettingsLabel.Location = new System.Drawing.Point(11, 174);
+            this.DecoderSettingsLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.DecoderSettingsLabel.Name = "tabPageLabel";
+            this.DecoderSettingsLabel.Size = new System.Drawing.Size(125, 17);
+            this.DecoderSettingsLabel.TabIndex = 18;
+            this.DecoderSettingsLabel.Text = "Decoder Settings";
             // 
             // cancelButton
             // 
@@ -378,18 +378,18 @@ namespace BottomScanSetupTool
             this.okButton.UseVisualStyleBackColor = true;
             this.okButton.Click += new System.EventHandler(this.okButton_Click);
             // 
-            // CalibrationScanResolutionLabel
+            // MinEncoderPosLabel
             // 
-            this.CalibrationScanResolutionLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.MinEncoderPosLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.CalibrationScanResolutionLabel.AutoSize = true;
-            this.CalibrationScanResolutionLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.CalibrationScanResolutionLabel.ForeColor = System.Drawing.Color.FromArgb(192, 0, 0);
-            this.CalibrationScanResolutionLabel.Location = new System.Drawing.Point(12, 6);
-            this.CalibrationScanResolutionLabel.Name = "CalibrationScanResolutionLabel";
-            this.CalibrationScanResolutionLabel.Size = new System.Drawing.Size(307, 15);
-            this.CalibrationScanResolutionLabel.TabIndex = 21;
-            this.CalibrationScanResolutionLabel.Text = "Min Encoder Pos To Resume Capture (Encoder Ticks)";
+            this.MinEncoderPosLabel.AutoSize = true;
+            this.MinEncoderPosLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.MinEncoderPosLabel.ForeColor = System.Drawing.Color.FromArgb(192, 0, 0);
+            this.MinEncoderPosLabel.Location = new System.Drawing.Point(12, 6);
+            this.MinEncoderPosLabel.Name = "CalibrationScanResolutionLabel";
+            this.MinEncoderPosLabel.Size = new System.Drawing.Size(307, 15);
+            this.MinEncoderPosLabel.TabIndex = 21;
+            this.MinEncoderPosLabel.Text = "Min Encoder Pos To Resume Capture (Encoder Ticks)";
             // 
             // PreviewTab
             // 
@@ -432,21 +432,21 @@ namespace BottomScanSetupTool
             this.ClientSize = new System.Drawing.Size(394, 677);
             this.Controls.Add(this.autoTuneCheckBox);
             this.Controls.Add(this.PreviewTab);
-            this.Controls.Add(this.CalibrationScanResolutionLabel);
+            this.Controls.Add(this.MinEncoderPosLabel);
             this.Controls.Add(this.okButton);
             this.Controls.Add(this.cancelButton);
-            this.Controls.Add(this.tabPageLabel);
-            this.Controls.Add(this.LineSpacerICamLabel);
-            this.Controls.Add(this.ExposureLabel);
-            this.Controls.Add(this.EncoderResLabel);
+            this.Controls.Add(this.DecoderSettingsLabel);
+            this.Controls.Add(this.DecoderTimeoutValueLabel);
+            this.Controls.Add(this.ExposureValueLabel);
+            this.Controls.Add(this.EncoderResolutionValueLabel);
             this.Controls.Add(this.ImageScanResolutionLabel);
-            this.Controls.Add(this.FovHeightLabel);
+            this.Controls.Add(this.FovHeightValueLabel);
             this.Controls.Add(this.MaxEncoderRateLabel);
             this.Controls.Add(this.FovHeightPxLabel);
-            this.Controls.Add(this.LineSpacerICamCalLabel);
+            this.Controls.Add(this.DecoderTimeoutMsLabel);
             this.Controls.Add(this.ExposureUsLabel);
             this.Controls.Add(this.EncoderResolutionLabel);
-            this.Controls.Add(this.AcqIntervalMsLabel);
+            this.Controls.Add(this.AcqIntervalUmLabel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.MaximumSize = new System.Drawing.Size(800, 817);
             this.MinimumSize = new System.Drawing.Size(338, 457);
