@@ -268,7 +268,7 @@ namespace BottomScanSetupTool
 			lineNameTextBox.Size = new System.Drawing.Size(260, 87);
 			lineNameTextBox.TabIndex = 5;
 			lineNameTextBox.Validating += new System.ComponentModel.CancelEventHandler(LineNameTextBox_Validating);
-			okButton.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Bottom);
+			okButton.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Bottom;
 			okButton.Location = new System.Drawing.Point(523, 403);
 			okButton.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
 			okButton.Name = "OK";
