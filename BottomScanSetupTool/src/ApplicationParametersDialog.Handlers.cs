@@ -94,7 +94,7 @@ namespace BottomScanSetupTool
 
         private void OnExposureModeChanged(object sender, EventArgs e)
         {
-            // Index 0 means no custom offset, so the text is cleared along with disabling the box.
+            // Index 0 means no custom exposure, so the text is cleared along with disabling the box.
             if (exposureComboBox.SelectedIndex != 0)
             {
                 customExposureTextBox.Enabled = true;
@@ -146,7 +146,7 @@ namespace BottomScanSetupTool
             SetCheckerboardControlsFromConfig();
 
             // The last entry in the board list counts as the custom board, so a custom entry must
-            // stay last. Only then can the camera pose controls be edited.
+            // stay last. Only then can the board size controls be edited.
             bool customBoard = calibrationBoardComboBox.SelectedIndex == calibrationBoardComboBox.Items.Count - 1;
             boardWidthUpDown.Enabled = customBoard;
             boardHeightUpDown.Enabled = customBoard;
