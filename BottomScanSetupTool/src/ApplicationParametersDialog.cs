@@ -21,79 +21,79 @@ namespace BottomScanSetupTool
         private System.ComponentModel.IContainer components;
         private Label statusLabel;
         private ToolTip toolTip;
-        private Label warningLabel;
+        private Label maxCodeLengthUnitLabel;
         private Label beltSpeedLabel;
         private TextBox beltSpeedTextBox;
-        private Label beltSpeedUnitLabel;
+        private Label maxCodeLengthLabel;
         private TextBox maxCodeLengthTextBox;
-        private TextBox lengthTextBox;
+        private TextBox targetResolutionTextBox;
         private Label targetResolutionLabel;
         private TextBox mrsGroupNameTextBox;
         private Label mrsGroupNameLabel;
         private TextBox triggerSourceDistanceTextBox;
         private Label triggerSourceDistanceLabel;
-        private Label noteLabel;
-        private Label headingLabel;
+        private Label targetResolutionUnitLabel;
+        private Label triggerSourceDistanceUnitLabel;
         private Button okButton;
-        private Button cancelButton;
+        private Button loadButton;
         private ErrorProvider errorProvider;
         private Label firstTimeNoteLabel;
         private ComboBox inputTypeComboBox;
         private Label inputTypeLabel;
-        private PictureBox inputTypeDiagram;
-        private PictureBox directionDiagram;
+        private PictureBox downstreamDiagram;
+        private PictureBox upstreamDiagram;
         private ComboBox modelComboBox;
-        private Label resolutionLabel;
-        private Label thresholdLabel;
+        private Label triggerOnDelayUnitLabel;
+        private Label triggerOnDelayLabel;
         private TextBox masterTriggerOnDelayTextBox;
-        private GroupBox directionGroupBox;
-        private Label checkerboardLabel;
+        private GroupBox triggerGroupBox;
+        private Label loadParametersLabel;
         private GroupBox measurementGroupBox;
-        private GroupBox exposureGroupBox;
-        private RadioButton directionForwardRadio;
-        private Label directionLabel;
+        private GroupBox directionGroupBox;
+        private RadioButton downstreamRadioButton;
+        private Label downstreamLabel;
         private Label directionHintLabel;
-        private RadioButton directionReverseRadio;
+        private RadioButton upstreamRadioButton;
         private GroupBox unitsGroupBox;
         private RadioButton metricRadioButton;
         private RadioButton imperialRadioButton;
-        private Button firstTimeButton;
-        private Label beltSpeedHintLabel;
+        private Button cancelButton;
+        private Label triggerOffDelayUnitLabel;
         private TextBox masterTriggerOffDelayTextBox;
         private Label triggerOffDelayLabel;
-        private Label triggerOnDelayLabel;
+        private Label encoderResolutionLabel;
         private Label exposureLabel;
-        private Label codeBlockLabel;
-        private Label pitchLabel;
+        private Label customExposureUnitLabel;
+        private Label encoderResolutionUnitLabel;
         private ComboBox encoderResolutionComboBox;
         private ComboBox exposureComboBox;
-        private Label encoderResolutionLabel;
-        private TextBox customOffsetTextBox;
+        private Label customExposureLabel;
+        private TextBox customExposureTextBox;
         private TableLayoutPanel mainLayoutPanel;
         private TableLayoutPanel measurementLayoutPanel;
         private TableLayoutPanel unitsLayoutPanel;
-        private Label unitsLabel;
-        private Button helpButton;
-        private FlowLayoutPanel buttonPanel;
-        private TableLayoutPanel parametersLayoutPanel;
+        private Label saveParametersLabel;
+        private Button saveButton;
+        private FlowLayoutPanel parametersFlowPanel;
+        private TableLayoutPanel buttonLayoutPanel;
         private Panel contentPanel;
-        private GroupBox codeGroupBox;
-        private TableLayoutPanel codeLayoutPanel;
-        private Label checkerboardRowsLabel;
-        private Label checkerboardColumnsLabel;
+        private GroupBox checkerboardGroupBox;
+        private TableLayoutPanel checkerboardLayoutPanel;
+        private Label boardWidthUnitLabel;
+        private Label boardHeightUnitLabel;
+        private Label gridPitchUnitLabel;
+        private Label boardWidthLabel;
+        private Label boardHeightLabel;
+        private Label codeBlockSizeUnitLabel;
+        private Label codePitchUnitLabel;
         private Label gridPitchLabel;
-        private Label codePitchLabel;
         private Label codeBlockSizeLabel;
-        private Label widthLabel;
-        private Label heightLabel;
-        private Label calibrationLabel;
-        private Label masterTriggerLabel;
         private Label calibrationNoteLabel;
-        private NumericUpDown cameraHeightUpDown;
+        private NumericUpDown boardWidthUpDown;
         private NumericUpDown checkerboardHeightUpDown;
         private NumericUpDown cameraTiltUpDown;
-        private NumericUpDown cameraYawUpDown;
-        private NumericUpDown cameraRollUpDown;
+        private NumericUpDown codeBlockSizeUpDown;
+        private NumericUpDown codePitchUpDown;
         private ComboBox calibrationBoardComboBox;
         private Label checkerboardTypeLabel;
 
@@ -104,11 +104,13 @@ namespace BottomScanSetupTool
         {
             encoderResolutions = Enum.GetValues(typeof(EncoderResolution)).Cast<EncoderResolution>().ToList();
 
-            var p = new BSInstallationParameters
+            // Assigned before InitializeComponent and LoadParametersIntoControls because
+            // LoadParametersIntoControls reads InstallationParameters.
+            currentParameters = new BSInstallationParameters
             {
-                TargetResolution_dpmm = 6.76,
+                TargetResolution_dpmm = BSConstants.DM474TargetDpmm,
                 TargetResolutionThreshold_dpi = 2,
-                BeltSpeed_mps = 3,
+                BeltSpeed_mps = BSConstants.DM474DefaultBeltSpeed,
                 MaxCodeLength_mm = 140,
                 MasterTriggerOnDelay_mm = 0,
                 MasterTriggerOffDelay_mm = 0,
@@ -121,10 +123,6 @@ namespace BottomScanSetupTool
                 CalibrationCheckerboard = new CalibrationCheckerBoard()
             };
 
-            // Assigned before InitializeComponent and ApplyLanguage because ApplyLanguage reads
-            // InstallationParameters.
-            currentParameters = p;
-
             InitializeComponent();
 
             inputTypeComboBox.DataSource = new List<BSInputType>() { BSInputType.Input0, BSInputType.Input1, BSInputType.Input2, BSInputType.Input3 };
@@ -133,11 +131,11 @@ namespace BottomScanSetupTool
 
             // Runs after the data sources are bound so SelectedItem and SelectedIndex can be set.
             // The measurementSystem field starts at the enum's default here.
-            ApplyLanguage();
+            LoadParametersIntoControls();
 
             if (firstTime)
             {
-                firstTimeButton.Visible = false;
+                cancelButton.Visible = false;
 
                 measurementSystem = MeasurementSystem.Metric;
             }
@@ -180,7 +178,7 @@ namespace BottomScanSetupTool
         {
             InstallationParameters = appParams;
            
-            ApplyLanguage();
+            LoadParametersIntoControls();
         }
 
         /// <summary>
@@ -188,7 +186,7 @@ namespace BottomScanSetupTool
         /// form is first switched to metric, then switched back to imperial if it was imperial
         /// before, which converts the freshly loaded values.
         /// </summary>
-        private void ApplyLanguage()
+        private void LoadParametersIntoControls()
         {
             var oldMeasurementSystem = measurementSystem;
 
@@ -200,13 +198,13 @@ namespace BottomScanSetupTool
 
             maxCodeLengthTextBox.Text = InstallationParameters.MaxCodeLength_mm.ToString();
             beltSpeedTextBox.Text = InstallationParameters.BeltSpeed_mps.ToString();
-            lengthTextBox.Text = InstallationParameters.TargetResolution_dpmm.ToString();
+            targetResolutionTextBox.Text = InstallationParameters.TargetResolution_dpmm.ToString();
             mrsGroupNameTextBox.Text = InstallationParameters.MRSGroupName;
             masterTriggerOnDelayTextBox.Text = InstallationParameters.MasterTriggerOnDelay_mm.ToString();
             masterTriggerOffDelayTextBox.Text = InstallationParameters.MasterTriggerOffDelay_mm.ToString();
             triggerSourceDistanceTextBox.Text = InstallationParameters.MeasuredTriggerSourceDistance_mm.ToString();
-            directionForwardRadio.Checked = InstallationParameters.Direction == BSDirection.Downstream;
-            directionReverseRadio.Checked = InstallationParameters.Direction == BSDirection.Upstream;
+            downstreamRadioButton.Checked = InstallationParameters.Direction == BSDirection.Downstream;
+            upstreamRadioButton.Checked = InstallationParameters.Direction == BSDirection.Upstream;
 
             // Compares against the known board constants; anything else is treated as a custom
             // board and selects the last combo entry.
@@ -232,8 +230,8 @@ namespace BottomScanSetupTool
             // An Exposure of 0 selects the first exposure option and leaves the custom text empty.
             // Any other value selects the second option and shows the number.
             exposureComboBox.SelectedIndex = InstallationParameters.Exposure == 0 ? 0 : 1;
-            customOffsetTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
-            // IndexOf returns -1 when MRSResolution is not in the list.
+            customExposureTextBox.Text = InstallationParameters.Exposure == 0 ? "" : InstallationParameters.Exposure.ToString();
+            // IndexOf returns -1 when EncoderResolution is not in the list.
             encoderResolutionComboBox.SelectedIndex = encoderResolutions.IndexOf(InstallationParameters.EncoderResolution);
             if (oldMeasurementSystem == MeasurementSystem.Imperial)
             {
@@ -243,7 +241,7 @@ namespace BottomScanSetupTool
             var targetResolution = InstallationParameters.TargetResolution_dpmm;
             // Exact double comparison against the stored resolution. Any value other than 6.76 or
             // 8.24 selects the third model entry.
-            modelComboBox.SelectedIndex = targetResolution == 6.76 ? 0 : targetResolution == 8.24 ? 1 : 2;
+            modelComboBox.SelectedIndex = targetResolution == BSConstants.DM474TargetDpmm ? 0 : targetResolution == BSConstants.DM475TargetDpmm ? 1 : 2;
 
             // Runs the controls' validation so any error markers reflect the loaded values.
             ValidateChildren();
@@ -251,25 +249,24 @@ namespace BottomScanSetupTool
 
         /// <summary>
         /// Copies the checkerboard dimensions into the numeric controls. Assigning a value outside
-        /// a control's Minimum/Maximum throws, and the casts require the board to be a
-        /// CalibrationCheckerBoard.
+        /// a control's Minimum/Maximum throws.
         /// </summary>
         private void SetCheckerboardControlsFromConfig()
         {
-            cameraRollUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.CodePitch;
+            codePitchUpDown.Value = 
+                InstallationParameters.CalibrationCheckerboard.CodePitch;
 
             cameraTiltUpDown.Value = 
-                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch;
+                (decimal) InstallationParameters.CalibrationCheckerboard.GridPitch;
 
-            cameraHeightUpDown.Value = 
-                (decimal) ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).Width;
+            boardWidthUpDown.Value = 
+                InstallationParameters.CalibrationCheckerboard.Width;
 
-            cameraDistanceUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.Height;
+            boardHeightUpDown.Value = 
+                InstallationParameters.CalibrationCheckerboard.Height;
             
-            cameraYawUpDown.Value = 
-                (decimal) InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
+            codeBlockSizeUpDown.Value = 
+                InstallationParameters.CalibrationCheckerboard.CodeBlockSize;
         }        
 
         /// <summary>
@@ -282,13 +279,13 @@ namespace BottomScanSetupTool
             measurementSystem = MeasurementSystem.Imperial;
 
             // Max code length
-            double lengthInInches;
+            double lengthInMillimetres;
             string maxCodeLengthAsInches;
-            if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInInches))
+            if (double.TryParse(maxCodeLengthTextBox.Text, out lengthInMillimetres))
             {
                 // For example, 140 mm / 25.4 = 5.5118 in; four places bring the millimetres back
                 // unchanged.
-                maxCodeLengthAsInches = System.Math.Round(lengthInInches / 25.4, 4).ToString();
+                maxCodeLengthAsInches = System.Math.Round(lengthInMillimetres / 25.4, 4).ToString();
             }
             else
             {
@@ -296,16 +293,16 @@ namespace BottomScanSetupTool
             }
 
             maxCodeLengthTextBox.Text = maxCodeLengthAsInches;
-            warningLabel.Text = "in";
+            maxCodeLengthUnitLabel.Text = "in";
 
             // Belt speed
-            double beltSpeedInInchesPerSecond;
+            double beltSpeedInMetresPerSecond;
             string beltSpeedAsImperial;
-            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInInchesPerSecond))
+            if (double.TryParse(beltSpeedTextBox.Text, out beltSpeedInMetresPerSecond))
             {
                 // m/s to ft/min: for example, 3 m/s / 0.00508 = 590.55 ft/min. Rounding to two
                 // places means repeated unit switches can drift the stored value slightly.
-                beltSpeedAsImperial = System.Math.Round(beltSpeedInInchesPerSecond / 0.00508, 2).ToString();
+                beltSpeedAsImperial = System.Math.Round(beltSpeedInMetresPerSecond / 0.00508, 2).ToString();
             }
             else
             {
@@ -316,28 +313,28 @@ namespace BottomScanSetupTool
             statusLabel.Text = "ft/min";
 
             // Target resolution
-            double resolutionInDotsPerInch;
+            double resolutionInDotsPerMillimetre;
             string resolutionAsImperial;
-            if (double.TryParse(lengthTextBox.Text, out resolutionInDotsPerInch))
+            if (double.TryParse(targetResolutionTextBox.Text, out resolutionInDotsPerMillimetre))
             {
                 // Dots per mm times 25.4 gives dots per inch: for example, 6.76 dpmm becomes 171.7
                 // dpi.
-                resolutionAsImperial = System.Math.Round(resolutionInDotsPerInch * 25.4, 2).ToString();
+                resolutionAsImperial = System.Math.Round(resolutionInDotsPerMillimetre * BSConstants.ResolutionConversionParam, 2).ToString();
             }
             else
             {
-                resolutionAsImperial = lengthTextBox.Text;
+                resolutionAsImperial = targetResolutionTextBox.Text;
             }
 
-            lengthTextBox.Text = resolutionAsImperial;
-            noteLabel.Text = "dpi";
+            targetResolutionTextBox.Text = resolutionAsImperial;
+            targetResolutionUnitLabel.Text = "dpi";
 
             // Trigger source to camera 1 distance
-            double mtsDistanceInInches;
+            double mtsDistanceInMillimetres;
             string mtsDistanceAsImperial;
-            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInInches))
+            if (double.TryParse(triggerSourceDistanceTextBox.Text, out mtsDistanceInMillimetres))
             {
-                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInInches / 25.4, 4).ToString();
+                mtsDistanceAsImperial = System.Math.Round(mtsDistanceInMillimetres / 25.4, 4).ToString();
             }
             else
             {
@@ -345,7 +342,7 @@ namespace BottomScanSetupTool
             }
 
             triggerSourceDistanceTextBox.Text = mtsDistanceAsImperial;
-            headingLabel.Text = "in";
+            triggerSourceDistanceUnitLabel.Text = "in";
         }
 
         /// <summary>
@@ -370,7 +367,7 @@ namespace BottomScanSetupTool
             }
 
             maxCodeLengthTextBox.Text = maxCodeLengthAsMM;
-            warningLabel.Text = "mm";
+            maxCodeLengthUnitLabel.Text = "mm";
 
             // Belt speed
             double beltSpeed;
@@ -391,17 +388,17 @@ namespace BottomScanSetupTool
             // Target resolution
             double resolution;
             string resolutionAsMetric;
-            if (double.TryParse(lengthTextBox.Text, out resolution))
+            if (double.TryParse(targetResolutionTextBox.Text, out resolution))
             {
-                resolutionAsMetric = System.Math.Round(resolution / 25.4, 2).ToString();
+                resolutionAsMetric = System.Math.Round(resolution / BSConstants.ResolutionConversionParam, 2).ToString();
             }
             else
             {
-                resolutionAsMetric = lengthTextBox.Text;
+                resolutionAsMetric = targetResolutionTextBox.Text;
             }
 
-            lengthTextBox.Text = resolutionAsMetric;
-            noteLabel.Text = "dpmm";
+            targetResolutionTextBox.Text = resolutionAsMetric;
+            targetResolutionUnitLabel.Text = "dpmm";
 
             // Trigger source to camera 1 distance
             double mtsDistance;
@@ -416,7 +413,7 @@ namespace BottomScanSetupTool
             }
 
             triggerSourceDistanceTextBox.Text = mtsDistanceAsMetric;
-            headingLabel.Text = "mm";
+            triggerSourceDistanceUnitLabel.Text = "mm";
         }
 
         /// <summary>
@@ -456,16 +453,16 @@ namespace BottomScanSetupTool
                 // Unparseable custom exposure text throws; the catch below reports it.
                 if (exposureComboBox.SelectedIndex != 0)
                 {
-                    exposure = int.Parse(customOffsetTextBox.Text);
+                    exposure = int.Parse(customExposureTextBox.Text);
                 }
                 InstallationParameters.Exposure = exposure;
-                InstallationParameters.Direction = directionForwardRadio.Checked ? BSDirection.Downstream : BSDirection.Upstream;
+                InstallationParameters.Direction = downstreamRadioButton.Checked ? BSDirection.Downstream : BSDirection.Upstream;
                 InstallationParameters.InputType = (BSInputType) inputTypeComboBox.SelectedItem;
 
                 // Convert text to calibration setup tool settings.
                 InstallationParameters.MaxCodeLength_mm = Convert.ToDouble(maxCodeLengthTextBox.Text);
                 InstallationParameters.BeltSpeed_mps = Convert.ToDouble(beltSpeedTextBox.Text);
-                InstallationParameters.TargetResolution_dpmm = Convert.ToDouble(lengthTextBox.Text);
+                InstallationParameters.TargetResolution_dpmm = Convert.ToDouble(targetResolutionTextBox.Text);
                 InstallationParameters.MRSGroupName = mrsGroupNameTextBox.Text;
                 InstallationParameters.MeasuredTriggerSourceDistance_mm = Convert.ToDouble(triggerSourceDistanceTextBox.Text);
                 InstallationParameters.MasterTriggerOnDelay_mm = Convert.ToDouble(masterTriggerOnDelayTextBox.Text);
@@ -473,19 +470,19 @@ namespace BottomScanSetupTool
 
                 // Decimal to int casts truncate any fractional part of the numeric controls.
                 InstallationParameters.CalibrationCheckerboard.Width = 
-                    (int) cameraHeightUpDown.Value;
+                    (int) boardWidthUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.Height = 
-                    (int) cameraDistanceUpDown.Value;
+                    (int) boardHeightUpDown.Value;
 
-                ((CalibrationCheckerBoard)InstallationParameters.CalibrationCheckerboard).GridPitch = 
+                InstallationParameters.CalibrationCheckerboard.GridPitch = 
                     (double) cameraTiltUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodeBlockSize = 
-                    (int) cameraYawUpDown.Value;
+                    (int) codeBlockSizeUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodePitch = 
-                    (int) cameraRollUpDown.Value;
+                    (int) codePitchUpDown.Value;
             }
             catch (Exception ex)
             {
