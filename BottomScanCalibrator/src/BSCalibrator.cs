@@ -40,31 +40,31 @@ namespace BottomScanCalibrator
 
         #region Private Members
 
-        private readonly Cog3DVect2Collection XVanishingPointContainer;
+        private readonly Cog3DVect2Collection _vanishingPoints;
         public CogCalibCheckerboard CheckerboardTool;
 
-        private string _EulerOrder = "XYZ";
+        private string _eulerOrder = "XYZ";
         public double TargetGapCenterPosition = BSConstants.GetTargetGapCenterPosition(BSStaticConstants.DefaultDevice);
         private readonly List<CogFitLineResult> _xLineFits;
         private readonly List<CogFitLineResult> _yLineFits;
-        private double _GridPitch = 5.0;
-        private CogLineSegment _TopGapLine;
-        private int _LeftClip;
-        private int _RightClip;
-        private CogLineSegment _BottomGapLine;
+        private double _gridPitch = 5.0;
+        private CogLineSegment _topGapLine;
+        private int _leftClip;
+        private int _rightClip;
+        private CogLineSegment _bottomGapLine;
         private readonly Cog3DVect2Collection _pointsRaw2D;
         private readonly Cog3DVect3Collection _pointsModel3D;
         private double _pan;
         private double _tilt;
         private double _checkerRoll;
         private double _conveyorRoll;
-        private double _DPI;
+        private double _dpi;
         private bool _isPerspectiveReady;
         private bool _isRollReady;
         private bool _panNearParallel;
         private bool _tiltNearParallel;
         private double _targetDPI = 211;
-        private double _targetDPI_Threshold = 11;
+        private double _targetDPIThreshold = 11;
 
         /// <summary>
         /// Roll algorithm should be optimized for the next step. (Scanning or calibration)
@@ -80,7 +80,7 @@ namespace BottomScanCalibrator
 
         public BSCalibrator(string deviceType)
         {
-            XVanishingPointContainer = new Cog3DVect2Collection();
+            _vanishingPoints = new Cog3DVect2Collection();
             CheckerboardTool = new CogCalibCheckerboard
             {
                 ComputationMode = CogCalibFixComputationModeConstants.PerspectiveAndRadialWarp,
@@ -104,8 +104,8 @@ namespace BottomScanCalibrator
         /// </value>
         public double GridPitch
         {
-            get => _GridPitch;
-            set => _GridPitch = value;
+            get => _gridPitch;
+            set => _gridPitch = value;
         }
 
         /// <value>
@@ -123,8 +123,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public CogLineSegment TopGapLine
         {
-            get => _TopGapLine;
-            private set => _TopGapLine = value;
+            get => _topGapLine;
+            private set => _topGapLine = value;
         }
 
         /// <summary>
@@ -132,10 +132,10 @@ namespace BottomScanCalibrator
         /// </summary>
         public int LeftClip
         {
-            get => _LeftClip;
+            get => _leftClip;
             // The clip is bounded at 0. RightClip is bounded at the last sensor column, so
             // SetDeviceType must run before it to set Ox.
-            private set => _LeftClip = Math.Max(value, 0);
+            private set => _leftClip = Math.Max(value, 0);
         }
 
         /// <summary>
@@ -143,8 +143,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public int RightClip
         {
-            get => _RightClip;
-            private set => _RightClip = Math.Min(value, (Ox * 2) - 1);
+            get => _rightClip;
+            private set => _rightClip = Math.Min(value, (Ox * 2) - 1);
         }
 
         /// <summary>
@@ -152,8 +152,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public CogLineSegment BottomGapLine
         {
-            get => _BottomGapLine;
-            private set => _BottomGapLine = value;
+            get => _bottomGapLine;
+            private set => _bottomGapLine = value;
         }
 
         /// <value>
@@ -169,19 +169,19 @@ namespace BottomScanCalibrator
         /// <value>
         /// The X vanishing point, the intersection of all lines parallel to the X-reticle, in image coordinates.
         /// </value>
-        public Cog3DVect2 XVanishingPoint => XVanishingPointContainer.Count != 2 ? new Cog3DVect2(0, 0) : XVanishingPointContainer[0];
+        public Cog3DVect2 XVanishingPoint => _vanishingPoints.Count != 2 ? new Cog3DVect2(0, 0) : _vanishingPoints[0];
 
         /// <value>
         /// The Y vanishing point, the intersection of all lines parallel to the Y-reticle, in image coordinates.
         /// </value>
-        public Cog3DVect2 YVanishingPoint => XVanishingPointContainer.Count != 2 ? new Cog3DVect2(0, 0) : XVanishingPointContainer[1];
+        public Cog3DVect2 YVanishingPoint => _vanishingPoints.Count != 2 ? new Cog3DVect2(0, 0) : _vanishingPoints[1];
 
         /// <value>
         /// The Euler axes order used for converting a rotation matrix to Euler form.
         /// </value>
         public string EulerOrder
         {
-            get => _EulerOrder;
+            get => _eulerOrder;
             set
             {
                 // The value is accepted only if it is a permutation of X, Y and Z. Anything else
@@ -192,7 +192,7 @@ namespace BottomScanCalibrator
                 if (value.Length < 3 || sortedEulerOrder != "XYZ")
                     return;
 
-                _EulerOrder = value;
+                _eulerOrder = value;
                 // Settings have changed, so need to update the angle calculations
                 CalculateEulerAngles();
             }
@@ -245,8 +245,8 @@ namespace BottomScanCalibrator
         /// </value>
         public double DPI
         {
-            get => _DPI;
-            private set => _DPI = value;
+            get => _dpi;
+            private set => _dpi = value;
         }
 
         /// <summary>
@@ -321,8 +321,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPIThreshold
         {
-            get => _targetDPI_Threshold;
-            set => _targetDPI_Threshold = value;
+            get => _targetDPIThreshold;
+            set => _targetDPIThreshold = value;
         }
 
         /// <summary>
@@ -821,22 +821,22 @@ namespace BottomScanCalibrator
 
         bool CalculateVanishingPoints(ICogImage checkerboardTargetImage)
         {
-            XVanishingPointContainer.Clear();
+            _vanishingPoints.Clear();
 
-            XVanishingPointContainer.Add(CalculateEulerAngles3d("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
+            _vanishingPoints.Add(CalculateEulerAngles3d("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
             PanNearParallel = panNearParallel;
 
-            XVanishingPointContainer.Add(CalculateEulerAngles3d("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
+            _vanishingPoints.Add(CalculateEulerAngles3d("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
             TiltNearParallel = tiltNearParallel;
 
             // Swap the vanishing points when the first one lies closer to the vertical axis
-            if (Abs(XVanishingPointContainer[0].X) < Abs(XVanishingPointContainer[0].Y))
+            if (Abs(_vanishingPoints[0].X) < Abs(_vanishingPoints[0].Y))
             {
-                XVanishingPointContainer.Add(XVanishingPointContainer[0]);
-                XVanishingPointContainer.RemoveAt(0);
+                _vanishingPoints.Add(_vanishingPoints[0]);
+                _vanishingPoints.RemoveAt(0);
             }
 
-            // XVanishingPointContainer must hold exactly two entries here, or the angles are left
+            // _vanishingPoints must hold exactly two entries here, or the angles are left
             // unchanged and false is returned.
             bool success = CalculateEulerAngles();
             NormalizeEulerAngles();
@@ -989,7 +989,7 @@ namespace BottomScanCalibrator
         bool CalculateEulerAngles()
         {
             // Validate that the perspective fit was a success
-            if (XVanishingPointContainer.Count != 2) return false;
+            if (_vanishingPoints.Count != 2) return false;
             // Ox and Oy are half the sensor width and height, so the vanishing points are measured
             // from the image center. Ps and f are in mm, so Ps / f turns a pixel offset into a ray
             // slope on a unit-depth image plane.
@@ -997,22 +997,22 @@ namespace BottomScanCalibrator
             var y = Oy;
             var x_s = Ps;
             var f_s = f;
-            // A = K^-1 * XVanishingPointContainer[0]
+            // A = K^-1 * _vanishingPoints[0]
             Cog3DVect3 XVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (XVanishingPointContainer[0].X - x) / f_s,
+                x_s * (_vanishingPoints[0].X - x) / f_s,
                 // This uses cached X and Y vanishing points
-                x_s * (XVanishingPointContainer[0].Y - y) / f_s,
+                x_s * (_vanishingPoints[0].Y - y) / f_s,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
 
-            // B = K^-1 * XVanishingPointContainer[1]
+            // B = K^-1 * _vanishingPoints[1]
             Cog3DVect3 YVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (XVanishingPointContainer[1].X - x) / f_s,
+                x_s * (_vanishingPoints[1].X - x) / f_s,
                 // This uses cached X and Y vanishing points
-                x_s * (XVanishingPointContainer[1].Y - y) / f_s,
+                x_s * (_vanishingPoints[1].Y - y) / f_s,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
@@ -1034,7 +1034,7 @@ namespace BottomScanCalibrator
             {
                 container.Add(ZVanishingPointModel);
 
-                string rotationSegment = _EulerOrder;
+                string rotationSegment = _eulerOrder;
 
                 // Each supported order reads the angles from different matrix entries. An order
                 // not listed here sets all three angles to 0 rather than failing, even though the
