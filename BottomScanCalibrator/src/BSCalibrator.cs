@@ -823,10 +823,10 @@ namespace BottomScanCalibrator
         {
             _vanishingPoints.Clear();
 
-            _vanishingPoints.Add(CalculateEulerAngles3d("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
+            _vanishingPoints.Add(CalculateVanishingPoint("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
             PanNearParallel = panNearParallel;
 
-            _vanishingPoints.Add(CalculateEulerAngles3d("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
+            _vanishingPoints.Add(CalculateVanishingPoint("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
             TiltNearParallel = tiltNearParallel;
 
             // Swap the vanishing points when the first one lies closer to the vertical axis
@@ -849,41 +849,41 @@ namespace BottomScanCalibrator
         /// <param name="panTiltDimension">The axis of the line set.</param>
         /// <param name="lineSet">The fitted lines.</param>
         /// <param name="image">The checkerboard image.</param>
-        /// <param name="panOrRollExceeds90DegreeDeviation">Set when the lines are nearly parallel.</param>
+        /// <param name="nearParallel">Set when the lines are nearly parallel.</param>
         /// <returns>The vanishing point in image coordinates.</returns>
-        Cog3DVect2 CalculateEulerAngles3d(string panTiltDimension, List<CogFitLineResult> lineSet, ICogImage image, out bool panOrRollExceeds90DegreeDeviation)
+        Cog3DVect2 CalculateVanishingPoint(string panTiltDimension, List<CogFitLineResult> lineSet, ICogImage image, out bool nearParallel)
         {
-            panOrRollExceeds90DegreeDeviation = false;
+            nearParallel = false;
             
             // calculate vanishing points from line intersections within each axis set of lines
             double cumulativeX = 0d;
             double cumulativeY = 0d;
 
-            Cog3DVect2Collection intersectionXResults = new Cog3DVect2Collection();
+            Cog3DVect2Collection intersections = new Cog3DVect2Collection();
 
             // Each line in the first half is intersected with the lines in the second half, from
             // its own index plus Count / 2 onward. This pairs lines that are far apart, where
             // intersections are better conditioned. With fewer than two lines there are no
             // intersections, and the averages below divide by zero.
-            for (int lineIntersectionResult = 0; lineIntersectionResult < lineSet.Count / 2; lineIntersectionResult++)
+            for (int firstLine = 0; firstLine < lineSet.Count / 2; firstLine++)
             {
-                for (int lineIntersectionCounter = lineIntersectionResult + (lineSet.Count / 2); lineIntersectionCounter < lineSet.Count; lineIntersectionCounter++)
+                for (int secondLine = firstLine + (lineSet.Count / 2); secondLine < lineSet.Count; secondLine++)
                 {
                     if (
                         CogMath.IntersectLineLine(
-                            lineSet[lineIntersectionResult].GetLine(),
-                            lineSet[lineIntersectionCounter].GetLine(),
+                            lineSet[firstLine].GetLine(),
+                            lineSet[secondLine].GetLine(),
                             image,
-                            out int results_x,
-                            out double results_x_coord,
-                            out double results_y_coord,
-                            out double result_lean
+                            out int numPoints,
+                            out double intersectionX,
+                            out double intersectionY,
+                            out double angle
                             )
                         )
                     {
-                        cumulativeX += results_x_coord;
-                        cumulativeY += results_y_coord;
-                        intersectionXResults.Add(new Cog3DVect2(results_x_coord, results_y_coord));
+                        cumulativeX += intersectionX;
+                        cumulativeY += intersectionY;
+                        intersections.Add(new Cog3DVect2(intersectionX, intersectionY));
                     }
                     else
                         Console.WriteLine("Error calculating {0} vanishing point", panTiltDimension);
@@ -891,30 +891,30 @@ namespace BottomScanCalibrator
             }            
 
             // Take average of all vanishing points
-            Cog3DVect2 XvpRaw = new Cog3DVect2(cumulativeX / intersectionXResults.Count, cumulativeY / intersectionXResults.Count);
+            Cog3DVect2 averageIntersection = new Cog3DVect2(cumulativeX / intersections.Count, cumulativeY / intersections.Count);
 
             // calculate the distance of each intersection from the average, in order to remove outliers from vanishing point set
-            List<double> VanishingPointVectorLenSquareDeviation = intersectionXResults.Select(vp => (vp - XvpRaw).Length).ToList();
+            List<double> intersectionDistances = intersections.Select(vp => (vp - averageIntersection).Length).ToList();
             // Take the average distance
-            double squareDeviationAverage = VanishingPointVectorLenSquareDeviation.Average();
+            double distanceAverage = intersectionDistances.Average();
             // Find standard deviation
-            double squareDeviationStdDev = Math.Sqrt(VanishingPointVectorLenSquareDeviation.Average(vp_m => { return Pow(vp_m - squareDeviationAverage, 2); }));
+            double distanceStdDev = Math.Sqrt(intersectionDistances.Average(distance => { return Pow(distance - distanceAverage, 2); }));
 
             // Log how much of an effect the standard deviation is having on the tilt tool output
-            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation stddev: {1}", panTiltDimension, squareDeviationStdDev));
-            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation Average: {1}", panTiltDimension, squareDeviationAverage));
+            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation stddev: {1}", panTiltDimension, distanceStdDev));
+            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation Average: {1}", panTiltDimension, distanceAverage));
 
             // Remove vectors lying more than three standard deviations above the average
-            int count = 0;
+            int removedCount = 0;
             // Removal is one value at a time, always the largest distance, and the two lists stay
             // index-aligned. The mean and standard deviation are not recomputed, so the loop only
             // removes values above the original threshold.
-            while (VanishingPointVectorLenSquareDeviation.Any(vp_m => { return vp_m - squareDeviationAverage > squareDeviationStdDev * 3; }))
+            while (intersectionDistances.Any(distance => { return distance - distanceAverage > distanceStdDev * 3; }))
             {
-                int deviatingVectorIndex = VanishingPointVectorLenSquareDeviation.IndexOf(VanishingPointVectorLenSquareDeviation.Max());
-                VanishingPointVectorLenSquareDeviation.RemoveAt(deviatingVectorIndex);
-                intersectionXResults.RemoveAt(deviatingVectorIndex);
-                ++count;
+                int deviatingVectorIndex = intersectionDistances.IndexOf(intersectionDistances.Max());
+                intersectionDistances.RemoveAt(deviatingVectorIndex);
+                intersections.RemoveAt(deviatingVectorIndex);
+                ++removedCount;
             }
 
             CogTransform2DPerspectiveAndRadial perspectiveTransform =
@@ -926,28 +926,28 @@ namespace BottomScanCalibrator
                 // The test is true only when the intersections fall on both sides of 0, meaning
                 // neither side holds all of them. The lines are treated as near parallel only when
                 // the perspective coefficient is also below 4.5e-05.
-                if (intersectionXResults.Count(vp => vp.X < 0) != intersectionXResults.Count && intersectionXResults.Count(vp => vp.X >= 0) != intersectionXResults.Count)
+                if (intersections.Count(vp => vp.X < 0) != intersections.Count && intersections.Count(vp => vp.X >= 0) != intersections.Count)
                 {
                     Console.WriteLine("X vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DX: {0}", perspectiveTransform.PerspectiveDX));
-                    if (Abs(perspectiveTransform.PerspectiveDX) < 4.5e-05) { panOrRollExceeds90DegreeDeviation = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDX) < 4.5e-05) { nearParallel = true; }
                 }
             }
             else if (panTiltDimension == "Y")
             {
-                if (intersectionXResults.Count(vp => vp.Y < 0) != intersectionXResults.Count && intersectionXResults.Count(vp => vp.Y >= 0) != intersectionXResults.Count)
+                if (intersections.Count(vp => vp.Y < 0) != intersections.Count && intersections.Count(vp => vp.Y >= 0) != intersections.Count)
                 {
                     Console.WriteLine("Y vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DY: {0}", perspectiveTransform.PerspectiveDY));
-                    if (Abs(perspectiveTransform.PerspectiveDY) < 4.5e-05) { panOrRollExceeds90DegreeDeviation = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDY) < 4.5e-05) { nearParallel = true; }
                 }
             }
 
             // Log output
-            Console.WriteLine("Removed {0} outliers for vanishing point {1}", count, panTiltDimension);
+            Console.WriteLine("Removed {0} outliers for vanishing point {1}", removedCount, panTiltDimension);
             // The result is the mean of the remaining intersections, not a fitted estimate. An
             // empty set gives NaN.
-            return LinearLeastSquaresEstimate(intersectionXResults);
+            return AveragePoint(intersections);
         }
 
         /// <summary>
@@ -970,7 +970,7 @@ namespace BottomScanCalibrator
         /// </summary>
         /// <param name="vps"></param>
         /// <returns></returns>
-        static Cog3DVect2 LinearLeastSquaresEstimate(Cog3DVect2Collection vps)
+        static Cog3DVect2 AveragePoint(Cog3DVect2Collection vps)
         {
             double cumulativeX = 0, cumulativeY = 0;
             foreach (var vp in vps)
