@@ -993,90 +993,84 @@ namespace BottomScanCalibrator
             // Ox and Oy are half the sensor width and height, so the vanishing points are measured
             // from the image center. Ps and f are in mm, so Ps / f turns a pixel offset into a ray
             // slope on a unit-depth image plane.
-            var x = Ox;
-            var y = Oy;
-            var x_s = Ps;
-            var f_s = f;
             // A = K^-1 * _vanishingPoints[0]
-            Cog3DVect3 XVanishingPointModel = new Cog3DVect3(
+            Cog3DVect3 xVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (_vanishingPoints[0].X - x) / f_s,
+                Ps * (_vanishingPoints[0].X - Ox) / f,
                 // This uses cached X and Y vanishing points
-                x_s * (_vanishingPoints[0].Y - y) / f_s,
+                Ps * (_vanishingPoints[0].Y - Oy) / f,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
 
             // B = K^-1 * _vanishingPoints[1]
-            Cog3DVect3 YVanishingPointModel = new Cog3DVect3(
+            Cog3DVect3 yVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (_vanishingPoints[1].X - x) / f_s,
+                Ps * (_vanishingPoints[1].X - Ox) / f,
                 // This uses cached X and Y vanishing points
-                x_s * (_vanishingPoints[1].Y - y) / f_s,
+                Ps * (_vanishingPoints[1].Y - Oy) / f,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
 
             // C = A x B
             // Isolate row vectors and last row for unit vector calculation
-            Cog3DVect3 ZVanishingPointModel = new Cog3DVect3(
-                    (XVanishingPointModel.Y - YVanishingPointModel.Y) / (XVanishingPointModel.Length * YVanishingPointModel.Length),
-                    (YVanishingPointModel.X - XVanishingPointModel.X) / (XVanishingPointModel.Length * YVanishingPointModel.Length),
-                    (XVanishingPointModel.X * YVanishingPointModel.Y - YVanishingPointModel.X * XVanishingPointModel.Y) / (XVanishingPointModel.Length * YVanishingPointModel.Length)
+            Cog3DVect3 zVanishingPointModel = new Cog3DVect3(
+                    (xVanishingPointModel.Y - yVanishingPointModel.Y) / (xVanishingPointModel.Length * yVanishingPointModel.Length),
+                    (yVanishingPointModel.X - xVanishingPointModel.X) / (xVanishingPointModel.Length * yVanishingPointModel.Length),
+                    (xVanishingPointModel.X * yVanishingPointModel.Y - yVanishingPointModel.X * xVanishingPointModel.Y) / (xVanishingPointModel.Length * yVanishingPointModel.Length)
             );
 
             // Rotation matrix columns
-            using (Cog3DVect3Collection container = new Cog3DVect3Collection()
+            using (Cog3DVect3Collection rotationColumns = new Cog3DVect3Collection()
             {
-                new Cog3DVect3(XVanishingPointModel.X / XVanishingPointModel.Length, XVanishingPointModel.Y / XVanishingPointModel.Length, 1 / XVanishingPointModel.Length),
-                new Cog3DVect3(YVanishingPointModel.X / YVanishingPointModel.Length, YVanishingPointModel.Y / YVanishingPointModel.Length, 1 / YVanishingPointModel.Length)
+                new Cog3DVect3(xVanishingPointModel.X / xVanishingPointModel.Length, xVanishingPointModel.Y / xVanishingPointModel.Length, 1 / xVanishingPointModel.Length),
+                new Cog3DVect3(yVanishingPointModel.X / yVanishingPointModel.Length, yVanishingPointModel.Y / yVanishingPointModel.Length, 1 / yVanishingPointModel.Length)
             })
             {
-                container.Add(ZVanishingPointModel);
-
-                string rotationSegment = _eulerOrder;
+                rotationColumns.Add(zVanishingPointModel);
 
                 // Each supported order reads the angles from different matrix entries. An order
                 // not listed here sets all three angles to 0 rather than failing, even though the
                 // method still returns true.
-                if (rotationSegment == "ZXY")
+                if (_eulerOrder == "ZXY")
                 {
-                    Pan = Atan2(container[2].X, container[2].Z) * 180 / PI;
-                    Tilt = Asin(-1 * container[2].Y) * 180 / PI;
-                    CheckerRoll = Atan2(container[0].Y, container[1].Y) * 180 / PI;
+                    Pan = Atan2(rotationColumns[2].X, rotationColumns[2].Z) * 180 / PI;
+                    Tilt = Asin(-1 * rotationColumns[2].Y) * 180 / PI;
+                    CheckerRoll = Atan2(rotationColumns[0].Y, rotationColumns[1].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "YXZ")
+                else if (_eulerOrder == "YXZ")
                 {
-                    Pan = Atan2(-1 * container[0].Z, container[2].Z) * 180 / PI;
-                    Tilt = Asin(container[1].Z) * 180 / PI;
-                    CheckerRoll = Atan2(-1 * container[1].X, container[1].Y) * 180 / PI;
+                    Pan = Atan2(-1 * rotationColumns[0].Z, rotationColumns[2].Z) * 180 / PI;
+                    Tilt = Asin(rotationColumns[1].Z) * 180 / PI;
+                    CheckerRoll = Atan2(-1 * rotationColumns[1].X, rotationColumns[1].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "XYZ")
+                else if (_eulerOrder == "XYZ")
                 {
                     // Asin is used for the middle axis of the order, so that angle comes out in
                     // -90..90. The Atan2 angles can span -180..180 and are folded later by
                     // NormalizeEulerAngles.
-                    Pan = Asin(-1 * container[0].Z) * 180 / PI;
-                    Tilt = Atan2(container[1].Z, container[2].Z) * 180 / PI;
-                    CheckerRoll = Atan2(container[0].Y, container[0].X) * 180 / PI;
+                    Pan = Asin(-1 * rotationColumns[0].Z) * 180 / PI;
+                    Tilt = Atan2(rotationColumns[1].Z, rotationColumns[2].Z) * 180 / PI;
+                    CheckerRoll = Atan2(rotationColumns[0].Y, rotationColumns[0].X) * 180 / PI;
                 }
-                else if (rotationSegment == "ZYX")
+                else if (_eulerOrder == "ZYX")
                 {
-                    Pan = Asin(container[2].X) * 180 / PI;
-                    Tilt = Atan2(-1 * container[2].Y, container[2].Z) * 180 / PI;
-                    CheckerRoll = Atan2(-1 * container[1].X, container[0].X) * 180 / PI;
+                    Pan = Asin(rotationColumns[2].X) * 180 / PI;
+                    Tilt = Atan2(-1 * rotationColumns[2].Y, rotationColumns[2].Z) * 180 / PI;
+                    CheckerRoll = Atan2(-1 * rotationColumns[1].X, rotationColumns[0].X) * 180 / PI;
                 }
-                else if (rotationSegment == "XZY")
+                else if (_eulerOrder == "XZY")
                 {
-                    Pan = Atan2(-1 * container[0].Z, container[0].X) * 180 / PI;
-                    Tilt = Atan2(-1 * container[2].Y, container[1].Y) * 180 / PI;
-                    CheckerRoll = Asin(container[0].Y) * 180 / PI;
+                    Pan = Atan2(-1 * rotationColumns[0].Z, rotationColumns[0].X) * 180 / PI;
+                    Tilt = Atan2(-1 * rotationColumns[2].Y, rotationColumns[1].Y) * 180 / PI;
+                    CheckerRoll = Asin(rotationColumns[0].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "YZX")
+                else if (_eulerOrder == "YZX")
                 {
-                    Pan = Atan2(container[2].X, container[0].X) * 180 / PI;
-                    Tilt = Atan2(container[1].Z, container[1].Y) * 180 / PI;
-                    CheckerRoll = Asin(-1 * container[1].X) * 180 / PI;
+                    Pan = Atan2(rotationColumns[2].X, rotationColumns[0].X) * 180 / PI;
+                    Tilt = Atan2(rotationColumns[1].Z, rotationColumns[1].Y) * 180 / PI;
+                    CheckerRoll = Asin(-1 * rotationColumns[1].X) * 180 / PI;
                 }
                 else
                 {
