@@ -387,13 +387,12 @@ namespace BottomScanCalibrator
         {
             get
             {
-                // Items 0 and 1 are top and bottom, so this midpoint is vertical, despite its
-                // name. Items 2 and 3 are left and right. GetCalibratorResult passes Item1 as
-                // StageCenter.
-                int horizontal_midpoint = (int)UsableFov.GetRange(0, 2).Average();
-                int vertical_midpoint = (int)UsableFov.GetRange(2, 2).Average();
+                // Items 0 and 1 are top and bottom, so Item1 is the vertical midpoint. Items 2 and
+                // 3 are left and right. GetCalibratorResult passes Item1 as StageCenter.
+                int vertical_midpoint = (int)UsableFov.GetRange(0, 2).Average();
+                int horizontal_midpoint = (int)UsableFov.GetRange(2, 2).Average();
 
-                return new Tuple<int, int>(horizontal_midpoint, vertical_midpoint);
+                return new Tuple<int, int>(vertical_midpoint, horizontal_midpoint);
             }
         }
 
@@ -470,7 +469,7 @@ namespace BottomScanCalibrator
             // Get in pixels
             for (int pointNum = 0; pointNum < CheckerboardTool.NumPoints; pointNum++)
             {
-                CheckerboardTool.GetUncalibratedPoint(pointNum, out double temp_x, out double temp_y);
+                CheckerboardTool.GetUncalibratedPoint(pointNum, out double pixelX, out double pixelY);
                 PointsModel3D.Add(
                     new Cog3DVect3(
                         CheckerboardTool.GetRawCalibratedPointX(pointNum),
@@ -478,7 +477,7 @@ namespace BottomScanCalibrator
                         0
                         )
                     );
-                PointsRaw2D.Add(new Cog3DVect2(temp_x, temp_y));
+                PointsRaw2D.Add(new Cog3DVect2(pixelX, pixelY));
             }
 
             // Convert detections to line fits
@@ -614,7 +613,7 @@ namespace BottomScanCalibrator
                 roi = DetectROI(targetImage);
             }
 
-            CogLineMax FindLineMaxTool = new CogLineMax
+            CogLineMax lineMaxTool = new CogLineMax
             {
                 CoverageThreshold = 0.5,
                 LengthThreshold = 50,
@@ -625,14 +624,13 @@ namespace BottomScanCalibrator
                 FittingMode = CogLineMaxFittingModeConstants.Strict,
                 MaxNumLines = 10
             };
-            BSConveyorRollAlgorithmSearchModeConstants local_roll_algo_target = RollSearchMode;
 
-            if (local_roll_algo_target == BSConveyorRollAlgorithmSearchModeConstants.Coarse)
+            if (RollSearchMode == BSConveyorRollAlgorithmSearchModeConstants.Coarse)
             {
                 // Coarse mode uses a 10-degree line tolerance and a wide gradient kernel for soft
                 // edges. The strict mode uses 5 degrees and a 2 px kernel.
-                FindLineMaxTool.LineAngleTolerance = 0.17453292519943295;
-                FindLineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
+                lineMaxTool.LineAngleTolerance = 0.17453292519943295;
+                lineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
                 {
                     ContrastThreshold = 25,
                     GradientKernelSizeInPixels = 30,
@@ -642,8 +640,8 @@ namespace BottomScanCalibrator
             }
             else // use the stricter algorithm
             {
-                FindLineMaxTool.LineAngleTolerance = 5 * Math.PI / 180;
-                FindLineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
+                lineMaxTool.LineAngleTolerance = 5 * Math.PI / 180;
+                lineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
                 {
                     ContrastThreshold = 25,
                     GradientKernelSizeInPixels = 2,
@@ -652,15 +650,15 @@ namespace BottomScanCalibrator
                 };
             }
 
-            FindLineMaxTool.Polarity = CogLineMaxPolarityConstants.DarkToLight;
-            CogLineMaxResults fwdResults = FindLineMaxTool.Execute(targetImage, roi);
+            lineMaxTool.Polarity = CogLineMaxPolarityConstants.DarkToLight;
+            CogLineMaxResults fwdResults = lineMaxTool.Execute(targetImage, roi);
 
             // The top gap is the highest dark-to-light line. The bottom gap is the lowest
             // light-to-dark line.
             TopGapLine = fwdResults.Select(res => res.GetLineSegment()).OrderBy(seg => seg.MidpointY).FirstOrDefault();
 
-            FindLineMaxTool.Polarity = CogLineMaxPolarityConstants.LightToDark;
-            CogLineMaxResults revResults = FindLineMaxTool.Execute(targetImage, roi);
+            lineMaxTool.Polarity = CogLineMaxPolarityConstants.LightToDark;
+            CogLineMaxResults revResults = lineMaxTool.Execute(targetImage, roi);
 
             BottomGapLine = revResults.Select(res => res.GetLineSegment()).OrderByDescending(seg => seg.MidpointY).FirstOrDefault();
 
@@ -767,9 +765,8 @@ namespace BottomScanCalibrator
             {
                 var raw_points_sep_px = PointsRaw2D[i] - PointsRaw2D[0];
                 var raw_points_sep_mm = PointsModel3D[i] - PointsModel3D[0];
-                var dpmm_res = raw_points_sep_px.Length / raw_points_sep_mm.Length;
 
-                dpmm_list.Add(dpmm_res);
+                dpmm_list.Add(raw_points_sep_px.Length / raw_points_sep_mm.Length);
             }
 
             // With a single point the list is empty and Average throws. DPMM has already been set
@@ -1094,24 +1091,24 @@ namespace BottomScanCalibrator
             // The entries are the first axis alone, the first two axes reversed, and the full
             // order reversed. Each entry starts with the axis whose angle is folded. The rest of
             // the entry lists the axes whose angles change sign when that fold happens.
-            var EulerOrganization = new List<string>
+            var foldGroups = new List<string>
             {
                 EulerOrder.Substring(0, 1),
                 new string(EulerOrder.Substring(0, 2).Reverse().ToArray()),
                 new string(EulerOrder.Reverse().ToArray())
             };
 
-            foreach (string checkerboardAxis in EulerOrganization)
+            foreach (string axisGroup in foldGroups)
             {
-                char rotation = checkerboardAxis[0];
+                char foldedAxis = axisGroup[0];
 
-                switch (rotation)
+                switch (foldedAxis)
                 {
                     case 'X':
                         // Flip the other angles when the tilt lies outside the range
                         if (Tilt <= -90 || Tilt > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'Y')
                                     Pan *= -1;
@@ -1132,7 +1129,7 @@ namespace BottomScanCalibrator
                         // Flip the other angles when the pan lies outside the range
                         if (Pan <= -90 || Pan > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'X')
                                     Tilt *= -1;
@@ -1150,7 +1147,7 @@ namespace BottomScanCalibrator
                         // Flip the other angles when the checkerboard roll lies outside the range
                         if (CheckerRoll <= -90 || CheckerRoll > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'X')
                                     Tilt *= -1;
