@@ -330,8 +330,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double DPMM
         {
-            get => DPI / 25.4;
-            private set => DPI = value * 25.4;
+            get => DPI / BSConstants.ResolutionConversionParam;
+            private set => DPI = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <summary>
@@ -339,8 +339,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPMM
         {
-            get => TargetDPI / 25.4;
-            set => TargetDPI = value * 25.4;
+            get => TargetDPI / BSConstants.ResolutionConversionParam;
+            set => TargetDPI = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <summary>
@@ -348,8 +348,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPMMThreshold
         {
-            get => TargetDPIThreshold / 25.4;
-            set => TargetDPIThreshold = value * 25.4;
+            get => TargetDPIThreshold / BSConstants.ResolutionConversionParam;
+            set => TargetDPIThreshold = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <value>
@@ -449,7 +449,7 @@ namespace BottomScanCalibrator
         /// </summary>
         /// <param name="checkerboardTargetImage"></param>
         /// <param name="timeout_ms">Not used by the calculation. Optional, defaults to 15000</param>
-        public void RunPerspectiveTool(ICogImage checkerboardTargetImage, int timeout_ms = 15000)
+        public void RunPerspectiveTool(ICogImage checkerboardTargetImage, int timeout_ms = BSConstants.DefaultPerspectiveToolTimeout_ms)
         {
             // Uncalibrate for multiple uses in a row
             CheckerboardTool.Uncalibrate();
@@ -927,7 +927,7 @@ namespace BottomScanCalibrator
                 {
                     Console.WriteLine("X vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DX: {0}", perspectiveTransform.PerspectiveDX));
-                    if (Abs(perspectiveTransform.PerspectiveDX) < 4.5e-05) { nearParallel = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDX) < BSConstants.PDThreshold) { nearParallel = true; }
                 }
             }
             else if (panTiltDimension == "Y")
@@ -936,7 +936,7 @@ namespace BottomScanCalibrator
                 {
                     Console.WriteLine("Y vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DY: {0}", perspectiveTransform.PerspectiveDY));
-                    if (Abs(perspectiveTransform.PerspectiveDY) < 4.5e-05) { nearParallel = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDY) < BSConstants.PDThreshold) { nearParallel = true; }
                 }
             }
 

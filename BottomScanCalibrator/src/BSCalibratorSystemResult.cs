@@ -33,11 +33,11 @@ namespace BottomScanCalibrator {
         /// <summary>
         /// DPI and DPMM share one field; setting either one updates both.
         /// </summary>
-        public double SystemDPI { get { return SystemDPMM * 25.4; } private set { SystemDPMM = value / 25.4; } }
+        public double SystemDPI { get { return SystemDPMM * BSConstants.ResolutionConversionParam; } private set { SystemDPMM = value / BSConstants.ResolutionConversionParam; } }
         public double SystemDPMM { get { return _systemDpmm; } private set { _systemDpmm = value; } }
-        public double MinSystemDPI { get { return MinSystemDPMM * 25.4; } private set { MinSystemDPMM = value / 25.4; } }
+        public double MinSystemDPI { get { return MinSystemDPMM * BSConstants.ResolutionConversionParam; } private set { MinSystemDPMM = value / BSConstants.ResolutionConversionParam; } }
         public double MinSystemDPMM { get { return _minSystemDpmm; } private set { _minSystemDpmm = value; } }
-        public double MaxSystemDPI { get { return MaxSystemDPMM * 25.4; } private set { MaxSystemDPMM = value / 25.4; } }
+        public double MaxSystemDPI { get { return MaxSystemDPMM * BSConstants.ResolutionConversionParam; } private set { MaxSystemDPMM = value / BSConstants.ResolutionConversionParam; } }
         public double MaxSystemDPMM { get { return _maxSystemDpmm; } private set { _maxSystemDpmm = value; } }
         public int MinFovCenter { get { return _minFovCenter; } }
         public int MaxFovCenter { get { return _maxFovCenter; } }
@@ -75,11 +75,11 @@ namespace BottomScanCalibrator {
             BSToleranceStatus status = BSToleranceStatus.Undefined;
 
             //Ensure System Pan and its differentials have not exceeded 1.5 degrees
-            if (!double.IsNaN(SystemPan) && (Math.Abs(SystemPan) + SystemPanDiff > 1.5))
+            if (!double.IsNaN(SystemPan) && (Math.Abs(SystemPan) + SystemPanDiff > BSConstants.Panmax))
                 status |= BSToleranceStatus.FailPan;
 
             //Ensure System Tilt and its diferentials have not exceeded 1.5 degress
-            if (!double.IsNaN(SystemTilt) && (Math.Abs(SystemTilt) + SystemTiltDiff > 1.5))
+            if (!double.IsNaN(SystemTilt) && (Math.Abs(SystemTilt) + SystemTiltDiff > BSConstants.Tiltmax))
                 status |= BSToleranceStatus.FailTilt;
 
             //Ensure the positional offset is not greater than 50mm
@@ -87,7 +87,7 @@ namespace BottomScanCalibrator {
                 // A negative offset means the average field-of-view centre sits below the target
                 // gap centre, which is reported as FailPositionUp.
                 double positionOffset = AvgFovCenter - SystemTargGapCenterPosition;
-                if(Math.Abs(positionOffset) > 50)
+                if(Math.Abs(positionOffset) > BSConstants.GapCenterPositionDevMax)
                     if (positionOffset < 0)
                         status |= BSToleranceStatus.FailPositionUp;
                     else
@@ -104,16 +104,16 @@ namespace BottomScanCalibrator {
             }
 
             //Ensure the conveyor roll and its differentials have not exceeded 1 degree
-            if(!double.IsNaN(SystemConveyorRoll) && (Math.Abs(SystemConveyorRoll) + SystemRollDiff > 1))
+            if(!double.IsNaN(SystemConveyorRoll) && (Math.Abs(SystemConveyorRoll) + SystemRollDiff > BSConstants.Rollmax))
                 status |= BSToleranceStatus.FailRoll;
 
             // Only one Critical flag is added, so the else-if chain stops at the first axis that
             // exceeds its limit.
-            if(_readerDifferentials.Any(r => Math.Abs(r.Pan) > 1.5))
+            if(_readerDifferentials.Any(r => Math.Abs(r.Pan) > BSConstants.Panmax))
                 status |= BSToleranceStatus.Critical;
-            else if(_readerDifferentials.Any(r => Math.Abs(r.Tilt) > 1.5))
+            else if(_readerDifferentials.Any(r => Math.Abs(r.Tilt) > BSConstants.Tiltmax))
                 status |= BSToleranceStatus.Critical;
-            else if(_readerDifferentials.Any(r => Math.Abs(r.ConveyorRoll) > 1))
+            else if(_readerDifferentials.Any(r => Math.Abs(r.ConveyorRoll) > BSConstants.Rollmax))
                 status |= BSToleranceStatus.Critical;
 
             if(status != BSToleranceStatus.Undefined)
