@@ -25,7 +25,7 @@ namespace BottomScanCalibrator
             var tiltRad = tilt * Math.PI / 180.0;
             
             // compute correction required for legs based on pan/tilt.
-            var rotationAxisLength = 760.0 + ((numDevices - 4) * 150.0);
+            var rotationAxisLength = BSConstants.FrontWidth + ((numDevices - BSConstants.StandardReaderCount) * BSConstants.InterCameraPitch);
             var correction = new List<double> { 0, 0, 0, 0 };
             // Pan lifts only legs 2 and 3, so legs 1 and 4 stay at zero before the shift.
             correction[1] += rotationAxisLength * Math.Sin(panRad);
@@ -40,20 +40,20 @@ namespace BottomScanCalibrator
                 tiltRad *= -1;
             }
 
-            var t = 297 * Math.Sin(tiltRad);
+            var tiltCorrection = BSConstants.FrontToBackLength * Math.Sin(tiltRad);
             // Legs 1 and 2 take tilt by raising legs 3 and 4; legs 3 and 4 take it by lowering
             // legs 1 and 2.
             if ((int)leg < 3) {
-                correction[2] += t;
-                correction[3] += t;
+                correction[2] += tiltCorrection;
+                correction[3] += tiltCorrection;
             } else {
-                correction[0] -= t;
-                correction[1] -= t;
+                correction[0] -= tiltCorrection;
+                correction[1] -= tiltCorrection;
             }
 
-            // Every correction is divided by 1.25 in the same way as the resolution correction
+            // Every correction is divided by FootScrewPitch in the same way as the resolution correction
             // below.
-            return correction.Select((val)=>val / 1.25).ToList();
+            return correction.Select((val)=>val / BSConstants.FootScrewPitch).ToList();
         }
 
         public static double CalculateResolutionCorrections(double dpmm, double targetDpmm,
@@ -68,8 +68,7 @@ namespace BottomScanCalibrator
             double target = sensorWidth / (2 * targetDpmm * distance);
 
             // Positive when dpmm is below targetDpmm.
-            double dist = (current - target) / 1.25;
-            return dist;
+            return (current - target) / BSConstants.FootScrewPitch;
         }
     }
 }
