@@ -11,7 +11,7 @@ namespace BottomScanCalibrator
     {
         #region Private members
 
-        private double _gridPitch;
+        private double _gridPitchPixels;
         private CalibrationCheckerBoard _physicalCheckerBoard;
         private readonly List<int> _heightsPixels = new List<int>();
         private readonly List<int> _scanRowOffsets = new List<int>();
@@ -39,11 +39,11 @@ namespace BottomScanCalibrator
                 // The average pixels-per-physical-unit ratio times the physical pitch gives the
                 // grid pitch in pixels. For example, 10 px/mm times a 2 mm pitch is 20 px. This
                 // pixel pitch sets the field-of-view edge margin used below.
-                _gridPitch = GetAveragePointDistance(calibCheckerboard) * PhysicalCheckerBoard.GridPitch;
+                _gridPitchPixels = GetAveragePixelsPerUnit(calibCheckerboard) * PhysicalCheckerBoard.GridPitch;
 
                 var points = GetPointInfo(calibrationImage, calibCheckerboard);
                 var scores = GetScoreForOffset(points);
-                var result = new StitcherCalibrationResult
+                return new StitcherCalibrationResult
                 {
                     CalibrationPoints = points,
                     FinalScore = (double) points.Count(point => point.Found == FoundStatus.Found) /
@@ -52,12 +52,10 @@ namespace BottomScanCalibrator
                     RecommendedTransY = (int) Math.Round(GetWeightedScore(scores)),
                     SliceScores = scores
                 };
-
-                return result;
             }
         }
 
-        private int HeightsOffsetSum() =>
+        private int ScanRowOffsetCount() =>
             _scanRowOffsets == null ? 0 : _scanRowOffsets.Count;
 
         private void ParseSlices(string xml)
@@ -235,7 +233,7 @@ namespace BottomScanCalibrator
         {
             // There is one score per scan row offset. Index 0 stays 0 because the loop starts at
             // slice 1.
-            var scores = Enumerable.Repeat(0.0, HeightsOffsetSum()).ToList();
+            var scores = Enumerable.Repeat(0.0, ScanRowOffsetCount()).ToList();
 
             for (var slice = 1; slice < _heightsPixels.Count; slice++)
             {
@@ -261,10 +259,10 @@ namespace BottomScanCalibrator
             return scores;
         }
 
-        private bool BoardLocationOverlapsDataMatrixWithTolerance(double currentXMM, double currentYmm)
+        private bool BoardLocationOverlapsDataMatrixWithTolerance(double xPosition, double yPosition)
         {
-            var xTileIndex = (int) (currentXMM / PhysicalCheckerBoard.GridPitch);
-            var yTileIndex = (int) (currentYmm / PhysicalCheckerBoard.GridPitch);
+            var xTileIndex = (int) (xPosition / PhysicalCheckerBoard.GridPitch);
+            var yTileIndex = (int) (yPosition / PhysicalCheckerBoard.GridPitch);
 
             // The first two tile rows and columns are never treated as overlapping a data code.
             if (xTileIndex <= 1 || yTileIndex <= 1)
@@ -274,10 +272,10 @@ namespace BottomScanCalibrator
 
             // This is the tile's position within one code period. Tiles within CodeBlockSize of a
             // period boundary count as near a code in that axis.
-            var xPointDist = xTileIndex % PhysicalCheckerBoard.CodePitch;
+            var xTileDist = xTileIndex % PhysicalCheckerBoard.CodePitch;
 
-            if (xPointDist != 0 && xPointDist >= PhysicalCheckerBoard.CodeBlockSize &&
-                xPointDist <= PhysicalCheckerBoard.CodePitch - PhysicalCheckerBoard.CodeBlockSize)
+            if (xTileDist != 0 && xTileDist >= PhysicalCheckerBoard.CodeBlockSize &&
+                xTileDist <= PhysicalCheckerBoard.CodePitch - PhysicalCheckerBoard.CodeBlockSize)
             {
                 return false;
             }
@@ -293,7 +291,7 @@ namespace BottomScanCalibrator
         {
             // The margin is three quarters of a grid pitch in pixels, for example 15 px for a 20
             // px pitch. It is 0 when no points were found.
-            var nearEdge = 0.75 * _gridPitch;
+            var nearEdge = 0.75 * _gridPitchPixels;
 
             if (xPixel < nearEdge || xPixel > imageWidth - nearEdge ||
                 yPixel < nearEdge || yPixel > imageHeight - nearEdge)
@@ -314,7 +312,7 @@ namespace BottomScanCalibrator
             return false;
         }
 
-        private static double GetAveragePointDistance(CogCalibCheckerboard checkerboard)
+        private static double GetAveragePixelsPerUnit(CogCalibCheckerboard checkerboard)
         {
             var pointCount = checkerboard.NumPoints;
             // With no detected points, 0 is returned, so the pixel grid pitch and the edge margin
@@ -324,7 +322,7 @@ namespace BottomScanCalibrator
                 return 0;
             }
 
-            var averageSquareSizes = new List<double>();
+            var pixelDistanceRatios = new List<double>();
 
             for (int i = 0; i < pointCount; i++)
             {
@@ -342,14 +340,14 @@ namespace BottomScanCalibrator
                         checkerboard.GetUncalibratedPointY(j));
 
                     var physicalDistance = (rawPoint - otherRawPoint).Length;
-                    var rhs = (uncalibratedPoint - otherUncalibratedPoint).Length;
+                    var pixelDistance = (uncalibratedPoint - otherUncalibratedPoint).Length;
 
                     // Every pair of detected points adds one pixel-distance to physical-distance
                     // ratio, so the work grows with the square of the point count.
-                    averageSquareSizes.Add(rhs / physicalDistance);
+                    pixelDistanceRatios.Add(pixelDistance / physicalDistance);
                 }
             }
-            return averageSquareSizes.Average();
+            return pixelDistanceRatios.Average();
         }
     }
 }
