@@ -215,13 +215,13 @@ namespace BottomScanCalibrator
             // part. The result is their offsets averaged with the scores as weights. For example,
             // scores 1.0 and 0.64 with offsets 10 and 20 give (10 + 12.8) / 1.64, about 13.9. If
             // no slice qualifies, nothing is divided and the result is 0.
-            var sumOfSquares = sliceScores.Where(s => s >= Math.Pow(.8, 2)).Sum();
+            var sumOfSquares = sliceScores.Where(s => s >= Math.Pow(BSConstants.TrainingThreshold, 2)).Sum();
             var score = 0.0;
 
             // sliceScores has one entry per scan row offset, so these indices line up.
             for (var i = 0; i < _scanRowOffsets.Count; i++)
             {
-                if (sliceScores[i] >= Math.Pow(.8, 2))
+                if (sliceScores[i] >= Math.Pow(BSConstants.TrainingThreshold, 2))
                 {
                     score += sliceScores[i] * _scanRowOffsets[i] / sumOfSquares;
                 }

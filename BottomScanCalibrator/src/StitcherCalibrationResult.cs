@@ -42,7 +42,7 @@ namespace BottomScanCalibrator
                 var localSliceScores = SliceScores;
                 // Null scores fail, while an empty sequence passes. A score of exactly 0 is
                 // allowed through; any other must reach 0.64.
-                return localSliceScores?.All(sliceScore => sliceScore == 0 || sliceScore >= Math.Pow(0.8, 2)) ?? false;
+                return localSliceScores?.All(sliceScore => sliceScore == 0 || sliceScore >= Math.Pow(BSConstants.TrainingThreshold, 2)) ?? false;
             }
         }
 
