@@ -21,7 +21,7 @@ namespace BottomScanCalibrator {
         private readonly double _systemTargGapCenterPosition;
         private bool _enforcePosition;
         private readonly List<BSCalibratorAngleSet> _readerDifferentials;
-        private BSToleranceStatus _systemTolStatus;
+        private BSToleranceStatus _systemToleranceStatus;
         public double SystemPan { get { return _systemPan; } }
         public double SystemPanDiff { get { return _systemPanDiff; } }
         public double SystemTilt { get { return _systemTilt; } }
@@ -62,16 +62,16 @@ namespace BottomScanCalibrator {
         /// </summary>
         public BSToleranceStatus SystemToleranceStatus {
             get {
-                if(_systemTolStatus != BSToleranceStatus.Undefined)
-                    return _systemTolStatus;
-                return _systemTolStatus = calculateToleranceStatus();
+                if(_systemToleranceStatus != BSToleranceStatus.Undefined)
+                    return _systemToleranceStatus;
+                return _systemToleranceStatus = CalculateToleranceStatus();
             }
         }
         /// <summary>
         /// Failures are bit flags and combine. Pass or Undefined is only returned when no flag was
         /// set.
         /// </summary>
-        private BSToleranceStatus calculateToleranceStatus() {
+        private BSToleranceStatus CalculateToleranceStatus() {
             BSToleranceStatus status = BSToleranceStatus.Undefined;
 
             //Ensure System Pan and its differentials have not exceeded 1.5 degrees

@@ -32,7 +32,7 @@ namespace BottomScanCalibrator
         }
 
         /// <summary>
-        /// Hashes the same five fields Equals compares, so equal boards land in the same bucket;
+        /// Hashes five of the seven fields Equals compares, so equal boards land in the same bucket;
         /// unchecked lets the multiply wrap instead of throwing.
         /// </summary>
         public override int GetHashCode()

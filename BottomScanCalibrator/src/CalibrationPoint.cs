@@ -6,7 +6,7 @@ namespace BottomScanCalibrator
     /// </summary>
     public class CalibrationPoint
     {
-        private double _X;
+        private double _x;
         private double _y;
         private double _xPixel;
         private double _yPixel;
@@ -14,8 +14,8 @@ namespace BottomScanCalibrator
 
         public double X_mm
         {
-            get { return _X; }
-            set { _X = value; }
+            get { return _x; }
+            set { _x = value; }
         }
 
         public double Y_mm
