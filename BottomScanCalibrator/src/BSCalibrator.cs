@@ -40,31 +40,31 @@ namespace BottomScanCalibrator
 
         #region Private Members
 
-        private readonly Cog3DVect2Collection XVanishingPointContainer;
+        private readonly Cog3DVect2Collection _vanishingPoints;
         public CogCalibCheckerboard CheckerboardTool;
 
-        private string _EulerOrder = "XYZ";
+        private string _eulerOrder = "XYZ";
         public double TargetGapCenterPosition = BSConstants.GetTargetGapCenterPosition(BSStaticConstants.DefaultDevice);
         private readonly List<CogFitLineResult> _xLineFits;
         private readonly List<CogFitLineResult> _yLineFits;
-        private double _GridPitch = 5.0;
-        private CogLineSegment _TopGapLine;
-        private int _LeftClip;
-        private int _RightClip;
-        private CogLineSegment _BottomGapLine;
+        private double _gridPitch = 5.0;
+        private CogLineSegment _topGapLine;
+        private int _leftClip;
+        private int _rightClip;
+        private CogLineSegment _bottomGapLine;
         private readonly Cog3DVect2Collection _pointsRaw2D;
         private readonly Cog3DVect3Collection _pointsModel3D;
         private double _pan;
         private double _tilt;
         private double _checkerRoll;
         private double _conveyorRoll;
-        private double _DPI;
+        private double _dpi;
         private bool _isPerspectiveReady;
         private bool _isRollReady;
         private bool _panNearParallel;
         private bool _tiltNearParallel;
         private double _targetDPI = 211;
-        private double _targetDPI_Threshold = 11;
+        private double _targetDPIThreshold = 11;
 
         /// <summary>
         /// Roll algorithm should be optimized for the next step. (Scanning or calibration)
@@ -80,7 +80,7 @@ namespace BottomScanCalibrator
 
         public BSCalibrator(string deviceType)
         {
-            XVanishingPointContainer = new Cog3DVect2Collection();
+            _vanishingPoints = new Cog3DVect2Collection();
             CheckerboardTool = new CogCalibCheckerboard
             {
                 ComputationMode = CogCalibFixComputationModeConstants.PerspectiveAndRadialWarp,
@@ -104,8 +104,8 @@ namespace BottomScanCalibrator
         /// </value>
         public double GridPitch
         {
-            get => _GridPitch;
-            set => _GridPitch = value;
+            get => _gridPitch;
+            set => _gridPitch = value;
         }
 
         /// <value>
@@ -123,8 +123,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public CogLineSegment TopGapLine
         {
-            get => _TopGapLine;
-            private set => _TopGapLine = value;
+            get => _topGapLine;
+            private set => _topGapLine = value;
         }
 
         /// <summary>
@@ -132,10 +132,10 @@ namespace BottomScanCalibrator
         /// </summary>
         public int LeftClip
         {
-            get => _LeftClip;
+            get => _leftClip;
             // The clip is bounded at 0. RightClip is bounded at the last sensor column, so
             // SetDeviceType must run before it to set Ox.
-            private set => _LeftClip = Math.Max(value, 0);
+            private set => _leftClip = Math.Max(value, 0);
         }
 
         /// <summary>
@@ -143,8 +143,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public int RightClip
         {
-            get => _RightClip;
-            private set => _RightClip = Math.Min(value, (Ox * 2) - 1);
+            get => _rightClip;
+            private set => _rightClip = Math.Min(value, (Ox * 2) - 1);
         }
 
         /// <summary>
@@ -152,8 +152,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public CogLineSegment BottomGapLine
         {
-            get => _BottomGapLine;
-            private set => _BottomGapLine = value;
+            get => _bottomGapLine;
+            private set => _bottomGapLine = value;
         }
 
         /// <value>
@@ -169,19 +169,19 @@ namespace BottomScanCalibrator
         /// <value>
         /// The X vanishing point, the intersection of all lines parallel to the X-reticle, in image coordinates.
         /// </value>
-        public Cog3DVect2 XVanishingPoint => XVanishingPointContainer.Count != 2 ? new Cog3DVect2(0, 0) : XVanishingPointContainer[0];
+        public Cog3DVect2 XVanishingPoint => _vanishingPoints.Count != 2 ? new Cog3DVect2(0, 0) : _vanishingPoints[0];
 
         /// <value>
         /// The Y vanishing point, the intersection of all lines parallel to the Y-reticle, in image coordinates.
         /// </value>
-        public Cog3DVect2 YVanishingPoint => XVanishingPointContainer.Count != 2 ? new Cog3DVect2(0, 0) : XVanishingPointContainer[1];
+        public Cog3DVect2 YVanishingPoint => _vanishingPoints.Count != 2 ? new Cog3DVect2(0, 0) : _vanishingPoints[1];
 
         /// <value>
         /// The Euler axes order used for converting a rotation matrix to Euler form.
         /// </value>
         public string EulerOrder
         {
-            get => _EulerOrder;
+            get => _eulerOrder;
             set
             {
                 // The value is accepted only if it is a permutation of X, Y and Z. Anything else
@@ -192,7 +192,7 @@ namespace BottomScanCalibrator
                 if (value.Length < 3 || sortedEulerOrder != "XYZ")
                     return;
 
-                _EulerOrder = value;
+                _eulerOrder = value;
                 // Settings have changed, so need to update the angle calculations
                 CalculateEulerAngles();
             }
@@ -245,8 +245,8 @@ namespace BottomScanCalibrator
         /// </value>
         public double DPI
         {
-            get => _DPI;
-            private set => _DPI = value;
+            get => _dpi;
+            private set => _dpi = value;
         }
 
         /// <summary>
@@ -321,8 +321,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPIThreshold
         {
-            get => _targetDPI_Threshold;
-            set => _targetDPI_Threshold = value;
+            get => _targetDPIThreshold;
+            set => _targetDPIThreshold = value;
         }
 
         /// <summary>
@@ -330,8 +330,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double DPMM
         {
-            get => DPI / 25.4;
-            private set => DPI = value * 25.4;
+            get => DPI / BSConstants.ResolutionConversionParam;
+            private set => DPI = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <summary>
@@ -339,8 +339,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPMM
         {
-            get => TargetDPI / 25.4;
-            set => TargetDPI = value * 25.4;
+            get => TargetDPI / BSConstants.ResolutionConversionParam;
+            set => TargetDPI = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <summary>
@@ -348,8 +348,8 @@ namespace BottomScanCalibrator
         /// </summary>
         public double TargetDPMMThreshold
         {
-            get => TargetDPIThreshold / 25.4;
-            set => TargetDPIThreshold = value * 25.4;
+            get => TargetDPIThreshold / BSConstants.ResolutionConversionParam;
+            set => TargetDPIThreshold = value * BSConstants.ResolutionConversionParam;
         }
 
         /// <value>
@@ -387,13 +387,12 @@ namespace BottomScanCalibrator
         {
             get
             {
-                // Items 0 and 1 are top and bottom, so this midpoint is vertical, despite its
-                // name. Items 2 and 3 are left and right. GetCalibratorResult passes Item1 as
-                // StageCenter.
-                int horizontal_midpoint = (int)UsableFov.GetRange(0, 2).Average();
-                int vertical_midpoint = (int)UsableFov.GetRange(2, 2).Average();
+                // Items 0 and 1 are top and bottom, so Item1 is the vertical midpoint. Items 2 and
+                // 3 are left and right. GetCalibratorResult passes Item1 as StageCenter.
+                int vertical_midpoint = (int)UsableFov.GetRange(0, 2).Average();
+                int horizontal_midpoint = (int)UsableFov.GetRange(2, 2).Average();
 
-                return new Tuple<int, int>(horizontal_midpoint, vertical_midpoint);
+                return new Tuple<int, int>(vertical_midpoint, horizontal_midpoint);
             }
         }
 
@@ -450,7 +449,7 @@ namespace BottomScanCalibrator
         /// </summary>
         /// <param name="checkerboardTargetImage"></param>
         /// <param name="timeout_ms">Not used by the calculation. Optional, defaults to 15000</param>
-        public void RunPerspectiveTool(ICogImage checkerboardTargetImage, int timeout_ms = 15000)
+        public void RunPerspectiveTool(ICogImage checkerboardTargetImage, int timeout_ms = BSConstants.DefaultPerspectiveToolTimeout_ms)
         {
             // Uncalibrate for multiple uses in a row
             CheckerboardTool.Uncalibrate();
@@ -470,7 +469,7 @@ namespace BottomScanCalibrator
             // Get in pixels
             for (int pointNum = 0; pointNum < CheckerboardTool.NumPoints; pointNum++)
             {
-                CheckerboardTool.GetUncalibratedPoint(pointNum, out double temp_x, out double temp_y);
+                CheckerboardTool.GetUncalibratedPoint(pointNum, out double pixelX, out double pixelY);
                 PointsModel3D.Add(
                     new Cog3DVect3(
                         CheckerboardTool.GetRawCalibratedPointX(pointNum),
@@ -478,7 +477,7 @@ namespace BottomScanCalibrator
                         0
                         )
                     );
-                PointsRaw2D.Add(new Cog3DVect2(temp_x, temp_y));
+                PointsRaw2D.Add(new Cog3DVect2(pixelX, pixelY));
             }
 
             // Convert detections to line fits
@@ -614,7 +613,7 @@ namespace BottomScanCalibrator
                 roi = DetectROI(targetImage);
             }
 
-            CogLineMax FindLineMaxTool = new CogLineMax
+            CogLineMax lineMaxTool = new CogLineMax
             {
                 CoverageThreshold = 0.5,
                 LengthThreshold = 50,
@@ -625,14 +624,13 @@ namespace BottomScanCalibrator
                 FittingMode = CogLineMaxFittingModeConstants.Strict,
                 MaxNumLines = 10
             };
-            BSConveyorRollAlgorithmSearchModeConstants local_roll_algo_target = RollSearchMode;
 
-            if (local_roll_algo_target == BSConveyorRollAlgorithmSearchModeConstants.Coarse)
+            if (RollSearchMode == BSConveyorRollAlgorithmSearchModeConstants.Coarse)
             {
                 // Coarse mode uses a 10-degree line tolerance and a wide gradient kernel for soft
                 // edges. The strict mode uses 5 degrees and a 2 px kernel.
-                FindLineMaxTool.LineAngleTolerance = 0.17453292519943295;
-                FindLineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
+                lineMaxTool.LineAngleTolerance = 0.17453292519943295;
+                lineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
                 {
                     ContrastThreshold = 25,
                     GradientKernelSizeInPixels = 30,
@@ -642,8 +640,8 @@ namespace BottomScanCalibrator
             }
             else // use the stricter algorithm
             {
-                FindLineMaxTool.LineAngleTolerance = 5 * Math.PI / 180;
-                FindLineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
+                lineMaxTool.LineAngleTolerance = 5 * Math.PI / 180;
+                lineMaxTool.EdgeDetectionParams = new CogLineMaxEdgeDetectionParams
                 {
                     ContrastThreshold = 25,
                     GradientKernelSizeInPixels = 2,
@@ -652,15 +650,15 @@ namespace BottomScanCalibrator
                 };
             }
 
-            FindLineMaxTool.Polarity = CogLineMaxPolarityConstants.DarkToLight;
-            CogLineMaxResults fwdResults = FindLineMaxTool.Execute(targetImage, roi);
+            lineMaxTool.Polarity = CogLineMaxPolarityConstants.DarkToLight;
+            CogLineMaxResults fwdResults = lineMaxTool.Execute(targetImage, roi);
 
             // The top gap is the highest dark-to-light line. The bottom gap is the lowest
             // light-to-dark line.
             TopGapLine = fwdResults.Select(res => res.GetLineSegment()).OrderBy(seg => seg.MidpointY).FirstOrDefault();
 
-            FindLineMaxTool.Polarity = CogLineMaxPolarityConstants.LightToDark;
-            CogLineMaxResults revResults = FindLineMaxTool.Execute(targetImage, roi);
+            lineMaxTool.Polarity = CogLineMaxPolarityConstants.LightToDark;
+            CogLineMaxResults revResults = lineMaxTool.Execute(targetImage, roi);
 
             BottomGapLine = revResults.Select(res => res.GetLineSegment()).OrderByDescending(seg => seg.MidpointY).FirstOrDefault();
 
@@ -767,9 +765,8 @@ namespace BottomScanCalibrator
             {
                 var raw_points_sep_px = PointsRaw2D[i] - PointsRaw2D[0];
                 var raw_points_sep_mm = PointsModel3D[i] - PointsModel3D[0];
-                var dpmm_res = raw_points_sep_px.Length / raw_points_sep_mm.Length;
 
-                dpmm_list.Add(dpmm_res);
+                dpmm_list.Add(raw_points_sep_px.Length / raw_points_sep_mm.Length);
             }
 
             // With a single point the list is empty and Average throws. DPMM has already been set
@@ -821,22 +818,22 @@ namespace BottomScanCalibrator
 
         bool CalculateVanishingPoints(ICogImage checkerboardTargetImage)
         {
-            XVanishingPointContainer.Clear();
+            _vanishingPoints.Clear();
 
-            XVanishingPointContainer.Add(CalculateEulerAngles3d("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
+            _vanishingPoints.Add(CalculateVanishingPoint("X", XLineFits, checkerboardTargetImage, out bool panNearParallel));
             PanNearParallel = panNearParallel;
 
-            XVanishingPointContainer.Add(CalculateEulerAngles3d("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
+            _vanishingPoints.Add(CalculateVanishingPoint("Y", YLineFits, checkerboardTargetImage, out bool tiltNearParallel));
             TiltNearParallel = tiltNearParallel;
 
             // Swap the vanishing points when the first one lies closer to the vertical axis
-            if (Abs(XVanishingPointContainer[0].X) < Abs(XVanishingPointContainer[0].Y))
+            if (Abs(_vanishingPoints[0].X) < Abs(_vanishingPoints[0].Y))
             {
-                XVanishingPointContainer.Add(XVanishingPointContainer[0]);
-                XVanishingPointContainer.RemoveAt(0);
+                _vanishingPoints.Add(_vanishingPoints[0]);
+                _vanishingPoints.RemoveAt(0);
             }
 
-            // XVanishingPointContainer must hold exactly two entries here, or the angles are left
+            // _vanishingPoints must hold exactly two entries here, or the angles are left
             // unchanged and false is returned.
             bool success = CalculateEulerAngles();
             NormalizeEulerAngles();
@@ -849,41 +846,41 @@ namespace BottomScanCalibrator
         /// <param name="panTiltDimension">The axis of the line set.</param>
         /// <param name="lineSet">The fitted lines.</param>
         /// <param name="image">The checkerboard image.</param>
-        /// <param name="panOrRollExceeds90DegreeDeviation">Set when the lines are nearly parallel.</param>
+        /// <param name="nearParallel">Set when the lines are nearly parallel.</param>
         /// <returns>The vanishing point in image coordinates.</returns>
-        Cog3DVect2 CalculateEulerAngles3d(string panTiltDimension, List<CogFitLineResult> lineSet, ICogImage image, out bool panOrRollExceeds90DegreeDeviation)
+        Cog3DVect2 CalculateVanishingPoint(string panTiltDimension, List<CogFitLineResult> lineSet, ICogImage image, out bool nearParallel)
         {
-            panOrRollExceeds90DegreeDeviation = false;
+            nearParallel = false;
             
             // calculate vanishing points from line intersections within each axis set of lines
             double cumulativeX = 0d;
             double cumulativeY = 0d;
 
-            Cog3DVect2Collection intersectionXResults = new Cog3DVect2Collection();
+            Cog3DVect2Collection intersections = new Cog3DVect2Collection();
 
             // Each line in the first half is intersected with the lines in the second half, from
             // its own index plus Count / 2 onward. This pairs lines that are far apart, where
             // intersections are better conditioned. With fewer than two lines there are no
             // intersections, and the averages below divide by zero.
-            for (int lineIntersectionResult = 0; lineIntersectionResult < lineSet.Count / 2; lineIntersectionResult++)
+            for (int firstLine = 0; firstLine < lineSet.Count / 2; firstLine++)
             {
-                for (int lineIntersectionCounter = lineIntersectionResult + (lineSet.Count / 2); lineIntersectionCounter < lineSet.Count; lineIntersectionCounter++)
+                for (int secondLine = firstLine + (lineSet.Count / 2); secondLine < lineSet.Count; secondLine++)
                 {
                     if (
                         CogMath.IntersectLineLine(
-                            lineSet[lineIntersectionResult].GetLine(),
-                            lineSet[lineIntersectionCounter].GetLine(),
+                            lineSet[firstLine].GetLine(),
+                            lineSet[secondLine].GetLine(),
                             image,
-                            out int results_x,
-                            out double results_x_coord,
-                            out double results_y_coord,
-                            out double result_lean
+                            out int numPoints,
+                            out double intersectionX,
+                            out double intersectionY,
+                            out double angle
                             )
                         )
                     {
-                        cumulativeX += results_x_coord;
-                        cumulativeY += results_y_coord;
-                        intersectionXResults.Add(new Cog3DVect2(results_x_coord, results_y_coord));
+                        cumulativeX += intersectionX;
+                        cumulativeY += intersectionY;
+                        intersections.Add(new Cog3DVect2(intersectionX, intersectionY));
                     }
                     else
                         Console.WriteLine("Error calculating {0} vanishing point", panTiltDimension);
@@ -891,30 +888,30 @@ namespace BottomScanCalibrator
             }            
 
             // Take average of all vanishing points
-            Cog3DVect2 XvpRaw = new Cog3DVect2(cumulativeX / intersectionXResults.Count, cumulativeY / intersectionXResults.Count);
+            Cog3DVect2 averageIntersection = new Cog3DVect2(cumulativeX / intersections.Count, cumulativeY / intersections.Count);
 
             // calculate the distance of each intersection from the average, in order to remove outliers from vanishing point set
-            List<double> VanishingPointVectorLenSquareDeviation = intersectionXResults.Select(vp => (vp - XvpRaw).Length).ToList();
+            List<double> intersectionDistances = intersections.Select(vp => (vp - averageIntersection).Length).ToList();
             // Take the average distance
-            double squareDeviationAverage = VanishingPointVectorLenSquareDeviation.Average();
+            double distanceAverage = intersectionDistances.Average();
             // Find standard deviation
-            double squareDeviationStdDev = Math.Sqrt(VanishingPointVectorLenSquareDeviation.Average(vp_m => { return Pow(vp_m - squareDeviationAverage, 2); }));
+            double distanceStdDev = Math.Sqrt(intersectionDistances.Average(distance => { return Pow(distance - distanceAverage, 2); }));
 
             // Log how much of an effect the standard deviation is having on the tilt tool output
-            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation stddev: {1}", panTiltDimension, squareDeviationStdDev));
-            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation Average: {1}", panTiltDimension, squareDeviationAverage));
+            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation stddev: {1}", panTiltDimension, distanceStdDev));
+            Console.WriteLine(string.Format("{0} VanishingPointVectorLenSquareDeviation Average: {1}", panTiltDimension, distanceAverage));
 
             // Remove vectors lying more than three standard deviations above the average
-            int count = 0;
+            int removedCount = 0;
             // Removal is one value at a time, always the largest distance, and the two lists stay
             // index-aligned. The mean and standard deviation are not recomputed, so the loop only
             // removes values above the original threshold.
-            while (VanishingPointVectorLenSquareDeviation.Any(vp_m => { return vp_m - squareDeviationAverage > squareDeviationStdDev * 3; }))
+            while (intersectionDistances.Any(distance => { return distance - distanceAverage > distanceStdDev * 3; }))
             {
-                int deviatingVectorIndex = VanishingPointVectorLenSquareDeviation.IndexOf(VanishingPointVectorLenSquareDeviation.Max());
-                VanishingPointVectorLenSquareDeviation.RemoveAt(deviatingVectorIndex);
-                intersectionXResults.RemoveAt(deviatingVectorIndex);
-                ++count;
+                int deviatingVectorIndex = intersectionDistances.IndexOf(intersectionDistances.Max());
+                intersectionDistances.RemoveAt(deviatingVectorIndex);
+                intersections.RemoveAt(deviatingVectorIndex);
+                ++removedCount;
             }
 
             CogTransform2DPerspectiveAndRadial perspectiveTransform =
@@ -926,28 +923,28 @@ namespace BottomScanCalibrator
                 // The test is true only when the intersections fall on both sides of 0, meaning
                 // neither side holds all of them. The lines are treated as near parallel only when
                 // the perspective coefficient is also below 4.5e-05.
-                if (intersectionXResults.Count(vp => vp.X < 0) != intersectionXResults.Count && intersectionXResults.Count(vp => vp.X >= 0) != intersectionXResults.Count)
+                if (intersections.Count(vp => vp.X < 0) != intersections.Count && intersections.Count(vp => vp.X >= 0) != intersections.Count)
                 {
                     Console.WriteLine("X vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DX: {0}", perspectiveTransform.PerspectiveDX));
-                    if (Abs(perspectiveTransform.PerspectiveDX) < 4.5e-05) { panOrRollExceeds90DegreeDeviation = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDX) < BSConstants.PDThreshold) { nearParallel = true; }
                 }
             }
             else if (panTiltDimension == "Y")
             {
-                if (intersectionXResults.Count(vp => vp.Y < 0) != intersectionXResults.Count && intersectionXResults.Count(vp => vp.Y >= 0) != intersectionXResults.Count)
+                if (intersections.Count(vp => vp.Y < 0) != intersections.Count && intersections.Count(vp => vp.Y >= 0) != intersections.Count)
                 {
                     Console.WriteLine("Y vanishing points lie on both sides of the image origin.");
                     Console.WriteLine(string.Format("Perspective DY: {0}", perspectiveTransform.PerspectiveDY));
-                    if (Abs(perspectiveTransform.PerspectiveDY) < 4.5e-05) { panOrRollExceeds90DegreeDeviation = true; }
+                    if (Abs(perspectiveTransform.PerspectiveDY) < BSConstants.PDThreshold) { nearParallel = true; }
                 }
             }
 
             // Log output
-            Console.WriteLine("Removed {0} outliers for vanishing point {1}", count, panTiltDimension);
+            Console.WriteLine("Removed {0} outliers for vanishing point {1}", removedCount, panTiltDimension);
             // The result is the mean of the remaining intersections, not a fitted estimate. An
             // empty set gives NaN.
-            return LinearLeastSquaresEstimate(intersectionXResults);
+            return AveragePoint(intersections);
         }
 
         /// <summary>
@@ -970,7 +967,7 @@ namespace BottomScanCalibrator
         /// </summary>
         /// <param name="vps"></param>
         /// <returns></returns>
-        static Cog3DVect2 LinearLeastSquaresEstimate(Cog3DVect2Collection vps)
+        static Cog3DVect2 AveragePoint(Cog3DVect2Collection vps)
         {
             double cumulativeX = 0, cumulativeY = 0;
             foreach (var vp in vps)
@@ -989,94 +986,88 @@ namespace BottomScanCalibrator
         bool CalculateEulerAngles()
         {
             // Validate that the perspective fit was a success
-            if (XVanishingPointContainer.Count != 2) return false;
+            if (_vanishingPoints.Count != 2) return false;
             // Ox and Oy are half the sensor width and height, so the vanishing points are measured
             // from the image center. Ps and f are in mm, so Ps / f turns a pixel offset into a ray
             // slope on a unit-depth image plane.
-            var x = Ox;
-            var y = Oy;
-            var x_s = Ps;
-            var f_s = f;
-            // A = K^-1 * XVanishingPointContainer[0]
-            Cog3DVect3 XVanishingPointModel = new Cog3DVect3(
+            // A = K^-1 * _vanishingPoints[0]
+            Cog3DVect3 xVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (XVanishingPointContainer[0].X - x) / f_s,
+                Ps * (_vanishingPoints[0].X - Ox) / f,
                 // This uses cached X and Y vanishing points
-                x_s * (XVanishingPointContainer[0].Y - y) / f_s,
+                Ps * (_vanishingPoints[0].Y - Oy) / f,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
 
-            // B = K^-1 * XVanishingPointContainer[1]
-            Cog3DVect3 YVanishingPointModel = new Cog3DVect3(
+            // B = K^-1 * _vanishingPoints[1]
+            Cog3DVect3 yVanishingPointModel = new Cog3DVect3(
                 // I solved the algebra myself rather than relying on the intrinsic matrices from VPP to do the reprojection
-                x_s * (XVanishingPointContainer[1].X - x) / f_s,
+                Ps * (_vanishingPoints[1].X - Ox) / f,
                 // This uses cached X and Y vanishing points
-                x_s * (XVanishingPointContainer[1].Y - y) / f_s,
+                Ps * (_vanishingPoints[1].Y - Oy) / f,
                 // Initialize z-line in unit form, z-vector is calculated after isolating zero
                 1
             );
 
             // C = A x B
             // Isolate row vectors and last row for unit vector calculation
-            Cog3DVect3 ZVanishingPointModel = new Cog3DVect3(
-                    (XVanishingPointModel.Y - YVanishingPointModel.Y) / (XVanishingPointModel.Length * YVanishingPointModel.Length),
-                    (YVanishingPointModel.X - XVanishingPointModel.X) / (XVanishingPointModel.Length * YVanishingPointModel.Length),
-                    (XVanishingPointModel.X * YVanishingPointModel.Y - YVanishingPointModel.X * XVanishingPointModel.Y) / (XVanishingPointModel.Length * YVanishingPointModel.Length)
+            Cog3DVect3 zVanishingPointModel = new Cog3DVect3(
+                    (xVanishingPointModel.Y - yVanishingPointModel.Y) / (xVanishingPointModel.Length * yVanishingPointModel.Length),
+                    (yVanishingPointModel.X - xVanishingPointModel.X) / (xVanishingPointModel.Length * yVanishingPointModel.Length),
+                    (xVanishingPointModel.X * yVanishingPointModel.Y - yVanishingPointModel.X * xVanishingPointModel.Y) / (xVanishingPointModel.Length * yVanishingPointModel.Length)
             );
 
             // Rotation matrix columns
-            using (Cog3DVect3Collection container = new Cog3DVect3Collection()
+            using (Cog3DVect3Collection rotationColumns = new Cog3DVect3Collection()
             {
-                new Cog3DVect3(XVanishingPointModel.X / XVanishingPointModel.Length, XVanishingPointModel.Y / XVanishingPointModel.Length, 1 / XVanishingPointModel.Length),
-                new Cog3DVect3(YVanishingPointModel.X / YVanishingPointModel.Length, YVanishingPointModel.Y / YVanishingPointModel.Length, 1 / YVanishingPointModel.Length)
+                new Cog3DVect3(xVanishingPointModel.X / xVanishingPointModel.Length, xVanishingPointModel.Y / xVanishingPointModel.Length, 1 / xVanishingPointModel.Length),
+                new Cog3DVect3(yVanishingPointModel.X / yVanishingPointModel.Length, yVanishingPointModel.Y / yVanishingPointModel.Length, 1 / yVanishingPointModel.Length)
             })
             {
-                container.Add(ZVanishingPointModel);
-
-                string rotationSegment = _EulerOrder;
+                rotationColumns.Add(zVanishingPointModel);
 
                 // Each supported order reads the angles from different matrix entries. An order
                 // not listed here sets all three angles to 0 rather than failing, even though the
                 // method still returns true.
-                if (rotationSegment == "ZXY")
+                if (_eulerOrder == "ZXY")
                 {
-                    Pan = Atan2(container[2].X, container[2].Z) * 180 / PI;
-                    Tilt = Asin(-1 * container[2].Y) * 180 / PI;
-                    CheckerRoll = Atan2(container[0].Y, container[1].Y) * 180 / PI;
+                    Pan = Atan2(rotationColumns[2].X, rotationColumns[2].Z) * 180 / PI;
+                    Tilt = Asin(-1 * rotationColumns[2].Y) * 180 / PI;
+                    CheckerRoll = Atan2(rotationColumns[0].Y, rotationColumns[1].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "YXZ")
+                else if (_eulerOrder == "YXZ")
                 {
-                    Pan = Atan2(-1 * container[0].Z, container[2].Z) * 180 / PI;
-                    Tilt = Asin(container[1].Z) * 180 / PI;
-                    CheckerRoll = Atan2(-1 * container[1].X, container[1].Y) * 180 / PI;
+                    Pan = Atan2(-1 * rotationColumns[0].Z, rotationColumns[2].Z) * 180 / PI;
+                    Tilt = Asin(rotationColumns[1].Z) * 180 / PI;
+                    CheckerRoll = Atan2(-1 * rotationColumns[1].X, rotationColumns[1].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "XYZ")
+                else if (_eulerOrder == "XYZ")
                 {
                     // Asin is used for the middle axis of the order, so that angle comes out in
                     // -90..90. The Atan2 angles can span -180..180 and are folded later by
                     // NormalizeEulerAngles.
-                    Pan = Asin(-1 * container[0].Z) * 180 / PI;
-                    Tilt = Atan2(container[1].Z, container[2].Z) * 180 / PI;
-                    CheckerRoll = Atan2(container[0].Y, container[0].X) * 180 / PI;
+                    Pan = Asin(-1 * rotationColumns[0].Z) * 180 / PI;
+                    Tilt = Atan2(rotationColumns[1].Z, rotationColumns[2].Z) * 180 / PI;
+                    CheckerRoll = Atan2(rotationColumns[0].Y, rotationColumns[0].X) * 180 / PI;
                 }
-                else if (rotationSegment == "ZYX")
+                else if (_eulerOrder == "ZYX")
                 {
-                    Pan = Asin(container[2].X) * 180 / PI;
-                    Tilt = Atan2(-1 * container[2].Y, container[2].Z) * 180 / PI;
-                    CheckerRoll = Atan2(-1 * container[1].X, container[0].X) * 180 / PI;
+                    Pan = Asin(rotationColumns[2].X) * 180 / PI;
+                    Tilt = Atan2(-1 * rotationColumns[2].Y, rotationColumns[2].Z) * 180 / PI;
+                    CheckerRoll = Atan2(-1 * rotationColumns[1].X, rotationColumns[0].X) * 180 / PI;
                 }
-                else if (rotationSegment == "XZY")
+                else if (_eulerOrder == "XZY")
                 {
-                    Pan = Atan2(-1 * container[0].Z, container[0].X) * 180 / PI;
-                    Tilt = Atan2(-1 * container[2].Y, container[1].Y) * 180 / PI;
-                    CheckerRoll = Asin(container[0].Y) * 180 / PI;
+                    Pan = Atan2(-1 * rotationColumns[0].Z, rotationColumns[0].X) * 180 / PI;
+                    Tilt = Atan2(-1 * rotationColumns[2].Y, rotationColumns[1].Y) * 180 / PI;
+                    CheckerRoll = Asin(rotationColumns[0].Y) * 180 / PI;
                 }
-                else if (rotationSegment == "YZX")
+                else if (_eulerOrder == "YZX")
                 {
-                    Pan = Atan2(container[2].X, container[0].X) * 180 / PI;
-                    Tilt = Atan2(container[1].Z, container[1].Y) * 180 / PI;
-                    CheckerRoll = Asin(-1 * container[1].X) * 180 / PI;
+                    Pan = Atan2(rotationColumns[2].X, rotationColumns[0].X) * 180 / PI;
+                    Tilt = Atan2(rotationColumns[1].Z, rotationColumns[1].Y) * 180 / PI;
+                    CheckerRoll = Asin(-1 * rotationColumns[1].X) * 180 / PI;
                 }
                 else
                 {
@@ -1100,24 +1091,24 @@ namespace BottomScanCalibrator
             // The entries are the first axis alone, the first two axes reversed, and the full
             // order reversed. Each entry starts with the axis whose angle is folded. The rest of
             // the entry lists the axes whose angles change sign when that fold happens.
-            var EulerOrganization = new List<string>
+            var foldGroups = new List<string>
             {
                 EulerOrder.Substring(0, 1),
                 new string(EulerOrder.Substring(0, 2).Reverse().ToArray()),
                 new string(EulerOrder.Reverse().ToArray())
             };
 
-            foreach (string checkerboardAxis in EulerOrganization)
+            foreach (string axisGroup in foldGroups)
             {
-                char rotation = checkerboardAxis[0];
+                char foldedAxis = axisGroup[0];
 
-                switch (rotation)
+                switch (foldedAxis)
                 {
                     case 'X':
                         // Flip the other angles when the tilt lies outside the range
                         if (Tilt <= -90 || Tilt > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'Y')
                                     Pan *= -1;
@@ -1138,7 +1129,7 @@ namespace BottomScanCalibrator
                         // Flip the other angles when the pan lies outside the range
                         if (Pan <= -90 || Pan > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'X')
                                     Tilt *= -1;
@@ -1156,7 +1147,7 @@ namespace BottomScanCalibrator
                         // Flip the other angles when the checkerboard roll lies outside the range
                         if (CheckerRoll <= -90 || CheckerRoll > 90)
                         {
-                            foreach (char axis in checkerboardAxis)
+                            foreach (char axis in axisGroup)
                             {
                                 if (axis == 'X')
                                     Tilt *= -1;
