@@ -32,10 +32,10 @@ namespace BottomScanSetupTool
 
         IContainer components;
         Label lblLegCorrectionsTitle;
-        Label lblPan;
-        Label lblTilt;
-        Label lblConveyorRoll;
-        Label lblResultsSystemDPI;
+        Label lblLeg1Correction;
+        Label lblLeg2Correction;
+        Label lblLeg3Correction;
+        Label lblLeg4Correction;
         Button btnExport;
         PictureBox pbSystemRoll;
         AngleResultView rvReader5;
@@ -110,7 +110,7 @@ namespace BottomScanSetupTool
             SuspendLayout();
             {
                 // Refresh details.
-                lblPan.Text = lblTilt.Text = lblConveyorRoll.Text = lblResultsSystemDPI.Text = "-";
+                lblLeg1Correction.Text = lblLeg2Correction.Text = lblLeg3Correction.Text = lblLeg4Correction.Text = "-";
                 pbSystemRoll.Image = Resources.nopan;
                 rvOverallResult.ResetFonts();
                 rvOverallResult.ResetLabels();
@@ -172,7 +172,7 @@ namespace BottomScanSetupTool
 
         public string GetLegCorrections()
         {
-            return lblPan.Text + "|" + lblTilt.Text + "|" + lblConveyorRoll.Text + "|" + lblResultsSystemDPI.Text;
+            return lblLeg1Correction.Text + "|" + lblLeg2Correction.Text + "|" + lblLeg3Correction.Text + "|" + lblLeg4Correction.Text;
         }
 
         /// <summary>
@@ -205,10 +205,10 @@ namespace BottomScanSetupTool
             }
             Log += Environment.NewLine;
             Log += "System Status Tab" + Environment.NewLine;
-            Log += this.lblPan.Text + Environment.NewLine;
-            Log += this.lblTilt.Text + Environment.NewLine;
-            Log += this.lblConveyorRoll.Text + Environment.NewLine;
-            Log += this.lblResultsSystemDPI.Text + Environment.NewLine;
+            Log += this.lblLeg1Correction.Text + Environment.NewLine;
+            Log += this.lblLeg2Correction.Text + Environment.NewLine;
+            Log += this.lblLeg3Correction.Text + Environment.NewLine;
+            Log += this.lblLeg4Correction.Text + Environment.NewLine;
 
             return Log;
         }
@@ -486,10 +486,10 @@ namespace BottomScanSetupTool
         void InitializeComponent()
         {
             lblLegCorrectionsTitle = new Label();
-            lblPan = new Label();
-            lblTilt = new Label();
-            lblConveyorRoll = new Label();
-            lblResultsSystemDPI = new Label();
+            lblLeg1Correction = new Label();
+            lblLeg2Correction = new Label();
+            lblLeg3Correction = new Label();
+            lblLeg4Correction = new Label();
             btnExport = new Button();
             pbSystemRoll = new PictureBox();
             labelSystemDPMM = new Label();
@@ -532,37 +532,37 @@ namespace BottomScanSetupTool
             lblLegCorrectionsTitle.TabIndex = 43;
             lblLegCorrectionsTitle.Text = "Leg Corrections";
 
-            lblPan.AutoSize = true;
-            lblPan.Location = new Point(85, 413);
-            lblPan.Margin = new Padding(4, 0, 4, 0);
-            lblPan.Name = "grptxt1";
-            lblPan.Size = new Size(28, 17);
-            lblPan.TabIndex = 44;
-            lblPan.Text = "-";
+            lblLeg1Correction.AutoSize = true;
+            lblLeg1Correction.Location = new Point(85, 413);
+            lblLeg1Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg1Correction.Name = "grptxt1";
+            lblLeg1Correction.Size = new Size(28, 17);
+            lblLeg1Correction.TabIndex = 44;
+            lblLeg1Correction.Text = "-";
 
-            lblTilt.AutoSize = true;
-            lblTilt.Location = new Point(85, 430);
-            lblTilt.Margin = new Padding(4, 0, 4, 0);
-            lblTilt.Name = "grptxt2";
-            lblTilt.Size = new Size(28, 17);
-            lblTilt.TabIndex = 45;
-            lblTilt.Text = "-";
+            lblLeg2Correction.AutoSize = true;
+            lblLeg2Correction.Location = new Point(85, 430);
+            lblLeg2Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg2Correction.Name = "grptxt2";
+            lblLeg2Correction.Size = new Size(28, 17);
+            lblLeg2Correction.TabIndex = 45;
+            lblLeg2Correction.Text = "-";
 
-            lblConveyorRoll.AutoSize = true;
-            lblConveyorRoll.Location = new Point(85, 447);
-            lblConveyorRoll.Margin = new Padding(4, 0, 4, 0);
-            lblConveyorRoll.Name = "grptxt3";
-            lblConveyorRoll.Size = new Size(28, 17);
-            lblConveyorRoll.TabIndex = 46;
-            lblConveyorRoll.Text = "-";
+            lblLeg3Correction.AutoSize = true;
+            lblLeg3Correction.Location = new Point(85, 447);
+            lblLeg3Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg3Correction.Name = "grptxt3";
+            lblLeg3Correction.Size = new Size(28, 17);
+            lblLeg3Correction.TabIndex = 46;
+            lblLeg3Correction.Text = "-";
 
-            lblResultsSystemDPI.AutoSize = true;
-            lblResultsSystemDPI.Location = new Point(85, 464);
-            lblResultsSystemDPI.Margin = new Padding(4, 0, 4, 0);
-            lblResultsSystemDPI.Name = "grptxt4";
-            lblResultsSystemDPI.Size = new Size(28, 17);
-            lblResultsSystemDPI.TabIndex = 47;
-            lblResultsSystemDPI.Text = "-";
+            lblLeg4Correction.AutoSize = true;
+            lblLeg4Correction.Location = new Point(85, 464);
+            lblLeg4Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg4Correction.Name = "grptxt4";
+            lblLeg4Correction.Size = new Size(28, 17);
+            lblLeg4Correction.TabIndex = 47;
+            lblLeg4Correction.Text = "-";
 
             btnExport.Location = new Point(351, 245);
             btnExport.Margin = new Padding(3, 2, 3, 2);
@@ -682,12 +682,12 @@ namespace BottomScanSetupTool
             groupBoxSystemStatus.Controls.Add(lblResolutionAverageDPMM);
             groupBoxSystemStatus.Controls.Add(pbSystemRoll);
             groupBoxSystemStatus.Controls.Add(lblLegCorrectionsTitle);
-            groupBoxSystemStatus.Controls.Add(lblPan);
+            groupBoxSystemStatus.Controls.Add(lblLeg1Correction);
             groupBoxSystemStatus.Controls.Add(comboSystemLegs);
             groupBoxSystemStatus.Controls.Add(labelSystemLegs);
-            groupBoxSystemStatus.Controls.Add(lblTilt);
-            groupBoxSystemStatus.Controls.Add(lblConveyorRoll);
-            groupBoxSystemStatus.Controls.Add(lblResultsSystemDPI);
+            groupBoxSystemStatus.Controls.Add(lblLeg2Correction);
+            groupBoxSystemStatus.Controls.Add(lblLeg3Correction);
+            groupBoxSystemStatus.Controls.Add(lblLeg4Correction);
             groupBoxSystemStatus.Controls.Add(labelSystemDPMM);
             groupBoxSystemStatus.Location = new Point(9, 276);
             groupBoxSystemStatus.Name = "groupBoxSystemStatus";
