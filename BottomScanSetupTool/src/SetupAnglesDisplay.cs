@@ -133,7 +133,6 @@ namespace BottomScanSetupTool
 
         void UpdateSystemRollMessage()
         {
-            PictureBox pb = pbSystemRoll;
             Bitmap bmp;
             BSRollDirection? result;
             // SystemResult can be null after Reset replaces it, and OverallResult stays null until
@@ -146,11 +145,11 @@ namespace BottomScanSetupTool
             {
                 // No data.
                 case null:
-                    bmp = (Bitmap)Properties.Resources.nopan;
+                    bmp = Properties.Resources.nopan;
                     break;
 
                 case BSRollDirection.None:
-                    bmp = (Bitmap)(Properties.Resources.nopan);
+                    bmp = Properties.Resources.nopan;
                     break;
 
                 case BSRollDirection.CW:
@@ -159,7 +158,7 @@ namespace BottomScanSetupTool
 
                 // Reader counter clockwise.
                 case BSRollDirection.CCW:
-                    bmp = (Bitmap)(Properties.Resources.ccwpan);
+                    bmp = Properties.Resources.ccwpan;
                     break;
 
                 // Any roll direction not listed here throws, so new enum members need a case.
@@ -167,7 +166,7 @@ namespace BottomScanSetupTool
                     throw new ArgumentOutOfRangeException(nameof(result), "Unknown roll direction.");
             }
 
-            pb.Image = bmp;
+            pbSystemRoll.Image = bmp;
         }
 
         public string GetLegCorrections()
@@ -182,35 +181,35 @@ namespace BottomScanSetupTool
         /// </summary>
         string CreateBeltCorrectionsLog()
         {
-            var Result = SystemOverallResult;
-            if (Result == null)
+            var result = SystemOverallResult;
+            if (result == null)
                 return "No results";
 
-            string toleranceStatus = Result.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False";
-            string Log = "Tolerance Status: " + toleranceStatus + Environment.NewLine;
-            Log += Environment.NewLine;
-            Log += "==============Belt corrections result==============" + Environment.NewLine;
-            Log += "===================================================" + Environment.NewLine;
-            Log += string.Format("System Pan: {0:F2}", Result.SystemPan) + Environment.NewLine;
-            Log += string.Format("System Tilt: {0:F2}", Result.SystemTilt) + Environment.NewLine;
-            Log += string.Format("System Conveyor Roll: {0:F2}", Result.SystemConveyorRoll) + Environment.NewLine;
-            for (int i = 0; i < Result.ReaderDifferentials.Count; i++)
+            string toleranceStatus = result.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False";
+            string log = "Tolerance Status: " + toleranceStatus + Environment.NewLine;
+            log += Environment.NewLine;
+            log += "==============Belt corrections result==============" + Environment.NewLine;
+            log += "===================================================" + Environment.NewLine;
+            log += string.Format("System Pan: {0:F2}", result.SystemPan) + Environment.NewLine;
+            log += string.Format("System Tilt: {0:F2}", result.SystemTilt) + Environment.NewLine;
+            log += string.Format("System Conveyor Roll: {0:F2}", result.SystemConveyorRoll) + Environment.NewLine;
+            for (int i = 0; i < result.ReaderDifferentials.Count; i++)
             {
-                var resultReaderDifferential = Result.ReaderDifferentials[i];
+                var readerDifferential = result.ReaderDifferentials[i];
                 var readerName = readerNames[i];
-                Log += Environment.NewLine;
-                Log += readerName + " Pan: " + string.Format("{0:F2}", (Result.SystemPan + resultReaderDifferential.Pan)) + Environment.NewLine;
-                Log += readerName + " Tilt: " + string.Format("{0:F2}", (Result.SystemTilt + resultReaderDifferential.Tilt)) + Environment.NewLine;
-                Log += readerName + " Conveyor Roll: " + string.Format("{0:F2}", (Result.SystemConveyorRoll + resultReaderDifferential.ConveyorRoll)) + Environment.NewLine;
+                log += Environment.NewLine;
+                log += readerName + " Pan: " + string.Format("{0:F2}", (result.SystemPan + readerDifferential.Pan)) + Environment.NewLine;
+                log += readerName + " Tilt: " + string.Format("{0:F2}", (result.SystemTilt + readerDifferential.Tilt)) + Environment.NewLine;
+                log += readerName + " Conveyor Roll: " + string.Format("{0:F2}", (result.SystemConveyorRoll + readerDifferential.ConveyorRoll)) + Environment.NewLine;
             }
-            Log += Environment.NewLine;
-            Log += "System Status Tab" + Environment.NewLine;
-            Log += this.lblLeg1Correction.Text + Environment.NewLine;
-            Log += this.lblLeg2Correction.Text + Environment.NewLine;
-            Log += this.lblLeg3Correction.Text + Environment.NewLine;
-            Log += this.lblLeg4Correction.Text + Environment.NewLine;
+            log += Environment.NewLine;
+            log += "System Status Tab" + Environment.NewLine;
+            log += this.lblLeg1Correction.Text + Environment.NewLine;
+            log += this.lblLeg2Correction.Text + Environment.NewLine;
+            log += this.lblLeg3Correction.Text + Environment.NewLine;
+            log += this.lblLeg4Correction.Text + Environment.NewLine;
 
-            return Log;
+            return log;
         }
 
         void BtnExport_Click(object sender, EventArgs e)
@@ -247,11 +246,11 @@ namespace BottomScanSetupTool
         /// The arrows and message are driven by separate failure flags of the same status; the
         /// message shows if either flag is set.
         /// </summary>
-        void UpdateReaderStatus(BSToleranceStatus a)
+        void UpdateReaderStatus(BSToleranceStatus status)
         {
-            pbUpArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp);
-            pbDownArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionDown);
-            lblCommunicationStatus.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp) || a.HasFlag(BSToleranceStatus.FailPositionDown);
+            pbUpArrow.Visible = status.HasFlag(BSToleranceStatus.FailPositionUp);
+            pbDownArrow.Visible = status.HasFlag(BSToleranceStatus.FailPositionDown);
+            lblCommunicationStatus.Visible = status.HasFlag(BSToleranceStatus.FailPositionUp) || status.HasFlag(BSToleranceStatus.FailPositionDown);
         }
 
         /// <summary>
@@ -353,15 +352,15 @@ namespace BottomScanSetupTool
                     // The legs labels are named "grptxt1".."grptxt4" in InitializeComponent, so
                     // the Controls lookup finds them by name; more than four corrections would
                     // return null here and throw.
-                    var groupBox = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
+                    var uncorrectedLegLabel = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
 
-                    groupBox.Text = $"Reader #{i + 1}";
+                    uncorrectedLegLabel.Text = $"Reader #{i + 1}";
                     continue;
                 }
 
-                var groupB = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
+                var legLabel = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
 
-                groupB.Text = $"Reader #{i + 1} [{(readerCorrections[i] < 0 ? "C'CLOCKWISE " : "CLOCKWISE ")}{System.Math.Abs(readerCorrections[i])}°]";
+                legLabel.Text = $"Reader #{i + 1} [{(readerCorrections[i] < 0 ? "C'CLOCKWISE " : "CLOCKWISE ")}{System.Math.Abs(readerCorrections[i])}°]";
             }
 
             // Runs after the loop so the reference leg label always overrides the correction text
@@ -404,8 +403,8 @@ namespace BottomScanSetupTool
                 activeReaders.Where(x => x.IsPerspectiveReady).Average(x => x.DPMM),
                 calibrators[0].TargetDPMM,
                 calibrators[0].Ox * 2,
-                16d,
-                0.00345);
+                BSCalibrator.f,
+                BSCalibrator.Ps);
         }
 
         List<double> CalculateToleranceCorrections(SystemResult systemResult)
