@@ -433,15 +433,14 @@ namespace BottomScanSetupTool
                 var labelSystemDPISuperToolTipInfo = systemDPISuperTooltip.GetSuperTooltip(labelSystemDPI);
                 labelSystemDPISuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult?.SystemDPI.ToString("F3") ?? "N/A");
 
-                // Reads the same tooltip info as the DPI footer above, so this assignment
-                // overwrites that footer with the value in the active unit.
-                var labelSystemDPMMSuperToolTipInfo = systemDPISuperTooltip.GetSuperTooltip(labelSystemDPI);
-                labelSystemDPMMSuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult != null
+                // The same tooltip info as the DPI footer above, so this assignment overwrites
+                // that footer with the value in the active unit.
+                labelSystemDPISuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult != null
                     ? (measurementSystem != MeasurementSystem.Metric
                         ? SystemResult?.OverallResult?.SystemDPI.ToString("F3")
                         : SystemResult?.OverallResult?.SystemDPMM.ToString("F3"))
                     : "N/A");
-                labelSystemDPMMSuperToolTipInfo.BodyText = "Range: " + (SystemResult?.OverallResult != null
+                labelSystemDPISuperToolTipInfo.BodyText = "Range: " + (SystemResult?.OverallResult != null
                     ? "min / max " + (measurementSystem != MeasurementSystem.Metric
                         ? string.Format("{0:F3} / {1:F3} DPI", SystemResult?.OverallResult?.MinSystemDPI, SystemResult?.OverallResult?.MaxSystemDPI)
                         : string.Format("{0:F3} / {1:F3} DPMM", SystemResult?.OverallResult?.MinSystemDPMM, SystemResult?.OverallResult?.MaxSystemDPMM))
