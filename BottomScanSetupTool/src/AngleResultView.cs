@@ -16,7 +16,7 @@ namespace BottomScanSetupTool
         #endregion
 
         #region Data Members
-        protected MeasurementSystem mSystem;
+        protected MeasurementSystem measurementSystem;
         protected  Font boldFont;
         protected  Font regularFont;
 
@@ -94,20 +94,20 @@ namespace BottomScanSetupTool
 
         public void ToImperial()
         {
-            if (mSystem == MeasurementSystem.Imperial)
+            if (measurementSystem == MeasurementSystem.Imperial)
                 return;
 
             // Parses with the current culture; text that does not parse (empty, or a value shown
             // with a different separator) is left as is while the unit still switches, so the
             // number and the unit can disagree.
-            double num;
-            if (double.TryParse(labelDPU.Text, out num))
+            double resolution;
+            if (double.TryParse(labelDPU.Text, out resolution))
             {
                 // Per-mm to per-inch: 10 per mm becomes 254 per inch. The N2 format rounds to two
                 // decimals and adds group separators, so each unit round trip can lose precision.
-                labelDPU.Text = (num * 25.4).ToString("N2");
+                labelDPU.Text = (resolution * BottomScanCalibrator.BSConstants.ResolutionConversionParam).ToString("N2");
             }
-            mSystem = MeasurementSystem.Imperial;
+            measurementSystem = MeasurementSystem.Imperial;
         }
         /// <summary>
         /// Divides only when the current unit is Imperial. Calling it when already Metric leaves
@@ -115,15 +115,15 @@ namespace BottomScanSetupTool
         /// </summary>
         public void ToMetric()
         {
-            if (mSystem == MeasurementSystem.Imperial)
+            if (measurementSystem == MeasurementSystem.Imperial)
             {
-                double num;
-                if (double.TryParse(labelDPU.Text, out num))
+                double resolution;
+                if (double.TryParse(labelDPU.Text, out resolution))
                 {
-                    labelDPU.Text = (num / 25.4).ToString("N2");
+                    labelDPU.Text = (resolution / BottomScanCalibrator.BSConstants.ResolutionConversionParam).ToString("N2");
                 }
             }
-            mSystem = MeasurementSystem.Metric;
+            measurementSystem = MeasurementSystem.Metric;
         }
         
         internal void ApplyCalibratorResult(BottomScanCalibrator.BSCalibratorResult result)
@@ -142,7 +142,7 @@ namespace BottomScanSetupTool
                 labelTilt.Text = String.Format("{0}", result.Angles.Tilt);
                 // Takes DPMM or DPI raw in the current unit, without the N2 rounding that the unit
                 // switches apply.
-                labelDPU.Text = String.Format("{0}", mSystem == MeasurementSystem.Metric ? result.DPMM : result.DPI);
+                labelDPU.Text = String.Format("{0}", measurementSystem == MeasurementSystem.Metric ? result.DPMM : result.DPI);
             }
 
             labelRoll.Text = double.IsNaN(result.Angles.ConveyorRoll) ? "" : String.Format("{0}", result.Angles.ConveyorRoll);

@@ -50,9 +50,9 @@ namespace BottomScanSetupTool
                 // two is shown.
                 if (!double.IsNaN(result.SystemDPMM) && !double.IsNaN(result.SystemDPI))
                 {
-                    // When mSystem is 0, the resolution is shown per millimetre; any other value
-                    // shows it per inch.
-                    labelDPU.Text = mSystem == 0
+                    // When measurementSystem is Metric, the resolution is shown per millimetre; any
+                    // other value shows it per inch.
+                    labelDPU.Text = measurementSystem == MeasurementSystem.Metric
                         ? string.Format(GetText2(408), result.SystemDPMM)
                         : string.Format(GetText2(390), result.SystemDPI);
                 }
