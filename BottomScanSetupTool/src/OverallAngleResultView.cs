@@ -7,8 +7,8 @@ namespace BottomScanSetupTool
     {
         public OverallAngleResultView()
         {
-            InitializeResources();
-            InitializeLookAndFeel();
+            ResourceStrings.StringLookup.Initialize();
+            Bootstrap.StartupState.Initialize();
         }
 
         internal void UpdateResults(BSCalibratorSystemResult result)
@@ -17,23 +17,23 @@ namespace BottomScanSetupTool
             // Red is the default, and only an exact Pass turns the verdict green; any other
             // combination of bits keeps it red.
             Color labelColor = Color.Red;
-            // A null result leaves the status at None, which gives an empty verdict.
-            BSToleranceStatus bsat = BSToleranceStatus.Undefined;
+            // A null result leaves the status at Undefined, which gives an empty verdict.
+            BSToleranceStatus status = BSToleranceStatus.Undefined;
             if (result != null)
             {
-                bsat = result.SystemToleranceStatus;
+                status = result.SystemToleranceStatus;
             }
 
-            // NotValid is tested as a flag before the exact Pass and None comparisons, so a status
-            // that carries NotValid among other bits still reads as not valid.
-            if (bsat.HasFlag(BSToleranceStatus.Critical)) labelText = GetText2(370);
-            else if (bsat == BSToleranceStatus.Pass)
+            // Critical is tested as a flag before the exact Pass and Undefined comparisons, so a
+            // status that carries Critical among other bits still gets the Critical verdict.
+            if (status.HasFlag(BSToleranceStatus.Critical)) labelText = ResourceStrings.StringLookup.GetString(370);
+            else if (status == BSToleranceStatus.Pass)
             {
-                labelText = GetText2(120);
+                labelText = ResourceStrings.StringLookup.GetString(120);
                 labelColor = Color.Green;
             }
-            else if (bsat == BSToleranceStatus.Undefined) labelText = "";
-            else labelText = GetText2(108);
+            else if (status == BSToleranceStatus.Undefined) labelText = "";
+            else labelText = ResourceStrings.StringLookup.GetString(108);
 
             // Fonts are reset before the out-of-tolerance labels are marked, so a flag from a
             // previous result does not linger on a value that now passes.
@@ -42,9 +42,9 @@ namespace BottomScanSetupTool
             if (result != null)
             {
                 // A NaN angle is shown as blank rather than formatted.
-                labelPan.Text = !double.IsNaN(result.SystemPan) ? string.Format(GetText2(68), result.SystemPan) : "";
-                labelTilt.Text = !double.IsNaN(result.SystemTilt) ? string.Format(GetText2(68), result.SystemTilt) : "";
-                labelRoll.Text = !double.IsNaN(result.SystemConveyorRoll) ? string.Format(GetText2(68), result.SystemConveyorRoll) : "";
+                labelPan.Text = !double.IsNaN(result.SystemPan) ? string.Format(ResourceStrings.StringLookup.GetString(68), result.SystemPan) : "";
+                labelTilt.Text = !double.IsNaN(result.SystemTilt) ? string.Format(ResourceStrings.StringLookup.GetString(68), result.SystemTilt) : "";
+                labelRoll.Text = !double.IsNaN(result.SystemConveyorRoll) ? string.Format(ResourceStrings.StringLookup.GetString(68), result.SystemConveyorRoll) : "";
 
                 // Both resolutions must be present, because the unit setting chooses which of the
                 // two is shown.
@@ -53,8 +53,8 @@ namespace BottomScanSetupTool
                     // When measurementSystem is Metric, the resolution is shown per millimetre; any
                     // other value shows it per inch.
                     labelDPU.Text = measurementSystem == MeasurementSystem.Metric
-                        ? string.Format(GetText2(408), result.SystemDPMM)
-                        : string.Format(GetText2(390), result.SystemDPI);
+                        ? string.Format(ResourceStrings.StringLookup.GetString(408), result.SystemDPMM)
+                        : string.Format(ResourceStrings.StringLookup.GetString(390), result.SystemDPI);
                 }
                 else
                 {
@@ -78,21 +78,6 @@ namespace BottomScanSetupTool
                 labelRoll.Text = "";
                 labelDPU.Text = "";
             }
-        }
-
-        private static string GetText2(int id)
-        {
-            return ResourceStrings.StringLookup.GetString(id);
-        }
-
-        internal static void InitializeResources()
-        {
-            ResourceStrings.StringLookup.Initialize();
-        }
-
-        internal static void InitializeLookAndFeel()
-        {
-            Bootstrap.StartupState.Initialize();
         }
     }
 }
