@@ -157,7 +157,7 @@ namespace BottomScanSetupTool
             UpdateLabel(ref lblAngleResult, result.DeviceToleranceStatus != BottomScanCalibrator.BSToleranceStatus.Pass);
 
             // The default status value shows no text, although the line above already coloured the
-            // label red because the default is not Success.
+            // label red because the default is not Pass.
             lblAngleResult.Text = result.DeviceToleranceStatus == default(BottomScanCalibrator.BSToleranceStatus)
                 ? ""
                 : result.DeviceToleranceStatus == BottomScanCalibrator.BSToleranceStatus.Pass ? "Success" : "Failed";
