@@ -6,20 +6,20 @@ namespace BottomScanSetupTool
 {
     public class StitchingTrainerView : UserControl
     {
-        int offsetFromOptimized;
+        int offsetFromRecommended;
 
         private System.ComponentModel.IContainer components = null;
         private Label RecommendedTransYLabel;
-        private Label OptimizedTransyLabel;
-        private Label ScoreTitle;
-        private Label TransYTitle;
+        private Label CurrentTransYLabel;
+        private Label RecommendedTransYTitle;
+        private Label CurrentTransYTitle;
         private Label ScoreLabel;
-        private Label SticherStatusLabel;
+        private Label StitcherStatusLabel;
 
         public StitchingTrainerView()
         {
             InitializeComponent();
-            offsetFromOptimized = 0;
+            offsetFromRecommended = 0;
         }
 
         public void PopulateData(BottomScanCalibrator.StitcherCalibrationResult calibrationResult, int currentTransY)
@@ -28,13 +28,13 @@ namespace BottomScanSetupTool
             if (calibrationResult != null)
             {
                 RecommendedTransYLabel.Text = string.Format("{0}", calibrationResult.RecommendedTransY);
-                OptimizedTransyLabel.Text = string.Format("{0}", currentTransY);
-                SticherStatusLabel.Text = calibrationResult.Pass ? "PASS" : "FAIL";
+                CurrentTransYLabel.Text = string.Format("{0}", currentTransY);
+                StitcherStatusLabel.Text = calibrationResult.Pass ? "PASS" : "FAIL";
                 // FinalScore is taken as a fraction: 0.873 shows as "87.3%".
                 ScoreLabel.Text = (calibrationResult.FinalScore * 100d).ToString("0.0") + "%";
                 // Distance from the recommendation, ignoring sign: current 130 and recommended 145
                 // give 15, as do 160 and 145.
-                offsetFromOptimized = Math.Abs(currentTransY - calibrationResult.RecommendedTransY);
+                offsetFromRecommended = Math.Abs(currentTransY - calibrationResult.RecommendedTransY);
             }
         }
 
@@ -42,14 +42,14 @@ namespace BottomScanSetupTool
         {
             // Strictly under 20, so a distance of exactly 20 is refused. Before any non-null
             // PopulateData call the distance is 0, which passes.
-            return offsetFromOptimized < 20;
+            return offsetFromRecommended < 20;
         }
 
         public void SetOptimizedVisible(bool visible)
         {
-            // ScoreTitle carries the "Recommended TransY:" caption, so it toggles with the
-            // recommended value.
-            ScoreTitle.Visible = visible;
+            // RecommendedTransYTitle carries the "Recommended TransY:" caption, so it toggles
+            // with the recommended value.
+            RecommendedTransYTitle.Visible = visible;
             RecommendedTransYLabel.Visible = visible;
         }
 
@@ -70,11 +70,11 @@ namespace BottomScanSetupTool
         private void InitializeComponent()
         {
             this.RecommendedTransYLabel = new Label();
-            this.OptimizedTransyLabel = new Label();
-            this.ScoreTitle = new Label();
-            this.TransYTitle = new Label();
+            this.CurrentTransYLabel = new Label();
+            this.RecommendedTransYTitle = new Label();
+            this.CurrentTransYTitle = new Label();
             this.ScoreLabel = new Label();
-            this.SticherStatusLabel = new Label();
+            this.StitcherStatusLabel = new Label();
             this.SuspendLayout();
             // 
             // RecommendedTransYLabel
@@ -87,33 +87,33 @@ namespace BottomScanSetupTool
             this.RecommendedTransYLabel.TabIndex = 11;
             this.RecommendedTransYLabel.Text = "0";
             // 
-            // OptimizedTransyLabel
+            // CurrentTransYLabel
             // 
-            this.OptimizedTransyLabel.AutoSize = true;
-            this.OptimizedTransyLabel.Location = new Point(12, 52);
-            this.OptimizedTransyLabel.Margin = new Padding(3, 6, 3, 0);
-            this.OptimizedTransyLabel.Name = "OptimizedTransyLabel";
-            this.OptimizedTransyLabel.Size = new Size(54, 13);
-            this.OptimizedTransyLabel.TabIndex = 10;
-            this.OptimizedTransyLabel.Text = "0";
+            this.CurrentTransYLabel.AutoSize = true;
+            this.CurrentTransYLabel.Location = new Point(12, 52);
+            this.CurrentTransYLabel.Margin = new Padding(3, 6, 3, 0);
+            this.CurrentTransYLabel.Name = "CurrentTransYLabel";
+            this.CurrentTransYLabel.Size = new Size(54, 13);
+            this.CurrentTransYLabel.TabIndex = 10;
+            this.CurrentTransYLabel.Text = "0";
             // 
-            // ScoreTitle
+            // RecommendedTransYTitle
             // 
-            this.ScoreTitle.AutoSize = true;
-            this.ScoreTitle.Location = new Point(0, 76);
-            this.ScoreTitle.Name = "ScoreTitle";
-            this.ScoreTitle.Size = new Size(89, 13);
-            this.ScoreTitle.TabIndex = 9;
-            this.ScoreTitle.Text = "Recommended TransY:";
+            this.RecommendedTransYTitle.AutoSize = true;
+            this.RecommendedTransYTitle.Location = new Point(0, 76);
+            this.RecommendedTransYTitle.Name = "RecommendedTransYTitle";
+            this.RecommendedTransYTitle.Size = new Size(89, 13);
+            this.RecommendedTransYTitle.TabIndex = 9;
+            this.RecommendedTransYTitle.Text = "Recommended TransY:";
             // 
-            // TransYTitle
+            // CurrentTransYTitle
             // 
-            this.TransYTitle.AutoSize = true;
-            this.TransYTitle.Location = new Point(0, 33);
-            this.TransYTitle.Name = "TransYTitle";
-            this.TransYTitle.Size = new Size(77, 13);
-            this.TransYTitle.TabIndex = 8;
-            this.TransYTitle.Text = "Current TransY:";
+            this.CurrentTransYTitle.AutoSize = true;
+            this.CurrentTransYTitle.Location = new Point(0, 33);
+            this.CurrentTransYTitle.Name = "CurrentTransYTitle";
+            this.CurrentTransYTitle.Size = new Size(77, 13);
+            this.CurrentTransYTitle.TabIndex = 8;
+            this.CurrentTransYTitle.Text = "Current TransY:";
             // 
             // ScoreLabel
             // 
@@ -125,15 +125,15 @@ namespace BottomScanSetupTool
             this.ScoreLabel.Text = "0.0%";
             this.ScoreLabel.TextAlign = ContentAlignment.TopRight;
             // 
-            // SticherStatusLabel
+            // StitcherStatusLabel
             // 
-            this.SticherStatusLabel.AutoSize = true;
-            this.SticherStatusLabel.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.SticherStatusLabel.Location = new Point(-4, 0);
-            this.SticherStatusLabel.Name = "SticherStatusLabel";
-            this.SticherStatusLabel.Size = new Size(31, 20);
-            this.SticherStatusLabel.TabIndex = 6;
-            this.SticherStatusLabel.Text = "---";
+            this.StitcherStatusLabel.AutoSize = true;
+            this.StitcherStatusLabel.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.StitcherStatusLabel.Location = new Point(-4, 0);
+            this.StitcherStatusLabel.Name = "StitcherStatusLabel";
+            this.StitcherStatusLabel.Size = new Size(31, 20);
+            this.StitcherStatusLabel.TabIndex = 6;
+            this.StitcherStatusLabel.Text = "---";
             // 
             // StitchingTrainerView
             // 
@@ -142,11 +142,11 @@ namespace BottomScanSetupTool
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.Controls.Add(this.RecommendedTransYLabel);
-            this.Controls.Add(this.OptimizedTransyLabel);
-            this.Controls.Add(this.ScoreTitle);
-            this.Controls.Add(this.TransYTitle);
+            this.Controls.Add(this.CurrentTransYLabel);
+            this.Controls.Add(this.RecommendedTransYTitle);
+            this.Controls.Add(this.CurrentTransYTitle);
             this.Controls.Add(this.ScoreLabel);
-            this.Controls.Add(this.SticherStatusLabel);
+            this.Controls.Add(this.StitcherStatusLabel);
             this.Name = "StitchingTrainerView";
             this.Size = new Size(139, 108);
             this.ResumeLayout(false);
