@@ -15,9 +15,9 @@ namespace BottomScanSetupTool
         private ComboBox comboBoxAlgorithm;
         private ComboBox comboBoxFeatureFinder;
         private ComboBox comboBoxAlgorithmSearchMode;
-        private Label label1;
-        private Label label3;
-        private Label label2;
+        private Label labelAlgorithm;
+        private Label labelFeatureFinder;
+        private Label labelAlgorithmSearchMode;
         public RollToolOptions()
         {
             InitializeComponent();
@@ -121,23 +121,23 @@ namespace BottomScanSetupTool
         /// </summary>
         private void InitializeComponent()
         {
-            label3 = new Label();
+            labelFeatureFinder = new Label();
             comboBoxFeatureFinder = new ComboBox();
-            label1 = new Label();
-            label2 = new Label();
+            labelAlgorithm = new Label();
+            labelAlgorithmSearchMode = new Label();
             comboBoxAlgorithm = new ComboBox();
             comboBoxAlgorithmSearchMode = new ComboBox();
             checkBoxEnableSearchRegionFitting = new CheckBox();
             SuspendLayout();
             // 
-            // label3
+            // labelFeatureFinder
             // 
-            label3.AutoSize = true;
-            label3.Location = new System.Drawing.Point(17, 12);
-            label3.Name = "label3";
-            label3.Size = new System.Drawing.Size(109, 13);
-            label3.TabIndex = 0;
-            label3.Text = "Feature";
+            labelFeatureFinder.AutoSize = true;
+            labelFeatureFinder.Location = new System.Drawing.Point(17, 12);
+            labelFeatureFinder.Name = "labelFeatureFinder";
+            labelFeatureFinder.Size = new System.Drawing.Size(109, 13);
+            labelFeatureFinder.TabIndex = 0;
+            labelFeatureFinder.Text = "Feature";
             // 
             // comboBoxFeatureFinder
             // 
@@ -149,23 +149,23 @@ namespace BottomScanSetupTool
             comboBoxFeatureFinder.TabIndex = 3;
             comboBoxFeatureFinder.SelectedValueChanged += new System.EventHandler(comboBoxFeatureFinder_SelectedValueChanged);
             // 
-            // label1
+            // labelAlgorithm
             // 
-            label1.AutoSize = true;
-            label1.Location = new System.Drawing.Point(17, 39);
-            label1.Name = "label1";
-            label1.Size = new System.Drawing.Size(71, 13);
-            label1.TabIndex = 1;
-            label1.Text = "Algorithm";
+            labelAlgorithm.AutoSize = true;
+            labelAlgorithm.Location = new System.Drawing.Point(17, 39);
+            labelAlgorithm.Name = "labelAlgorithm";
+            labelAlgorithm.Size = new System.Drawing.Size(71, 13);
+            labelAlgorithm.TabIndex = 1;
+            labelAlgorithm.Text = "Algorithm";
             // 
-            // label2
+            // labelAlgorithmSearchMode
             // 
-            label2.AutoSize = true;
-            label2.Location = new System.Drawing.Point(17, 68);
-            label2.Name = "label2";
-            label2.Size = new System.Drawing.Size(92, 13);
-            label2.TabIndex = 2;
-            label2.Text = "Algorithm Search";
+            labelAlgorithmSearchMode.AutoSize = true;
+            labelAlgorithmSearchMode.Location = new System.Drawing.Point(17, 68);
+            labelAlgorithmSearchMode.Name = "labelAlgorithmSearchMode";
+            labelAlgorithmSearchMode.Size = new System.Drawing.Size(92, 13);
+            labelAlgorithmSearchMode.TabIndex = 2;
+            labelAlgorithmSearchMode.Text = "Algorithm Search";
             // 
             // comboBoxAlgorithm
             // 
@@ -205,9 +205,9 @@ namespace BottomScanSetupTool
             Controls.Add(comboBoxAlgorithmSearchMode);
             Controls.Add(comboBoxAlgorithm);
             Controls.Add(comboBoxFeatureFinder);
-            Controls.Add(label2);
-            Controls.Add(label1);
-            Controls.Add(label3);
+            Controls.Add(labelAlgorithmSearchMode);
+            Controls.Add(labelAlgorithm);
+            Controls.Add(labelFeatureFinder);
             Name = "GenericToolOptions";
             Size = new System.Drawing.Size(368, 115);
             ResumeLayout(false);
