@@ -28,7 +28,7 @@ namespace BottomScanSetupTool
 		/// </summary>
 		private void InitializeComponent()
 		{
-      this.IgnoreAndDontRunRuntimeButton = new System.Windows.Forms.Button();
+      this.IgnoreAndContinueButton = new System.Windows.Forms.Button();
       this.ContinueTrainingButton = new System.Windows.Forms.Button();
       this.StitchersFlowLayout = new System.Windows.Forms.FlowLayoutPanel();
       this.CamGroupBox6 = new System.Windows.Forms.GroupBox();
@@ -63,18 +63,18 @@ namespace BottomScanSetupTool
       this.TableLayoutPanel.SuspendLayout();
       this.SuspendLayout();
       // 
-      // IgnoreAndDontRunRuntimeButton
+      // IgnoreAndContinueButton
       // 
-      this.IgnoreAndDontRunRuntimeButton.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
+      this.IgnoreAndContinueButton.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-      this.IgnoreAndDontRunRuntimeButton.Location = new System.Drawing.Point(12, 20);
-      this.IgnoreAndDontRunRuntimeButton.Margin = new System.Windows.Forms.Padding(8);
-      this.IgnoreAndDontRunRuntimeButton.Name = "IgnoreAndDontRunRuntimeButton";
-      this.IgnoreAndDontRunRuntimeButton.Size = new System.Drawing.Size(156, 35);
-      this.IgnoreAndDontRunRuntimeButton.TabIndex = 7;
-      this.IgnoreAndDontRunRuntimeButton.Text = "Ignore&&&Continue";
-      this.IgnoreAndDontRunRuntimeButton.UseVisualStyleBackColor = true;
-      this.IgnoreAndDontRunRuntimeButton.Click += new System.EventHandler(this.IgnoreAndDontRunRuntimeButton_Click);
+      this.IgnoreAndContinueButton.Location = new System.Drawing.Point(12, 20);
+      this.IgnoreAndContinueButton.Margin = new System.Windows.Forms.Padding(8);
+      this.IgnoreAndContinueButton.Name = "IgnoreAndContinueButton";
+      this.IgnoreAndContinueButton.Size = new System.Drawing.Size(156, 35);
+      this.IgnoreAndContinueButton.TabIndex = 7;
+      this.IgnoreAndContinueButton.Text = "Ignore&&&Continue";
+      this.IgnoreAndContinueButton.UseVisualStyleBackColor = true;
+      this.IgnoreAndContinueButton.Click += new System.EventHandler(this.IgnoreAndContinueButton_Click);
       // 
       // ContinueTrainingButton
       // 
@@ -230,7 +230,7 @@ namespace BottomScanSetupTool
       // OptimizationGroupBox
       // 
       this.OptimizationGroupBox.Controls.Add(this.UsePerformButton);
-      this.OptimizationGroupBox.Controls.Add(this.IgnoreAndDontRunRuntimeButton);
+      this.OptimizationGroupBox.Controls.Add(this.IgnoreAndContinueButton);
       this.OptimizationGroupBox.Location = new System.Drawing.Point(614, 2);
       this.OptimizationGroupBox.Margin = new System.Windows.Forms.Padding(2, 2, 2, 2);
       this.OptimizationGroupBox.Name = "OptimizationGroupBox";
@@ -387,7 +387,7 @@ namespace BottomScanSetupTool
 
     #endregion
 
-    private System.Windows.Forms.Button IgnoreAndDontRunRuntimeButton;
+    private System.Windows.Forms.Button IgnoreAndContinueButton;
 		private System.Windows.Forms.Button ContinueTrainingButton;
 		private System.Windows.Forms.FlowLayoutPanel StitchersFlowLayout;
 		private System.Windows.Forms.GroupBox CamGroupBox6;

@@ -87,7 +87,7 @@ namespace BottomScanSetupTool
       Close();
     }
 
-    private void IgnoreAndDontRunRuntimeButton_Click(object sender, EventArgs e)
+    private void IgnoreAndContinueButton_Click(object sender, EventArgs e)
     {
       TrainingDialogResult = TrainingDialogResult.IgnoreOptimizedApplyRuntime;
       Close();
