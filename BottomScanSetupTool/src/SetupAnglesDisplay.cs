@@ -19,7 +19,7 @@ namespace BottomScanSetupTool
         List<string> readerNames;
         readonly SynchronizationContext uiContext;
         SystemResult _systemResult;
-        double _resolutionScale;
+        double _resolutionCorrection;
         List<double> readerCorrections = new List<double>();
         BSConstants.SystemLegs systemLegs;
         MeasurementSystem measurementSystem;
@@ -337,8 +337,8 @@ namespace BottomScanSetupTool
         {
             // Corrections under half a percent in either direction are shown as "-". For example,
             // 1.2 reads "increase resolution parameter by 1.2%", and -0.3 reads "-".
-            if (Math.Abs(_resolutionScale) >= 0.5)
-                lblResolutionAverageDPMM.Text = string.Format("Resolution off nominal, {0} resolution parameter by {1}%", _resolutionScale > 0 ? "increase" : "decrease", Math.Abs(_resolutionScale));
+            if (Math.Abs(_resolutionCorrection) >= 0.5)
+                lblResolutionAverageDPMM.Text = string.Format("Resolution off nominal, {0} resolution parameter by {1}%", _resolutionCorrection > 0 ? "increase" : "decrease", Math.Abs(_resolutionCorrection));
             else
                 lblResolutionAverageDPMM.Text = "-";
         }
@@ -383,7 +383,7 @@ namespace BottomScanSetupTool
                 if (!deviceDocuments.Any(x => x.Calibrator.IsPerspectiveReady))
                     return;
 
-                _resolutionScale = CalculateToleranceResolutionCorrections(deviceDocuments.Select(x => x.Calibrator).ToList());
+                _resolutionCorrection = CalculateToleranceResolutionCorrections(deviceDocuments.Select(x => x.Calibrator).ToList());
                 // Uses systemLegs as last set by the combo; changing the combo later only relabels
                 // via UpdateToleranceCorrectionsDisplay and does not recompute these values.
                 readerCorrections = CalculateToleranceCorrections(SystemResult);
