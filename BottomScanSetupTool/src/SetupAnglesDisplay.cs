@@ -19,7 +19,7 @@ namespace BottomScanSetupTool
         List<string> readerNames;
         readonly SynchronizationContext uiContext;
         SystemResult _systemResult;
-        double _resolutionScale;
+        double _resolutionCorrection;
         List<double> readerCorrections = new List<double>();
         BSConstants.SystemLegs systemLegs;
         MeasurementSystem measurementSystem;
@@ -32,10 +32,10 @@ namespace BottomScanSetupTool
 
         IContainer components;
         Label lblLegCorrectionsTitle;
-        Label lblPan;
-        Label lblTilt;
-        Label lblConveyorRoll;
-        Label lblResultsSystemDPI;
+        Label lblLeg1Correction;
+        Label lblLeg2Correction;
+        Label lblLeg3Correction;
+        Label lblLeg4Correction;
         Button btnExport;
         PictureBox pbSystemRoll;
         AngleResultView rvReader5;
@@ -110,7 +110,7 @@ namespace BottomScanSetupTool
             SuspendLayout();
             {
                 // Refresh details.
-                lblPan.Text = lblTilt.Text = lblConveyorRoll.Text = lblResultsSystemDPI.Text = "-";
+                lblLeg1Correction.Text = lblLeg2Correction.Text = lblLeg3Correction.Text = lblLeg4Correction.Text = "-";
                 pbSystemRoll.Image = Resources.nopan;
                 rvOverallResult.ResetFonts();
                 rvOverallResult.ResetLabels();
@@ -133,7 +133,6 @@ namespace BottomScanSetupTool
 
         void UpdateSystemRollMessage()
         {
-            PictureBox pb = pbSystemRoll;
             Bitmap bmp;
             BSRollDirection? result;
             // SystemResult can be null after Reset replaces it, and OverallResult stays null until
@@ -146,11 +145,11 @@ namespace BottomScanSetupTool
             {
                 // No data.
                 case null:
-                    bmp = (Bitmap)Properties.Resources.nopan;
+                    bmp = Properties.Resources.nopan;
                     break;
 
                 case BSRollDirection.None:
-                    bmp = (Bitmap)(Properties.Resources.nopan);
+                    bmp = Properties.Resources.nopan;
                     break;
 
                 case BSRollDirection.CW:
@@ -159,7 +158,7 @@ namespace BottomScanSetupTool
 
                 // Reader counter clockwise.
                 case BSRollDirection.CCW:
-                    bmp = (Bitmap)(Properties.Resources.ccwpan);
+                    bmp = Properties.Resources.ccwpan;
                     break;
 
                 // Any roll direction not listed here throws, so new enum members need a case.
@@ -167,12 +166,12 @@ namespace BottomScanSetupTool
                     throw new ArgumentOutOfRangeException(nameof(result), "Unknown roll direction.");
             }
 
-            pb.Image = bmp;
+            pbSystemRoll.Image = bmp;
         }
 
         public string GetLegCorrections()
         {
-            return lblPan.Text + "|" + lblTilt.Text + "|" + lblConveyorRoll.Text + "|" + lblResultsSystemDPI.Text;
+            return lblLeg1Correction.Text + "|" + lblLeg2Correction.Text + "|" + lblLeg3Correction.Text + "|" + lblLeg4Correction.Text;
         }
 
         /// <summary>
@@ -182,35 +181,35 @@ namespace BottomScanSetupTool
         /// </summary>
         string CreateBeltCorrectionsLog()
         {
-            var Result = SystemOverallResult;
-            if (Result == null)
+            var result = SystemOverallResult;
+            if (result == null)
                 return "No results";
 
-            string toleranceStatus = Result.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False";
-            string Log = "Tolerance Status: " + toleranceStatus + Environment.NewLine;
-            Log += Environment.NewLine;
-            Log += "==============Belt corrections result==============" + Environment.NewLine;
-            Log += "===================================================" + Environment.NewLine;
-            Log += string.Format("System Pan: {0:F2}", Result.SystemPan) + Environment.NewLine;
-            Log += string.Format("System Tilt: {0:F2}", Result.SystemTilt) + Environment.NewLine;
-            Log += string.Format("System Conveyor Roll: {0:F2}", Result.SystemConveyorRoll) + Environment.NewLine;
-            for (int i = 0; i < Result.ReaderDifferentials.Count; i++)
+            string toleranceStatus = result.SystemToleranceStatus == BSToleranceStatus.Pass ? "True" : "False";
+            string log = "Tolerance Status: " + toleranceStatus + Environment.NewLine;
+            log += Environment.NewLine;
+            log += "==============Belt corrections result==============" + Environment.NewLine;
+            log += "===================================================" + Environment.NewLine;
+            log += string.Format("System Pan: {0:F2}", result.SystemPan) + Environment.NewLine;
+            log += string.Format("System Tilt: {0:F2}", result.SystemTilt) + Environment.NewLine;
+            log += string.Format("System Conveyor Roll: {0:F2}", result.SystemConveyorRoll) + Environment.NewLine;
+            for (int i = 0; i < result.ReaderDifferentials.Count; i++)
             {
-                var resultReaderDifferential = Result.ReaderDifferentials[i];
+                var readerDifferential = result.ReaderDifferentials[i];
                 var readerName = readerNames[i];
-                Log += Environment.NewLine;
-                Log += readerName + " Pan: " + string.Format("{0:F2}", (Result.SystemPan + resultReaderDifferential.Pan)) + Environment.NewLine;
-                Log += readerName + " Tilt: " + string.Format("{0:F2}", (Result.SystemTilt + resultReaderDifferential.Tilt)) + Environment.NewLine;
-                Log += readerName + " Conveyor Roll: " + string.Format("{0:F2}", (Result.SystemConveyorRoll + resultReaderDifferential.ConveyorRoll)) + Environment.NewLine;
+                log += Environment.NewLine;
+                log += readerName + " Pan: " + string.Format("{0:F2}", (result.SystemPan + readerDifferential.Pan)) + Environment.NewLine;
+                log += readerName + " Tilt: " + string.Format("{0:F2}", (result.SystemTilt + readerDifferential.Tilt)) + Environment.NewLine;
+                log += readerName + " Conveyor Roll: " + string.Format("{0:F2}", (result.SystemConveyorRoll + readerDifferential.ConveyorRoll)) + Environment.NewLine;
             }
-            Log += Environment.NewLine;
-            Log += "System Status Tab" + Environment.NewLine;
-            Log += this.lblPan.Text + Environment.NewLine;
-            Log += this.lblTilt.Text + Environment.NewLine;
-            Log += this.lblConveyorRoll.Text + Environment.NewLine;
-            Log += this.lblResultsSystemDPI.Text + Environment.NewLine;
+            log += Environment.NewLine;
+            log += "System Status Tab" + Environment.NewLine;
+            log += this.lblLeg1Correction.Text + Environment.NewLine;
+            log += this.lblLeg2Correction.Text + Environment.NewLine;
+            log += this.lblLeg3Correction.Text + Environment.NewLine;
+            log += this.lblLeg4Correction.Text + Environment.NewLine;
 
-            return Log;
+            return log;
         }
 
         void BtnExport_Click(object sender, EventArgs e)
@@ -247,11 +246,11 @@ namespace BottomScanSetupTool
         /// The arrows and message are driven by separate failure flags of the same status; the
         /// message shows if either flag is set.
         /// </summary>
-        void UpdateReaderStatus(BSToleranceStatus a)
+        void UpdateReaderStatus(BSToleranceStatus status)
         {
-            pbUpArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp);
-            pbDownArrow.Visible = a.HasFlag(BSToleranceStatus.FailPositionDown);
-            lblCommunicationStatus.Visible = a.HasFlag(BSToleranceStatus.FailPositionUp) || a.HasFlag(BSToleranceStatus.FailPositionDown);
+            pbUpArrow.Visible = status.HasFlag(BSToleranceStatus.FailPositionUp);
+            pbDownArrow.Visible = status.HasFlag(BSToleranceStatus.FailPositionDown);
+            lblCommunicationStatus.Visible = status.HasFlag(BSToleranceStatus.FailPositionUp) || status.HasFlag(BSToleranceStatus.FailPositionDown);
         }
 
         /// <summary>
@@ -338,8 +337,8 @@ namespace BottomScanSetupTool
         {
             // Corrections under half a percent in either direction are shown as "-". For example,
             // 1.2 reads "increase resolution parameter by 1.2%", and -0.3 reads "-".
-            if (Math.Abs(_resolutionScale) >= 0.5)
-                lblResolutionAverageDPMM.Text = string.Format("Resolution off nominal, {0} resolution parameter by {1}%", _resolutionScale > 0 ? "increase" : "decrease", Math.Abs(_resolutionScale));
+            if (Math.Abs(_resolutionCorrection) >= 0.5)
+                lblResolutionAverageDPMM.Text = string.Format("Resolution off nominal, {0} resolution parameter by {1}%", _resolutionCorrection > 0 ? "increase" : "decrease", Math.Abs(_resolutionCorrection));
             else
                 lblResolutionAverageDPMM.Text = "-";
         }
@@ -353,15 +352,15 @@ namespace BottomScanSetupTool
                     // The legs labels are named "grptxt1".."grptxt4" in InitializeComponent, so
                     // the Controls lookup finds them by name; more than four corrections would
                     // return null here and throw.
-                    var groupBox = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
+                    var uncorrectedLegLabel = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
 
-                    groupBox.Text = $"Reader #{i + 1}";
+                    uncorrectedLegLabel.Text = $"Reader #{i + 1}";
                     continue;
                 }
 
-                var groupB = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
+                var legLabel = groupBoxSystemStatus.Controls[$"grptxt{i + 1}"];
 
-                groupB.Text = $"Reader #{i + 1} [{(readerCorrections[i] < 0 ? "C'CLOCKWISE " : "CLOCKWISE ")}{System.Math.Abs(readerCorrections[i])}°]";
+                legLabel.Text = $"Reader #{i + 1} [{(readerCorrections[i] < 0 ? "C'CLOCKWISE " : "CLOCKWISE ")}{System.Math.Abs(readerCorrections[i])}°]";
             }
 
             // Runs after the loop so the reference leg label always overrides the correction text
@@ -384,7 +383,7 @@ namespace BottomScanSetupTool
                 if (!deviceDocuments.Any(x => x.Calibrator.IsPerspectiveReady))
                     return;
 
-                _resolutionScale = CalculateToleranceResolutionCorrections(deviceDocuments.Select(x => x.Calibrator).ToList());
+                _resolutionCorrection = CalculateToleranceResolutionCorrections(deviceDocuments.Select(x => x.Calibrator).ToList());
                 // Uses systemLegs as last set by the combo; changing the combo later only relabels
                 // via UpdateToleranceCorrectionsDisplay and does not recompute these values.
                 readerCorrections = CalculateToleranceCorrections(SystemResult);
@@ -404,8 +403,8 @@ namespace BottomScanSetupTool
                 activeReaders.Where(x => x.IsPerspectiveReady).Average(x => x.DPMM),
                 calibrators[0].TargetDPMM,
                 calibrators[0].Ox * 2,
-                16d,
-                0.00345);
+                BSCalibrator.f,
+                BSCalibrator.Ps);
         }
 
         List<double> CalculateToleranceCorrections(SystemResult systemResult)
@@ -434,15 +433,14 @@ namespace BottomScanSetupTool
                 var labelSystemDPISuperToolTipInfo = systemDPISuperTooltip.GetSuperTooltip(labelSystemDPI);
                 labelSystemDPISuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult?.SystemDPI.ToString("F3") ?? "N/A");
 
-                // Reads the same tooltip info as the DPI footer above, so this assignment
-                // overwrites that footer with the value in the active unit.
-                var labelSystemDPMMSuperToolTipInfo = systemDPISuperTooltip.GetSuperTooltip(labelSystemDPI);
-                labelSystemDPMMSuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult != null
+                // The same tooltip info as the DPI footer above, so this assignment overwrites
+                // that footer with the value in the active unit.
+                labelSystemDPISuperToolTipInfo.FooterText = "Current Value: " + (SystemResult?.OverallResult != null
                     ? (measurementSystem != MeasurementSystem.Metric
                         ? SystemResult?.OverallResult?.SystemDPI.ToString("F3")
                         : SystemResult?.OverallResult?.SystemDPMM.ToString("F3"))
                     : "N/A");
-                labelSystemDPMMSuperToolTipInfo.BodyText = "Range: " + (SystemResult?.OverallResult != null
+                labelSystemDPISuperToolTipInfo.BodyText = "Range: " + (SystemResult?.OverallResult != null
                     ? "min / max " + (measurementSystem != MeasurementSystem.Metric
                         ? string.Format("{0:F3} / {1:F3} DPI", SystemResult?.OverallResult?.MinSystemDPI, SystemResult?.OverallResult?.MaxSystemDPI)
                         : string.Format("{0:F3} / {1:F3} DPMM", SystemResult?.OverallResult?.MinSystemDPMM, SystemResult?.OverallResult?.MaxSystemDPMM))
@@ -486,10 +484,10 @@ namespace BottomScanSetupTool
         void InitializeComponent()
         {
             lblLegCorrectionsTitle = new Label();
-            lblPan = new Label();
-            lblTilt = new Label();
-            lblConveyorRoll = new Label();
-            lblResultsSystemDPI = new Label();
+            lblLeg1Correction = new Label();
+            lblLeg2Correction = new Label();
+            lblLeg3Correction = new Label();
+            lblLeg4Correction = new Label();
             btnExport = new Button();
             pbSystemRoll = new PictureBox();
             labelSystemDPMM = new Label();
@@ -532,37 +530,37 @@ namespace BottomScanSetupTool
             lblLegCorrectionsTitle.TabIndex = 43;
             lblLegCorrectionsTitle.Text = "Leg Corrections";
 
-            lblPan.AutoSize = true;
-            lblPan.Location = new Point(85, 413);
-            lblPan.Margin = new Padding(4, 0, 4, 0);
-            lblPan.Name = "grptxt1";
-            lblPan.Size = new Size(28, 17);
-            lblPan.TabIndex = 44;
-            lblPan.Text = "-";
+            lblLeg1Correction.AutoSize = true;
+            lblLeg1Correction.Location = new Point(85, 413);
+            lblLeg1Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg1Correction.Name = "grptxt1";
+            lblLeg1Correction.Size = new Size(28, 17);
+            lblLeg1Correction.TabIndex = 44;
+            lblLeg1Correction.Text = "-";
 
-            lblTilt.AutoSize = true;
-            lblTilt.Location = new Point(85, 430);
-            lblTilt.Margin = new Padding(4, 0, 4, 0);
-            lblTilt.Name = "grptxt2";
-            lblTilt.Size = new Size(28, 17);
-            lblTilt.TabIndex = 45;
-            lblTilt.Text = "-";
+            lblLeg2Correction.AutoSize = true;
+            lblLeg2Correction.Location = new Point(85, 430);
+            lblLeg2Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg2Correction.Name = "grptxt2";
+            lblLeg2Correction.Size = new Size(28, 17);
+            lblLeg2Correction.TabIndex = 45;
+            lblLeg2Correction.Text = "-";
 
-            lblConveyorRoll.AutoSize = true;
-            lblConveyorRoll.Location = new Point(85, 447);
-            lblConveyorRoll.Margin = new Padding(4, 0, 4, 0);
-            lblConveyorRoll.Name = "grptxt3";
-            lblConveyorRoll.Size = new Size(28, 17);
-            lblConveyorRoll.TabIndex = 46;
-            lblConveyorRoll.Text = "-";
+            lblLeg3Correction.AutoSize = true;
+            lblLeg3Correction.Location = new Point(85, 447);
+            lblLeg3Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg3Correction.Name = "grptxt3";
+            lblLeg3Correction.Size = new Size(28, 17);
+            lblLeg3Correction.TabIndex = 46;
+            lblLeg3Correction.Text = "-";
 
-            lblResultsSystemDPI.AutoSize = true;
-            lblResultsSystemDPI.Location = new Point(85, 464);
-            lblResultsSystemDPI.Margin = new Padding(4, 0, 4, 0);
-            lblResultsSystemDPI.Name = "grptxt4";
-            lblResultsSystemDPI.Size = new Size(28, 17);
-            lblResultsSystemDPI.TabIndex = 47;
-            lblResultsSystemDPI.Text = "-";
+            lblLeg4Correction.AutoSize = true;
+            lblLeg4Correction.Location = new Point(85, 464);
+            lblLeg4Correction.Margin = new Padding(4, 0, 4, 0);
+            lblLeg4Correction.Name = "grptxt4";
+            lblLeg4Correction.Size = new Size(28, 17);
+            lblLeg4Correction.TabIndex = 47;
+            lblLeg4Correction.Text = "-";
 
             btnExport.Location = new Point(351, 245);
             btnExport.Margin = new Padding(3, 2, 3, 2);
@@ -682,12 +680,12 @@ namespace BottomScanSetupTool
             groupBoxSystemStatus.Controls.Add(lblResolutionAverageDPMM);
             groupBoxSystemStatus.Controls.Add(pbSystemRoll);
             groupBoxSystemStatus.Controls.Add(lblLegCorrectionsTitle);
-            groupBoxSystemStatus.Controls.Add(lblPan);
+            groupBoxSystemStatus.Controls.Add(lblLeg1Correction);
             groupBoxSystemStatus.Controls.Add(comboSystemLegs);
             groupBoxSystemStatus.Controls.Add(labelSystemLegs);
-            groupBoxSystemStatus.Controls.Add(lblTilt);
-            groupBoxSystemStatus.Controls.Add(lblConveyorRoll);
-            groupBoxSystemStatus.Controls.Add(lblResultsSystemDPI);
+            groupBoxSystemStatus.Controls.Add(lblLeg2Correction);
+            groupBoxSystemStatus.Controls.Add(lblLeg3Correction);
+            groupBoxSystemStatus.Controls.Add(lblLeg4Correction);
             groupBoxSystemStatus.Controls.Add(labelSystemDPMM);
             groupBoxSystemStatus.Location = new Point(9, 276);
             groupBoxSystemStatus.Name = "groupBoxSystemStatus";
