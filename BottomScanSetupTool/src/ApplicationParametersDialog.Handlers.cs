@@ -150,7 +150,7 @@ namespace BottomScanSetupTool
             bool customBoard = calibrationBoardComboBox.SelectedIndex == calibrationBoardComboBox.Items.Count - 1;
             boardWidthUpDown.Enabled = customBoard;
             boardHeightUpDown.Enabled = customBoard;
-            cameraTiltUpDown.Enabled = customBoard;
+            gridPitchUpDown.Enabled = customBoard;
             codeBlockSizeUpDown.Enabled = customBoard;
             codePitchUpDown.Enabled = customBoard;
         }

@@ -19,7 +19,7 @@ namespace BottomScanSetupTool
         private BSInstallationParameters currentParameters;
 
         private System.ComponentModel.IContainer components;
-        private Label statusLabel;
+        private Label beltSpeedUnitLabel;
         private ToolTip toolTip;
         private Label maxCodeLengthUnitLabel;
         private Label beltSpeedLabel;
@@ -91,7 +91,7 @@ namespace BottomScanSetupTool
         private Label calibrationNoteLabel;
         private NumericUpDown boardWidthUpDown;
         private NumericUpDown checkerboardHeightUpDown;
-        private NumericUpDown cameraTiltUpDown;
+        private NumericUpDown gridPitchUpDown;
         private NumericUpDown codeBlockSizeUpDown;
         private NumericUpDown codePitchUpDown;
         private ComboBox calibrationBoardComboBox;
@@ -256,7 +256,7 @@ namespace BottomScanSetupTool
             codePitchUpDown.Value = 
                 InstallationParameters.CalibrationCheckerboard.CodePitch;
 
-            cameraTiltUpDown.Value = 
+            gridPitchUpDown.Value = 
                 (decimal) InstallationParameters.CalibrationCheckerboard.GridPitch;
 
             boardWidthUpDown.Value = 
@@ -310,7 +310,7 @@ namespace BottomScanSetupTool
             }
 
             beltSpeedTextBox.Text = beltSpeedAsImperial;
-            statusLabel.Text = "ft/min";
+            beltSpeedUnitLabel.Text = "ft/min";
 
             // Target resolution
             double resolutionInDotsPerMillimetre;
@@ -383,7 +383,7 @@ namespace BottomScanSetupTool
             }
 
             beltSpeedTextBox.Text = beltSpeedAsMetric;
-            statusLabel.Text = "m/s";
+            beltSpeedUnitLabel.Text = "m/s";
 
             // Target resolution
             double resolution;
@@ -476,7 +476,7 @@ namespace BottomScanSetupTool
                     (int) boardHeightUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.GridPitch = 
-                    (double) cameraTiltUpDown.Value;
+                    (double) gridPitchUpDown.Value;
 
                 InstallationParameters.CalibrationCheckerboard.CodeBlockSize = 
                     (int) codeBlockSizeUpDown.Value;

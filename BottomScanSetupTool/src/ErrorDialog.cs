@@ -43,10 +43,9 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// Despite its name, nothing goes to the clipboard; this saves the encrypted trace under
-        /// Documents\Cognex\BottomScanSetupTool\ErrorLog and then closes.
+        /// Saves the encrypted trace under Documents\Cognex\BottomScanSetupTool\ErrorLog and then closes.
         /// </summary>
-        private void btnCopyToClipboard_Click(object sender, EventArgs e)
+        private void btnSaveErrorLog_Click(object sender, EventArgs e)
         {
             string dirPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Cognex", "BottomScanSetupTool", "ErrorLog");
             // CreateDirectory does nothing if the folder exists, so repeated saves are fine.
@@ -93,7 +92,7 @@ namespace BottomScanSetupTool
             this.btnSaveErrorLog.TabIndex = 1;
             this.btnSaveErrorLog.Text = "Save Error Log";
             this.btnSaveErrorLog.UseVisualStyleBackColor = true;
-            this.btnSaveErrorLog.Click += new EventHandler(this.btnCopyToClipboard_Click);
+            this.btnSaveErrorLog.Click += new EventHandler(this.btnSaveErrorLog_Click);
             // 
             // btnMoreInfo
             // 

@@ -20,7 +20,7 @@ namespace BottomScanSetupTool
         private Label FovHeightPxLabel;
         private Label MaxEncoderRateLabel;
         private Label FovHeightValueLabel;
-        private Label ImageScanResolutionLabel;
+        private Label AcqIntervalValueLabel;
         private Label EncoderResolutionValueLabel;
         private Label ExposureValueLabel;
         private Label DecoderTimeoutValueLabel;
@@ -45,7 +45,7 @@ namespace BottomScanSetupTool
             int encoderTicks = (int)EncoderUtilities.ConvertMmToEncoderTicks(systemParameters.EncoderResolution_mm);
 
             // AcqInterval_um is shown in micrometres, as its caption says.
-            ImageScanResolutionLabel.Text = systemParameters.AcqInterval_um.ToString();
+            AcqIntervalValueLabel.Text = systemParameters.AcqInterval_um.ToString();
             EncoderResolutionValueLabel.Text = systemParameters.EncoderResolution_mm.ToString("N6");
             ExposureValueLabel.Text = systemParameters.Exposure_us.ToString();
             // Decoder overlap comes from whichever camera enumerates first; First() throws if
@@ -200,7 +200,7 @@ namespace BottomScanSetupTool
             this.FovHeightPxLabel = new System.Windows.Forms.Label();
             this.MaxEncoderRateLabel = new System.Windows.Forms.Label();
             this.FovHeightValueLabel = new System.Windows.Forms.Label();
-            this.ImageScanResolutionLabel = new System.Windows.Forms.Label();
+            this.AcqIntervalValueLabel = new System.Windows.Forms.Label();
             this.EncoderResolutionValueLabel = new System.Windows.Forms.Label();
             this.ExposureValueLabel = new System.Windows.Forms.Label();
             this.DecoderTimeoutValueLabel = new System.Windows.Forms.Label();
@@ -294,17 +294,17 @@ namespace BottomScanSetupTool
             this.FovHeightValueLabel.Text = "-";
             this.FovHeightValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // ImageScanResolutionLabel
+            // AcqIntervalValueLabel
             // 
-            this.ImageScanResolutionLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.ImageScanResolutionLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ImageScanResolutionLabel.Location = new System.Drawing.Point(317, 34);
-            this.ImageScanResolutionLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.ImageScanResolutionLabel.Name = "ImageScanResolutionLabel";
-            this.ImageScanResolutionLabel.Size = new System.Drawing.Size(58, 17);
-            this.ImageScanResolutionLabel.TabIndex = 12;
-            this.ImageScanResolutionLabel.Text = "-";
-            this.ImageScanResolutionLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.AcqIntervalValueLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.AcqIntervalValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.AcqIntervalValueLabel.Location = new System.Drawing.Point(317, 34);
+            this.AcqIntervalValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
+            this.AcqIntervalValueLabel.Name = "AcqIntervalValueLabel";
+            this.AcqIntervalValueLabel.Size = new System.Drawing.Size(58, 17);
+            this.AcqIntervalValueLabel.TabIndex = 12;
+            this.AcqIntervalValueLabel.Text = "-";
+            this.AcqIntervalValueLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
             // EncoderResolutionValueLabel
             // 
@@ -439,7 +439,7 @@ namespace BottomScanSetupTool
             this.Controls.Add(this.DecoderTimeoutValueLabel);
             this.Controls.Add(this.ExposureValueLabel);
             this.Controls.Add(this.EncoderResolutionValueLabel);
-            this.Controls.Add(this.ImageScanResolutionLabel);
+            this.Controls.Add(this.AcqIntervalValueLabel);
             this.Controls.Add(this.FovHeightValueLabel);
             this.Controls.Add(this.MaxEncoderRateLabel);
             this.Controls.Add(this.FovHeightPxLabel);

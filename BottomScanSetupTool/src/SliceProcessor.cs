@@ -79,9 +79,9 @@ namespace BottomScanSetupTool
             goodFolderPath = goodFilePath.Text;
             xmlFilter = xmlFilterResultTextBox.Text;
             pendingFiles = Directory.GetFiles(binFilePath.Text).OrderBy(f => f).ToList();
-            progressBar1.Value = 0;
-            progressBar1.Maximum = pendingFiles.Count;
-            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+            progressBar.Value = 0;
+            progressBar.Maximum = pendingFiles.Count;
+            rangeLabel.Text = "Range: " + progressBar.Value + "/" + progressBar.Maximum +
                               ResourceStrings.StringLookup.GetString(29124);
 
             // Each pass sends two files; with an odd count the last file has no pair and is not sent.
@@ -112,19 +112,19 @@ namespace BottomScanSetupTool
             string path = pendingFiles[0];
             byte[] data = File.ReadAllBytes(path);
             dataManSystem.SendCommand("SET " + data.Length, data);
-            progressBar1.PerformStep();
-            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+            progressBar.PerformStep();
+            rangeLabel.Text = "Range: " + progressBar.Value + "/" + progressBar.Maximum +
                               ResourceStrings.StringLookup.GetString(29124);
 
             path = pendingFiles[1];
             data = File.ReadAllBytes(path);
             dataManSystem.SendCommand("SET " + data.Length, data);
-            progressBar1.PerformStep();
+            progressBar.PerformStep();
             // The label is cleared once the last file has been sent.
-            if (progressBar1.Value == progressBar1.Maximum)
+            if (progressBar.Value == progressBar.Maximum)
                 rangeLabel.Text = "";
             else
-                rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+                rangeLabel.Text = "Range: " + progressBar.Value + "/" + progressBar.Maximum +
                                   ResourceStrings.StringLookup.GetString(29124);
 
             // Only the second file's path is kept, and it names both saved images.
@@ -142,8 +142,8 @@ namespace BottomScanSetupTool
             currentBinPath = path;
             pendingFiles.RemoveAt(0);
             dataManSystem.SendCommand("SET " + data.Length, data);
-            progressBar1.PerformStep();
-            rangeLabel.Text = "Range: " + progressBar1.Value + "/" + progressBar1.Maximum +
+            progressBar.PerformStep();
+            rangeLabel.Text = "Range: " + progressBar.Value + "/" + progressBar.Maximum +
                               ResourceStrings.StringLookup.GetString(29124);
         }
 
@@ -280,7 +280,7 @@ namespace BottomScanSetupTool
             goodFilePath = new System.Windows.Forms.TextBox();
             progressGroupBox = new System.Windows.Forms.GroupBox();
             rangeLabel = new System.Windows.Forms.Label();
-            progressBar1 = new System.Windows.Forms.ProgressBar();
+            progressBar = new System.Windows.Forms.ProgressBar();
             buttonStart = new System.Windows.Forms.Button();
             xmlFilterResultTextBox = new System.Windows.Forms.TextBox();
             xmlFilterResultLabel = new System.Windows.Forms.Label();
@@ -348,7 +348,7 @@ namespace BottomScanSetupTool
             // groupBox1
             //
             progressGroupBox.Controls.Add(rangeLabel);
-            progressGroupBox.Controls.Add(progressBar1);
+            progressGroupBox.Controls.Add(progressBar);
             progressGroupBox.Location = new System.Drawing.Point(16, 137);
             progressGroupBox.Margin = new System.Windows.Forms.Padding(4);
             progressGroupBox.Name = "groupBox1";
@@ -367,14 +367,14 @@ namespace BottomScanSetupTool
             rangeLabel.Size = new System.Drawing.Size(0, 17);
             rangeLabel.TabIndex = 1;
             //
-            // progressBar1
+            // progressBar
             //
-            progressBar1.Location = new System.Drawing.Point(9, 25);
-            progressBar1.Margin = new System.Windows.Forms.Padding(4);
-            progressBar1.Name = "progressBar1";
-            progressBar1.Size = new System.Drawing.Size(1017, 28);
-            progressBar1.Step = 1;
-            progressBar1.TabIndex = 0;
+            progressBar.Location = new System.Drawing.Point(9, 25);
+            progressBar.Margin = new System.Windows.Forms.Padding(4);
+            progressBar.Name = "progressBar";
+            progressBar.Size = new System.Drawing.Size(1017, 28);
+            progressBar.Step = 1;
+            progressBar.TabIndex = 0;
             //
             // buttonStart
             //
@@ -431,7 +431,7 @@ namespace BottomScanSetupTool
             PerformLayout();
         }
 
-        private ProgressBar progressBar1;
+        private ProgressBar progressBar;
         private System.ComponentModel.IContainer components;
         private TextBox goodFilePath;
         private Button buttonStart;

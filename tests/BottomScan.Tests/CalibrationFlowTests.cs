@@ -21,7 +21,7 @@ namespace BottomScan.Tests
         {
             if (f is ApplicationParametersDialog)
             {
-                ((NumericUpDown)Get(f, "cameraTiltUpDown")).Value = 20;
+                ((NumericUpDown)Get(f, "gridPitchUpDown")).Value = 20;
                 ((ComboBox)Get(f, "modelComboBox")).SelectedIndex = 1;
                 return false;
             }
@@ -220,7 +220,7 @@ namespace BottomScan.Tests
                 w.Answer = f =>
                 {
                     if (!(f is PreviewSettingsDialog)) return Answer(f);
-                    interval = ((Label)Get(f, "ImageScanResolutionLabel")).Text;
+                    interval = ((Label)Get(f, "AcqIntervalValueLabel")).Text;
                     ((CheckBox)Get(f, "autoTuneCheckBox")).Checked = true;
                     ((Button)Get(f, "okButton")).PerformClick();
                     return true;

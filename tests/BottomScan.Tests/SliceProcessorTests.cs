@@ -33,7 +33,7 @@ namespace BottomScan.Tests
                 Field<TextBox>("binFilePath").Text = bins;
                 Field<TextBox>("goodFilePath").Text = good;
                 typeof(SliceProcessor).GetMethod("buttonStart_Click", flags).Invoke(form, new object[] { null, EventArgs.Empty });
-                Assert.Equal(4, Field<ProgressBar>("progressBar1").Value);
+                Assert.Equal(4, Field<ProgressBar>("progressBar").Value);
             }
             // Each pair saves its first slice's image twice (raw and marked; the stand-in sends no graphics).
             Assert.Equal(4, Directory.GetFiles(good).Length);

@@ -164,7 +164,7 @@ namespace BottomScan.Tests
                     error = f.DialogResult + ((ErrorProvider)Get(f, "errorProvider")).GetError(belt);
                     belt.Text = "1";
                     ((RadioButton)Get(f, "imperialRadioButton")).Checked = true;
-                    imperial = belt.Text + " " + ((Label)Get(f, "statusLabel")).Text;
+                    imperial = belt.Text + " " + ((Label)Get(f, "beltSpeedUnitLabel")).Text;
                     Click(f, "SaveParametersToFile");
                     belt.Text = "5";
                     Click(f, "LoadParametersFromFile");
@@ -261,7 +261,7 @@ namespace BottomScan.Tests
             }))
             {
                 string trace = Environment.StackTrace;
-                ui.Do(() => Click(new ErrorDialog("Configuration Error", trace, BSConstants.ErrorSeverity.Critical), "btnCopyToClipboard_Click"));
+                ui.Do(() => Click(new ErrorDialog("Configuration Error", trace, BSConstants.ErrorSeverity.Critical), "btnSaveErrorLog_Click"));
                 Assert.Contains(New(), p => p.Contains("BottomScanSetupTool_Error") && StringCipher.DecryptString(File.ReadAllText(p)) == trace);
 
                 var documents = ui.Read(() => infos.Select(i => new DeviceDocument(i, Path.GetTempPath(), "BottomScan")).ToList());
