@@ -44,13 +44,13 @@ namespace BottomScanSetupTool
                 bool keepData = false;
                 if (editDevicesDialog.SystemsToUse.Any(t => t.WasDeleted))
                 {
-                    keepData = MessageBox.Show((string)GetResourceString(14710), "", MessageBoxButtons.YesNo) == DialogResult.Yes;
+                    keepData = MessageBox.Show(ResourceStrings.StringLookup.GetString(14710), "", MessageBoxButtons.YesNo) == DialogResult.Yes;
                 }
 
                 JoinStrings(this.SystemInfos.Where(t => t.WasDeleted).Select(t => t.MacAddress.ToString()).ToList());
                 // The setup name is built once, so every device tab created in this edit shares
                 // the same name and timestamp.
-                string setupName = string.Concat(GetMrsGroupName(this.installationParameters), (string)GetResourceString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
+                string setupName = string.Concat(this.installationParameters.MRSGroupName, ResourceStrings.StringLookup.GetString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
 
                 foreach (var systemInfo in this.SystemInfos) // for every BDD system to use
                 {
@@ -59,13 +59,13 @@ namespace BottomScanSetupTool
 
                 foreach (DeviceDocument document in Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED))
                 {
-                    MessageBox.Show(document.DeviceName + (string)GetResourceString(14826));
+                    MessageBox.Show(document.DeviceName + ResourceStrings.StringLookup.GetString(14826));
                     RemoveDeviceFromUi(document);
                 }
 
                 foreach (DeviceDocument document in Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.NOT_INITIALIZED))
                 {
-                    MessageBox.Show(document.DeviceName + (string)GetResourceString(14930));
+                    MessageBox.Show(document.DeviceName + ResourceStrings.StringLookup.GetString(14930));
                     RemoveDeviceFromUi(document);
                 }
 
@@ -82,10 +82,10 @@ namespace BottomScanSetupTool
                 List<string> boostDevices = Documents.Where(t => t.NeedsCoreBoost).Select(t => t.DeviceName).ToList();
                 if (boostDevices.Any())
                 {
-                    new CoreBoostDialog(string.Join((string)GetResourceString(15086), boostDevices)).ShowDialog();
+                    new CoreBoostDialog(string.Join(ResourceStrings.StringLookup.GetString(15086), boostDevices)).ShowDialog();
                 }
 
-                this.WaitDialog = new WaitingDialog((string)GetResourceString(15094), this.ReadySignal);
+                this.WaitDialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(15094), this.ReadySignal);
                 // This must come after WaitDialog is created, because each document's reconnection
                 // subscriptions are given that dialog.
                 SubscribeDeviceEvents();
@@ -130,18 +130,18 @@ namespace BottomScanSetupTool
             {
                 MessageBox.Show
 (
-    (string)GetResourceString(15172)
+    ResourceStrings.StringLookup.GetString(15172)
     + Environment.NewLine
-    + (string)GetResourceString(15262)
+    + ResourceStrings.StringLookup.GetString(15262)
     + string.Join
 (
-    Environment.NewLine + (string)GetResourceString(15262),
+    Environment.NewLine + ResourceStrings.StringLookup.GetString(15262),
     Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED)
     .Select(t => t.DeviceName)
 )
     + Environment.NewLine
-    + (string)GetResourceString(15270),
-    (string)GetResourceString(15372),
+    + ResourceStrings.StringLookup.GetString(15270),
+    ResourceStrings.StringLookup.GetString(15372),
     MessageBoxButtons.OK,
     MessageBoxIcon.Exclamation,
     MessageBoxDefaultButton.Button1,
@@ -157,7 +157,7 @@ namespace BottomScanSetupTool
         {
             StatusLoadContext context = new StatusLoadContext { OwnerForm = this, SetupKey = a };
 
-            context.Dialog = new WaitingDialog((string)GetResourceString(15392), 60000);
+            context.Dialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(15392), 60000);
 
             try
             {
@@ -177,7 +177,7 @@ namespace BottomScanSetupTool
 
         private StaticSetupStatus ApplyCalibrationToDevices(string a)
         {
-            string calibrationName = string.Concat((string)GetResourceString(15450), a);
+            string calibrationName = string.Concat(ResourceStrings.StringLookup.GetString(15450), a);
             bool requestScanImages = true;
 
             int failureCount = 0;
@@ -232,7 +232,7 @@ namespace BottomScanSetupTool
             var im = new Bitmap(512, 358);
             using (var g = Graphics.FromImage(im))
             {
-                g.Clear(ColorTranslator.FromHtml((string)GetResourceString(15486))); // create a base image for display
+                g.Clear(ColorTranslator.FromHtml(ResourceStrings.StringLookup.GetString(15486))); // create a base image for display
             }
 
             PictureBox pictureBox = new PictureBox

@@ -109,7 +109,7 @@ namespace BottomScanSetupTool
             }
             catch (Exception e)
             {
-                Invoke((Action)(() => ShowExceptionReport(e)));
+                Invoke((Action)(() => ShowErrorDialog(e)));
             }
         }
 
@@ -147,12 +147,12 @@ namespace BottomScanSetupTool
 
         private void OnEditReportInfoClicked(object sender, EventArgs e)
         {
-            SetReportApplicationParameters(Report, installationParameters);
-            SetReportUnits(Report, Units);
+            Report.ApplicationParameters = installationParameters;
+            Report.CurrentUnits = Units;
             using (var dlg = new EditReportInfoDlg(Report))
             {
                 if (dlg.ShowDialog() != DialogResult.OK) return;
-                HelpButton.Enabled = IsReportUserDataValid(Report);
+                HelpButton.Enabled = Report.UserDataValid;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using global::BottomScanCalibrator;
 using BottomScanSetupTool.AdvancedDeviceSettings;
@@ -19,14 +20,14 @@ namespace BottomScanSetupTool
         /// <param name="e">not used</param>
         private void CheckDeviceDocuments(object sender, EventArgs e)
         {
-            object message;
+            string message;
             BackupContext context = new BackupContext();
             context.form = this;
             // The UTC time text is passed through SanitizeLineName because the default DateTime
             // format can contain characters that are not valid in a path.
-            context.backupPath = (string)ConcatThreeStrings(this.installationParameters.MRSGroupName,
-                                                            GetResourceString(8456),
-                                                            SanitizeLineName(DateTime.UtcNow.ToString()));
+            context.backupPath = string.Concat(this.installationParameters.MRSGroupName,
+                                               ResourceStrings.StringLookup.GetString(8456),
+                                               SanitizeLineName(DateTime.UtcNow.ToString()));
 
             // All stops at the first device whose backup fails, so later devices are not backed up
             // and the failure message is shown.
@@ -36,13 +37,13 @@ namespace BottomScanSetupTool
             }
             else
             {
-                message = GetResourceString(15772);
+                message = ResourceStrings.StringLookup.GetString(15772);
             }
 
-            ShowMessageBoxWithIcon(message,
-                                   ResourceStrings.StringLookup.GetString(15820),
-                                   MessageBoxButtons.OK,
-                                   MessageBoxIcon.Exclamation);
+            MessageBox.Show(message,
+                            ResourceStrings.StringLookup.GetString(15820),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Exclamation);
         }
 
         /// <summary>
@@ -62,7 +63,7 @@ namespace BottomScanSetupTool
             // Check if any device exists
             if (!this.Documents.Any())
             {
-                ShowMessage(GetResourceString(16188));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(16188));
 
                 return;
             }
@@ -79,7 +80,7 @@ namespace BottomScanSetupTool
             {
                 if (advancedDeviceSettingsForm != null)
                 {
-                    ((IDisposable)advancedDeviceSettingsForm).Dispose();
+                    advancedDeviceSettingsForm.Dispose();
                 }
             }
         }
@@ -113,7 +114,7 @@ namespace BottomScanSetupTool
             {
                 // With no devices the question is never asked and the static setup is skipped.
                 result = MessageBox.Show(string.Concat(ResourceStrings.StringLookup.GetString(16346),
-                                                       (string)GetNewLine(),
+                                                       Environment.NewLine,
                                                        ResourceStrings.StringLookup.GetString(16532)),
                                          "",
                                          MessageBoxButtons.YesNo) == DialogResult.Yes;
@@ -129,7 +130,7 @@ namespace BottomScanSetupTool
 
                 // Move to next step.
                 SettingsDialog.PopulatePreStaticCommands(deviceResultSets);
-                ShowChangedSettings(SettingsDialog, AppStep.PreStatic);
+                SettingsDialog.ShowDialog(AppStep.PreStatic);
             }
 
             // This runs whether or not the user confirmed, so devices are left in static mode even
@@ -158,7 +159,7 @@ namespace BottomScanSetupTool
                 return;
             }
 
-            ShowMessage(ResourceStrings.StringLookup.GetString(16656));
+            MessageBox.Show(ResourceStrings.StringLookup.GetString(16656));
         }
 
         /// <summary>
@@ -199,9 +200,9 @@ namespace BottomScanSetupTool
             {
                 // The dialog is filled from the current parameters, so Cancel leaves them
                 // untouched.
-                UpdateApplicationParameters(applicationDialog, this.installationParameters);
+                applicationDialog.UpdateParameters(this.installationParameters);
 
-                if (ShowApplicationParametersDialog(applicationDialog, false, this.Units) == DialogResult.OK)
+                if (applicationDialog.ShowDialog(false, this.Units) == DialogResult.OK)
                 {
                     // Update our Parameter set
                     this.installationParameters = applicationDialog.InstallationParameters;
@@ -221,7 +222,7 @@ namespace BottomScanSetupTool
             {
                 if (applicationDialog != null)
                 {
-                    ((IDisposable)applicationDialog).Dispose();
+                    applicationDialog.Dispose();
                 }
             }
         }
@@ -237,9 +238,9 @@ namespace BottomScanSetupTool
 
             if (this.installationParameters.Exposure == 0)
             {
-                DefaultValue = MaxInt(15, Math.Min(maximumExposure, 50));
-                ExposureUpDown.Maximum = MaxInt(15, maximumExposure);
-                ExposureUpDown.Value = IntToDecimal(Math.Max(15, DefaultValue));
+                DefaultValue = Math.Max(15, Math.Min(maximumExposure, 50));
+                ExposureUpDown.Maximum = Math.Max(15, maximumExposure);
+                ExposureUpDown.Value = Math.Max(15, DefaultValue);
                 ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
@@ -251,14 +252,13 @@ namespace BottomScanSetupTool
             // With a configured exposure the upper limit is at least 100 even when the
             // belt-derived maximum is lower, so an out-of-range stored value can still be shown
             // before the warning below.
-            SetNumericMaximum(ExposureUpDown, IntToDecimal(MaxInt(100, maximumExposure)));
-            SetNumericMinimum(ExposureUpDown, new decimal(15));
-            DefaultValue = MaxInt(15, GetExposure2(this.installationParameters));
+            ExposureUpDown.Maximum = Math.Max(100, maximumExposure);
+            ExposureUpDown.Minimum = 15;
+            DefaultValue = Math.Max(15, this.installationParameters.Exposure);
             // The value is clamped into the control's range, because setting a NumericUpDown value
             // outside Minimum..Maximum throws.
-            SetNumericValue(ExposureUpDown,
-                            Math.Min(Math.Max(ExposureUpDown.Minimum, IntToDecimal(DefaultValue)),
-                                     ExposureUpDown.Maximum));
+            ExposureUpDown.Value = Math.Min(Math.Max(ExposureUpDown.Minimum, DefaultValue),
+                                            ExposureUpDown.Maximum);
             ExposureUpDown.Enabled = false;
 
             // The warning uses the belt-derived maximum, not the control's maximum, so a value of
@@ -266,10 +266,10 @@ namespace BottomScanSetupTool
             if (this.installationParameters.Exposure > maximumExposure ||
                 this.installationParameters.Exposure < 15)
             {
-                ShowMessageBoxWithIcon(ResourceStrings.StringLookup.GetString(15850),
-                                       ResourceStrings.StringLookup.GetString(16152),
-                                       MessageBoxButtons.OK,
-                                       MessageBoxIcon.Exclamation);
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(15850),
+                                ResourceStrings.StringLookup.GetString(16152),
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Exclamation);
             }
         }
 
@@ -306,7 +306,7 @@ namespace BottomScanSetupTool
                 anglesDisplay.ToMetric();
             }
 
-            ShowAnglesText(anglesDisplay, SavedPath);
+            anglesDisplay.SetStatusMessage(SavedPath);
         }
 
         /// <summary>
@@ -320,37 +320,35 @@ namespace BottomScanSetupTool
             foreach (DeviceDocument document in this.Documents)
             {
                 document.Direction = this.installationParameters.Direction;
-                SetInstallationParameters(document, this.installationParameters);
-                SetPhysicalCheckerBoard(GetStitchingTrainer(document),
-                                        GetCalibrationCheckerboard(this.installationParameters));
+                document.InstallationParameters = this.installationParameters;
+                document.StitchingTrainer.PhysicalCheckerBoard = this.installationParameters.CalibrationCheckerboard;
             }
 
             if (this.Units != MeasurementSystem.Imperial)
             {
-                SavedPath = this.installationParameters.TargetResolution_dpmm.ToString((string)GetResourceString(54));
+                SavedPath = this.installationParameters.TargetResolution_dpmm.ToString(ResourceStrings.StringLookup.GetString(54));
             }
             else
             {
-                SavedPath = GetTargetDpi(this.installationParameters).ToString(ResourceStrings.StringLookup.GetString(44));
+                SavedPath = this.installationParameters.TargetResolution_dpi.ToString(ResourceStrings.StringLookup.GetString(44));
             }
 
             foreach (BSCalibrator calibrator in this.Calibrators)
             {
                 // Calibrators always work in DPI, whatever unit system is displayed.
-                SetTargetDpi(calibrator, GetTargetDpi(this.installationParameters));
+                calibrator.TargetDPI = this.installationParameters.TargetResolution_dpi;
                 calibrator.TargetDPIThreshold = this.installationParameters.TargetResolutionThreshold_dpi;
                 calibrator.GridPitch = this.installationParameters.CalibrationCheckerboard.GridPitch;
             }
 
             anglesDisplay.Reset(true);
-            ShowAnglesText(anglesDisplay, SavedPath);
+            anglesDisplay.SetStatusMessage(SavedPath);
 
-            Tolerance = GetGain(this.installationParameters);
+            Tolerance = this.installationParameters.Gain;
             // Gain is clamped into the control's range before it is assigned, to avoid an
             // out-of-range exception.
-            SetNumericValue(GainUpDown,
-                            Math.Min(MaxDecimal(GetNumericMinimum(GainUpDown), ToDecimal(Tolerance)),
-                                     GainUpDown.Maximum));
+            GainUpDown.Value = Math.Min(Math.Max(GainUpDown.Minimum, (decimal)Tolerance),
+                                        GainUpDown.Maximum);
 
             // Exposure limits depend on belt speed and target resolution, so they are recomputed
             // after every parameter change.
@@ -377,13 +375,13 @@ namespace BottomScanSetupTool
 
             try
             {
-                ShowApplicationParametersDialog(applicationDialog, true, MeasurementSystem.Metric);
+                applicationDialog.ShowDialog(true, MeasurementSystem.Metric);
 
                 // Anything other than OK closes the whole form, because no work can proceed
                 // without installation parameters.
                 if (applicationDialog.DialogResult != DialogResult.OK)
                 {
-                    CloseForm(this);
+                    Close();
                     return;
                 }
 
@@ -391,12 +389,12 @@ namespace BottomScanSetupTool
                 // The unit conversion runs before RefreshDisplay, which then rewrites the
                 // resolution text from the new parameters.
                 this.ApplyMeasurementSystem(this.Units);
-                this.installationParameters = (BSInstallationParameters)GetApplicationInstallationParameters(applicationDialog);
+                this.installationParameters = applicationDialog.InstallationParameters;
                 this.Report.ApplicationParameters = this.installationParameters;
                 RefreshDisplay();
                 // Exposure is pushed to the devices as a background task, so the report dialog
                 // opens without waiting for it.
-                RunTask(new Action(ApplyExposureToDocuments));
+                Task.Run(ApplyExposureToDocuments);
 
                 editReportInfoDlg = new EditReportInfoDlg(this.Report);
 
@@ -408,7 +406,7 @@ namespace BottomScanSetupTool
                 {
                     if (editReportInfoDlg != null)
                     {
-                        ((IDisposable)editReportInfoDlg).Dispose();
+                        editReportInfoDlg.Dispose();
                     }
                 }
             }
@@ -416,7 +414,7 @@ namespace BottomScanSetupTool
             {
                 if (applicationDialog != null)
                 {
-                    ((IDisposable)applicationDialog).Dispose();
+                    applicationDialog.Dispose();
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace BottomScanSetupTool
         private void ProcessAllDevices(object sender)
         {
             WaitDialog = new WaitingDialog(
-                (string)ResourceStrings.StringLookup.GetString(15094),
+                ResourceStrings.StringLookup.GetString(15094),
                 ReadySignal
             );
 
@@ -41,7 +41,7 @@ namespace BottomScanSetupTool
             // document added after this loop is not covered until this method runs again.
             foreach (var document in Documents)
             {
-                AddReconnectionSubscriptions2(document, WaitDialog);
+                document.AddReconnectionSubscriptions(WaitDialog);
             }
         }
 
@@ -78,7 +78,7 @@ namespace BottomScanSetupTool
                 ))
                 {
                     // Modal, so this call returns only after the user closes the dialog.
-                    ShowFormDialog(errorDialog);
+                    errorDialog.ShowDialog();
                 }
             }
             else
@@ -95,27 +95,26 @@ namespace BottomScanSetupTool
             if (exception == null)
             {
                 System.Windows.Forms.MessageBox.Show(
-                    (string)ResourceStrings.StringLookup.GetString(20646)
+                    ResourceStrings.StringLookup.GetString(20646)
                 );
                 return;
             }
 
-            // Unlike ShowErrorDialog, this reads the trace through GetExceptionStackTrace and
-            // disposes in try/finally rather than a using block. The effect is the same: the
-            // dialog is disposed whether or not showing it throws.
+            // Unlike ShowErrorDialog, this disposes in try/finally rather than a using block. The
+            // effect is the same: the dialog is disposed whether or not showing it throws.
             ErrorDialog errorDialog = new ErrorDialog(
-                (string)ResourceStrings.StringLookup.GetString(20646),
-                (string)GetExceptionStackTrace(exception),
+                ResourceStrings.StringLookup.GetString(20646),
+                exception.StackTrace,
                 BSConstants.ErrorSeverity.Critical
             );
             try
             {
-                ShowFormDialog(errorDialog);
+                errorDialog.ShowDialog();
             }
             finally
             {
                 if (errorDialog != null)
-                    DisposeObject(errorDialog);
+                    errorDialog.Dispose();
             }
         }
 
@@ -136,212 +135,6 @@ namespace BottomScanSetupTool
         internal static object GetResourceString(int id)
         {
             return ResourceStrings.StringLookup.GetString(id);
-        }
-
-        /// <summary>
-        /// NumericUpDown keeps Minimum &lt;= Value &lt;= Maximum. Lowering Maximum below Value
-        /// pulls Value (and Minimum if needed) down with it.
-        /// </summary>
-        internal static void SetNumericMaximum(object numeric, decimal value)
-        {
-            ((System.Windows.Forms.NumericUpDown)numeric).Maximum = value;
-        }
-
-        /// <summary>
-        /// Raising Minimum above Value or Maximum moves those up to match, so the order of range
-        /// updates changes the final Value.
-        /// </summary>
-        internal static void SetNumericMinimum(object numeric, decimal value)
-        {
-            ((System.Windows.Forms.NumericUpDown)numeric).Minimum = value;
-        }
-
-        /// <summary>
-        /// Throws ArgumentOutOfRangeException when value lies outside Minimum..Maximum. Set the
-        /// range before the value.
-        /// </summary>
-        internal static void SetNumericValue(object numeric, decimal value)
-        {
-            ((System.Windows.Forms.NumericUpDown)numeric).Value = value;
-        }
-
-        /// <summary>
-        /// Throws OverflowException for NaN, infinities, or magnitudes beyond the decimal range.
-        /// Precision beyond decimal's digits is rounded.
-        /// </summary>
-        internal static decimal ToDecimal(double value)
-        {
-            return (decimal)value;
-        }
-
-        internal static DialogResult ShowFormDialog(object form)
-        {
-            // Modal show that blocks until the form closes. Dialogs shown this way are not
-            // disposed on close, which is why callers dispose them.
-            return ((System.Windows.Forms.Form)form).ShowDialog();
-        }
-
-        internal static void DisposeObject(object disposable)
-        {
-            ((System.IDisposable)disposable).Dispose();
-        }
-
-        internal static object GetNewLine()
-        {
-            return System.Environment.NewLine;
-        }
-
-        internal static DialogResult ShowMessageBoxWithIcon(object text, object caption, MessageBoxButtons buttons, MessageBoxIcon icon)
-        {
-            return System.Windows.Forms.MessageBox.Show((string)text, (string)caption, buttons, icon);
-        }
-
-        internal static void CloseForm(object form)
-        {
-            ((System.Windows.Forms.Form)form).Close();
-        }
-
-        internal static object GetMrsGroupName(object parameters)
-        {
-            return ((BSInstallationParameters)parameters).MRSGroupName;
-        }
-
-        /// <summary>
-        /// A null argument is concatenated as an empty string. A non-string argument throws
-        /// InvalidCastException at the cast.
-        /// </summary>
-        internal static object ConcatThreeStrings(object first, object second, object third)
-        {
-            return (string)first + (string)second + (string)third;
-        }
-
-        internal static DialogResult ShowMessage(object text)
-        {
-            return System.Windows.Forms.MessageBox.Show((string)text);
-        }
-
-        internal static void UpdateApplicationParameters(object dialog, object parameters)
-        {
-            ((ApplicationParametersDialog)dialog).UpdateParameters((BSInstallationParameters)parameters);
-        }
-
-        internal static DialogResult ShowApplicationParametersDialog(object dialog, bool showFirstTimeNote, MeasurementSystem measurementSystem)
-        {
-            return ((ApplicationParametersDialog)dialog).ShowDialog(showFirstTimeNote, measurementSystem);
-        }
-
-        /// <summary>
-        /// Clamps a computed value to a floor, for example MaxInt(x, 1) keeps x from going below 1.
-        /// </summary>
-        internal static int MaxInt(int first, int second)
-        {
-            return Math.Max(first, second);
-        }
-
-        internal static decimal IntToDecimal(int value)
-        {
-            return (decimal)value;
-        }
-
-        internal static int GetExposure2(object parameters)
-        {
-            return ((BottomScanCalibrator.BSInstallationParameters)parameters).Exposure;
-        }
-
-        internal static void ShowAnglesText(object display, object text)
-        {
-            ((SetupAnglesDisplay)display).SetStatusMessage((string)text);
-        }
-
-        internal static void SetInstallationParameters(object document, object parameters)
-        {
-            ((DeviceDocument)document).InstallationParameters = (BottomScanCalibrator.BSInstallationParameters)parameters;
-        }
-
-        internal static object GetStitchingTrainer(object document)
-        {
-            return ((DeviceDocument)document).StitchingTrainer;
-        }
-
-        internal static object GetCalibrationCheckerboard(object parameters)
-        {
-            return ((BottomScanCalibrator.BSInstallationParameters)parameters).CalibrationCheckerboard;
-        }
-
-        internal static void SetPhysicalCheckerBoard(object trainer, object checkerBoard)
-        {
-            ((BottomScanCalibrator.BSStitchingTrainer)trainer).PhysicalCheckerBoard = (BottomScanCalibrator.CalibrationCheckerBoard)checkerBoard;
-        }
-
-        internal static double GetTargetDpi(object parameters)
-        {
-            return ((BottomScanCalibrator.BSInstallationParameters)parameters).TargetResolution_dpi;
-        }
-
-        internal static void SetTargetDpi(object calibrator, double dpi)
-        {
-            ((BottomScanCalibrator.BSCalibrator)calibrator).TargetDPI = dpi;
-        }
-
-        internal static double GetGain(object parameters)
-        {
-            return ((BottomScanCalibrator.BSInstallationParameters)parameters).Gain;
-        }
-
-        internal static decimal GetNumericMinimum(object numeric)
-        {
-            return ((System.Windows.Forms.NumericUpDown)numeric).Minimum;
-        }
-
-        /// <summary>
-        /// Decimal counterpart of MaxInt, suited to raising a value to a NumericUpDown's Minimum
-        /// before assigning it.
-        /// </summary>
-        internal static decimal MaxDecimal(decimal first, decimal second)
-        {
-            return Math.Max(first, second);
-        }
-
-        internal static object GetApplicationInstallationParameters(object dialog)
-        {
-            return ((ApplicationParametersDialog)dialog).InstallationParameters;
-        }
-
-        internal static object RunTask(object action)
-        {
-            // Queues the action on the thread pool. Exceptions surface only through the returned
-            // Task, not at this call.
-            return System.Threading.Tasks.Task.Run((System.Action)action);
-        }
-
-        internal static void ShowChangedSettings(object dialog, AppStep appStep)
-        {
-            ((ChangedSettingsDialog)dialog).ShowDialog(appStep);
-        }
-
-        internal static void ShowExceptionReport(object exception)
-        {
-            ShowErrorDialog((System.Exception)exception);
-        }
-
-        internal static void SetReportApplicationParameters(object report, object parameters)
-        {
-            ((ReportData)report).ApplicationParameters = (BSInstallationParameters)parameters;
-        }
-
-        internal static void SetReportUnits(object report, MeasurementSystem value)
-        {
-            ((ReportData)report).CurrentUnits = value;
-        }
-
-        internal static bool IsReportUserDataValid(object report)
-        {
-            return ((ReportData)report).UserDataValid;
-        }
-
-        internal static object GetExceptionStackTrace(object exception)
-        {
-            return ((System.Exception)exception).StackTrace;
         }
     }
 }

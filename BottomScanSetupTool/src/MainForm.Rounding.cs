@@ -22,16 +22,6 @@ namespace BottomScanSetupTool
     public partial class MainForm : Form
     {
         /// <summary>
-        ///  Restores the reconnection subscriptions of a device, reporting through the given dialog.
-        /// </summary>
-        /// <param name="document"></param>
-        /// <param name="dialog"></param>
-        internal static void AddReconnectionSubscriptions2(object document, object dialog)
-        {
-            ((DeviceDocument)document).AddReconnectionSubscriptions((WaitingDialog)dialog);
-        }
-
-        /// <summary>
         /// Rounds to the nearest whole number and keeps the result as a double, so callers can
         /// compare or display it without a cast.
         /// </summary>

@@ -132,7 +132,7 @@ namespace BottomScanSetupTool
         /// </summary>
         private void ApplyReadyState()
         {
-            MeasureButton.Text = (string)GetResourceString(13786);
+            MeasureButton.Text = ResourceStrings.StringLookup.GetString(13786);
             StartButton.Enabled = false;
             NextButton.Enabled = true;
             CalibrateButton.Enabled = true;
@@ -142,7 +142,7 @@ namespace BottomScanSetupTool
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Text = (string)GetResourceString(13838);
+            RunButton.Text = ResourceStrings.StringLookup.GetString(13838);
             RunButton.Enabled = true;
             ResetButton.Enabled = false;
             ExitButton.Enabled = true;
@@ -159,7 +159,7 @@ namespace BottomScanSetupTool
             NextButton.Enabled = true;
             CalibrateButton.Enabled = true;
             MeasureButton.Enabled = true;
-            MeasureButton.Text = (string)GetResourceString(13786);
+            MeasureButton.Text = ResourceStrings.StringLookup.GetString(13786);
             SaveButton.Enabled = false;
             ActionButton.Enabled = false;
             ExposureUpDown.Enabled = false;
@@ -169,7 +169,7 @@ namespace BottomScanSetupTool
             ResetButton.Enabled = true;
             if (!IsAborted)
             {
-                RunButton.Text = (string)GetResourceString(13892);
+                RunButton.Text = ResourceStrings.StringLookup.GetString(13892);
                 IsAborted = true;
             }
         }
@@ -190,12 +190,12 @@ namespace BottomScanSetupTool
             ExposureUpDown.Enabled = true;
             GainUpDown.Enabled = true;
             RunButton.Enabled = true;
-            RunButton.Text = (string)GetResourceString(13838);
+            RunButton.Text = ResourceStrings.StringLookup.GetString(13838);
             ResetButton.Enabled = false;
             if (!IsSetupComplete)
             {
                 IsSetupComplete = true;
-                MeasureButton.Text = (string)GetResourceString(13950);
+                MeasureButton.Text = ResourceStrings.StringLookup.GetString(13950);
             }
         }
 
@@ -221,7 +221,7 @@ namespace BottomScanSetupTool
 
         public MainForm()
         {
-            DataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), (string)GetResourceString(12622), (string)GetResourceString(12638), (string)GetResourceString(14006));
+            DataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ResourceStrings.StringLookup.GetString(12622), ResourceStrings.StringLookup.GetString(12638), ResourceStrings.StringLookup.GetString(14006));
 
             BuildLayout();
             DoubleBuffered = true;
