@@ -32,9 +32,8 @@ namespace BottomScanSetupTool
         private bool WaitForMinutes(double timeout_min)
         {
             bool connected = false;
-            DateTime startTime = DateTime.Now;
-            DateTime Timeout = startTime.AddMinutes(timeout_min);
-            while (!connected && DateTime.Now < Timeout)
+            DateTime deadline = DateTime.Now.AddMinutes(timeout_min);
+            while (!connected && DateTime.Now < deadline)
             {
                 // Each pass starts by assuming success. Any reader that breaks the rule clears the
                 // flag and ends the pass early.
@@ -415,7 +414,7 @@ namespace BottomScanSetupTool
             {
                 return installationParameters.EncoderResolution;
             }
-            return EncoderUtilities.GetNearestLargerEncoderTickSetting((double)fovSpan_px, resolution_dpmm);
+            return EncoderUtilities.GetNearestLargerEncoderTickSetting(fovSpan_px, resolution_dpmm);
         }
 
         private bool CanStartCalibration()

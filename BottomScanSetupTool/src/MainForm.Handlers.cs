@@ -178,12 +178,9 @@ namespace BottomScanSetupTool
         /// <param name="e">not used</param>
         private void OnThumbnailClicked(object sender, EventArgs e)
         {
-            int tabPageId;
             // The thumbnail's position in the panel must match the tab index of its device page. A
             // sender that is not a PictureBox gives -1, which clears the selection.
-            tabPageId = thumbnailPanel.Controls.IndexOf(sender as PictureBox);
-
-            DevicePages.SelectedIndex = tabPageId;
+            DevicePages.SelectedIndex = thumbnailPanel.Controls.IndexOf(sender as PictureBox);
         }        
         #endregion
         

@@ -68,7 +68,7 @@ namespace BottomScanSetupTool
 
             // The report is filled before the preview, so it is already set even if the operator
             // cancels the preview.
-            Report.StaticResult = (SystemResult)anglesDisplay.SystemResult;
+            Report.StaticResult = anglesDisplay.SystemResult;
             Report.LegCorrections = anglesDisplay.GetLegCorrections().Split('|');
             Report.FinalSettings = BuildSettingsReport(closure.SystemParameters, firstDocument.Camera.Parameters);
             Report.PerReaderFinalSettings = individualCameraParameters;

@@ -13,59 +13,52 @@ namespace BottomScanSetupTool
     {
 		private async Task TrainCamerasAsync()
 		{
-			MainForm mainForm = this;
 			// If no document has a stitcher result, the user is sent back to train first and the
 			// review dialog never opens.
-			if (mainForm.Documents.All(DelegateCache.Instance.HasNoStitcherResult))
+			if (Documents.All(DelegateCache.Instance.HasNoStitcherResult))
 			{
-				string text4 = Resources.TrainAllCamsFirst;
-				MessageBox.Show(text4);
+				MessageBox.Show(Resources.TrainAllCamsFirst);
 				return;
 			}
-			using (TrainingResultsView trainingResultsView = new TrainingResultsView(mainForm.Documents))
+			using (TrainingResultsView trainingResultsView = new TrainingResultsView(Documents))
 			{
 				trainingResultsView.ShowDialog();
-				TrainingDialogResult trainingDialogResult = trainingResultsView.TrainingDialogResult;
-				switch (trainingDialogResult)
+				switch (trainingResultsView.TrainingDialogResult)
 				{
 				case TrainingDialogResult.ApplyOptimizedAndRuntime:
 				{
 					// Aggregate starts at true, so with no documents this yields true.
-					bool allTrainersReady = mainForm.Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReadyChecked);
+					bool allTrainersReady = Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReadyChecked);
 					if (allTrainersReady)
 					{
-						string text = Resources.OptimizedAdjustmentsAreAboveRecommendedRange;
-						MessageBox.Show(text);
+						MessageBox.Show(Resources.OptimizedAdjustmentsAreAboveRecommendedRange);
 					}
 					else
 					{
-						string text2 = Resources.OptimizedAdjustmentsIgnored;
-						MessageBox.Show(text2);
+						MessageBox.Show(Resources.OptimizedAdjustmentsIgnored);
 					}
 					// Every camera must finish applying its settings before results are gathered;
 					// a failure on any camera propagates here and skips the post-dynamic dialog.
-					await Task.WhenAll(mainForm.Documents.Select(DelegateCache.Instance.ApplyCameraSettings));
-					int sendScansCamCount = (int)mainForm.GetResolutionForDocuments();
-					List<BSDmccManagerResultSet> sendScansResults = mainForm.Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
+					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettings));
+					int encoderTicks = (int)GetResolutionForDocuments();
+					List<BSDmccManagerResultSet> resultSets = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
 					// The running flag passed on is true only when every trainer was ready and a
 					// scan is running.
-					mainForm.SettingsDialog.PopulatePostDynamicCommands(allTrainersReady && mainForm.IsScanRunning, sendScansCamCount, sendScansResults);
-					mainForm.SettingsDialog.ShowDialog(AppStep.PostDynamic);
-					await mainForm.SaveCurrentTrainingAsync();
+					SettingsDialog.PopulatePostDynamicCommands(allTrainersReady && IsScanRunning, encoderTicks, resultSets);
+					SettingsDialog.ShowDialog(AppStep.PostDynamic);
+					await SaveCurrentTrainingAsync();
 					break;
 				}
 				case TrainingDialogResult.ApplyOptimizedAndContinueTraining:
 				{
 					// This branch only shows a message; no settings are sent to the cameras.
-					if (mainForm.Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReady))
+					if (Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReady))
 					{
-						string text3 = Resources.OptimizedAdjustmentsAreBelowMinimumRange;
-						MessageBox.Show(text3);
+						MessageBox.Show(Resources.OptimizedAdjustmentsAreBelowMinimumRange);
 					}
 					else
 					{
-						string text5 = Resources.OptimizedAdjustmentsIgnored;
-						MessageBox.Show(text5);
+						MessageBox.Show(Resources.OptimizedAdjustmentsIgnored);
 					}
 					break;
 				}
@@ -73,11 +66,11 @@ namespace BottomScanSetupTool
 				{
 					// Here the running flag is passed without the trainer-readiness check used in
 					// the first branch.
-					await Task.WhenAll(mainForm.Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
-					List<BSDmccManagerResultSet> results = mainForm.Documents.Select(DelegateCache.Instance.GetDmccResults).ToList();
-					mainForm.SettingsDialog.PopulatePostDynamicCommands(mainForm.IsScanRunning, (int)mainForm.GetResolutionForDocuments(), results);
-					mainForm.SettingsDialog.ShowDialog(AppStep.PostDynamic);
-					await mainForm.SaveCurrentTrainingAsync();
+					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
+					List<BSDmccManagerResultSet> results = Documents.Select(DelegateCache.Instance.GetDmccResults).ToList();
+					SettingsDialog.PopulatePostDynamicCommands(IsScanRunning, (int)GetResolutionForDocuments(), results);
+					SettingsDialog.ShowDialog(AppStep.PostDynamic);
+					await SaveCurrentTrainingAsync();
 					break;
 				}
 				}
@@ -86,24 +79,22 @@ namespace BottomScanSetupTool
 
 		private async Task SaveCurrentTrainingAsync()
 		{
-			MainForm mainForm = this;
 			// Static calibration mode is left before saving so the saved settings are not taken
 			// while it is on.
-			await mainForm.SetStaticCalibrationModeAsync(false);
+			await SetStaticCalibrationModeAsync(false);
 			// The save is awaited, so the state change and the exit button below follow its end.
-			await mainForm.SaveSettingsAsync(true, false);
-			mainForm.ApplicationState = BottomScanCalibrator.BSConstants.AppState.NothingInProgress;
-			mainForm.ExitButton.Enabled = true;
+			await SaveSettingsAsync(true, false);
+			ApplicationState = BottomScanCalibrator.BSConstants.AppState.NothingInProgress;
+			ExitButton.Enabled = true;
 		}
 
 		private async void OpenOutputFolderInBackground()
 		{
-			MainForm mainForm = this;
 			// The folder is opened only when a status text is present; Task.Run keeps process
 			// start off the UI thread.
-			if (!string.IsNullOrEmpty(mainForm.StatusText))
+			if (!string.IsNullOrEmpty(StatusText))
 			{
-				await Task.Run(new Func<Process>(mainForm.OpenOutputFolder));
+				await Task.Run(new Func<Process>(OpenOutputFolder));
 			}
 		}
 

@@ -57,8 +57,8 @@ namespace BottomScanSetupTool
                 // the same order as Documents.
                 for (int i = 0; i < shifts.Count; i++)
                 {
-                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftX = shifts[i].X;
-                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftY = shifts[i].Y;
+                    Documents[i].Camera.Parameters.ImageShiftX = shifts[i].X;
+                    Documents[i].Camera.Parameters.ImageShiftY = shifts[i].Y;
                 }
 
                 await TrainCamerasAsync();
