@@ -126,7 +126,7 @@ namespace BottomScanSetupTool
 
                 // Result sets are collected after RunStaticSetup so that they reflect the commands
                 // it issued.
-                deviceResultSets = this.Documents.Select(DelegateCache.Instance.GetDmccResultSetOf).ToList();
+                deviceResultSets = this.Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
 
                 // Move to next step.
                 SettingsDialog.PopulatePreStaticCommands(deviceResultSets);

@@ -25,7 +25,7 @@ namespace BottomScanSetupTool
             // resolution, so one shared encoder step suits every reader.
             int fovHeight = Calibrators.Min(DelegateCache.Instance.GetUsableFovWidth);
             double maxDpmm = Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm);
-            double avgResolution = Calibrators.Average(DelegateCache.Instance.GetCalibrationResolution);
+            double avgResolution = Calibrators.Average(DelegateCache.Instance.GetCalibrationDpmm);
             EncoderUtilities.EncoderResolution encoderResolution = GetNearestEncoderResolution(fovHeight, maxDpmm);
             var eRes = EncoderUtilities.ConvertToMm(encoderResolution);
 
@@ -91,7 +91,7 @@ namespace BottomScanSetupTool
                     // Result sets are read only after it closes.
                     waitingDialog.ShowDialog();
 
-                    var resultSets = Documents.Select(DelegateCache.Instance.GetResultSet).ToList();
+                    var resultSets = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
                     SettingsDialog.PopulatePostStaticCommands(resultSets);
                     SettingsDialog.ShowDialog(AppStep.PostStatic);
 

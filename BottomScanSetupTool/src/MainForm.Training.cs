@@ -28,7 +28,7 @@ namespace BottomScanSetupTool
 				case TrainingDialogResult.ApplyOptimizedAndRuntime:
 				{
 					// Aggregate starts at true, so with no documents this yields true.
-					bool allTrainersReady = Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReadyChecked);
+					bool allTrainersReady = Documents.Aggregate(true, DelegateCache.Instance.AndTrainerReady);
 					if (allTrainersReady)
 					{
 						MessageBox.Show(Resources.OptimizedAdjustmentsAreAboveRecommendedRange);
@@ -39,7 +39,7 @@ namespace BottomScanSetupTool
 					}
 					// Every camera must finish applying its settings before results are gathered;
 					// a failure on any camera propagates here and skips the post-dynamic dialog.
-					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettings));
+					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
 					int encoderTicks = (int)GetResolutionForDocuments();
 					List<BSDmccManagerResultSet> resultSets = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
 					// The running flag passed on is true only when every trainer was ready and a
@@ -67,7 +67,7 @@ namespace BottomScanSetupTool
 					// Here the running flag is passed without the trainer-readiness check used in
 					// the first branch.
 					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
-					List<BSDmccManagerResultSet> results = Documents.Select(DelegateCache.Instance.GetDmccResults).ToList();
+					List<BSDmccManagerResultSet> results = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
 					SettingsDialog.PopulatePostDynamicCommands(IsScanRunning, (int)GetResolutionForDocuments(), results);
 					SettingsDialog.ShowDialog(AppStep.PostDynamic);
 					await SaveCurrentTrainingAsync();
