@@ -4,6 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using static BottomScanCalibrator.BSConstants;
 
 namespace BottomScanSetupTool
 {
@@ -42,7 +43,7 @@ namespace BottomScanSetupTool
             ActionButton.SubItems.Add(ContainerItem);
 
             // Ranges and values are set before the handlers are attached, so they send nothing.
-            ExposureUpDown = new NumericUpDown { Minimum = 15, Value = 50 };
+            ExposureUpDown = new NumericUpDown { Minimum = MinExposure_us, Value = DefaultExposure_us };
             ExposureUpDown.KeyPress += ExposureInputKeyPress;
             ExposureUpDown.ValueChanged += ExposureValueChanged;
             GainUpDown = new NumericUpDown { Maximum = 2, Minimum = 1, Value = 2, DecimalPlaces = 2, Increment = 0.1m };

@@ -203,7 +203,7 @@ namespace BottomScanSetupTool
             }
             // The wait happens only once every camera took the settings and is connected; a false
             // result is reported as a PTP timeout.
-            if (!WaitForMinutes(3d))
+            if (!WaitForMinutes(PTPTimeout_min))
             {
                 return StaticSetupStatus.PTPTimeout;
             }

@@ -235,9 +235,9 @@ namespace BottomScanSetupTool
 
             if (this.installationParameters.Exposure == 0)
             {
-                DefaultValue = Math.Max(15, Math.Min(maximumExposure, 50));
-                ExposureUpDown.Maximum = Math.Max(15, maximumExposure);
-                ExposureUpDown.Value = Math.Max(15, DefaultValue);
+                DefaultValue = Math.Max(BSConstants.MinExposure_us, Math.Min(maximumExposure, BSConstants.DefaultExposure_us));
+                ExposureUpDown.Maximum = Math.Max(BSConstants.MinExposure_us, maximumExposure);
+                ExposureUpDown.Value = Math.Max(BSConstants.MinExposure_us, DefaultValue);
                 ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
@@ -249,9 +249,9 @@ namespace BottomScanSetupTool
             // With a configured exposure the upper limit is at least 100 even when the
             // belt-derived maximum is lower, so an out-of-range stored value can still be shown
             // before the warning below.
-            ExposureUpDown.Maximum = Math.Max(100, maximumExposure);
-            ExposureUpDown.Minimum = 15;
-            DefaultValue = Math.Max(15, this.installationParameters.Exposure);
+            ExposureUpDown.Maximum = Math.Max(BSConstants.DefaultMaxExposure_us, maximumExposure);
+            ExposureUpDown.Minimum = BSConstants.MinExposure_us;
+            DefaultValue = Math.Max(BSConstants.MinExposure_us, this.installationParameters.Exposure);
             // The value is clamped into the control's range, because setting a NumericUpDown value
             // outside Minimum..Maximum throws.
             ExposureUpDown.Value = Math.Min(Math.Max(ExposureUpDown.Minimum, DefaultValue),
@@ -261,7 +261,7 @@ namespace BottomScanSetupTool
             // The warning uses the belt-derived maximum, not the control's maximum, so a value of
             // 90 with a maximum of 60 is displayed but still flagged.
             if (this.installationParameters.Exposure > maximumExposure ||
-                this.installationParameters.Exposure < 15)
+                this.installationParameters.Exposure < BSConstants.MinExposure_us)
             {
                 MessageBox.Show(ResourceStrings.StringLookup.GetString(15850),
                                 ResourceStrings.StringLookup.GetString(16152),
@@ -285,7 +285,7 @@ namespace BottomScanSetupTool
                 {
                     // Converting from per-millimetre to per-inch multiplies by 25.4, so 8 becomes
                     // 203.2. Text that does not parse stays unchanged.
-                    SavedPath = (resolution * 25.4).ToString(ResourceStrings.StringLookup.GetString(44));
+                    SavedPath = (resolution * BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(44));
                 }
 
                 anglesDisplay.ToImperial();
@@ -297,7 +297,7 @@ namespace BottomScanSetupTool
                     // Converting back divides by 25.4, so 203.2 becomes 8. Calling this twice with
                     // the same units converts the text twice, so it must run only when the unit
                     // system changes.
-                    SavedPath = (resolution / 25.4).ToString(ResourceStrings.StringLookup.GetString(54));
+                    SavedPath = (resolution / BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(54));
                 }
 
                 anglesDisplay.ToMetric();

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BottomScanCalibrator;
+using static BottomScanCalibrator.BSConstants;
 using static BottomScanCalibrator.EncoderUtilities;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
@@ -54,7 +55,7 @@ namespace BottomScanSetupTool
         /// </summary>
         internal static int ComputeStepCount(double ratio, double fps)
         {
-            if (ratio <= 0) return 100;
+            if (ratio <= 0) return DefaultMaxExposure_us;
             // Divides 1000 by fps first, then by ratio. Only ratio is guarded here, so fps must be
             // above zero for a meaningful result.
             return (int)RoundValue(1000.0 / fps / ratio);

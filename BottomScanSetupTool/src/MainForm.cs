@@ -43,7 +43,7 @@ namespace BottomScanSetupTool
         private WaitingDialog WaitDialog;
         private readonly SemaphoreSlim ReadySignal = new SemaphoreSlim(1, 1);
         private readonly SynchronizationContext UiContext = SynchronizationContext.Current;
-        private int DefaultValue = 50;
+        private int DefaultValue = DefaultExposure_us;
         private double Tolerance = 2.0;
         private string StatusText = "";
         private bool IsDirty;
@@ -237,8 +237,8 @@ namespace BottomScanSetupTool
 
             // Maximum and Minimum are set before Value so the default of 50 falls inside the 15 to
             // 100 range when assigned.
-            ExposureUpDown.Maximum = 100;
-            ExposureUpDown.Minimum = 15;
+            ExposureUpDown.Maximum = DefaultMaxExposure_us;
+            ExposureUpDown.Minimum = MinExposure_us;
             ExposureUpDown.Value = DefaultValue;
 
             GainUpDown.Maximum = 2;
