@@ -12,9 +12,9 @@ namespace BottomScanSetupTool
     {
         internal static MainForm Instance;
         private bool isStaticCalibrationModeDone;
-        private Button btnGotoRIS;
-        private Button btnStaticCalibration;
-        private Button btnSave;
+        private Button ToggleInputLinesButton;
+        private Button StaticCalibrationButton;
+        private Button SaveBackupRebootButton;
         private FlowLayoutPanel validationMessage;
         private FlowLayoutPanel rightMostAnchoringPanel;
 
@@ -37,10 +37,10 @@ namespace BottomScanSetupTool
             ResultsGroup.Controls.Add(anglesDisplay);
 
             RollOptions = new RollToolOptions();
-            ContainerItem = new ControlContainerItem { Name = "ContainerItem", Control = RollOptions, MenuVisibility = eMenuVisibility.VisibleAlways };
+            RollOptionsItem = new ControlContainerItem { Name = "ContainerItem", Control = RollOptions, MenuVisibility = eMenuVisibility.VisibleAlways };
             // Without a split part any click on the button drops down the roll tool options.
-            ActionButton = new ButtonX { Text = "Roll tool options", ColorTable = eButtonColor.BlueWithBackground, FadeEffect = true };
-            ActionButton.SubItems.Add(ContainerItem);
+            RollOptionsButton = new ButtonX { Text = "Roll tool options", ColorTable = eButtonColor.BlueWithBackground, FadeEffect = true };
+            RollOptionsButton.SubItems.Add(RollOptionsItem);
 
             // Ranges and values are set before the handlers are attached, so they send nothing.
             ExposureUpDown = new NumericUpDown { Minimum = MinExposure_us, Value = DefaultExposure_us };
@@ -53,40 +53,40 @@ namespace BottomScanSetupTool
 
             TitleLabel = new Label { Text = "Bottom scan setup", Font = new Font(Font.FontFamily, 12f, FontStyle.Bold), Size = new Size(240, 26) };
             HintLabel = new Label { Text = "Edit devices, go static, run the tools, run, then train.", Size = new Size(240, 32) };
-            StatusLabel = new Label { Text = "Conveyor roll out of tolerance", ForeColor = Color.Red, Visible = false, Size = new Size(240, 20) };
+            RollToleranceLabel = new Label { Text = "Conveyor roll out of tolerance", ForeColor = Color.Red, Visible = false, Size = new Size(240, 20) };
             InstructionLabel = new Label { Text = "Level the conveyor and run the roll tool again.", ForeColor = Color.Red, Visible = false, Size = new Size(240, 32) };
             validationMessage = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
             HelpLink = new LinkLabel { Text = "Advanced device settings", Visible = false, AutoSize = true };
             HelpLink.LinkClicked += OnAdvancedSettingsLinkClicked;
-            SupportLink = new LinkLabel { Text = "Open output folder", AutoSize = true };
-            SupportLink.LinkClicked += (s, e) => OpenOutputFolderInBackground();
+            OutputFolderLink = new LinkLabel { Text = "Open output folder", AutoSize = true };
+            OutputFolderLink.LinkClicked += (s, e) => OpenOutputFolderInBackground();
 
             rightMostAnchoringPanel = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 262, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
             rightMostAnchoringPanel.Controls.AddRange(new Control[]
             {
                 TitleLabel, HintLabel,
-                Group(SettingsGroup = new GroupBox(), "Setup",
-                    BackButton = NewButton("Edit devices", OnEditDevicesClick),
-                    CancelButton = NewButton("Installation parameters", EditInstallationParameters),
+                Group(SetupGroup = new GroupBox(), "Setup",
+                    EditDevicesButton = NewButton("Edit devices", OnEditDevicesClick),
+                    InstallationParametersButton = NewButton("Installation parameters", EditInstallationParameters),
                     HelpButton = NewButton("Report info", OnEditReportInfoClicked),
                     DeviceList),
                 Group(CameraGroup = new GroupBox(), "Exposure (us) and gain",
                     ExposureUpDown, GainUpDown),
-                Group(ToolGroup = new GroupBox(), "Static setup",
-                    StartButton = NewButton("Go static", goStaticButton_Click),
-                    NextButton = NewButton("Acquire", AcquireFirstDocument),
-                    CalibrateButton = NewButton("Perspective", OnPerspectiveClicked),
-                    MeasureButton = NewButton("Roll", OnRollClicked),
-                    ActionButton,
+                Group(StaticSetupGroup = new GroupBox(), "Static setup",
+                    GoStaticButton = NewButton("Go static", goStaticButton_Click),
+                    AcquireButton = NewButton("Acquire", AcquireFirstDocument),
+                    PerspectiveButton = NewButton("Perspective", OnPerspectiveClicked),
+                    RollButton = NewButton("Roll", OnRollClicked),
+                    RollOptionsButton,
                     StopButton = NewButton("Run", btnRun_Click),
-                    btnStaticCalibration = NewButton("Static calibration mode", OnCalibrateClicked),
-                    ResetButton = NewButton("Capture both sides", OnStartStaticScan)),
-                Group(ActionsGroup = new GroupBox(), "Dynamic setup and readers",
-                    RunButton = NewButton("Train", OnTrainClicked),
-                    SaveButton = NewButton("Backup all", CheckDeviceDocuments),
-                    btnSave = NewButton("Save, backup and reboot", (s, e) => BackUpAll(true, true)),
-                    btnGotoRIS = NewButton("Toggle input lines", OnToggleInputLinesClicked)),
-                StatusLabel, InstructionLabel, validationMessage, HelpLink, SupportLink,
+                    StaticCalibrationButton = NewButton("Static calibration mode", OnCalibrateClicked),
+                    CaptureBothSidesButton = NewButton("Capture both sides", OnStartStaticScan)),
+                Group(DynamicSetupGroup = new GroupBox(), "Dynamic setup and readers",
+                    TrainButton = NewButton("Train", OnTrainClicked),
+                    BackupAllButton = NewButton("Backup all", CheckDeviceDocuments),
+                    SaveBackupRebootButton = NewButton("Save, backup and reboot", (s, e) => BackUpAll(true, true)),
+                    ToggleInputLinesButton = NewButton("Toggle input lines", OnToggleInputLinesClicked)),
+                RollToleranceLabel, InstructionLabel, validationMessage, HelpLink, OutputFolderLink,
                 ExitButton = NewButton("Exit", (s, e) => Close())
             });
             ExitButton.Size = new Size(240, 28);

@@ -87,7 +87,7 @@ namespace BottomScanSetupTool
             // earlier entry for that name.
             ParameterCache[reader.DeviceName] = reader.GetCalibrationValues();
             StopButton.Enabled = CanStartCalibration();
-            StatusLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
+            RollToleranceLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
             anglesDisplay.RefreshDevicesAsync(Documents);
         }
 
@@ -204,17 +204,17 @@ namespace BottomScanSetupTool
         {
             // All controls stay disabled while the mode change runs, so no other operation can
             // start on the readers in the meantime.
-            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
-                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
-                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
-                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
-                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = false;
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+                PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
+                RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
+                SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = false;
             await SetStaticCalibrationModeAsync(true);
-            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
-                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
-                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
-                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
-                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = true;
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+                PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
+                RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
+                SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = true;
             // The field read here was set by the background thread before the awaited task
             // completed.
             MessageBox.Show(isStaticCalibrationModeDone ? Resources.STATIC_CALIBRATION_OCCURED : Resources.NO_STATIC_CALIBRATION_OCCURED,

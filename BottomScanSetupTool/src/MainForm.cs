@@ -55,22 +55,22 @@ namespace BottomScanSetupTool
         private MeasurementSystem measurementUnits;
 
         private IContainer components;
-        private ButtonX ActionButton;
+        private ButtonX RollOptionsButton;
         private BackgroundWorker ScanWorker;
-        private Button StartButton;
-        private Button NextButton;
-        private Button CancelButton;
-        private Button BackButton;
+        private Button GoStaticButton;
+        private Button AcquireButton;
+        private Button InstallationParametersButton;
+        private Button EditDevicesButton;
         private Button StopButton;
-        private Button SaveButton;
-        private Button CalibrateButton;
-        private Button MeasureButton;
-        private Button ResetButton;
-        private Button RunButton;
-        private GroupBox SettingsGroup;
+        private Button BackupAllButton;
+        private Button PerspectiveButton;
+        private Button RollButton;
+        private Button CaptureBothSidesButton;
+        private Button TrainButton;
+        private GroupBox SetupGroup;
         private GroupBox CameraGroup;
         private GroupBox ResultsGroup;
-        private Label StatusLabel;
+        private Label RollToleranceLabel;
         private Label InstructionLabel;
         private ListView DeviceList;
         private LinkLabel HelpLink;
@@ -78,16 +78,16 @@ namespace BottomScanSetupTool
         private NumericUpDown GainUpDown;
         private SetupAnglesDisplay anglesDisplay;
         private System.Windows.Forms.TabControl DevicePages;
-        private ControlContainerItem ContainerItem;
+        private ControlContainerItem RollOptionsItem;
         private RollToolOptions RollOptions;
-        private GroupBox ToolGroup;
+        private GroupBox StaticSetupGroup;
         private Label TitleLabel;
         private Label HintLabel;
         private FlowLayoutPanel thumbnailPanel;
-        private GroupBox ActionsGroup;
+        private GroupBox DynamicSetupGroup;
         private Button HelpButton;
         private Button ExitButton;
-        private LinkLabel SupportLink;
+        private LinkLabel OutputFolderLink;
         private StyleManager styleManager;
 
         /// <summary>
@@ -132,19 +132,19 @@ namespace BottomScanSetupTool
         /// </summary>
         private void ApplyReadyState()
         {
-            MeasureButton.Text = ResourceStrings.StringLookup.GetString(13786);
-            StartButton.Enabled = false;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            RollButton.Text = ResourceStrings.StringLookup.GetString(13786);
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Text = ResourceStrings.StringLookup.GetString(13838);
-            RunButton.Enabled = true;
-            ResetButton.Enabled = false;
+            TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
+            TrainButton.Enabled = true;
+            CaptureBothSidesButton.Enabled = false;
             ExitButton.Enabled = true;
         }
 
@@ -155,21 +155,21 @@ namespace BottomScanSetupTool
         private void ApplyRunningState()
         {
             IsDirty = false;
-            StartButton.Enabled = false;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            MeasureButton.Text = ResourceStrings.StringLookup.GetString(13786);
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            RollButton.Text = ResourceStrings.StringLookup.GetString(13786);
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Enabled = true;
-            ResetButton.Enabled = true;
+            TrainButton.Enabled = true;
+            CaptureBothSidesButton.Enabled = true;
             if (!IsAborted)
             {
-                RunButton.Text = ResourceStrings.StringLookup.GetString(13892);
+                TrainButton.Text = ResourceStrings.StringLookup.GetString(13892);
                 IsAborted = true;
             }
         }
@@ -181,21 +181,21 @@ namespace BottomScanSetupTool
         private void ApplyIdleState()
         {
             IsDirty = false;
-            StartButton.Enabled = true;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            SaveButton.Enabled = true;
-            ActionButton.Enabled = true;
+            GoStaticButton.Enabled = true;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            BackupAllButton.Enabled = true;
+            RollOptionsButton.Enabled = true;
             ExposureUpDown.Enabled = true;
             GainUpDown.Enabled = true;
-            RunButton.Enabled = true;
-            RunButton.Text = ResourceStrings.StringLookup.GetString(13838);
-            ResetButton.Enabled = false;
+            TrainButton.Enabled = true;
+            TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
+            CaptureBothSidesButton.Enabled = false;
             if (!IsSetupComplete)
             {
                 IsSetupComplete = true;
-                MeasureButton.Text = ResourceStrings.StringLookup.GetString(13950);
+                RollButton.Text = ResourceStrings.StringLookup.GetString(13950);
             }
         }
 
@@ -205,17 +205,17 @@ namespace BottomScanSetupTool
         /// </summary>
         private void ApplyDisabledState()
         {
-            StartButton.Enabled = false;
-            NextButton.Enabled = false;
-            CalibrateButton.Enabled = false;
-            MeasureButton.Enabled = false;
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = false;
+            PerspectiveButton.Enabled = false;
+            RollButton.Enabled = false;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Enabled = false;
-            ResetButton.Enabled = false;
+            TrainButton.Enabled = false;
+            CaptureBothSidesButton.Enabled = false;
             ExitButton.Enabled = false;
         }
 
@@ -338,9 +338,9 @@ namespace BottomScanSetupTool
         /// </summary>
         private void ResetControls()
         {
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
-            ResetButton.Enabled = false;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
+            CaptureBothSidesButton.Enabled = false;
         }
 
         /// <summary>
