@@ -32,7 +32,7 @@ namespace BottomScanSetupTool
                     device.Camera.SaveConfig();
 
                     // A failed backup names the camera like a failed reboot does.
-                    if (backUp && !device.BackupCamera(DataFolderPath, installationParameters.MRSGroupName + "_NoUpdateFile_" + SanitizeLineName(DateTime.UtcNow.ToString())))
+                    if (backUp && !device.BackupCamera(DataFolderPath, installationParameters.MRSGroupName + "_NoUpdateFile_" + SanitizeFileName(DateTime.UtcNow.ToString())))
                     {
                         cameraServiceFailures.Add(device.Camera.DeviceName);
                     }

@@ -79,7 +79,7 @@ namespace BottomScanSetupTool
                     RollButton = NewButton("Roll", OnRollClicked),
                     RollOptionsButton,
                     StopButton = NewButton("Run", btnRun_Click),
-                    StaticCalibrationButton = NewButton("Static calibration mode", OnCalibrateClicked),
+                    StaticCalibrationButton = NewButton("Static calibration mode", OnStaticCalibrationModeClicked),
                     CaptureBothSidesButton = NewButton("Capture both sides", OnStartStaticScan)),
                 Group(DynamicSetupGroup = new GroupBox(), "Dynamic setup and readers",
                     TrainButton = NewButton("Train", OnTrainClicked),
@@ -100,7 +100,7 @@ namespace BottomScanSetupTool
             KeyDown += OnHelpToggleKeyDown;
             FormClosing += OnFormClosing;
             // The first installation parameters and report info are asked once the window shows.
-            Shown += OnEditReportInfo;
+            Shown += OnFormShown;
             ResumeLayout(false);
         }
 

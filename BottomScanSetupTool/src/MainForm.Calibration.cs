@@ -29,22 +29,22 @@ namespace BottomScanSetupTool
         /// follows a master outside this setup. A reader found Disabled gets PTP switched on, and
         /// the pass counts as failed. Returns false if the deadline passes first.
         /// </summary>
-        private bool WaitForMinutes(double timeout_min)
+        private bool WaitForPtpSync(double timeout_min)
         {
-            bool connected = false;
+            bool settled = false;
             DateTime deadline = DateTime.Now.AddMinutes(timeout_min);
-            while (!connected && DateTime.Now < deadline)
+            while (!settled && DateTime.Now < deadline)
             {
                 // Each pass starts by assuming success. Any reader that breaks the rule clears the
                 // flag and ends the pass early.
-                connected = true;
+                settled = true;
                 bool masterFound = false;
                 foreach (DeviceDocument reader in Documents)
                 {
                     PTPStatus status = reader.RefreshPtpStatus();
                     if (status == PTPStatus.Disabled)
                     {
-                        connected = false;
+                        settled = false;
                         reader.Camera.RenewPtpEnable();
                     }
                     else if (status == PTPStatus.Master)
@@ -52,7 +52,7 @@ namespace BottomScanSetupTool
                         // A second Master in the same pass means the clocks have not settled yet.
                         if (masterFound)
                         {
-                            connected = false;
+                            settled = false;
                         }
                         else
                         {
@@ -63,9 +63,9 @@ namespace BottomScanSetupTool
                     {
                         // Any state other than Disabled, Master or Slave counts as not yet
                         // synchronised.
-                        connected = false;
+                        settled = false;
                     }
-                    if (!connected)
+                    if (!settled)
                     {
                         break;
                     }
@@ -77,15 +77,15 @@ namespace BottomScanSetupTool
             }
             // If no pass settles, this is false. With an empty Documents list the first pass leaves
             // it true.
-            return connected;
+            return settled;
         }
 
-        private void OnDeviceSelected(object sender, EventArgs e)
+        private void OnVisionToolRan(object sender, EventArgs e)
         {
             DeviceDocument reader = (DeviceDocument)sender;
             // Caches the selected reader's calibration values by device name, replacing any
             // earlier entry for that name.
-            ParameterCache[reader.DeviceName] = reader.GetCalibrationValues();
+            CalibrationValueCache[reader.DeviceName] = reader.GetCalibrationValues();
             StopButton.Enabled = CanStartCalibration();
             RollToleranceLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
             anglesDisplay.RefreshDevicesAsync(Documents);
@@ -200,7 +200,7 @@ namespace BottomScanSetupTool
             return shiftList;
         }
 
-        private async void OnCalibrateClicked(object sender, EventArgs e)
+        private async void OnStaticCalibrationModeClicked(object sender, EventArgs e)
         {
             // All controls stay disabled while the mode change runs, so no other operation can
             // start on the readers in the meantime.
@@ -280,7 +280,7 @@ namespace BottomScanSetupTool
                     // lines are left alone.
                     if (backUp)
                     {
-                        ParameterCache[Documents[deviceId].DeviceName] = Documents[deviceId].GetCalibrationValues();
+                        CalibrationValueCache[Documents[deviceId].DeviceName] = Documents[deviceId].GetCalibrationValues();
                         return true;
                     }
                     // The lines are toggled twice with a short delay, which pulses them and leaves
@@ -327,12 +327,12 @@ namespace BottomScanSetupTool
             return await Task.WhenAny(all, Task.Delay(timeout)) == all && all.Status == TaskStatus.RanToCompletion && all.Result.All(ok => ok);
         }
 
-        private void ResetApplicationState()
+        private void SetStaticInProgress()
         {
             ApplicationState = AppState.StaticInProgress;
         }
 
-        private void MarkCalibrated()
+        private void SetDynamicInProgress()
         {
             ApplicationState = AppState.DynamicInProgress;
         }

@@ -11,7 +11,7 @@ namespace BottomScanSetupTool
 {
     public partial class MainForm
     {
-        private void OnEditDevicesClick(object a, EventArgs b)
+        private void OnEditDevicesClick(object sender, EventArgs e)
         {
             using (var editDevicesDialog = new EditDevicesDialog(this.SystemInfos)) // boot up Edit Devices dialog
             {
@@ -29,7 +29,7 @@ namespace BottomScanSetupTool
 
                 this.SystemInfos = editDevicesDialog.SystemsToUse;
                 this.DevicePages.TabPages.Clear();
-                this.ParameterCache.Clear();
+                this.CalibrationValueCache.Clear();
 
                 // Handlers are detached before the thumbnails are cleared, so the removed
                 // PictureBoxes hold no reference back to this form.
@@ -50,7 +50,7 @@ namespace BottomScanSetupTool
                 JoinStrings(this.SystemInfos.Where(t => t.WasDeleted).Select(t => t.MacAddress.ToString()).ToList());
                 // The setup name is built once, so every device tab created in this edit shares
                 // the same name and timestamp.
-                string setupName = string.Concat(this.installationParameters.MRSGroupName, ResourceStrings.StringLookup.GetString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
+                string setupName = string.Concat(this.installationParameters.MRSGroupName, ResourceStrings.StringLookup.GetString(8456), SanitizeFileName(DateTime.UtcNow.ToString()));
 
                 foreach (var systemInfo in this.SystemInfos) // for every BDD system to use
                 {
@@ -89,7 +89,7 @@ namespace BottomScanSetupTool
                 // This must come after WaitDialog is created, because each document's reconnection
                 // subscriptions are given that dialog.
                 SubscribeDeviceEvents();
-                RefreshDisplay();
+                ApplyInstallationParameters();
 
                 this.RollOptions.SetDeviceDocuments(Documents); // re-display the toolblock panel
             }
@@ -104,7 +104,7 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnReaderDisconnected(object a, EventArgs b)
+        private void OnReaderDisconnected(object sender, EventArgs e)
         {
             // Wait(0) only tests the signal without blocking, so the waiting dialog is shown only
             // while the ready signal is set.
@@ -119,12 +119,12 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnWaitDialogClosed(object a, FormClosedEventArgs b)
+        private void OnWaitDialogClosed(object sender, FormClosedEventArgs e)
         {
             // The current dialog is captured before posting, so the dialog disposed is the one
             // that closed even if WaitDialog is replaced later.
             WaitingDialog closedDialog = this.WaitDialog;
-            this.UiContext.Post(ProcessAllDevices, null);
+            this.UiContext.Post(RenewWaitDialog, null);
 
             if (Documents.Any(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED))
             {
@@ -153,9 +153,9 @@ namespace BottomScanSetupTool
             closedDialog.Dispose();
         }
 
-        private void RunStaticSetup(string a)
+        private void RunStaticSetup(string macAddresses)
         {
-            StatusLoadContext context = new StatusLoadContext { OwnerForm = this, SetupKey = a };
+            StatusLoadContext context = new StatusLoadContext { OwnerForm = this, MacAddresses = macAddresses };
 
             context.Dialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(15392), 60000);
 
@@ -175,9 +175,9 @@ namespace BottomScanSetupTool
             }
         }
 
-        private StaticSetupStatus ApplyCalibrationToDevices(string a)
+        private StaticSetupStatus ApplyCalibrationToDevices(string macAddresses)
         {
-            string calibrationName = string.Concat(ResourceStrings.StringLookup.GetString(15450), a);
+            string calibrationName = string.Concat(ResourceStrings.StringLookup.GetString(15450), macAddresses);
             bool requestScanImages = true;
 
             int failureCount = 0;
@@ -203,16 +203,16 @@ namespace BottomScanSetupTool
             }
             // The wait happens only once every camera took the settings and is connected; a false
             // result is reported as a PTP timeout.
-            if (!WaitForMinutes(PTPTimeout_min))
+            if (!WaitForPtpSync(PTPTimeout_min))
             {
                 return StaticSetupStatus.PTPTimeout;
             }
             return StaticSetupStatus.Success;
         }
 
-        private void AddDeviceTab(BSSystemInfoWrapper bSSystemInfoWrapper, bool a, string b)
+        private void AddDeviceTab(BSSystemInfoWrapper systemInfo, bool keepData, string setupName)
         {
-            DeviceDocument document = new DeviceDocument(bSSystemInfoWrapper, this.DataFolderPath, b, a)
+            DeviceDocument document = new DeviceDocument(systemInfo, this.DataFolderPath, setupName, keepData)
             {
                 Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right,
                 Dock = DockStyle.Fill, // set GUI properties of DeviceDocument
@@ -221,9 +221,9 @@ namespace BottomScanSetupTool
             this.DeviceList.Items.Add(document.DeviceName); // add the DeviceName to the ListView
 
             this.DevicePages.TabPages.Add(document.DeviceName); // create a new tab for DeviceDocument
-            document.VisionToolRan += this.OnDeviceSelected;
+            document.VisionToolRan += this.OnVisionToolRan;
             document.ImageArrived += OnImageArrived;
-            ApplyIncludeDebugData(document);
+            ApplyManualGapSetting(document);
             // TabCount - 1 is the tab just added on the line above.
             this.DevicePages.TabPages[this.DevicePages.TabCount - 1].Controls.Add(document); // add DeviceDocument to it
 
@@ -250,20 +250,20 @@ namespace BottomScanSetupTool
             return;
         }
 
-        private void RemoveDeviceFromUi(DeviceDocument a)
+        private void RemoveDeviceFromUi(DeviceDocument document)
         {
-            a.Cleanup(); // disables events on DeviceDocument, and closes disposables
+            document.Cleanup(); // disables events on DeviceDocument, and closes disposables
 
             // Thumbnails are matched to documents by position, which relies on AddDeviceTab adding
             // one thumbnail per document in the same order as the tabs.
-            thumbnailPanel.Controls.RemoveAt(Documents.IndexOf(a));
+            thumbnailPanel.Controls.RemoveAt(Documents.IndexOf(document));
 
             int i = 0;
             while (true) // remove the relevant TabPage and ListView item for the corresponding removed device
             {
                 if (i < DevicePages.TabCount)
                 {
-                    if (DevicePages.TabPages[i].Text == a.DeviceName)
+                    if (DevicePages.TabPages[i].Text == document.DeviceName)
                     {
                         DevicePages.TabPages.RemoveAt(i);
                         // The ListView item is removed at the same index as the tab, because

@@ -14,7 +14,7 @@ namespace BottomScanSetupTool
 {
     public partial class MainForm : Form
     {
-        private void BuildPreviewSheet()
+        private void CaptureBothSides()
         {
             Documents.ForEach(doc => doc.ClearImage());
 
@@ -48,10 +48,10 @@ namespace BottomScanSetupTool
                 waitingForm.ShowDialog();
 
                 // Grabbing counts as successful only when no retries remain and every document
-                // reports a connection. Any failure leaves IsScanRunning true and stops before the
+                // reports a connection. Any failure leaves GrabFailed true and stops before the
                 // mode switch.
                 var allConnected = RetryCount == 0 && Documents.All(doc => doc.IsConnected);
-                IsScanRunning = !allConnected;
+                GrabFailed = !allConnected;
                 if (!allConnected)
                 {
                     MessageBox.Show("Warning: Please position both sides parts before grabbing");
@@ -79,12 +79,12 @@ namespace BottomScanSetupTool
             if (e.KeyChar != 13) return;
             Task.Run(ApplyExposureToDocuments);
             // The value is rounded to the nearest integer, so 12.5 becomes 12 and 13.5 becomes 14.
-            DefaultValue = (int)Math.Round(ExposureUpDown.Value);
+            CurrentExposure = (int)Math.Round(ExposureUpDown.Value);
         }
         private void ExposureValueChanged(object sender, EventArgs e)
         {
             Task.Run(ApplyExposureToDocuments);
-            DefaultValue = (int)Math.Round(ExposureUpDown.Value);
+            CurrentExposure = (int)Math.Round(ExposureUpDown.Value);
         }
 
         private void ApplyExposureToDocuments()
@@ -126,7 +126,7 @@ namespace BottomScanSetupTool
         private void ApplyGainToDocuments()
         {
             if (!double.TryParse((string)Invoke((Func<string>)(() => GainUpDown.Text)), out var referenceGain)) return;
-            Tolerance = referenceGain;
+            CurrentGain = referenceGain;
             try
             {
                 foreach (var doc in Documents)
@@ -163,8 +163,8 @@ namespace BottomScanSetupTool
             // twice with the same timestamp overwrites the file.
             var resultFolder = Path.Combine(DirectoryMgr.ReportRootDir, reportData.Timestamp);
             DirectoryMgr.CreateDir(resultFolder);
-            var camId = SanitizeLineName(reportData.LineName).Replace('-', '_');
-            var filename=Path.Combine(resultFolder, $@"TD_{SanitizeLineName(reportData.LineName)}_{camId}_ResultReport.htm");
+            var lineId = SanitizeFileName(reportData.LineName).Replace('-', '_');
+            var filename=Path.Combine(resultFolder, $@"TD_{SanitizeFileName(reportData.LineName)}_{lineId}_ResultReport.htm");
 
             var html = string.Format(Resources.BottomScanResult, Resources.hmtlBeg,
                 CultureInfo.CurrentCulture.LCID,
@@ -174,7 +174,7 @@ namespace BottomScanSetupTool
             StatusText = filename;
         }
 
-        private string SanitizeLineName(string name)
+        private string SanitizeFileName(string name)
         {
             if (name == null) name = string.Empty;
             // Every character that is invalid in a file name, and both path separators, is escaped
@@ -193,9 +193,9 @@ namespace BottomScanSetupTool
             {
                 if (e.KeyCode == Keys.G)
                 {
-                    IsClosing = !IsClosing;
-                    HelpLink.Visible = IsClosing;
-                    Documents.ForEach(ApplyIncludeDebugData);
+                    UseManualGap = !UseManualGap;
+                    HelpLink.Visible = UseManualGap;
+                    Documents.ForEach(ApplyManualGapSetting);
                 }
             }
         }

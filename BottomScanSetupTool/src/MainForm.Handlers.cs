@@ -22,12 +22,12 @@ namespace BottomScanSetupTool
         {
             string message;
             BackupContext context = new BackupContext();
-            context.form = this;
-            // The UTC time text is passed through SanitizeLineName because the default DateTime
+            context.Owner = this;
+            // The UTC time text is passed through SanitizeFileName because the default DateTime
             // format can contain characters that are not valid in a path.
-            context.backupPath = string.Concat(this.installationParameters.MRSGroupName,
-                                               ResourceStrings.StringLookup.GetString(8456),
-                                               SanitizeLineName(DateTime.UtcNow.ToString()));
+            context.BackupFolderName = string.Concat(this.installationParameters.MRSGroupName,
+                                                     ResourceStrings.StringLookup.GetString(8456),
+                                                     SanitizeFileName(DateTime.UtcNow.ToString()));
 
             // All stops at the first device whose backup fails, so later devices are not backed up
             // and the failure message is shown.
@@ -152,10 +152,10 @@ namespace BottomScanSetupTool
         {
             // The static state is entered only when every document already has a static run; with
             // no documents All returns true.
-            if (AreAllDevicesConfigured())
+            if (HaveAllDevicesRunStatic())
             {
                 ApplicationState = BSConstants.AppState.StaticInProgress;
-                BuildPreviewSheet();
+                CaptureBothSides();
                 return;
             }
 
@@ -166,7 +166,7 @@ namespace BottomScanSetupTool
         /// Checks whether every device document has a static run.
         /// </summary>
         /// <returns>true if all devices are ready</returns>
-        private bool AreAllDevicesConfigured()
+        private bool HaveAllDevicesRunStatic()
         {
             return this.Documents.All(DelegateCache.Instance.HasStaticRun);
         }
@@ -212,7 +212,7 @@ namespace BottomScanSetupTool
 
                     // The refresh must follow the units update, because it rewrites the resolution
                     // text in the newly chosen units.
-                    RefreshDisplay();
+                    ApplyInstallationParameters();
                 }
             }
             finally
@@ -230,18 +230,18 @@ namespace BottomScanSetupTool
         /// </summary>
         private void UpdateExposureControls()
         {
-            int maximumExposure = ComputeStepCount(this.installationParameters.BeltSpeed_mps,
-                                                   this.installationParameters.TargetResolution_dpmm);
+            int maximumExposure = ComputeMaximumExposure(this.installationParameters.BeltSpeed_mps,
+                                                         this.installationParameters.TargetResolution_dpmm);
 
             if (this.installationParameters.Exposure == 0)
             {
-                DefaultValue = Math.Max(BSConstants.MinExposure_us, Math.Min(maximumExposure, BSConstants.DefaultExposure_us));
+                CurrentExposure = Math.Max(BSConstants.MinExposure_us, Math.Min(maximumExposure, BSConstants.DefaultExposure_us));
                 ExposureUpDown.Maximum = Math.Max(BSConstants.MinExposure_us, maximumExposure);
-                ExposureUpDown.Value = Math.Max(BSConstants.MinExposure_us, DefaultValue);
+                ExposureUpDown.Value = Math.Max(BSConstants.MinExposure_us, CurrentExposure);
                 ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
-                // state. For example, a step count of 30 gives a default of 30, one of 80 gives
+                // state. For example, a maximum of 30 gives a default of 30, one of 80 gives
                 // 50. The maximum stays at least 15, the control's minimum, so the default fits.
                 return;
             }
@@ -251,10 +251,10 @@ namespace BottomScanSetupTool
             // before the warning below.
             ExposureUpDown.Maximum = Math.Max(BSConstants.DefaultMaxExposure_us, maximumExposure);
             ExposureUpDown.Minimum = BSConstants.MinExposure_us;
-            DefaultValue = Math.Max(BSConstants.MinExposure_us, this.installationParameters.Exposure);
+            CurrentExposure = Math.Max(BSConstants.MinExposure_us, this.installationParameters.Exposure);
             // The value is clamped into the control's range, because setting a NumericUpDown value
             // outside Minimum..Maximum throws.
-            ExposureUpDown.Value = Math.Min(Math.Max(ExposureUpDown.Minimum, DefaultValue),
+            ExposureUpDown.Value = Math.Min(Math.Max(ExposureUpDown.Minimum, CurrentExposure),
                                             ExposureUpDown.Maximum);
             ExposureUpDown.Enabled = false;
 
@@ -281,36 +281,36 @@ namespace BottomScanSetupTool
 
             if (units == MeasurementSystem.Imperial)
             {
-                if (double.TryParse(SavedPath, out resolution))
+                if (double.TryParse(ResolutionText, out resolution))
                 {
                     // Converting from per-millimetre to per-inch multiplies by 25.4, so 8 becomes
                     // 203.2. Text that does not parse stays unchanged.
-                    SavedPath = (resolution * BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(44));
+                    ResolutionText = (resolution * BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(44));
                 }
 
                 anglesDisplay.ToImperial();
             }
             else
             {
-                if (double.TryParse(SavedPath, out resolution))
+                if (double.TryParse(ResolutionText, out resolution))
                 {
                     // Converting back divides by 25.4, so 203.2 becomes 8. Calling this twice with
                     // the same units converts the text twice, so it must run only when the unit
                     // system changes.
-                    SavedPath = (resolution / BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(54));
+                    ResolutionText = (resolution / BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(54));
                 }
 
                 anglesDisplay.ToMetric();
             }
 
-            anglesDisplay.SetStatusMessage(SavedPath);
+            anglesDisplay.SetStatusMessage(ResolutionText);
         }
 
         /// <summary>
         /// Pushes the installation parameters to the devices and calibrators
         /// and refreshes the resolution, gain and exposure controls
         /// </summary>
-        private void RefreshDisplay()
+        private void ApplyInstallationParameters()
         {
             // Each document and its stitching trainer receive the current parameters before the
             // calibrators are updated.
@@ -323,11 +323,11 @@ namespace BottomScanSetupTool
 
             if (this.Units != MeasurementSystem.Imperial)
             {
-                SavedPath = this.installationParameters.TargetResolution_dpmm.ToString(ResourceStrings.StringLookup.GetString(54));
+                ResolutionText = this.installationParameters.TargetResolution_dpmm.ToString(ResourceStrings.StringLookup.GetString(54));
             }
             else
             {
-                SavedPath = this.installationParameters.TargetResolution_dpi.ToString(ResourceStrings.StringLookup.GetString(44));
+                ResolutionText = this.installationParameters.TargetResolution_dpi.ToString(ResourceStrings.StringLookup.GetString(44));
             }
 
             foreach (BSCalibrator calibrator in this.Calibrators)
@@ -339,12 +339,12 @@ namespace BottomScanSetupTool
             }
 
             anglesDisplay.Reset(true);
-            anglesDisplay.SetStatusMessage(SavedPath);
+            anglesDisplay.SetStatusMessage(ResolutionText);
 
-            Tolerance = this.installationParameters.Gain;
+            CurrentGain = this.installationParameters.Gain;
             // Gain is clamped into the control's range before it is assigned, to avoid an
             // out-of-range exception.
-            GainUpDown.Value = Math.Min(Math.Max(GainUpDown.Minimum, (decimal)Tolerance),
+            GainUpDown.Value = Math.Min(Math.Max(GainUpDown.Minimum, (decimal)CurrentGain),
                                         GainUpDown.Maximum);
 
             // Exposure limits depend on belt speed and target resolution, so they are recomputed
@@ -362,7 +362,7 @@ namespace BottomScanSetupTool
            "Microsoft.Security",
            "CA2000:Dispose objects before losing scope",
            Justification = "Disposed upon closing")]
-        private void OnEditReportInfo(object sender, EventArgs e)
+        private void OnFormShown(object sender, EventArgs e)
         {
             EditReportInfoDlg editReportInfoDlg;
             ApplicationParametersDialog applicationDialog;
@@ -383,12 +383,12 @@ namespace BottomScanSetupTool
                 }
 
                 this.Units = applicationDialog.GetUnitSystem();
-                // The unit conversion runs before RefreshDisplay, which then rewrites the
-                // resolution text from the new parameters.
+                // The unit conversion runs before ApplyInstallationParameters, which then rewrites
+                // the resolution text from the new parameters.
                 this.ApplyMeasurementSystem(this.Units);
                 this.installationParameters = applicationDialog.InstallationParameters;
                 this.Report.ApplicationParameters = this.installationParameters;
-                RefreshDisplay();
+                ApplyInstallationParameters();
                 // Exposure is pushed to the devices as a background task, so the report dialog
                 // opens without waiting for it.
                 Task.Run(ApplyExposureToDocuments);

@@ -19,10 +19,10 @@ namespace BottomScanSetupTool
         #region PTP Refresh Task 
 
         /// <summary>
-        /// Shows the wait dialog modally and blocks this thread until it closes. ProcessAllDevices
+        /// Shows the wait dialog modally and blocks this thread until it closes. RenewWaitDialog
         /// must have assigned WaitDialog first, or there is no dialog to show.
         /// </summary>
-        private void ShowWaitingDialog(object sender)
+        private void ShowWaitingDialog(object state)
         {
             WaitDialog.ShowDialog();
         }
@@ -31,7 +31,7 @@ namespace BottomScanSetupTool
         /// Builds one wait dialog and subscribes every open document to it. All documents share
         /// that single instance, so it must exist before the loop starts.
         /// </summary>
-        private void ProcessAllDevices(object sender)
+        private void RenewWaitDialog(object state)
         {
             WaitDialog = new WaitingDialog(
                 ResourceStrings.StringLookup.GetString(15094),
@@ -49,16 +49,17 @@ namespace BottomScanSetupTool
         #endregion PTP Refresh Task
 
         /// <summary>
-        /// Turns a ratio and a frame rate into a whole step count. For example, fps 50 and ratio
-        /// 0.5 give 1000 / 50 / 0.5 = 40. A ratio of zero or below skips the formula and returns
-        /// 100, so the division by ratio never sees zero or a negative value.
+        /// Turns a belt speed and a resolution into the longest exposure, in us, before the belt
+        /// moves one pixel. For example, 50 dpmm and 0.5 m/s give 1000 / 50 / 0.5 = 40. A speed
+        /// of zero or below skips the formula and returns 100, so the division by speed never sees
+        /// zero or a negative value.
         /// </summary>
-        internal static int ComputeStepCount(double ratio, double fps)
+        internal static int ComputeMaximumExposure(double beltSpeed_mps, double resolution_dpmm)
         {
-            if (ratio <= 0) return DefaultMaxExposure_us;
-            // Divides 1000 by fps first, then by ratio. Only ratio is guarded here, so fps must be
-            // above zero for a meaningful result.
-            return (int)RoundValue(1000.0 / fps / ratio);
+            if (beltSpeed_mps <= 0) return DefaultMaxExposure_us;
+            // Divides 1000 by the resolution first, then by the speed. Only the speed is guarded
+            // here, so the resolution must be above zero for a meaningful result.
+            return (int)RoundValue(1000.0 / resolution_dpmm / beltSpeed_mps);
         }
 
         /// <summary>
@@ -128,9 +129,9 @@ namespace BottomScanSetupTool
             return System.Diagnostics.Process.Start(StatusText);
         }
 
-        private void ApplyIncludeDebugData(DeviceDocument newDoc)
+        private void ApplyManualGapSetting(DeviceDocument document)
         {
-            newDoc.SetUsingManualGap(IsClosing);
+            document.SetUsingManualGap(UseManualGap);
         }
 
         internal static object GetResourceString(int id)

@@ -27,17 +27,17 @@ namespace BottomScanSetupTool
             double maxDpmm = Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm);
             double avgResolution = Calibrators.Average(DelegateCache.Instance.GetCalibrationDpmm);
             EncoderUtilities.EncoderResolution encoderResolution = GetNearestEncoderResolution(fovHeight, maxDpmm);
-            var eRes = EncoderUtilities.ConvertToMm(encoderResolution);
+            var encoderStep_mm = EncoderUtilities.ConvertToMm(encoderResolution);
 
             // The acquisition interval equals the encoder step, truncated to whole micrometres.
             closure.SystemParameters = new BSSystemParameters
             {
                 FoVHeight_px = fovHeight,
                 OpticalResolution_dpmm = avgResolution,
-                AcqInterval_um = (int)(eRes * 1000d),
-                EncoderResolution_um = (int)(eRes * 1000d),
-                Gain = Tolerance,
-                Exposure_us = DefaultValue,
+                AcqInterval_um = (int)(encoderStep_mm * 1000d),
+                EncoderResolution_um = (int)(encoderStep_mm * 1000d),
+                Gain = CurrentGain,
+                Exposure_us = CurrentExposure,
                 BeltSpeed_mps = installationParameters.BeltSpeed_mps,
                 DeviceType = firstDocument.DeviceType
             };
@@ -103,16 +103,16 @@ namespace BottomScanSetupTool
                     }
 
                     installationParameters.EncoderResolution = encoderResolution;
-                    installationParameters.Gain = Tolerance;
-                    installationParameters.Exposure = DefaultValue;
+                    installationParameters.Gain = CurrentGain;
+                    installationParameters.Exposure = CurrentExposure;
                     // The await resumes on the UI thread, so the message boxes that follow stay on
                     // it.
                     await SetStaticCalibrationModeAsync(true);
 
                     if (MessageBox.Show(ResourceStrings.StringLookup.GetString(37184), ResourceStrings.StringLookup.GetString(37282), MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
-                        MarkCalibrated();
-                        BuildPreviewSheet();
+                        SetDynamicInProgress();
+                        CaptureBothSides();
                     }
                     else
                     {
@@ -120,7 +120,7 @@ namespace BottomScanSetupTool
                         {
                             await SaveSettingsAsync(false, false);
                         }
-                        ResetApplicationState();
+                        SetStaticInProgress();
                     }
 
                     ExitButton.Enabled = true;

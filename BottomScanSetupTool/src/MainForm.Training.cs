@@ -42,9 +42,9 @@ namespace BottomScanSetupTool
 					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
 					int encoderTicks = (int)GetResolutionForDocuments();
 					List<BSDmccManagerResultSet> resultSets = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
-					// The running flag passed on is true only when every trainer was ready and a
-					// scan is running.
-					SettingsDialog.PopulatePostDynamicCommands(allTrainersReady && IsScanRunning, encoderTicks, resultSets);
+					// The encoder warning is asked for only when every trainer was ready and the
+					// grab failed.
+					SettingsDialog.PopulatePostDynamicCommands(allTrainersReady && GrabFailed, encoderTicks, resultSets);
 					SettingsDialog.ShowDialog(AppStep.PostDynamic);
 					await SaveCurrentTrainingAsync();
 					break;
@@ -64,11 +64,11 @@ namespace BottomScanSetupTool
 				}
 				case TrainingDialogResult.IgnoreOptimizedApplyRuntime:
 				{
-					// Here the running flag is passed without the trainer-readiness check used in
-					// the first branch.
+					// Here GrabFailed is passed without the trainer-readiness check used in the
+					// first branch.
 					await Task.WhenAll(Documents.Select(DelegateCache.Instance.ApplyCameraSettingsAsync));
 					List<BSDmccManagerResultSet> results = Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
-					SettingsDialog.PopulatePostDynamicCommands(IsScanRunning, (int)GetResolutionForDocuments(), results);
+					SettingsDialog.PopulatePostDynamicCommands(GrabFailed, (int)GetResolutionForDocuments(), results);
 					SettingsDialog.ShowDialog(AppStep.PostDynamic);
 					await SaveCurrentTrainingAsync();
 					break;
@@ -101,7 +101,7 @@ namespace BottomScanSetupTool
         private sealed class StatusLoadContext
         {
             public MainForm OwnerForm;
-            public string SetupKey;
+            public string MacAddresses;
             public WaitingDialog Dialog;
 
             /// <summary>
@@ -109,7 +109,7 @@ namespace BottomScanSetupTool
             /// </summary>
             internal StaticSetupStatus LoadSetupStatus()
             {
-                StaticSetupStatus status = OwnerForm.ApplyCalibrationToDevices(SetupKey);
+                StaticSetupStatus status = OwnerForm.ApplyCalibrationToDevices(MacAddresses);
                 OwnerForm.BeginInvoke((Action)(() => Dialog.ShowSuccessMessage(status, OwnerForm.Documents)));
                 return status;
             }
@@ -133,13 +133,13 @@ namespace BottomScanSetupTool
 
         private sealed class BackupContext
         {
-            public MainForm form;
+            public MainForm Owner;
 
-            public string backupPath;
+            public string BackupFolderName;
 
-            internal bool BackupDevice(DeviceDocument doc)
+            internal bool BackupDevice(DeviceDocument document)
 			{
-				return doc.BackupCamera(form.DataFolderPath, backupPath);
+				return document.BackupCamera(Owner.DataFolderPath, BackupFolderName);
 			}
         }
 

@@ -111,7 +111,7 @@ namespace BottomScanSetupTool
                 return task.Result;
 
             // Calibration values are cached only for devices whose tool succeeded.
-            ParameterCache[document.DeviceName] = document.GetCalibrationValues();
+            CalibrationValueCache[document.DeviceName] = document.GetCalibrationValues();
             return null;
         }
     }

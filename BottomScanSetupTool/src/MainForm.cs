@@ -26,28 +26,28 @@ namespace BottomScanSetupTool
     {
         private readonly ReportData Report = new ReportData();
         private readonly ChangedSettingsDialog SettingsDialog = new ChangedSettingsDialog();
-        private string SavedPath = "";
+        private string ResolutionText = "";
 
-        private readonly Dictionary<string, Dictionary<string, string>> ParameterCache = new Dictionary<string, Dictionary<string, string>>();
+        private readonly Dictionary<string, Dictionary<string, string>> CalibrationValueCache = new Dictionary<string, Dictionary<string, string>>();
 
         private BackgroundWorker LoadWorker;
         private int RetryCount;
 
         private BSInstallationParameters installationParameters;
 
-        private bool IsScanRunning;
-        private bool IsSetupComplete;
-        private bool IsAborted;
+        private bool GrabFailed;
+        private bool HasConnectedReaders;
+        private bool HasEnteredStaticState;
 
         private List<BSSystemInfoWrapper> SystemInfos = new List<BSSystemInfoWrapper>();
         private WaitingDialog WaitDialog;
         private readonly SemaphoreSlim ReadySignal = new SemaphoreSlim(1, 1);
         private readonly SynchronizationContext UiContext = SynchronizationContext.Current;
-        private int DefaultValue = DefaultExposure_us;
-        private double Tolerance = 2.0;
+        private int CurrentExposure = DefaultExposure_us;
+        private double CurrentGain = 2.0;
         private string StatusText = "";
         private bool IsDirty;
-        private bool IsClosing;
+        private bool UseManualGap;
         private readonly string DataFolderPath;
 
         private AppState applicationState;
@@ -112,25 +112,25 @@ namespace BottomScanSetupTool
             switch (state)
             {
                 case AppState.NothingInProgress:
-                    ApplyDisabledState();
+                    ApplyNothingInProgressState();
                     break;
                 case AppState.ReadersConnected:
-                    ApplyIdleState();
+                    ApplyReadersConnectedState();
                     break;
                 case AppState.StaticInProgress:
-                    ApplyRunningState();
+                    ApplyStaticInProgressState();
                     break;
                 case AppState.DynamicInProgress:
-                    ApplyReadyState();
+                    ApplyDynamicInProgressState();
                     break;
             }
         }
 
         /// <summary>
-        /// Ready and running states share the same enabled set except the reset button, which is
-        /// enabled only while running.
+        /// The dynamic and static states share the same enabled set except the capture-both-sides
+        /// button, which is enabled only in the static state.
         /// </summary>
-        private void ApplyReadyState()
+        private void ApplyDynamicInProgressState()
         {
             RollButton.Text = ResourceStrings.StringLookup.GetString(13786);
             GoStaticButton.Enabled = false;
@@ -149,10 +149,11 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// The run button caption is changed only on the first entry into this state; IsAborted
-        /// then stays true, so later entries keep whatever caption the button has.
+        /// The train button caption is changed only on the first entry into this state;
+        /// HasEnteredStaticState then stays true, so later entries keep whatever caption the button
+        /// has.
         /// </summary>
-        private void ApplyRunningState()
+        private void ApplyStaticInProgressState()
         {
             IsDirty = false;
             GoStaticButton.Enabled = false;
@@ -167,18 +168,18 @@ namespace BottomScanSetupTool
             StopButton.Enabled = false;
             TrainButton.Enabled = true;
             CaptureBothSidesButton.Enabled = true;
-            if (!IsAborted)
+            if (!HasEnteredStaticState)
             {
                 TrainButton.Text = ResourceStrings.StringLookup.GetString(13892);
-                IsAborted = true;
+                HasEnteredStaticState = true;
             }
         }
 
         /// <summary>
-        /// The measure button caption is swapped only the first time the tool becomes idle;
-        /// IsSetupComplete stays true afterwards.
+        /// The roll button caption is swapped only the first time readers are connected;
+        /// HasConnectedReaders stays true afterwards.
         /// </summary>
-        private void ApplyIdleState()
+        private void ApplyReadersConnectedState()
         {
             IsDirty = false;
             GoStaticButton.Enabled = true;
@@ -192,9 +193,9 @@ namespace BottomScanSetupTool
             TrainButton.Enabled = true;
             TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
             CaptureBothSidesButton.Enabled = false;
-            if (!IsSetupComplete)
+            if (!HasConnectedReaders)
             {
-                IsSetupComplete = true;
+                HasConnectedReaders = true;
                 RollButton.Text = ResourceStrings.StringLookup.GetString(13950);
             }
         }
@@ -203,7 +204,7 @@ namespace BottomScanSetupTool
         /// The exit button is disabled too, so the user cannot leave through it during
         /// initialisation.
         /// </summary>
-        private void ApplyDisabledState()
+        private void ApplyNothingInProgressState()
         {
             GoStaticButton.Enabled = false;
             AcquireButton.Enabled = false;
@@ -239,12 +240,12 @@ namespace BottomScanSetupTool
             // 100 range when assigned.
             ExposureUpDown.Maximum = DefaultMaxExposure_us;
             ExposureUpDown.Minimum = MinExposure_us;
-            ExposureUpDown.Value = DefaultValue;
+            ExposureUpDown.Value = CurrentExposure;
 
             GainUpDown.Maximum = 2;
             GainUpDown.Minimum = 1;
-            // Tolerance 2.0 is cast to decimal and equals the maximum of the 1 to 2 range.
-            GainUpDown.Value = (decimal)Tolerance;
+            // CurrentGain 2.0 is cast to decimal and equals the maximum of the 1 to 2 range.
+            GainUpDown.Value = (decimal)CurrentGain;
 
             // The vision tool loads on a worker thread while the splash screen blocks here
             // modally; the splash is handed the task so it can close itself once loading ends.
