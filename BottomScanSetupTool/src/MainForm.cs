@@ -26,28 +26,28 @@ namespace BottomScanSetupTool
     {
         private readonly ReportData Report = new ReportData();
         private readonly ChangedSettingsDialog SettingsDialog = new ChangedSettingsDialog();
-        private string SavedPath = "";
+        private string ResolutionText = "";
 
-        private readonly Dictionary<string, Dictionary<string, string>> ParameterCache = new Dictionary<string, Dictionary<string, string>>();
+        private readonly Dictionary<string, Dictionary<string, string>> CalibrationValueCache = new Dictionary<string, Dictionary<string, string>>();
 
         private BackgroundWorker LoadWorker;
         private int RetryCount;
 
         private BSInstallationParameters installationParameters;
 
-        private bool IsScanRunning;
-        private bool IsSetupComplete;
-        private bool IsAborted;
+        private bool GrabFailed;
+        private bool HasConnectedReaders;
+        private bool HasEnteredStaticState;
 
         private List<BSSystemInfoWrapper> SystemInfos = new List<BSSystemInfoWrapper>();
         private WaitingDialog WaitDialog;
         private readonly SemaphoreSlim ReadySignal = new SemaphoreSlim(1, 1);
         private readonly SynchronizationContext UiContext = SynchronizationContext.Current;
-        private int DefaultValue = 50;
-        private double Tolerance = 2.0;
+        private int CurrentExposure = DefaultExposure_us;
+        private double CurrentGain = 2.0;
         private string StatusText = "";
         private bool IsDirty;
-        private bool IsClosing;
+        private bool UseManualGap;
         private readonly string DataFolderPath;
 
         private AppState applicationState;
@@ -55,22 +55,22 @@ namespace BottomScanSetupTool
         private MeasurementSystem measurementUnits;
 
         private IContainer components;
-        private ButtonX ActionButton;
+        private ButtonX RollOptionsButton;
         private BackgroundWorker ScanWorker;
-        private Button StartButton;
-        private Button NextButton;
-        private Button CancelButton;
-        private Button BackButton;
+        private Button GoStaticButton;
+        private Button AcquireButton;
+        private Button InstallationParametersButton;
+        private Button EditDevicesButton;
         private Button StopButton;
-        private Button SaveButton;
-        private Button CalibrateButton;
-        private Button MeasureButton;
-        private Button ResetButton;
-        private Button RunButton;
-        private GroupBox SettingsGroup;
+        private Button BackupAllButton;
+        private Button PerspectiveButton;
+        private Button RollButton;
+        private Button CaptureBothSidesButton;
+        private Button TrainButton;
+        private GroupBox SetupGroup;
         private GroupBox CameraGroup;
         private GroupBox ResultsGroup;
-        private Label StatusLabel;
+        private Label RollToleranceLabel;
         private Label InstructionLabel;
         private ListView DeviceList;
         private LinkLabel HelpLink;
@@ -78,16 +78,16 @@ namespace BottomScanSetupTool
         private NumericUpDown GainUpDown;
         private SetupAnglesDisplay anglesDisplay;
         private System.Windows.Forms.TabControl DevicePages;
-        private ControlContainerItem ContainerItem;
+        private ControlContainerItem RollOptionsItem;
         private RollToolOptions RollOptions;
-        private GroupBox ToolGroup;
+        private GroupBox StaticSetupGroup;
         private Label TitleLabel;
         private Label HintLabel;
         private FlowLayoutPanel thumbnailPanel;
-        private GroupBox ActionsGroup;
+        private GroupBox DynamicSetupGroup;
         private Button HelpButton;
         private Button ExitButton;
-        private LinkLabel SupportLink;
+        private LinkLabel OutputFolderLink;
         private StyleManager styleManager;
 
         /// <summary>
@@ -112,90 +112,91 @@ namespace BottomScanSetupTool
             switch (state)
             {
                 case AppState.NothingInProgress:
-                    ApplyDisabledState();
+                    ApplyNothingInProgressState();
                     break;
                 case AppState.ReadersConnected:
-                    ApplyIdleState();
+                    ApplyReadersConnectedState();
                     break;
                 case AppState.StaticInProgress:
-                    ApplyRunningState();
+                    ApplyStaticInProgressState();
                     break;
                 case AppState.DynamicInProgress:
-                    ApplyReadyState();
+                    ApplyDynamicInProgressState();
                     break;
             }
         }
 
         /// <summary>
-        /// Ready and running states share the same enabled set except the reset button, which is
-        /// enabled only while running.
+        /// The dynamic and static states share the same enabled set except the capture-both-sides
+        /// button, which is enabled only in the static state.
         /// </summary>
-        private void ApplyReadyState()
+        private void ApplyDynamicInProgressState()
         {
-            MeasureButton.Text = (string)GetResourceString(13786);
-            StartButton.Enabled = false;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            RollButton.Text = ResourceStrings.StringLookup.GetString(13786);
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Text = (string)GetResourceString(13838);
-            RunButton.Enabled = true;
-            ResetButton.Enabled = false;
+            TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
+            TrainButton.Enabled = true;
+            CaptureBothSidesButton.Enabled = false;
             ExitButton.Enabled = true;
         }
 
         /// <summary>
-        /// The run button caption is changed only on the first entry into this state; IsAborted
-        /// then stays true, so later entries keep whatever caption the button has.
+        /// The train button caption is changed only on the first entry into this state;
+        /// HasEnteredStaticState then stays true, so later entries keep whatever caption the button
+        /// has.
         /// </summary>
-        private void ApplyRunningState()
+        private void ApplyStaticInProgressState()
         {
             IsDirty = false;
-            StartButton.Enabled = false;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            MeasureButton.Text = (string)GetResourceString(13786);
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            RollButton.Text = ResourceStrings.StringLookup.GetString(13786);
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Enabled = true;
-            ResetButton.Enabled = true;
-            if (!IsAborted)
+            TrainButton.Enabled = true;
+            CaptureBothSidesButton.Enabled = true;
+            if (!HasEnteredStaticState)
             {
-                RunButton.Text = (string)GetResourceString(13892);
-                IsAborted = true;
+                TrainButton.Text = ResourceStrings.StringLookup.GetString(13892);
+                HasEnteredStaticState = true;
             }
         }
 
         /// <summary>
-        /// The measure button caption is swapped only the first time the tool becomes idle;
-        /// IsSetupComplete stays true afterwards.
+        /// The roll button caption is swapped only the first time readers are connected;
+        /// HasConnectedReaders stays true afterwards.
         /// </summary>
-        private void ApplyIdleState()
+        private void ApplyReadersConnectedState()
         {
             IsDirty = false;
-            StartButton.Enabled = true;
-            NextButton.Enabled = true;
-            CalibrateButton.Enabled = true;
-            MeasureButton.Enabled = true;
-            SaveButton.Enabled = true;
-            ActionButton.Enabled = true;
+            GoStaticButton.Enabled = true;
+            AcquireButton.Enabled = true;
+            PerspectiveButton.Enabled = true;
+            RollButton.Enabled = true;
+            BackupAllButton.Enabled = true;
+            RollOptionsButton.Enabled = true;
             ExposureUpDown.Enabled = true;
             GainUpDown.Enabled = true;
-            RunButton.Enabled = true;
-            RunButton.Text = (string)GetResourceString(13838);
-            ResetButton.Enabled = false;
-            if (!IsSetupComplete)
+            TrainButton.Enabled = true;
+            TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
+            CaptureBothSidesButton.Enabled = false;
+            if (!HasConnectedReaders)
             {
-                IsSetupComplete = true;
-                MeasureButton.Text = (string)GetResourceString(13950);
+                HasConnectedReaders = true;
+                RollButton.Text = ResourceStrings.StringLookup.GetString(13950);
             }
         }
 
@@ -203,25 +204,25 @@ namespace BottomScanSetupTool
         /// The exit button is disabled too, so the user cannot leave through it during
         /// initialisation.
         /// </summary>
-        private void ApplyDisabledState()
+        private void ApplyNothingInProgressState()
         {
-            StartButton.Enabled = false;
-            NextButton.Enabled = false;
-            CalibrateButton.Enabled = false;
-            MeasureButton.Enabled = false;
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
+            GoStaticButton.Enabled = false;
+            AcquireButton.Enabled = false;
+            PerspectiveButton.Enabled = false;
+            RollButton.Enabled = false;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
             StopButton.Enabled = false;
-            RunButton.Enabled = false;
-            ResetButton.Enabled = false;
+            TrainButton.Enabled = false;
+            CaptureBothSidesButton.Enabled = false;
             ExitButton.Enabled = false;
         }
 
         public MainForm()
         {
-            DataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), (string)GetResourceString(12622), (string)GetResourceString(12638), (string)GetResourceString(14006));
+            DataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ResourceStrings.StringLookup.GetString(12622), ResourceStrings.StringLookup.GetString(12638), ResourceStrings.StringLookup.GetString(14006));
 
             BuildLayout();
             DoubleBuffered = true;
@@ -237,14 +238,14 @@ namespace BottomScanSetupTool
 
             // Maximum and Minimum are set before Value so the default of 50 falls inside the 15 to
             // 100 range when assigned.
-            ExposureUpDown.Maximum = 100;
-            ExposureUpDown.Minimum = 15;
-            ExposureUpDown.Value = DefaultValue;
+            ExposureUpDown.Maximum = DefaultMaxExposure_us;
+            ExposureUpDown.Minimum = MinExposure_us;
+            ExposureUpDown.Value = CurrentExposure;
 
             GainUpDown.Maximum = 2;
             GainUpDown.Minimum = 1;
-            // Tolerance 2.0 is cast to decimal and equals the maximum of the 1 to 2 range.
-            GainUpDown.Value = (decimal)Tolerance;
+            // CurrentGain 2.0 is cast to decimal and equals the maximum of the 1 to 2 range.
+            GainUpDown.Value = (decimal)CurrentGain;
 
             // The vision tool loads on a worker thread while the splash screen blocks here
             // modally; the splash is handed the task so it can close itself once loading ends.
@@ -338,9 +339,9 @@ namespace BottomScanSetupTool
         /// </summary>
         private void ResetControls()
         {
-            SaveButton.Enabled = false;
-            ActionButton.Enabled = false;
-            ResetButton.Enabled = false;
+            BackupAllButton.Enabled = false;
+            RollOptionsButton.Enabled = false;
+            CaptureBothSidesButton.Enabled = false;
         }
 
         /// <summary>

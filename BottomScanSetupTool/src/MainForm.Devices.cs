@@ -11,7 +11,7 @@ namespace BottomScanSetupTool
 {
     public partial class MainForm
     {
-        private void OnEditDevicesClick(object a, EventArgs b)
+        private void OnEditDevicesClick(object sender, EventArgs e)
         {
             using (var editDevicesDialog = new EditDevicesDialog(this.SystemInfos)) // boot up Edit Devices dialog
             {
@@ -29,7 +29,7 @@ namespace BottomScanSetupTool
 
                 this.SystemInfos = editDevicesDialog.SystemsToUse;
                 this.DevicePages.TabPages.Clear();
-                this.ParameterCache.Clear();
+                this.CalibrationValueCache.Clear();
 
                 // Handlers are detached before the thumbnails are cleared, so the removed
                 // PictureBoxes hold no reference back to this form.
@@ -44,13 +44,13 @@ namespace BottomScanSetupTool
                 bool keepData = false;
                 if (editDevicesDialog.SystemsToUse.Any(t => t.WasDeleted))
                 {
-                    keepData = MessageBox.Show((string)GetResourceString(14710), "", MessageBoxButtons.YesNo) == DialogResult.Yes;
+                    keepData = MessageBox.Show(ResourceStrings.StringLookup.GetString(14710), "", MessageBoxButtons.YesNo) == DialogResult.Yes;
                 }
 
                 JoinStrings(this.SystemInfos.Where(t => t.WasDeleted).Select(t => t.MacAddress.ToString()).ToList());
                 // The setup name is built once, so every device tab created in this edit shares
                 // the same name and timestamp.
-                string setupName = string.Concat(GetMrsGroupName(this.installationParameters), (string)GetResourceString(8456), SanitizeLineName(DateTime.UtcNow.ToString()));
+                string setupName = string.Concat(this.installationParameters.MRSGroupName, ResourceStrings.StringLookup.GetString(8456), SanitizeFileName(DateTime.UtcNow.ToString()));
 
                 foreach (var systemInfo in this.SystemInfos) // for every BDD system to use
                 {
@@ -59,13 +59,13 @@ namespace BottomScanSetupTool
 
                 foreach (DeviceDocument document in Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED))
                 {
-                    MessageBox.Show(document.DeviceName + (string)GetResourceString(14826));
+                    MessageBox.Show(document.DeviceName + ResourceStrings.StringLookup.GetString(14826));
                     RemoveDeviceFromUi(document);
                 }
 
                 foreach (DeviceDocument document in Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.NOT_INITIALIZED))
                 {
-                    MessageBox.Show(document.DeviceName + (string)GetResourceString(14930));
+                    MessageBox.Show(document.DeviceName + ResourceStrings.StringLookup.GetString(14930));
                     RemoveDeviceFromUi(document);
                 }
 
@@ -82,14 +82,14 @@ namespace BottomScanSetupTool
                 List<string> boostDevices = Documents.Where(t => t.NeedsCoreBoost).Select(t => t.DeviceName).ToList();
                 if (boostDevices.Any())
                 {
-                    new CoreBoostDialog(string.Join((string)GetResourceString(15086), boostDevices)).ShowDialog();
+                    new CoreBoostDialog(string.Join(ResourceStrings.StringLookup.GetString(15086), boostDevices)).ShowDialog();
                 }
 
-                this.WaitDialog = new WaitingDialog((string)GetResourceString(15094), this.ReadySignal);
+                this.WaitDialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(15094), this.ReadySignal);
                 // This must come after WaitDialog is created, because each document's reconnection
                 // subscriptions are given that dialog.
                 SubscribeDeviceEvents();
-                RefreshDisplay();
+                ApplyInstallationParameters();
 
                 this.RollOptions.SetDeviceDocuments(Documents); // re-display the toolblock panel
             }
@@ -104,7 +104,7 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnReaderDisconnected(object a, EventArgs b)
+        private void OnReaderDisconnected(object sender, EventArgs e)
         {
             // Wait(0) only tests the signal without blocking, so the waiting dialog is shown only
             // while the ready signal is set.
@@ -119,29 +119,29 @@ namespace BottomScanSetupTool
             }
         }
 
-        private void OnWaitDialogClosed(object a, FormClosedEventArgs b)
+        private void OnWaitDialogClosed(object sender, FormClosedEventArgs e)
         {
             // The current dialog is captured before posting, so the dialog disposed is the one
             // that closed even if WaitDialog is replaced later.
             WaitingDialog closedDialog = this.WaitDialog;
-            this.UiContext.Post(ProcessAllDevices, null);
+            this.UiContext.Post(RenewWaitDialog, null);
 
             if (Documents.Any(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED))
             {
                 MessageBox.Show
 (
-    (string)GetResourceString(15172)
+    ResourceStrings.StringLookup.GetString(15172)
     + Environment.NewLine
-    + (string)GetResourceString(15262)
+    + ResourceStrings.StringLookup.GetString(15262)
     + string.Join
 (
-    Environment.NewLine + (string)GetResourceString(15262),
+    Environment.NewLine + ResourceStrings.StringLookup.GetString(15262),
     Documents.Where(t => t.Status == DeviceDocument.ConnectionStatus.DISCONNECTED)
     .Select(t => t.DeviceName)
 )
     + Environment.NewLine
-    + (string)GetResourceString(15270),
-    (string)GetResourceString(15372),
+    + ResourceStrings.StringLookup.GetString(15270),
+    ResourceStrings.StringLookup.GetString(15372),
     MessageBoxButtons.OK,
     MessageBoxIcon.Exclamation,
     MessageBoxDefaultButton.Button1,
@@ -153,11 +153,11 @@ namespace BottomScanSetupTool
             closedDialog.Dispose();
         }
 
-        private void RunStaticSetup(string a)
+        private void RunStaticSetup(string macAddresses)
         {
-            StatusLoadContext context = new StatusLoadContext { OwnerForm = this, SetupKey = a };
+            StatusLoadContext context = new StatusLoadContext { OwnerForm = this, MacAddresses = macAddresses };
 
-            context.Dialog = new WaitingDialog((string)GetResourceString(15392), 60000);
+            context.Dialog = new WaitingDialog(ResourceStrings.StringLookup.GetString(15392), 60000);
 
             try
             {
@@ -175,9 +175,9 @@ namespace BottomScanSetupTool
             }
         }
 
-        private StaticSetupStatus ApplyCalibrationToDevices(string a)
+        private StaticSetupStatus ApplyCalibrationToDevices(string macAddresses)
         {
-            string calibrationName = string.Concat((string)GetResourceString(15450), a);
+            string calibrationName = string.Concat(ResourceStrings.StringLookup.GetString(15450), macAddresses);
             bool requestScanImages = true;
 
             int failureCount = 0;
@@ -203,16 +203,16 @@ namespace BottomScanSetupTool
             }
             // The wait happens only once every camera took the settings and is connected; a false
             // result is reported as a PTP timeout.
-            if (!WaitForMinutes(3d))
+            if (!WaitForPtpSync(PTPTimeout_min))
             {
                 return StaticSetupStatus.PTPTimeout;
             }
             return StaticSetupStatus.Success;
         }
 
-        private void AddDeviceTab(BSSystemInfoWrapper bSSystemInfoWrapper, bool a, string b)
+        private void AddDeviceTab(BSSystemInfoWrapper systemInfo, bool keepData, string setupName)
         {
-            DeviceDocument document = new DeviceDocument(bSSystemInfoWrapper, this.DataFolderPath, b, a)
+            DeviceDocument document = new DeviceDocument(systemInfo, this.DataFolderPath, setupName, keepData)
             {
                 Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right,
                 Dock = DockStyle.Fill, // set GUI properties of DeviceDocument
@@ -221,9 +221,9 @@ namespace BottomScanSetupTool
             this.DeviceList.Items.Add(document.DeviceName); // add the DeviceName to the ListView
 
             this.DevicePages.TabPages.Add(document.DeviceName); // create a new tab for DeviceDocument
-            document.VisionToolRan += this.OnDeviceSelected;
+            document.VisionToolRan += this.OnVisionToolRan;
             document.ImageArrived += OnImageArrived;
-            ApplyIncludeDebugData(document);
+            ApplyManualGapSetting(document);
             // TabCount - 1 is the tab just added on the line above.
             this.DevicePages.TabPages[this.DevicePages.TabCount - 1].Controls.Add(document); // add DeviceDocument to it
 
@@ -232,7 +232,7 @@ namespace BottomScanSetupTool
             var im = new Bitmap(512, 358);
             using (var g = Graphics.FromImage(im))
             {
-                g.Clear(ColorTranslator.FromHtml((string)GetResourceString(15486))); // create a base image for display
+                g.Clear(ColorTranslator.FromHtml(ResourceStrings.StringLookup.GetString(15486))); // create a base image for display
             }
 
             PictureBox pictureBox = new PictureBox
@@ -250,20 +250,20 @@ namespace BottomScanSetupTool
             return;
         }
 
-        private void RemoveDeviceFromUi(DeviceDocument a)
+        private void RemoveDeviceFromUi(DeviceDocument document)
         {
-            a.Cleanup(); // disables events on DeviceDocument, and closes disposables
+            document.Cleanup(); // disables events on DeviceDocument, and closes disposables
 
             // Thumbnails are matched to documents by position, which relies on AddDeviceTab adding
             // one thumbnail per document in the same order as the tabs.
-            thumbnailPanel.Controls.RemoveAt(Documents.IndexOf(a));
+            thumbnailPanel.Controls.RemoveAt(Documents.IndexOf(document));
 
             int i = 0;
             while (true) // remove the relevant TabPage and ListView item for the corresponding removed device
             {
                 if (i < DevicePages.TabCount)
                 {
-                    if (DevicePages.TabPages[i].Text == a.DeviceName)
+                    if (DevicePages.TabPages[i].Text == document.DeviceName)
                     {
                         DevicePages.TabPages.RemoveAt(i);
                         // The ListView item is removed at the same index as the tab, because

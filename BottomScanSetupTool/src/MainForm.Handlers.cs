@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using global::BottomScanCalibrator;
 using BottomScanSetupTool.AdvancedDeviceSettings;
@@ -19,14 +20,14 @@ namespace BottomScanSetupTool
         /// <param name="e">not used</param>
         private void CheckDeviceDocuments(object sender, EventArgs e)
         {
-            object message;
+            string message;
             BackupContext context = new BackupContext();
-            context.form = this;
-            // The UTC time text is passed through SanitizeLineName because the default DateTime
+            context.Owner = this;
+            // The UTC time text is passed through SanitizeFileName because the default DateTime
             // format can contain characters that are not valid in a path.
-            context.backupPath = (string)ConcatThreeStrings(this.installationParameters.MRSGroupName,
-                                                            GetResourceString(8456),
-                                                            SanitizeLineName(DateTime.UtcNow.ToString()));
+            context.BackupFolderName = string.Concat(this.installationParameters.MRSGroupName,
+                                                     ResourceStrings.StringLookup.GetString(8456),
+                                                     SanitizeFileName(DateTime.UtcNow.ToString()));
 
             // All stops at the first device whose backup fails, so later devices are not backed up
             // and the failure message is shown.
@@ -36,13 +37,13 @@ namespace BottomScanSetupTool
             }
             else
             {
-                message = GetResourceString(15772);
+                message = ResourceStrings.StringLookup.GetString(15772);
             }
 
-            ShowMessageBoxWithIcon(message,
-                                   ResourceStrings.StringLookup.GetString(15820),
-                                   MessageBoxButtons.OK,
-                                   MessageBoxIcon.Exclamation);
+            MessageBox.Show(message,
+                            ResourceStrings.StringLookup.GetString(15820),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Exclamation);
         }
 
         /// <summary>
@@ -62,7 +63,7 @@ namespace BottomScanSetupTool
             // Check if any device exists
             if (!this.Documents.Any())
             {
-                ShowMessage(GetResourceString(16188));
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(16188));
 
                 return;
             }
@@ -79,7 +80,7 @@ namespace BottomScanSetupTool
             {
                 if (advancedDeviceSettingsForm != null)
                 {
-                    ((IDisposable)advancedDeviceSettingsForm).Dispose();
+                    advancedDeviceSettingsForm.Dispose();
                 }
             }
         }
@@ -113,7 +114,7 @@ namespace BottomScanSetupTool
             {
                 // With no devices the question is never asked and the static setup is skipped.
                 result = MessageBox.Show(string.Concat(ResourceStrings.StringLookup.GetString(16346),
-                                                       (string)GetNewLine(),
+                                                       Environment.NewLine,
                                                        ResourceStrings.StringLookup.GetString(16532)),
                                          "",
                                          MessageBoxButtons.YesNo) == DialogResult.Yes;
@@ -125,11 +126,11 @@ namespace BottomScanSetupTool
 
                 // Result sets are collected after RunStaticSetup so that they reflect the commands
                 // it issued.
-                deviceResultSets = this.Documents.Select(DelegateCache.Instance.GetDmccResultSetOf).ToList();
+                deviceResultSets = this.Documents.Select(DelegateCache.Instance.GetDmccResultSet).ToList();
 
                 // Move to next step.
                 SettingsDialog.PopulatePreStaticCommands(deviceResultSets);
-                ShowChangedSettings(SettingsDialog, AppStep.PreStatic);
+                SettingsDialog.ShowDialog(AppStep.PreStatic);
             }
 
             // This runs whether or not the user confirmed, so devices are left in static mode even
@@ -151,21 +152,21 @@ namespace BottomScanSetupTool
         {
             // The static state is entered only when every document already has a static run; with
             // no documents All returns true.
-            if (AreAllDevicesConfigured())
+            if (HaveAllDevicesRunStatic())
             {
                 ApplicationState = BSConstants.AppState.StaticInProgress;
-                BuildPreviewSheet();
+                CaptureBothSides();
                 return;
             }
 
-            ShowMessage(ResourceStrings.StringLookup.GetString(16656));
+            MessageBox.Show(ResourceStrings.StringLookup.GetString(16656));
         }
 
         /// <summary>
         /// Checks whether every device document has a static run.
         /// </summary>
         /// <returns>true if all devices are ready</returns>
-        private bool AreAllDevicesConfigured()
+        private bool HaveAllDevicesRunStatic()
         {
             return this.Documents.All(DelegateCache.Instance.HasStaticRun);
         }
@@ -177,12 +178,9 @@ namespace BottomScanSetupTool
         /// <param name="e">not used</param>
         private void OnThumbnailClicked(object sender, EventArgs e)
         {
-            int tabPageId;
             // The thumbnail's position in the panel must match the tab index of its device page. A
             // sender that is not a PictureBox gives -1, which clears the selection.
-            tabPageId = thumbnailPanel.Controls.IndexOf(sender as PictureBox);
-
-            DevicePages.SelectedIndex = tabPageId;
+            DevicePages.SelectedIndex = thumbnailPanel.Controls.IndexOf(sender as PictureBox);
         }        
         #endregion
         
@@ -199,9 +197,9 @@ namespace BottomScanSetupTool
             {
                 // The dialog is filled from the current parameters, so Cancel leaves them
                 // untouched.
-                UpdateApplicationParameters(applicationDialog, this.installationParameters);
+                applicationDialog.UpdateParameters(this.installationParameters);
 
-                if (ShowApplicationParametersDialog(applicationDialog, false, this.Units) == DialogResult.OK)
+                if (applicationDialog.ShowDialog(false, this.Units) == DialogResult.OK)
                 {
                     // Update our Parameter set
                     this.installationParameters = applicationDialog.InstallationParameters;
@@ -214,14 +212,14 @@ namespace BottomScanSetupTool
 
                     // The refresh must follow the units update, because it rewrites the resolution
                     // text in the newly chosen units.
-                    RefreshDisplay();
+                    ApplyInstallationParameters();
                 }
             }
             finally
             {
                 if (applicationDialog != null)
                 {
-                    ((IDisposable)applicationDialog).Dispose();
+                    applicationDialog.Dispose();
                 }
             }
         }
@@ -232,18 +230,18 @@ namespace BottomScanSetupTool
         /// </summary>
         private void UpdateExposureControls()
         {
-            int maximumExposure = ComputeStepCount(this.installationParameters.BeltSpeed_mps,
-                                                   this.installationParameters.TargetResolution_dpmm);
+            int maximumExposure = ComputeMaximumExposure(this.installationParameters.BeltSpeed_mps,
+                                                         this.installationParameters.TargetResolution_dpmm);
 
             if (this.installationParameters.Exposure == 0)
             {
-                DefaultValue = MaxInt(15, Math.Min(maximumExposure, 50));
-                ExposureUpDown.Maximum = MaxInt(15, maximumExposure);
-                ExposureUpDown.Value = IntToDecimal(Math.Max(15, DefaultValue));
+                CurrentExposure = Math.Max(BSConstants.MinExposure_us, Math.Min(maximumExposure, BSConstants.DefaultExposure_us));
+                ExposureUpDown.Maximum = Math.Max(BSConstants.MinExposure_us, maximumExposure);
+                ExposureUpDown.Value = Math.Max(BSConstants.MinExposure_us, CurrentExposure);
                 ExposureUpDown.Enabled = ApplicationState == BSConstants.AppState.ReadersConnected;
                 // A zero exposure means none is configured: the control gets a default clamped to
                 // 15..50 and capped by the belt-derived maximum, and is editable only in test
-                // state. For example, a step count of 30 gives a default of 30, one of 80 gives
+                // state. For example, a maximum of 30 gives a default of 30, one of 80 gives
                 // 50. The maximum stays at least 15, the control's minimum, so the default fits.
                 return;
             }
@@ -251,25 +249,24 @@ namespace BottomScanSetupTool
             // With a configured exposure the upper limit is at least 100 even when the
             // belt-derived maximum is lower, so an out-of-range stored value can still be shown
             // before the warning below.
-            SetNumericMaximum(ExposureUpDown, IntToDecimal(MaxInt(100, maximumExposure)));
-            SetNumericMinimum(ExposureUpDown, new decimal(15));
-            DefaultValue = MaxInt(15, GetExposure2(this.installationParameters));
+            ExposureUpDown.Maximum = Math.Max(BSConstants.DefaultMaxExposure_us, maximumExposure);
+            ExposureUpDown.Minimum = BSConstants.MinExposure_us;
+            CurrentExposure = Math.Max(BSConstants.MinExposure_us, this.installationParameters.Exposure);
             // The value is clamped into the control's range, because setting a NumericUpDown value
             // outside Minimum..Maximum throws.
-            SetNumericValue(ExposureUpDown,
-                            Math.Min(Math.Max(ExposureUpDown.Minimum, IntToDecimal(DefaultValue)),
-                                     ExposureUpDown.Maximum));
+            ExposureUpDown.Value = Math.Min(Math.Max(ExposureUpDown.Minimum, CurrentExposure),
+                                            ExposureUpDown.Maximum);
             ExposureUpDown.Enabled = false;
 
             // The warning uses the belt-derived maximum, not the control's maximum, so a value of
             // 90 with a maximum of 60 is displayed but still flagged.
             if (this.installationParameters.Exposure > maximumExposure ||
-                this.installationParameters.Exposure < 15)
+                this.installationParameters.Exposure < BSConstants.MinExposure_us)
             {
-                ShowMessageBoxWithIcon(ResourceStrings.StringLookup.GetString(15850),
-                                       ResourceStrings.StringLookup.GetString(16152),
-                                       MessageBoxButtons.OK,
-                                       MessageBoxIcon.Exclamation);
+                MessageBox.Show(ResourceStrings.StringLookup.GetString(15850),
+                                ResourceStrings.StringLookup.GetString(16152),
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Exclamation);
             }
         }
 
@@ -284,73 +281,71 @@ namespace BottomScanSetupTool
 
             if (units == MeasurementSystem.Imperial)
             {
-                if (double.TryParse(SavedPath, out resolution))
+                if (double.TryParse(ResolutionText, out resolution))
                 {
                     // Converting from per-millimetre to per-inch multiplies by 25.4, so 8 becomes
                     // 203.2. Text that does not parse stays unchanged.
-                    SavedPath = (resolution * 25.4).ToString(ResourceStrings.StringLookup.GetString(44));
+                    ResolutionText = (resolution * BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(44));
                 }
 
                 anglesDisplay.ToImperial();
             }
             else
             {
-                if (double.TryParse(SavedPath, out resolution))
+                if (double.TryParse(ResolutionText, out resolution))
                 {
                     // Converting back divides by 25.4, so 203.2 becomes 8. Calling this twice with
                     // the same units converts the text twice, so it must run only when the unit
                     // system changes.
-                    SavedPath = (resolution / 25.4).ToString(ResourceStrings.StringLookup.GetString(54));
+                    ResolutionText = (resolution / BSConstants.ResolutionConversionParam).ToString(ResourceStrings.StringLookup.GetString(54));
                 }
 
                 anglesDisplay.ToMetric();
             }
 
-            ShowAnglesText(anglesDisplay, SavedPath);
+            anglesDisplay.SetStatusMessage(ResolutionText);
         }
 
         /// <summary>
         /// Pushes the installation parameters to the devices and calibrators
         /// and refreshes the resolution, gain and exposure controls
         /// </summary>
-        private void RefreshDisplay()
+        private void ApplyInstallationParameters()
         {
             // Each document and its stitching trainer receive the current parameters before the
             // calibrators are updated.
             foreach (DeviceDocument document in this.Documents)
             {
                 document.Direction = this.installationParameters.Direction;
-                SetInstallationParameters(document, this.installationParameters);
-                SetPhysicalCheckerBoard(GetStitchingTrainer(document),
-                                        GetCalibrationCheckerboard(this.installationParameters));
+                document.InstallationParameters = this.installationParameters;
+                document.StitchingTrainer.PhysicalCheckerBoard = this.installationParameters.CalibrationCheckerboard;
             }
 
             if (this.Units != MeasurementSystem.Imperial)
             {
-                SavedPath = this.installationParameters.TargetResolution_dpmm.ToString((string)GetResourceString(54));
+                ResolutionText = this.installationParameters.TargetResolution_dpmm.ToString(ResourceStrings.StringLookup.GetString(54));
             }
             else
             {
-                SavedPath = GetTargetDpi(this.installationParameters).ToString(ResourceStrings.StringLookup.GetString(44));
+                ResolutionText = this.installationParameters.TargetResolution_dpi.ToString(ResourceStrings.StringLookup.GetString(44));
             }
 
             foreach (BSCalibrator calibrator in this.Calibrators)
             {
                 // Calibrators always work in DPI, whatever unit system is displayed.
-                SetTargetDpi(calibrator, GetTargetDpi(this.installationParameters));
+                calibrator.TargetDPI = this.installationParameters.TargetResolution_dpi;
                 calibrator.TargetDPIThreshold = this.installationParameters.TargetResolutionThreshold_dpi;
                 calibrator.GridPitch = this.installationParameters.CalibrationCheckerboard.GridPitch;
             }
 
             anglesDisplay.Reset(true);
-            ShowAnglesText(anglesDisplay, SavedPath);
+            anglesDisplay.SetStatusMessage(ResolutionText);
 
-            Tolerance = GetGain(this.installationParameters);
+            CurrentGain = this.installationParameters.Gain;
             // Gain is clamped into the control's range before it is assigned, to avoid an
             // out-of-range exception.
-            SetNumericValue(GainUpDown,
-                            Math.Min(MaxDecimal(GetNumericMinimum(GainUpDown), ToDecimal(Tolerance)),
-                                     GainUpDown.Maximum));
+            GainUpDown.Value = Math.Min(Math.Max(GainUpDown.Minimum, (decimal)CurrentGain),
+                                        GainUpDown.Maximum);
 
             // Exposure limits depend on belt speed and target resolution, so they are recomputed
             // after every parameter change.
@@ -367,7 +362,7 @@ namespace BottomScanSetupTool
            "Microsoft.Security",
            "CA2000:Dispose objects before losing scope",
            Justification = "Disposed upon closing")]
-        private void OnEditReportInfo(object sender, EventArgs e)
+        private void OnFormShown(object sender, EventArgs e)
         {
             EditReportInfoDlg editReportInfoDlg;
             ApplicationParametersDialog applicationDialog;
@@ -377,26 +372,26 @@ namespace BottomScanSetupTool
 
             try
             {
-                ShowApplicationParametersDialog(applicationDialog, true, MeasurementSystem.Metric);
+                applicationDialog.ShowDialog(true, MeasurementSystem.Metric);
 
                 // Anything other than OK closes the whole form, because no work can proceed
                 // without installation parameters.
                 if (applicationDialog.DialogResult != DialogResult.OK)
                 {
-                    CloseForm(this);
+                    Close();
                     return;
                 }
 
                 this.Units = applicationDialog.GetUnitSystem();
-                // The unit conversion runs before RefreshDisplay, which then rewrites the
-                // resolution text from the new parameters.
+                // The unit conversion runs before ApplyInstallationParameters, which then rewrites
+                // the resolution text from the new parameters.
                 this.ApplyMeasurementSystem(this.Units);
-                this.installationParameters = (BSInstallationParameters)GetApplicationInstallationParameters(applicationDialog);
+                this.installationParameters = applicationDialog.InstallationParameters;
                 this.Report.ApplicationParameters = this.installationParameters;
-                RefreshDisplay();
+                ApplyInstallationParameters();
                 // Exposure is pushed to the devices as a background task, so the report dialog
                 // opens without waiting for it.
-                RunTask(new Action(ApplyExposureToDocuments));
+                Task.Run(ApplyExposureToDocuments);
 
                 editReportInfoDlg = new EditReportInfoDlg(this.Report);
 
@@ -408,7 +403,7 @@ namespace BottomScanSetupTool
                 {
                     if (editReportInfoDlg != null)
                     {
-                        ((IDisposable)editReportInfoDlg).Dispose();
+                        editReportInfoDlg.Dispose();
                     }
                 }
             }
@@ -416,7 +411,7 @@ namespace BottomScanSetupTool
             {
                 if (applicationDialog != null)
                 {
-                    ((IDisposable)applicationDialog).Dispose();
+                    applicationDialog.Dispose();
                 }
             }
         }

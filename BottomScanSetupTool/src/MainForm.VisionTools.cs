@@ -57,8 +57,8 @@ namespace BottomScanSetupTool
                 // the same order as Documents.
                 for (int i = 0; i < shifts.Count; i++)
                 {
-                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftX = shifts[i].X;
-                    ((BSCamera)Documents[i].Camera).Parameters.ImageShiftY = shifts[i].Y;
+                    Documents[i].Camera.Parameters.ImageShiftX = shifts[i].X;
+                    Documents[i].Camera.Parameters.ImageShiftY = shifts[i].Y;
                 }
 
                 await TrainCamerasAsync();
@@ -111,7 +111,7 @@ namespace BottomScanSetupTool
                 return task.Result;
 
             // Calibration values are cached only for devices whose tool succeeded.
-            ParameterCache[document.DeviceName] = document.GetCalibrationValues();
+            CalibrationValueCache[document.DeviceName] = document.GetCalibrationValues();
             return null;
         }
     }

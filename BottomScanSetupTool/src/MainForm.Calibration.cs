@@ -29,23 +29,22 @@ namespace BottomScanSetupTool
         /// follows a master outside this setup. A reader found Disabled gets PTP switched on, and
         /// the pass counts as failed. Returns false if the deadline passes first.
         /// </summary>
-        private bool WaitForMinutes(double timeout_min)
+        private bool WaitForPtpSync(double timeout_min)
         {
-            bool connected = false;
-            DateTime startTime = DateTime.Now;
-            DateTime Timeout = startTime.AddMinutes(timeout_min);
-            while (!connected && DateTime.Now < Timeout)
+            bool settled = false;
+            DateTime deadline = DateTime.Now.AddMinutes(timeout_min);
+            while (!settled && DateTime.Now < deadline)
             {
                 // Each pass starts by assuming success. Any reader that breaks the rule clears the
                 // flag and ends the pass early.
-                connected = true;
+                settled = true;
                 bool masterFound = false;
                 foreach (DeviceDocument reader in Documents)
                 {
                     PTPStatus status = reader.RefreshPtpStatus();
                     if (status == PTPStatus.Disabled)
                     {
-                        connected = false;
+                        settled = false;
                         reader.Camera.RenewPtpEnable();
                     }
                     else if (status == PTPStatus.Master)
@@ -53,7 +52,7 @@ namespace BottomScanSetupTool
                         // A second Master in the same pass means the clocks have not settled yet.
                         if (masterFound)
                         {
-                            connected = false;
+                            settled = false;
                         }
                         else
                         {
@@ -64,9 +63,9 @@ namespace BottomScanSetupTool
                     {
                         // Any state other than Disabled, Master or Slave counts as not yet
                         // synchronised.
-                        connected = false;
+                        settled = false;
                     }
-                    if (!connected)
+                    if (!settled)
                     {
                         break;
                     }
@@ -78,17 +77,17 @@ namespace BottomScanSetupTool
             }
             // If no pass settles, this is false. With an empty Documents list the first pass leaves
             // it true.
-            return connected;
+            return settled;
         }
 
-        private void OnDeviceSelected(object sender, EventArgs e)
+        private void OnVisionToolRan(object sender, EventArgs e)
         {
             DeviceDocument reader = (DeviceDocument)sender;
             // Caches the selected reader's calibration values by device name, replacing any
             // earlier entry for that name.
-            ParameterCache[reader.DeviceName] = reader.GetCalibrationValues();
+            CalibrationValueCache[reader.DeviceName] = reader.GetCalibrationValues();
             StopButton.Enabled = CanStartCalibration();
-            StatusLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
+            RollToleranceLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
             anglesDisplay.RefreshDevicesAsync(Documents);
         }
 
@@ -201,21 +200,21 @@ namespace BottomScanSetupTool
             return shiftList;
         }
 
-        private async void OnCalibrateClicked(object sender, EventArgs e)
+        private async void OnStaticCalibrationModeClicked(object sender, EventArgs e)
         {
             // All controls stay disabled while the mode change runs, so no other operation can
             // start on the readers in the meantime.
-            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
-                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
-                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
-                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
-                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = false;
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+                PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
+                RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
+                SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = false;
             await SetStaticCalibrationModeAsync(true);
-            CancelButton.Enabled = BackButton.Enabled = btnGotoRIS.Enabled = HelpButton.Enabled =
-                SaveButton.Enabled = RunButton.Enabled = StopButton.Enabled =
-                CalibrateButton.Enabled = NextButton.Enabled = StartButton.Enabled =
-                MeasureButton.Enabled = btnStaticCalibration.Enabled = ExitButton.Enabled =
-                btnSave.Enabled = ActionButton.Enabled = ResetButton.Enabled = true;
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+                PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
+                RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
+                SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = true;
             // The field read here was set by the background thread before the awaited task
             // completed.
             MessageBox.Show(isStaticCalibrationModeDone ? Resources.STATIC_CALIBRATION_OCCURED : Resources.NO_STATIC_CALIBRATION_OCCURED,
@@ -281,7 +280,7 @@ namespace BottomScanSetupTool
                     // lines are left alone.
                     if (backUp)
                     {
-                        ParameterCache[Documents[deviceId].DeviceName] = Documents[deviceId].GetCalibrationValues();
+                        CalibrationValueCache[Documents[deviceId].DeviceName] = Documents[deviceId].GetCalibrationValues();
                         return true;
                     }
                     // The lines are toggled twice with a short delay, which pulses them and leaves
@@ -328,12 +327,12 @@ namespace BottomScanSetupTool
             return await Task.WhenAny(all, Task.Delay(timeout)) == all && all.Status == TaskStatus.RanToCompletion && all.Result.All(ok => ok);
         }
 
-        private void ResetApplicationState()
+        private void SetStaticInProgress()
         {
             ApplicationState = AppState.StaticInProgress;
         }
 
-        private void MarkCalibrated()
+        private void SetDynamicInProgress()
         {
             ApplicationState = AppState.DynamicInProgress;
         }
@@ -415,7 +414,7 @@ namespace BottomScanSetupTool
             {
                 return installationParameters.EncoderResolution;
             }
-            return EncoderUtilities.GetNearestLargerEncoderTickSetting((double)fovSpan_px, resolution_dpmm);
+            return EncoderUtilities.GetNearestLargerEncoderTickSetting(fovSpan_px, resolution_dpmm);
         }
 
         private bool CanStartCalibration()
