@@ -88,7 +88,7 @@ namespace BottomScanSetupTool
         }
         private async void LoadDeviceSettings()
         {
-            this.firstButton.Enabled = false;
+            this.reconnectButton.Enabled = false;
             Task<int> restoreTask = Backup(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
@@ -100,7 +100,7 @@ namespace BottomScanSetupTool
             {
                 PostEnabledState(true);
             }
-            this.firstButton.Enabled = true;
+            this.reconnectButton.Enabled = true;
         }
     }
 }

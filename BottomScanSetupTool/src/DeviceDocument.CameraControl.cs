@@ -125,7 +125,7 @@ namespace BottomScanSetupTool
 				}
 			}
 
-			handlers = readerConnectedHandler?.GetInvocationList() ?? new Delegate[0];
+			handlers = readerDisconnectedHandler?.GetInvocationList() ?? new Delegate[0];
 			for (int i = 0; i < handlers.Length; i++)
 			{
 				Delegate handler = handlers[i];
@@ -157,7 +157,7 @@ namespace BottomScanSetupTool
 			// Lines and buttons are shown or hidden together with the flag.
 			SetGapLinesVisible(usingManualGap);
 			SetGapButtonsVisible(usingManualGap);
-			UsingManualGap2 = usingManualGap;
+			manualGapControlsShown = usingManualGap;
 		}
 
 		private void OnSdsResultTextChanged(object sender, EventArgs e)

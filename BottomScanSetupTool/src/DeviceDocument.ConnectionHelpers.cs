@@ -194,7 +194,7 @@ namespace BottomScanSetupTool
 
 		#region Private Methods
 		/// <summary/>
-		private async void cbCapture_Click(object sender, EventArgs e)
+		private async void OnCaptureClicked(object sender, EventArgs e)
 		{
             // The reader is marked as disconnected before capturing, so listeners block other
             // actions until PostEnabledState runs.
@@ -277,7 +277,7 @@ namespace BottomScanSetupTool
                 {
                     Owner.Camera.Connect();
                     // TransY is read on the UI thread after a successful Connect, because
-                    // detailLabel3 is a WinForms control.
+                    // transYLabel is a WinForms control.
                     Owner.syncContext.Post(new SendOrPostCallback(UpdateTransYText), null);
                 }
                 catch (System.Exception)
@@ -324,7 +324,7 @@ namespace BottomScanSetupTool
             /// </summary>
             internal void UpdateTransYText(object state)
             {
-                Owner.detailLabel3.Text = Owner.Camera.Parameters.TransY.ToString();
+                Owner.transYLabel.Text = Owner.Camera.Parameters.TransY.ToString();
             }
         }
 
@@ -409,10 +409,10 @@ namespace BottomScanSetupTool
                 string deviceName = Owner.systemInfo != null ? Owner.systemInfo.ToString() : null;
                 Owner.deviceNameLabel.Text = deviceName + (IsConnected2 ? "" : " (not connected)");
 
-                // firstButton is the opposite of the working panels. It is shown and enabled only
-                // while disconnected.
-                Owner.firstButton.Enabled = !IsConnected2;
-                Owner.firstButton.Visible = !IsConnected2;
+                // reconnectButton is the opposite of the working panels. It is shown and enabled
+                // only while disconnected.
+                Owner.reconnectButton.Enabled = !IsConnected2;
+                Owner.reconnectButton.Visible = !IsConnected2;
             }
         }
 

@@ -17,13 +17,12 @@ namespace BottomScanSetupTool
     public partial class DeviceDocument : UserControl
     {
         /// <summary>
-        /// Despite its name, this property reads and writes pendingRefresh. When true,
-        /// CalculateCameraParams passes null instead of a computed timeout.
+        /// When true, CalculateCameraParams passes null instead of a computed timeout.
         /// </summary>
         public bool UseCustomStitcherTimeout
         {
-            get { return pendingRefresh; }
-            set { pendingRefresh = value; }
+            get { return useCustomStitcherTimeout; }
+            set { useCustomStitcherTimeout = value; }
         }
 
         public event EventHandler<ImageArrivedDeviceDocumentEventArgs> ImageArrived
@@ -39,7 +38,7 @@ namespace BottomScanSetupTool
 
         protected virtual void RaiseReaderDisconnected()
         {
-            readerConnectedHandler?.Invoke(this, EventArgs.Empty);
+            readerDisconnectedHandler?.Invoke(this, EventArgs.Empty);
         }
 
         protected void RaiseReaderConnectionFailed()
@@ -393,16 +392,16 @@ namespace BottomScanSetupTool
                 if (success)
                 {
                     // Pan and tilt near parallel show a fixed text instead of a number.
-                    detailLabel7.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Pan.ToString("N");
-                    detailLabel11.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Tilt.ToString("N");
-                    detailLabel1.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.GetString(54));
+                    panLabel.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Pan.ToString("N");
+                    tiltLabel.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Tilt.ToString("N");
+                    dpmmLabel.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.GetString(54));
                     AddCalibrationMarkers();
                 }
                 else
                 {
-                    detailLabel7.Text = ResourceStrings.StringLookup.GetString(154);
-                    detailLabel11.Text = ResourceStrings.StringLookup.GetString(154);
-                    detailLabel1.Text = ResourceStrings.StringLookup.GetString(154);
+                    panLabel.Text = ResourceStrings.StringLookup.GetString(154);
+                    tiltLabel.Text = ResourceStrings.StringLookup.GetString(154);
+                    dpmmLabel.Text = ResourceStrings.StringLookup.GetString(154);
                 }
             }
 

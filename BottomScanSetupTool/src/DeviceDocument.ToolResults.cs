@@ -207,7 +207,7 @@ namespace BottomScanSetupTool
             {
                 display.InteractiveGraphics.AddList(BuildCalibrationMarkers(), ResourceStrings.StringLookup.GetString(8118), true);
 
-                detailLabel13.Text = success
+                trainedTransYLabel.Text = success
                     ? StitcherCalibrationResult.RecommendedTransY.ToString()
                     : "Error";
             }
@@ -223,7 +223,7 @@ namespace BottomScanSetupTool
 
             // In manual gap mode the Expected points are kept as well, so they show as yellow
             // crosses; otherwise they are hidden.
-            IEnumerable<CalibrationPoint> calibrationPoints = UsingManualGap2
+            IEnumerable<CalibrationPoint> calibrationPoints = manualGapControlsShown
                 ? StitcherCalibrationResult.CalibrationPoints
                 : StitcherCalibrationResult.CalibrationPoints.Where(d => d.Found != FoundStatus.Expected);
 
@@ -266,15 +266,15 @@ namespace BottomScanSetupTool
 
             // Both labels are placed below the image (Height + 100/200) and 400 pixels left of the
             // right edge, so they do not cover the image content.
-            var transYLabel = new CogGraphicLabel
+            var recommendedTransYLabel = new CogGraphicLabel
             {
                 Text = string.Format("Recommended TransY:{0}", StitcherCalibrationResult.RecommendedTransY),
                 X = display.Image.Width - 400,
                 Y = display.Image.Height + 200,
             };
-            collection.Add(transYLabel);
+            collection.Add(recommendedTransYLabel);
 
-            var graphicsLabel = new CogGraphicLabel()
+            var resultLabel = new CogGraphicLabel()
             {
                 Text = string.Format("{0},{1}%",
                     StitcherCalibrationResult.Pass ? "PASS" : "FAIL",
@@ -283,7 +283,7 @@ namespace BottomScanSetupTool
                 Y = display.Image.Height + 100,
                 Color = StitcherCalibrationResult.Pass ? CogColorConstants.Green : CogColorConstants.Red
             };
-            collection.Add(graphicsLabel);
+            collection.Add(resultLabel);
 
             return collection;
         }
@@ -306,7 +306,7 @@ namespace BottomScanSetupTool
                     Camera.Parameters.TransY = StitcherCalibrationResult.RecommendedTransY;
                     Camera.SetStitchingParams();
                     applied = true;
-                    detailLabel3.Text = Camera.Parameters.TransY.ToString();
+                    transYLabel.Text = Camera.Parameters.TransY.ToString();
                 }
                 catch (Exception e)
                 {
@@ -397,11 +397,11 @@ namespace BottomScanSetupTool
                     List<int> usableFov = Calibrator.UsableFov;
                     // Assumes UsableFov holds at least two entries, the start and the end of the
                     // slice.
-                    detailLabel5.Text = string.Format("Slice Location: {0} - {1}", usableFov[0], usableFov[1]);
+                    sliceLabel.Text = string.Format("Slice Location: {0} - {1}", usableFov[0], usableFov[1]);
                 }
                 else
                 {
-                    detailLabel5.Text = "Error";
+                    sliceLabel.Text = "Error";
                     conveyorRollLabel.Text = "Error";
                 }
             }

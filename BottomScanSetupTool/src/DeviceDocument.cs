@@ -23,7 +23,7 @@ namespace BottomScanSetupTool
         private DeviceDocumentMode _mode;
         public readonly CogRectangle Roi;
         private bool imageChangePending;
-        private bool UsingManualGap2;
+        private bool manualGapControlsShown;
         private BSCamera activeCamera;
         private readonly DeviceDocumentType documentType;
         private readonly BSCalibrator calibrator;
@@ -32,34 +32,34 @@ namespace BottomScanSetupTool
         private readonly BSStitchingTrainer stitchingTrainer;
         private string sdsResultText;
         private EventHandler visionToolRanHandler;
-        private EventHandler readerConnectedHandler;
+        private EventHandler readerDisconnectedHandler;
         private EventHandler readerConnected;
         private EventHandler readerConnectionFailed;
         private EventHandler<ImageArrivedDeviceDocumentEventArgs> imageArrivedHandler;
-        private bool pendingRefresh;
+        private bool useCustomStitcherTimeout;
 
         private IContainer components;
-        private Button firstButton;
+        private Button reconnectButton;
         private Button GapSetButton;
         private Button GapClearButton;
         private CogDisplay display;
-        private GroupBox settingsGroup;
+        private GroupBox resultsGroup;
         private Label headerLabel;
         private Label deviceNameLabel;
-        private Label detailLabel1;
-        private Label detailLabel2;
-        private Label detailLabel3;
-        private Label detailLabel4;
-        private Label detailLabel5;
-        private Label detailLabel6;
-        private Label detailLabel7;
-        private Label detailLabel8;
+        private Label dpmmLabel;
+        private Label dpmmCaptionLabel;
+        private Label transYLabel;
+        private Label transYCaptionLabel;
+        private Label sliceLabel;
+        private Label sliceCaptionLabel;
+        private Label panLabel;
+        private Label panCaptionLabel;
         private Label conveyorRollLabel;
-        private Label detailLabel10;
-        private Label detailLabel11;
-        private Label detailLabel12;
-        private Label detailLabel13;
-        private Label detailLabel14;
+        private Label rollCaptionLabel;
+        private Label tiltLabel;
+        private Label tiltCaptionLabel;
+        private Label trainedTransYLabel;
+        private Label trainedTransYCaptionLabel;
         private Panel topPanel;
         private Panel middlePanel;
         private Panel bottomPanel;
@@ -135,7 +135,7 @@ namespace BottomScanSetupTool
             syncContext = SynchronizationContext.Current;
             systemInfo = infoWrapper;
             // A null info wrapper is what marks the document as virtual. Every other construction
-            // is Standart.
+            // is Real.
             documentType = systemInfo == null
                 ? DeviceDocumentType.Virtual
                 : DeviceDocumentType.Real;
@@ -255,7 +255,7 @@ namespace BottomScanSetupTool
         public DeviceDocumentType DeviceDocumentType => documentType;
 
         /// <summary>
-        /// A virtual document always counts as connected. A standard one is connected only when a
+        /// A virtual document always counts as connected. A real one is connected only when a
         /// camera is assigned and that camera reports a connection.
         /// </summary>
         public bool IsConnected
@@ -385,33 +385,29 @@ namespace BottomScanSetupTool
             }
         }
 
-        /// <summary>
-        /// The backing field is readerConnectedHandler, but this event is ReaderDisconnected. Raise
-        /// it through that field.
-        /// </summary>
         public event EventHandler ReaderDisconnected
         {
             add
             {
-                EventHandler current = readerConnectedHandler;
+                EventHandler current = readerDisconnectedHandler;
                 EventHandler previous;
                 do
                 {
                     previous = current;
                     EventHandler combined = (EventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref readerConnectedHandler, combined, previous);
+                    current = Interlocked.CompareExchange(ref readerDisconnectedHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
             remove
             {
-                EventHandler current = readerConnectedHandler;
+                EventHandler current = readerDisconnectedHandler;
                 EventHandler previous;
                 do
                 {
                     previous = current;
                     EventHandler removed = (EventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref readerConnectedHandler, removed, previous);
+                    current = Interlocked.CompareExchange(ref readerDisconnectedHandler, removed, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
