@@ -89,7 +89,7 @@ namespace BottomScanSetupTool
         private async void LoadDeviceSettings()
         {
             this.reconnectButton.Enabled = false;
-            Task<int> restoreTask = Backup(false, true, "", "");
+            Task<int> restoreTask = ConnectCamera(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
             using var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.GetString(36124), this.DeviceName), restoreTask);

@@ -19,12 +19,12 @@ namespace BottomScanSetupTool
             RunPerspectiveTool2(Calibrator, display.Image, 15000);
         }
 
-        private void RefreshPerspectiveResults(object sender)
+        private void RefreshPerspectiveResults(object state)
         {
             UpdatePerspectiveToolResults(IsPerspectiveReady(Calibrator));
         }
 
-        private void ShowCalibratorResults(object sender)
+        private void RefreshRollResults(object state)
         {
             UpdateOverlay(IsRollReady(Calibrator));
         }

@@ -140,7 +140,7 @@ namespace BottomScanSetupTool
 			ReaderDisconnected += new EventHandler(waitingDialog.OnDeviceStarted);
 		}
 
-		private void SetGapLinesVisible(bool visible)
+		private void SetClipLinesVisible(bool visible)
 		{
 			rightClipLine.Visible = visible;
 			leftClipLine.Visible = visible;
@@ -155,7 +155,7 @@ namespace BottomScanSetupTool
 		internal void SetUsingManualGap(bool usingManualGap)
 		{
 			// Lines and buttons are shown or hidden together with the flag.
-			SetGapLinesVisible(usingManualGap);
+			SetClipLinesVisible(usingManualGap);
 			SetGapButtonsVisible(usingManualGap);
 			manualGapControlsShown = usingManualGap;
 		}

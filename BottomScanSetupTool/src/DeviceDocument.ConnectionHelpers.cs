@@ -201,7 +201,7 @@ namespace BottomScanSetupTool
             RaiseReaderDisconnected();
 
             // A result of 0 means success, and only then are the controls enabled again.
-            int result = await Backup(false, true, "", "");
+            int result = await ConnectCamera(false, true, "", "");
 
             PostEnabledState(result == 0);
         }
@@ -226,7 +226,7 @@ namespace BottomScanSetupTool
         {
             public DeviceDocument Owner;
             public bool UseStoredSettings;
-            public bool RestoreSettings;
+            public bool WriteBackup;
             public string BackupFolder;
             public string BackupFile;
 
@@ -271,7 +271,7 @@ namespace BottomScanSetupTool
 
                 Owner.Camera.Disconnected += new EventHandler(Owner.OnReaderStateChanged);
 
-                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.DmccClient_XmlResultArrivedEvent);
+                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.OnXmlResultArrived);
 
                 try
                 {
@@ -299,7 +299,7 @@ namespace BottomScanSetupTool
                     {
                         Owner.Camera.StoreSettings();
 
-                        if (RestoreSettings && !String.IsNullOrEmpty(BackupFolder) && !String.IsNullOrEmpty(BackupFile))
+                        if (WriteBackup && !String.IsNullOrEmpty(BackupFolder) && !String.IsNullOrEmpty(BackupFile))
                             Owner.Camera.Backup(BackupFolder, BackupFile);
                     }
                 }
@@ -390,7 +390,7 @@ namespace BottomScanSetupTool
         /// </summary>
         private sealed class ConnectionStateUpdater
         {
-            public bool IsConnected2;
+            public bool IsConnected;
             public DeviceDocument Owner;
 
             /// <summary>
@@ -399,20 +399,20 @@ namespace BottomScanSetupTool
             /// </summary>
             internal void UpdateConnectionUi(object state)
             {
-                if (IsConnected2)
+                if (IsConnected)
                     Owner.RaiseReaderConnected();
 
-                Owner.display.Enabled = IsConnected2;
-                Owner.middlePanel.Enabled = IsConnected2;
-                Owner.topPanel.Enabled = IsConnected2;
+                Owner.display.Enabled = IsConnected;
+                Owner.middlePanel.Enabled = IsConnected;
+                Owner.topPanel.Enabled = IsConnected;
 
                 string deviceName = Owner.systemInfo != null ? Owner.systemInfo.ToString() : null;
-                Owner.deviceNameLabel.Text = deviceName + (IsConnected2 ? "" : " (not connected)");
+                Owner.deviceNameLabel.Text = deviceName + (IsConnected ? "" : " (not connected)");
 
                 // reconnectButton is the opposite of the working panels. It is shown and enabled
                 // only while disconnected.
-                Owner.reconnectButton.Enabled = !IsConnected2;
-                Owner.reconnectButton.Visible = !IsConnected2;
+                Owner.reconnectButton.Enabled = !IsConnected;
+                Owner.reconnectButton.Visible = !IsConnected;
             }
         }
 

@@ -80,11 +80,11 @@ namespace BottomScanSetupTool
         /// folder/file after a fresh connection, useStoredSettings reconnects with the settings of
         /// the previous connection. Returns 0 on success and -1 on failure.
         /// </summary>
-        private Task<int> Backup(bool backup, bool useStoredSettings, string folder, string file) =>
-            Task.Run(() => setupResult = new CameraConnector { Owner = this, RestoreSettings = backup, UseStoredSettings = useStoredSettings, BackupFolder = folder, BackupFile = file }.SetupCamera());
+        private Task<int> ConnectCamera(bool backup, bool useStoredSettings, string folder, string file) =>
+            Task.Run(() => setupResult = new CameraConnector { Owner = this, WriteBackup = backup, UseStoredSettings = useStoredSettings, BackupFolder = folder, BackupFile = file }.SetupCamera());
 
         private void PostEnabledState(bool connected) =>
-            syncContext.Post(new ConnectionStateUpdater { Owner = this, IsConnected2 = connected }.UpdateConnectionUi, null);
+            syncContext.Post(new ConnectionStateUpdater { Owner = this, IsConnected = connected }.UpdateConnectionUi, null);
 
         /// <summary>
         /// The camera dropped: listeners are told, then it is reconnected with its stored settings.
@@ -92,7 +92,7 @@ namespace BottomScanSetupTool
         internal async void OnReaderStateChanged(object sender, EventArgs e)
         {
             RaiseReaderDisconnected();
-            PostEnabledState(await Backup(false, true, "", "") == 0);
+            PostEnabledState(await ConnectCamera(false, true, "", "") == 0);
         }
 
         // Wait until the reader has been discovered. Gives up after 45 seconds.
@@ -151,7 +151,7 @@ namespace BottomScanSetupTool
             }
         }
 
-        internal string GetCameraName()
+        internal string GetCameraSerialNumber()
         {
             return Camera.GetSerialNumber();
         }
@@ -169,7 +169,7 @@ namespace BottomScanSetupTool
 
 
         // This is a callback function that will receive the parsed XML string.  
-        private void DmccClient_XmlResultArrivedEvent(object sender, XmlResultArrivedEventArgs e)
+        private void OnXmlResultArrived(object sender, XmlResultArrivedEventArgs e)
         {
             var encoded = ExtractSdsResult(e.XmlResult);
             // SdsResult is kept only when the decoded text contains the expected marker; otherwise

@@ -47,7 +47,7 @@ namespace BottomScanSetupTool
             return null;
         }
 
-        private async Task<Exception> UpdateDeviceContinued()
+        private async Task<Exception> TrainStitchingWithTimeout()
         {
             var delayTask = Task.Delay(15000);
 
@@ -68,7 +68,7 @@ namespace BottomScanSetupTool
             return null;
         }
 
-        private async Task<Exception> UpdatePerspectiveToolResultsContinued()
+        private async Task<Exception> CalculateGapWithTimeout()
         {
             if (UsingManualGap)
             {
@@ -113,7 +113,7 @@ namespace BottomScanSetupTool
                 return new Exception("No image acquired, gap=0");
             }
 
-            syncContext.Post(ShowCalibratorResults, null);
+            syncContext.Post(RefreshRollResults, null);
 
             return null;
         }

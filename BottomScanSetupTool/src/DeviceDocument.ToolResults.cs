@@ -20,26 +20,26 @@ namespace BottomScanSetupTool
     {
         private void RefreshOnUiThread()
         {
-            // Marshals to the UI thread so that CalibrateAsync always runs where the display can
-            // be touched.
+            // Marshals to the UI thread so that ApplyManualGapLines always runs where the display
+            // can be touched.
             if (InvokeRequired)
             {
-                Invoke(new Action(CalibrateAsync));
+                Invoke(new Action(ApplyManualGapLines));
                 return;
             }
 
-            CalibrateAsync();
+            ApplyManualGapLines();
         }
 
-        private void CalibrateAsync() => OnGapLineChanged(null, null);
+        private void ApplyManualGapLines() => OnGapLineChanged(null, null);
 
         /// <returns>Returns the exception if train error encountered, otherwise null</returns>
         public async Task<Exception> RunRollTool(object sender = null, EventArgs e = null)
         {
             // The gap lines are found (or taken from the manual lines) first; the rulers measure
             // between points on them.
-            var rollError = await UpdatePerspectiveToolResultsContinued();
-            if (rollError != null) return rollError;
+            var gapError = await CalculateGapWithTimeout();
+            if (gapError != null) return gapError;
             var combinedImage = display.Image;
             CogPointMarker[] points;
             try

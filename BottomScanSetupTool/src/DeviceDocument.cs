@@ -149,10 +149,10 @@ namespace BottomScanSetupTool
             imageFileTool.Ran += OnImageToolRan;
             // The calibrator is built from DeviceType, which is "" for a virtual document.
             calibrator = new BSCalibrator(DeviceType);
-            // When Backup returns a negative result, the constructor stops here. The device name
+            // When ConnectCamera returns a negative result, the constructor stops here. The device name
             // is blanked, the ROI, gap and clip handlers are never attached, and the clip lines
             // keep X = 0.
-            if (Backup(backup, false, backupPath, mrsGroupName).Result < 0)
+            if (ConnectCamera(backup, false, backupPath, mrsGroupName).Result < 0)
             {
                 deviceNameLabel.Text = "";
                 return;
