@@ -16,24 +16,24 @@ namespace BottomScanSetupTool
         {
             // The 15000 passed with the displayed image is the time limit for the perspective
             // calibration run on it.
-            RunPerspectiveTool2(Calibrator, display.Image, 15000);
+            Calibrator.RunPerspectiveTool(display.Image, 15000);
         }
 
         private void RefreshPerspectiveResults(object state)
         {
-            UpdatePerspectiveToolResults(IsPerspectiveReady(Calibrator));
+            UpdatePerspectiveToolResults(Calibrator.IsPerspectiveReady);
         }
 
         private void RefreshRollResults(object state)
         {
-            UpdateOverlay(IsRollReady(Calibrator));
+            UpdateOverlay(Calibrator.IsRollReady);
         }
 
         private void RunStitchingCalibration()
         {
             // The displayed image is cast to CogImage8Grey, so a display holding any other image
             // type makes this cast throw.
-            StitcherCalibrationResult = (StitcherCalibrationResult)CalculateStitcherCalibration2(StitchingTrainer, (CogImage8Grey)display.Image, SdsResult, null);
+            StitcherCalibrationResult = StitchingTrainer.CalculateStitcherCalibration((CogImage8Grey)display.Image, SdsResult, null);
         }
     }
 }

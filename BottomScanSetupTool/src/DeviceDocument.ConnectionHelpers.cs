@@ -128,16 +128,6 @@ namespace BottomScanSetupTool
             ((ContainerControl)control).AutoScaleDimensions = dimensions;
         }
 
-        internal static object GetChildControls(object control)
-        {
-            return ((Control)control).Controls;
-        }
-
-        internal static void ResizeControl(object control, Size size)
-        {
-            ((Control)control).Size = size;
-        }
-
         internal static void EndInitialize(object component)
         {
             ((ISupportInitialize)component).EndInit();
@@ -151,43 +141,6 @@ namespace BottomScanSetupTool
         internal static void ResumeControlLayout(object control, bool performLayout)
         {
             ((Control)control).ResumeLayout(performLayout);
-        }
-
-        /// <summary>
-        /// This does the same as PerformControlLayout.
-        /// </summary>
-        internal static void RefreshControlLayout(object control)
-        {
-            ((Control)control).PerformLayout();
-        }
-
-        #endregion
-
-        #region Calibrator helpers
-
-        /// <summary>
-        /// This and the helpers below cast object arguments to their real types. A wrong type
-        /// throws InvalidCastException at the cast.
-        /// </summary>
-        internal static void RunPerspectiveTool2(object calibrator, object image, int mode)
-        {
-            ((BSCalibrator)calibrator).RunPerspectiveTool((ICogImage)image, mode);
-        }
-
-        internal static bool IsPerspectiveReady(object calibrator)
-        {
-            return ((BSCalibrator)calibrator).IsPerspectiveReady;
-        }
-
-        internal static bool IsRollReady(object calibrator)
-        {
-            return ((BSCalibrator)calibrator).IsRollReady;
-        }
-
-        internal static object CalculateStitcherCalibration2(object trainer, object image, object storeLocation, object checkerBoard)
-        {
-            // The image must be a CogImage8Grey, and storeLocation must be a string.
-            return ((BSStitchingTrainer)trainer).CalculateStitcherCalibration((CogImage8Grey)image, (string)storeLocation, (CalibrationCheckerBoard)checkerBoard);
         }
 
         #endregion

@@ -71,7 +71,7 @@ namespace BottomScanSetupTool
 
             SetAutoScaleDimensions(this, new SizeF(6F, 13F));
             AutoScaleMode = AutoScaleMode.Font;
-            ResizeControl(this, new Size(800, 600));
+            SetControlSize(this, new Size(800, 600));
             ResumeControlLayout(this, false);
             PerformControlLayout(this);
         }

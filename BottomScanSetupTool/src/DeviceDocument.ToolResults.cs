@@ -160,7 +160,7 @@ namespace BottomScanSetupTool
                 StitcherCalibrationResult result;
                 try
                 {
-                    result = (StitcherCalibrationResult)CalculateStitcherCalibration2(StitchingTrainer, combinedImage, SdsResult, null);
+                    result = StitchingTrainer.CalculateStitcherCalibration((CogImage8Grey)combinedImage, SdsResult, null);
                 }
                 catch (Exception exc)
                 {
