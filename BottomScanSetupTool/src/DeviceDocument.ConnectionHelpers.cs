@@ -196,7 +196,7 @@ namespace BottomScanSetupTool
                 // stored settings. Its Connect result is taken as success without any discovery.
                 if (Owner.DeviceDocumentType != DeviceDocumentType.Real)
                 {
-                    Owner.Camera = new BSCamera((EthSystemConnector)null, Owner.systemInfo, (BSStoredCameraSettings)null);
+                    Owner.Camera = new BSCamera(null, Owner.systemInfo, null);
                     Owner.Camera.Connect();
                     return 0;
                 }
@@ -206,7 +206,7 @@ namespace BottomScanSetupTool
                 if (UseStoredSettings && !Owner.WaitForDiscovery())
                     return -1;
 
-                EthSystemDiscoverer.SystemInfo info = (EthSystemDiscoverer.SystemInfo)Owner.systemInfo.SystemInfo;
+                EthSystemDiscoverer.SystemInfo info = Owner.systemInfo.SystemInfo;
                 esc = new EthSystemConnector(info.IPAddress, info.Port);
 
                 // The old connection is cleaned up, but Owner.Camera is still set at this point.

@@ -111,7 +111,7 @@ namespace BottomScanSetupTool
                 // markers were added.
                 if (cogGraphicInteractiveCollection != null)
                 {
-                    ((IDisposable)cogGraphicInteractiveCollection).Dispose();
+                    cogGraphicInteractiveCollection.Dispose();
                 }
             }
         }
@@ -159,10 +159,10 @@ namespace BottomScanSetupTool
                     systemParameters.TriggerStartDelay,
                     systemParameters.TriggerEndDelay,
                     BottomScanCalibrator.Status.Off, BottomScanCalibrator.Status.Off);
-                ((BSDmccManager)Camera.Manager).AddImageSettings(BottomScanCalibrator.Status.On, scalableFov,
+                Camera.Manager.AddImageSettings(BottomScanCalibrator.Status.On, scalableFov,
                       systemParameters.Gain,
-                      HDRMode.Off, ImageFormat.NoChange, ImageSize.NoChange, decoderInterleaveOverride, decoderSearchDrivenOverride, 67108864);
-                ((BSDmccManager)Camera.Manager).AddScriptSettings(
+                      HDRMode.Off, ImageFormat.NoChange, ImageSize.NoChange, decoderInterleaveOverride, decoderSearchDrivenOverride, BSConstants.ImageBufferSize_b);
+                Camera.Manager.AddScriptSettings(
                             Camera.Parameters.GetJsonBytes(),
                             Assembly.GetAssembly(typeof(BSCalibrator)).GetResourceFileBytes("WrapperFormattingScript.dmscript"),
                             BottomScanCalibrator.Status.On);
@@ -182,7 +182,7 @@ namespace BottomScanSetupTool
             // applied.
             if (DeviceDocumentType != DeviceDocumentType.Virtual)
             {
-                return ((BSDmccManager)Camera.Manager).ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
+                return Camera.Manager.ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
             }
 
             Camera.SetStitchingParams();
@@ -262,18 +262,14 @@ namespace BottomScanSetupTool
                         CogImageFileModeConstants.Read);
                     imageFileTool.Run();
                     display.DrawingEnabled = true;
-                    EventHandler<ImageArrivedDeviceDocumentEventArgs> eventHandler = imageArrivedHandler;
-                    if (eventHandler != null)
-                    {
-                        eventHandler(sender, new ImageArrivedDeviceDocumentEventArgs(this, (Image)display.Image.ToBitmap()));
-                    }
+                    imageArrivedHandler?.Invoke(sender, new ImageArrivedDeviceDocumentEventArgs(this, display.Image.ToBitmap()));
                 }
             }
             finally
             {
                 if (openFileDialog != null)
                 {
-                    ((IDisposable)openFileDialog).Dispose();
+                    openFileDialog.Dispose();
                 }
             }
         }

@@ -264,12 +264,13 @@ namespace BottomScanSetupTool
                 // note - this should always be ignored for the bottom...
                 if (applyMstSettings)
                 {
-                    // A value of -1 or null appears to leave that parameter unset. This call sets
-                    // only the master/slave mode (2 for master, 1 for slave) and the group name.
-                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, isMaster ? (MSMode)2 : (MSMode)1, groupName, (Status)(-1), (Status)(-1), (Status)(-1));
+                    // A value of NoChange, -1 or null appears to leave that parameter unset. This
+                    // call sets only the master/slave mode (Master for master, On for a slave) and
+                    // the group name.
+                    Camera.Manager.AddSettings(TriggerType.NoChange, null, IntervalMode.NoChange, BSInputType.NoChange, DelayType.NoChange, -1, -1, 0, 0, 0, -1, 0, 0, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0d, HDRMode.NoChange, ImageFormat.NoChange, ImageSize.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0, null, null, BottomScanCalibrator.Status.NoChange, FormatMode.NoChange, null, BottomScanCalibrator.Status.NoChange, null, isMaster ? MSMode.Master : MSMode.On, groupName, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange);
                     // The second call sets only the three trailing status flags. The last flag is
-                    // 0 for the master and 1 for a slave.
-                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, (MSMode)(-1), (string)null, (Status)1, (Status)1, isMaster ? (Status)0 : (Status)1);
+                    // Off for the master and On for a slave.
+                    Camera.Manager.AddSettings(TriggerType.NoChange, null, IntervalMode.NoChange, BSInputType.NoChange, DelayType.NoChange, -1, -1, 0, 0, 0, -1, 0, 0, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0d, HDRMode.NoChange, ImageFormat.NoChange, ImageSize.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0, null, null, BottomScanCalibrator.Status.NoChange, FormatMode.NoChange, null, BottomScanCalibrator.Status.NoChange, null, MSMode.NoChange, null, BottomScanCalibrator.Status.On, BottomScanCalibrator.Status.On, isMaster ? BottomScanCalibrator.Status.Off : BottomScanCalibrator.Status.On);
                 }
 
                 // Only a Real document sends the settings. Any other type returns 0 without
