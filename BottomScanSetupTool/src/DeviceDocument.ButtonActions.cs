@@ -28,14 +28,14 @@ namespace BottomScanSetupTool
                 // Tool failures can arrive wrapped in an AggregateException. Too-few-vertices fit
                 // errors are shown with their message; any other inner exception gets the general
                 // failure message, as an unwrapped error does.
-                var e = error as AggregateException;
-                if (e != null)
+                var aggregate = error as AggregateException;
+                if (aggregate != null)
                 {
-                    foreach (Exception i in e.InnerExceptions)
+                    foreach (Exception inner in aggregate.InnerExceptions)
                     {
-                        if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                        if (inner is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                         {
-                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(36064));
+                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + inner.Message, ResourceStrings.StringLookup.GetString(36064));
                         }
                         else
                             MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(36064));
@@ -69,14 +69,14 @@ namespace BottomScanSetupTool
                 }
                 else
                 {
-                    var e = error as AggregateException;
-                    if (e != null)
+                    var aggregate = error as AggregateException;
+                    if (aggregate != null)
                     {
-                        foreach (Exception i in e.InnerExceptions)
+                        foreach (Exception inner in aggregate.InnerExceptions)
                         {
-                            if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                            if (inner is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                             {
-                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(35644));
+                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + inner.Message, ResourceStrings.StringLookup.GetString(35644));
                             }
                             else
                                 MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(35644));

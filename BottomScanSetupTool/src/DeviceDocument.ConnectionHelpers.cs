@@ -190,7 +190,7 @@ namespace BottomScanSetupTool
             /// </summary>
             internal int SetupCamera()
             {
-                EthSystemConnector esc = null;
+                EthSystemConnector connector = null;
 
                 // Document types other than Real get a camera with no network connector and no
                 // stored settings. Its Connect result is taken as success without any discovery.
@@ -207,7 +207,7 @@ namespace BottomScanSetupTool
                     return -1;
 
                 EthSystemDiscoverer.SystemInfo info = Owner.systemInfo.SystemInfo;
-                esc = new EthSystemConnector(info.IPAddress, info.Port);
+                connector = new EthSystemConnector(info.IPAddress, info.Port);
 
                 // The old connection is cleaned up, but Owner.Camera is still set at this point.
                 // That lets the next line take its StoredSettings over to the new camera.
@@ -216,7 +216,7 @@ namespace BottomScanSetupTool
 
                 // The new camera gets the old StoredSettings only when UseStoredSettings is set
                 // and a camera already existed. Otherwise it gets null.
-                Owner.Camera = new BSCamera(esc, Owner.systemInfo, UseStoredSettings && Owner.Camera != null ? Owner.Camera.StoredSettings : null);
+                Owner.Camera = new BSCamera(connector, Owner.systemInfo, UseStoredSettings && Owner.Camera != null ? Owner.Camera.StoredSettings : null);
 
                 // Handlers are attached before Connect, so events raised while connecting are not
                 // lost.

@@ -99,54 +99,54 @@ namespace BottomScanSetupTool
         private bool WaitForDiscovery()
         {
             // Currently there is no way to cancel a discoverer, so we need to manage it ourselves. 
-            bool bCancel = false;
-            CancellationTokenSource ctsCancelSource = new CancellationTokenSource();
+            bool cancelRequested = false;
+            CancellationTokenSource cancelSource = new CancellationTokenSource();
 
-            var searchForCamera = new EthSystemDiscoverer();
-            var state = new DiscoveryState { Owner = this, Discoverer = searchForCamera, CancelToken = ctsCancelSource.Token };
+            var discoverer = new EthSystemDiscoverer();
+            var state = new DiscoveryState { Owner = this, Discoverer = discoverer, CancelToken = cancelSource.Token };
             var systemDiscoveredHandler = new EthSystemDiscoverer.SystemDiscoveredHandler(state.OnReaderDiscovered);
-            searchForCamera.SystemDiscovered += systemDiscoveredHandler;
-            // The polling loop only exits when the discoverer stops on its own or bCancel is set;
-            // cancelling the token does not stop a loop that is already running.
-            Task tValue = Task.Run(() =>
+            discoverer.SystemDiscovered += systemDiscoveredHandler;
+            // The polling loop only exits when the discoverer stops on its own or cancelRequested
+            // is set; cancelling the token does not stop a loop that is already running.
+            Task discoveryTask = Task.Run(() =>
             {
                 state.RunDiscoveryLoop();
-                while (searchForCamera.IsDiscovering)
+                while (discoverer.IsDiscovering)
                 {
-                    if (bCancel)
+                    if (cancelRequested)
                     {
-                        searchForCamera.Stop();
+                        discoverer.Stop();
                         break;
                     }
                     Thread.Sleep(100);
                 }
 
-            }, ctsCancelSource.Token);
+            }, cancelSource.Token);
 
 
             // The 45 second limit runs in parallel with the polling task; whichever finishes first
             // decides the result, and both paths cancel the shared token so neither outlives this
             // call.
-            Task failure = Task.Delay(45 * 1000, ctsCancelSource.Token);
+            Task timeout = Task.Delay(45 * 1000, cancelSource.Token);
 
             // Blocks the calling thread on .Result until discovery ends or the timeout elapses, so
             // this method must not be called where blocking is unacceptable.
-            if (Task.WhenAny(tValue, failure).Result == failure)
+            if (Task.WhenAny(discoveryTask, timeout).Result == timeout)
             {
-                ctsCancelSource.Cancel();
-                bCancel = true;
-                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
+                cancelSource.Cancel();
+                cancelRequested = true;
+                discoverer.SystemDiscovered -= systemDiscoveredHandler;
                 RaiseReaderConnectionFailed();
                 return false;
             }
             else
             {
-                ctsCancelSource.Cancel();
+                cancelSource.Cancel();
                 // Short pause before detaching the handler so that discovery callbacks still in
                 // flight can reach OnReaderDiscovered.
                 Thread.Sleep(500);
                 // The handler is detached here, and on timeout above.
-                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
+                discoverer.SystemDiscovered -= systemDiscoveredHandler;
                 return true;
             }
         }
@@ -341,7 +341,7 @@ namespace BottomScanSetupTool
         public string MessageFromException(string prompt, DataManException ex)
         {
             string message = prompt;
-            List<Type> reasonsWhyExtraInfoIsNotUseful = new List<Type>
+            List<Type> typesWithExtraInfo = new List<Type>
             {
                 typeof(Cognex.DataMan.SDK.OperationCanceledException),
                 typeof(UnknownErrorException),
@@ -353,7 +353,7 @@ namespace BottomScanSetupTool
 
             // For these exception types an extra property, fetched by reflection, is appended
             // before the exception message.
-            if (reasonsWhyExtraInfoIsNotUseful.Contains(ex.GetType()))
+            if (typesWithExtraInfo.Contains(ex.GetType()))
             {
                 message = message + Environment.NewLine + ex.GetType().GetProperty(ResourceStrings.StringLookup.GetString(534)).GetValue(ex)?.ToString();
             }
