@@ -14,9 +14,9 @@ namespace BottomScanSetupTool
     {
         private void RunCalibration()
         {
-            // The 15000 passed with the displayed image is the time limit for the perspective
+            // The timeout passed with the displayed image is the time limit for the perspective
             // calibration run on it.
-            Calibrator.RunPerspectiveTool(display.Image, 15000);
+            Calibrator.RunPerspectiveTool(display.Image, BSConstants.DefaultPerspectiveToolTimeout_ms);
         }
 
         private void RefreshPerspectiveResults(object state)

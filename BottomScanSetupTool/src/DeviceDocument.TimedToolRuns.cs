@@ -23,7 +23,7 @@ namespace BottomScanSetupTool
 
             Calibrator.EulerOrder = "EulerOrder";
 
-            var delayTask = Task.Delay(15000);
+            var delayTask = Task.Delay(BottomScanCalibrator.BSConstants.DefaultPerspectiveToolTimeout_ms);
 
             var calibrationTask = Task.Run(() => RunCalibration());
 

@@ -389,7 +389,7 @@ namespace BottomScanSetupTool
                         // The gap counts as centered when the usable FOV center is within 50
                         // pixels of the target, e.g. 1012 against 1000; this decides between green
                         // and yellow guide lines.
-                        var centered = Math.Abs(Calibrator.UsableFovCenter.Item1 - Calibrator.TargetGapCenterPosition) < 50d;
+                        var centered = Math.Abs(Calibrator.UsableFovCenter.Item1 - Calibrator.TargetGapCenterPosition) < BSConstants.GapCenterPositionDevMax;
                         display.StaticGraphics.AddList(BuildGuideLines(centered), ResourceStrings.StringLookup.GetString(8504));
                     }
 
