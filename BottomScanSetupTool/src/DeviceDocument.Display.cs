@@ -80,7 +80,7 @@ namespace BottomScanSetupTool
 
         private void AddCalibrationMarkers()
         {
-            CogGraphicInteractiveCollection cogGraphicInteractiveCollection = new CogGraphicInteractiveCollection();
+            CogGraphicInteractiveCollection markers = new CogGraphicInteractiveCollection();
             try
             {
                 // Removing the group first keeps markers from a previous run from piling up; the
@@ -90,28 +90,28 @@ namespace BottomScanSetupTool
                     display.InteractiveGraphics.Remove("ValidationZone");
                 }
 
-                IEnumerable<Cog3DVect2> calibrPoints = Calibrator.PointsRaw2D;
-                if (Calibrator.CheckerboardTool.Calibrated && calibrPoints.Any())
+                IEnumerable<Cog3DVect2> calibrationPoints = Calibrator.PointsRaw2D;
+                if (Calibrator.CheckerboardTool.Calibrated && calibrationPoints.Any())
                 {
-                    foreach (Cog3DVect2 cog3DVect2 in calibrPoints)
+                    foreach (Cog3DVect2 point in calibrationPoints)
                     {
-                        CogPointMarker cogPointMarker = new CogPointMarker()
+                        CogPointMarker marker = new CogPointMarker()
                         {
-                            X = cog3DVect2.X
+                            X = point.X
                         };
-                        cogPointMarker.Y = cog3DVect2.Y;
-                        cogGraphicInteractiveCollection.Add(cogPointMarker);
+                        marker.Y = point.Y;
+                        markers.Add(marker);
                     }
-                    display.InteractiveGraphics.AddList(cogGraphicInteractiveCollection, "ValidationZone", false);
+                    display.InteractiveGraphics.AddList(markers, "ValidationZone", false);
                 }
             }
             finally
             {
                 // The temporary collection is disposed once the method ends, whether or not
                 // markers were added.
-                if (cogGraphicInteractiveCollection != null)
+                if (markers != null)
                 {
-                    cogGraphicInteractiveCollection.Dispose();
+                    markers.Dispose();
                 }
             }
         }
