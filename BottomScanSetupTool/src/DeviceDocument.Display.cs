@@ -80,7 +80,7 @@ namespace BottomScanSetupTool
 
         private void AddCalibrationMarkers()
         {
-            CogGraphicInteractiveCollection cogGraphicInteractiveCollection = new CogGraphicInteractiveCollection();
+            CogGraphicInteractiveCollection markers = new CogGraphicInteractiveCollection();
             try
             {
                 // Removing the group first keeps markers from a previous run from piling up; the
@@ -90,28 +90,28 @@ namespace BottomScanSetupTool
                     display.InteractiveGraphics.Remove("ValidationZone");
                 }
 
-                IEnumerable<Cog3DVect2> calibrPoints = Calibrator.PointsRaw2D;
-                if (Calibrator.CheckerboardTool.Calibrated && calibrPoints.Any())
+                IEnumerable<Cog3DVect2> calibrationPoints = Calibrator.PointsRaw2D;
+                if (Calibrator.CheckerboardTool.Calibrated && calibrationPoints.Any())
                 {
-                    foreach (Cog3DVect2 cog3DVect2 in calibrPoints)
+                    foreach (Cog3DVect2 point in calibrationPoints)
                     {
-                        CogPointMarker cogPointMarker = new CogPointMarker()
+                        CogPointMarker marker = new CogPointMarker()
                         {
-                            X = cog3DVect2.X
+                            X = point.X
                         };
-                        cogPointMarker.Y = cog3DVect2.Y;
-                        cogGraphicInteractiveCollection.Add(cogPointMarker);
+                        marker.Y = point.Y;
+                        markers.Add(marker);
                     }
-                    display.InteractiveGraphics.AddList(cogGraphicInteractiveCollection, "ValidationZone", false);
+                    display.InteractiveGraphics.AddList(markers, "ValidationZone", false);
                 }
             }
             finally
             {
                 // The temporary collection is disposed once the method ends, whether or not
                 // markers were added.
-                if (cogGraphicInteractiveCollection != null)
+                if (markers != null)
                 {
-                    ((IDisposable)cogGraphicInteractiveCollection).Dispose();
+                    markers.Dispose();
                 }
             }
         }
@@ -159,10 +159,10 @@ namespace BottomScanSetupTool
                     systemParameters.TriggerStartDelay,
                     systemParameters.TriggerEndDelay,
                     BottomScanCalibrator.Status.Off, BottomScanCalibrator.Status.Off);
-                ((BSDmccManager)Camera.Manager).AddImageSettings(BottomScanCalibrator.Status.On, scalableFov,
+                Camera.Manager.AddImageSettings(BottomScanCalibrator.Status.On, scalableFov,
                       systemParameters.Gain,
-                      HDRMode.Off, ImageFormat.NoChange, ImageSize.NoChange, decoderInterleaveOverride, decoderSearchDrivenOverride, 67108864);
-                ((BSDmccManager)Camera.Manager).AddScriptSettings(
+                      HDRMode.Off, ImageFormat.NoChange, ImageSize.NoChange, decoderInterleaveOverride, decoderSearchDrivenOverride, BSConstants.ImageBufferSize_b);
+                Camera.Manager.AddScriptSettings(
                             Camera.Parameters.GetJsonBytes(),
                             Assembly.GetAssembly(typeof(BSCalibrator)).GetResourceFileBytes("WrapperFormattingScript.dmscript"),
                             BottomScanCalibrator.Status.On);
@@ -182,7 +182,7 @@ namespace BottomScanSetupTool
             // applied.
             if (DeviceDocumentType != DeviceDocumentType.Virtual)
             {
-                return ((BSDmccManager)Camera.Manager).ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
+                return Camera.Manager.ErrorCommands.Count + Camera.Manager.UnsentCommands.Count;
             }
 
             Camera.SetStitchingParams();
@@ -262,18 +262,14 @@ namespace BottomScanSetupTool
                         CogImageFileModeConstants.Read);
                     imageFileTool.Run();
                     display.DrawingEnabled = true;
-                    EventHandler<ImageArrivedDeviceDocumentEventArgs> eventHandler = imageArrivedHandler;
-                    if (eventHandler != null)
-                    {
-                        eventHandler(sender, new ImageArrivedDeviceDocumentEventArgs(this, (Image)display.Image.ToBitmap()));
-                    }
+                    imageArrivedHandler?.Invoke(sender, new ImageArrivedDeviceDocumentEventArgs(this, display.Image.ToBitmap()));
                 }
             }
             finally
             {
                 if (openFileDialog != null)
                 {
-                    ((IDisposable)openFileDialog).Dispose();
+                    openFileDialog.Dispose();
                 }
             }
         }

@@ -125,7 +125,7 @@ namespace BottomScanSetupTool
 				}
 			}
 
-			handlers = readerConnectedHandler?.GetInvocationList() ?? new Delegate[0];
+			handlers = readerDisconnectedHandler?.GetInvocationList() ?? new Delegate[0];
 			for (int i = 0; i < handlers.Length; i++)
 			{
 				Delegate handler = handlers[i];
@@ -140,7 +140,7 @@ namespace BottomScanSetupTool
 			ReaderDisconnected += new EventHandler(waitingDialog.OnDeviceStarted);
 		}
 
-		private void SetGapLinesVisible(bool visible)
+		private void SetClipLinesVisible(bool visible)
 		{
 			rightClipLine.Visible = visible;
 			leftClipLine.Visible = visible;
@@ -155,9 +155,9 @@ namespace BottomScanSetupTool
 		internal void SetUsingManualGap(bool usingManualGap)
 		{
 			// Lines and buttons are shown or hidden together with the flag.
-			SetGapLinesVisible(usingManualGap);
+			SetClipLinesVisible(usingManualGap);
 			SetGapButtonsVisible(usingManualGap);
-			UsingManualGap2 = usingManualGap;
+			manualGapControlsShown = usingManualGap;
 		}
 
 		private void OnSdsResultTextChanged(object sender, EventArgs e)

@@ -17,13 +17,12 @@ namespace BottomScanSetupTool
     public partial class DeviceDocument : UserControl
     {
         /// <summary>
-        /// Despite its name, this property reads and writes pendingRefresh. When true,
-        /// CalculateCameraParams passes null instead of a computed timeout.
+        /// When true, CalculateCameraParams passes null instead of a computed timeout.
         /// </summary>
         public bool UseCustomStitcherTimeout
         {
-            get { return pendingRefresh; }
-            set { pendingRefresh = value; }
+            get { return useCustomStitcherTimeout; }
+            set { useCustomStitcherTimeout = value; }
         }
 
         public event EventHandler<ImageArrivedDeviceDocumentEventArgs> ImageArrived
@@ -39,7 +38,7 @@ namespace BottomScanSetupTool
 
         protected virtual void RaiseReaderDisconnected()
         {
-            readerConnectedHandler?.Invoke(this, EventArgs.Empty);
+            readerDisconnectedHandler?.Invoke(this, EventArgs.Empty);
         }
 
         protected void RaiseReaderConnectionFailed()
@@ -81,11 +80,11 @@ namespace BottomScanSetupTool
         /// folder/file after a fresh connection, useStoredSettings reconnects with the settings of
         /// the previous connection. Returns 0 on success and -1 on failure.
         /// </summary>
-        private Task<int> Backup(bool backup, bool useStoredSettings, string folder, string file) =>
-            Task.Run(() => setupResult = new CameraConnector { Owner = this, RestoreSettings = backup, UseStoredSettings = useStoredSettings, BackupFolder = folder, BackupFile = file }.SetupCamera());
+        private Task<int> ConnectCamera(bool backup, bool useStoredSettings, string folder, string file) =>
+            Task.Run(() => setupResult = new CameraConnector { Owner = this, WriteBackup = backup, UseStoredSettings = useStoredSettings, BackupFolder = folder, BackupFile = file }.SetupCamera());
 
         private void PostEnabledState(bool connected) =>
-            syncContext.Post(new ConnectionStateUpdater { Owner = this, IsConnected2 = connected }.UpdateConnectionUi, null);
+            syncContext.Post(new ConnectionStateUpdater { Owner = this, IsConnected = connected }.UpdateConnectionUi, null);
 
         /// <summary>
         /// The camera dropped: listeners are told, then it is reconnected with its stored settings.
@@ -93,66 +92,66 @@ namespace BottomScanSetupTool
         internal async void OnReaderStateChanged(object sender, EventArgs e)
         {
             RaiseReaderDisconnected();
-            PostEnabledState(await Backup(false, true, "", "") == 0);
+            PostEnabledState(await ConnectCamera(false, true, "", "") == 0);
         }
 
         // Wait until the reader has been discovered. Gives up after 45 seconds.
         private bool WaitForDiscovery()
         {
             // Currently there is no way to cancel a discoverer, so we need to manage it ourselves. 
-            bool bCancel = false;
-            CancellationTokenSource ctsCancelSource = new CancellationTokenSource();
+            bool cancelRequested = false;
+            CancellationTokenSource cancelSource = new CancellationTokenSource();
 
-            var searchForCamera = new EthSystemDiscoverer();
-            var state = new DiscoveryState { Owner = this, Discoverer = searchForCamera, CancelToken = ctsCancelSource.Token };
+            var discoverer = new EthSystemDiscoverer();
+            var state = new DiscoveryState { Owner = this, Discoverer = discoverer, CancelToken = cancelSource.Token };
             var systemDiscoveredHandler = new EthSystemDiscoverer.SystemDiscoveredHandler(state.OnReaderDiscovered);
-            searchForCamera.SystemDiscovered += systemDiscoveredHandler;
-            // The polling loop only exits when the discoverer stops on its own or bCancel is set;
-            // cancelling the token does not stop a loop that is already running.
-            Task tValue = Task.Run(() =>
+            discoverer.SystemDiscovered += systemDiscoveredHandler;
+            // The polling loop only exits when the discoverer stops on its own or cancelRequested
+            // is set; cancelling the token does not stop a loop that is already running.
+            Task discoveryTask = Task.Run(() =>
             {
                 state.RunDiscoveryLoop();
-                while (searchForCamera.IsDiscovering)
+                while (discoverer.IsDiscovering)
                 {
-                    if (bCancel)
+                    if (cancelRequested)
                     {
-                        searchForCamera.Stop();
+                        discoverer.Stop();
                         break;
                     }
                     Thread.Sleep(100);
                 }
 
-            }, ctsCancelSource.Token);
+            }, cancelSource.Token);
 
 
             // The 45 second limit runs in parallel with the polling task; whichever finishes first
             // decides the result, and both paths cancel the shared token so neither outlives this
             // call.
-            Task failure = Task.Delay(45 * 1000, ctsCancelSource.Token);
+            Task timeout = Task.Delay(45 * 1000, cancelSource.Token);
 
             // Blocks the calling thread on .Result until discovery ends or the timeout elapses, so
             // this method must not be called where blocking is unacceptable.
-            if (Task.WhenAny(tValue, failure).Result == failure)
+            if (Task.WhenAny(discoveryTask, timeout).Result == timeout)
             {
-                ctsCancelSource.Cancel();
-                bCancel = true;
-                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
+                cancelSource.Cancel();
+                cancelRequested = true;
+                discoverer.SystemDiscovered -= systemDiscoveredHandler;
                 RaiseReaderConnectionFailed();
                 return false;
             }
             else
             {
-                ctsCancelSource.Cancel();
+                cancelSource.Cancel();
                 // Short pause before detaching the handler so that discovery callbacks still in
                 // flight can reach OnReaderDiscovered.
                 Thread.Sleep(500);
                 // The handler is detached here, and on timeout above.
-                searchForCamera.SystemDiscovered -= systemDiscoveredHandler;
+                discoverer.SystemDiscovered -= systemDiscoveredHandler;
                 return true;
             }
         }
 
-        internal string GetCameraName()
+        internal string GetCameraSerialNumber()
         {
             return Camera.GetSerialNumber();
         }
@@ -170,7 +169,7 @@ namespace BottomScanSetupTool
 
 
         // This is a callback function that will receive the parsed XML string.  
-        private void DmccClient_XmlResultArrivedEvent(object sender, XmlResultArrivedEventArgs e)
+        private void OnXmlResultArrived(object sender, XmlResultArrivedEventArgs e)
         {
             var encoded = ExtractSdsResult(e.XmlResult);
             // SdsResult is kept only when the decoded text contains the expected marker; otherwise
@@ -265,12 +264,13 @@ namespace BottomScanSetupTool
                 // note - this should always be ignored for the bottom...
                 if (applyMstSettings)
                 {
-                    // A value of -1 or null appears to leave that parameter unset. This call sets
-                    // only the master/slave mode (2 for master, 1 for slave) and the group name.
-                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, isMaster ? (MSMode)2 : (MSMode)1, groupName, (Status)(-1), (Status)(-1), (Status)(-1));
+                    // A value of NoChange, -1 or null appears to leave that parameter unset. This
+                    // call sets only the master/slave mode (Master for master, On for a slave) and
+                    // the group name.
+                    Camera.Manager.AddSettings(TriggerType.NoChange, null, IntervalMode.NoChange, BSInputType.NoChange, DelayType.NoChange, -1, -1, 0, 0, 0, -1, 0, 0, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0d, HDRMode.NoChange, ImageFormat.NoChange, ImageSize.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0, null, null, BottomScanCalibrator.Status.NoChange, FormatMode.NoChange, null, BottomScanCalibrator.Status.NoChange, null, isMaster ? MSMode.Master : MSMode.On, groupName, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange);
                     // The second call sets only the three trailing status flags. The last flag is
-                    // 0 for the master and 1 for a slave.
-                    Camera.Manager.AddSettings((TriggerType)(-1), (List<int>)null, (IntervalMode)(-1), (BSInputType)(-1), (DelayType)(-1), -1, -1, 0, 0, 0, -1, 0, 0, (Status)(-1), (Status)(-1), (Status)(-1), 0d, (HDRMode)(-1), (ImageFormat)(-1), (ImageSize)(-1), (Status)(-1), (Status)(-1), 0, (byte[])null, (byte[])null, (Status)(-1), (FormatMode)(-1), (byte[])null, (Status)(-1), (byte[])null, (MSMode)(-1), (string)null, (Status)1, (Status)1, isMaster ? (Status)0 : (Status)1);
+                    // Off for the master and On for a slave.
+                    Camera.Manager.AddSettings(TriggerType.NoChange, null, IntervalMode.NoChange, BSInputType.NoChange, DelayType.NoChange, -1, -1, 0, 0, 0, -1, 0, 0, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0d, HDRMode.NoChange, ImageFormat.NoChange, ImageSize.NoChange, BottomScanCalibrator.Status.NoChange, BottomScanCalibrator.Status.NoChange, 0, null, null, BottomScanCalibrator.Status.NoChange, FormatMode.NoChange, null, BottomScanCalibrator.Status.NoChange, null, MSMode.NoChange, null, BottomScanCalibrator.Status.On, BottomScanCalibrator.Status.On, isMaster ? BottomScanCalibrator.Status.Off : BottomScanCalibrator.Status.On);
                 }
 
                 // Only a Real document sends the settings. Any other type returns 0 without
@@ -341,7 +341,7 @@ namespace BottomScanSetupTool
         public string MessageFromException(string prompt, DataManException ex)
         {
             string message = prompt;
-            List<Type> reasonsWhyExtraInfoIsNotUseful = new List<Type>
+            List<Type> typesWithExtraInfo = new List<Type>
             {
                 typeof(Cognex.DataMan.SDK.OperationCanceledException),
                 typeof(UnknownErrorException),
@@ -353,7 +353,7 @@ namespace BottomScanSetupTool
 
             // For these exception types an extra property, fetched by reflection, is appended
             // before the exception message.
-            if (reasonsWhyExtraInfoIsNotUseful.Contains(ex.GetType()))
+            if (typesWithExtraInfo.Contains(ex.GetType()))
             {
                 message = message + Environment.NewLine + ex.GetType().GetProperty(ResourceStrings.StringLookup.GetString(534)).GetValue(ex)?.ToString();
             }
@@ -393,16 +393,16 @@ namespace BottomScanSetupTool
                 if (success)
                 {
                     // Pan and tilt near parallel show a fixed text instead of a number.
-                    detailLabel7.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Pan.ToString("N");
-                    detailLabel11.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Tilt.ToString("N");
-                    detailLabel1.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.GetString(54));
+                    panLabel.Text = Calibrator.PanNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Pan.ToString("N");
+                    tiltLabel.Text = Calibrator.TiltNearParallel ? ResourceStrings.StringLookup.GetString(8104) : Calibrator.Tilt.ToString("N");
+                    dpmmLabel.Text = Calibrator.DPMM.ToString(ResourceStrings.StringLookup.GetString(54));
                     AddCalibrationMarkers();
                 }
                 else
                 {
-                    detailLabel7.Text = ResourceStrings.StringLookup.GetString(154);
-                    detailLabel11.Text = ResourceStrings.StringLookup.GetString(154);
-                    detailLabel1.Text = ResourceStrings.StringLookup.GetString(154);
+                    panLabel.Text = ResourceStrings.StringLookup.GetString(154);
+                    tiltLabel.Text = ResourceStrings.StringLookup.GetString(154);
+                    dpmmLabel.Text = ResourceStrings.StringLookup.GetString(154);
                 }
             }
 

@@ -128,16 +128,6 @@ namespace BottomScanSetupTool
             ((ContainerControl)control).AutoScaleDimensions = dimensions;
         }
 
-        internal static object GetChildControls(object control)
-        {
-            return ((Control)control).Controls;
-        }
-
-        internal static void ResizeControl(object control, Size size)
-        {
-            ((Control)control).Size = size;
-        }
-
         internal static void EndInitialize(object component)
         {
             ((ISupportInitialize)component).EndInit();
@@ -153,55 +143,18 @@ namespace BottomScanSetupTool
             ((Control)control).ResumeLayout(performLayout);
         }
 
-        /// <summary>
-        /// This does the same as PerformControlLayout.
-        /// </summary>
-        internal static void RefreshControlLayout(object control)
-        {
-            ((Control)control).PerformLayout();
-        }
-
-        #endregion
-
-        #region Calibrator helpers
-
-        /// <summary>
-        /// This and the helpers below cast object arguments to their real types. A wrong type
-        /// throws InvalidCastException at the cast.
-        /// </summary>
-        internal static void RunPerspectiveTool2(object calibrator, object image, int mode)
-        {
-            ((BSCalibrator)calibrator).RunPerspectiveTool((ICogImage)image, mode);
-        }
-
-        internal static bool IsPerspectiveReady(object calibrator)
-        {
-            return ((BSCalibrator)calibrator).IsPerspectiveReady;
-        }
-
-        internal static bool IsRollReady(object calibrator)
-        {
-            return ((BSCalibrator)calibrator).IsRollReady;
-        }
-
-        internal static object CalculateStitcherCalibration2(object trainer, object image, object storeLocation, object checkerBoard)
-        {
-            // The image must be a CogImage8Grey, and storeLocation must be a string.
-            return ((BSStitchingTrainer)trainer).CalculateStitcherCalibration((CogImage8Grey)image, (string)storeLocation, (CalibrationCheckerBoard)checkerBoard);
-        }
-
         #endregion
 
 		#region Private Methods
 		/// <summary/>
-		private async void cbCapture_Click(object sender, EventArgs e)
+		private async void OnCaptureClicked(object sender, EventArgs e)
 		{
             // The reader is marked as disconnected before capturing, so listeners block other
             // actions until PostEnabledState runs.
             RaiseReaderDisconnected();
 
             // A result of 0 means success, and only then are the controls enabled again.
-            int result = await Backup(false, true, "", "");
+            int result = await ConnectCamera(false, true, "", "");
 
             PostEnabledState(result == 0);
         }
@@ -226,7 +179,7 @@ namespace BottomScanSetupTool
         {
             public DeviceDocument Owner;
             public bool UseStoredSettings;
-            public bool RestoreSettings;
+            public bool WriteBackup;
             public string BackupFolder;
             public string BackupFile;
 
@@ -237,13 +190,13 @@ namespace BottomScanSetupTool
             /// </summary>
             internal int SetupCamera()
             {
-                EthSystemConnector esc = null;
+                EthSystemConnector connector = null;
 
                 // Document types other than Real get a camera with no network connector and no
                 // stored settings. Its Connect result is taken as success without any discovery.
                 if (Owner.DeviceDocumentType != DeviceDocumentType.Real)
                 {
-                    Owner.Camera = new BSCamera((EthSystemConnector)null, Owner.systemInfo, (BSStoredCameraSettings)null);
+                    Owner.Camera = new BSCamera(null, Owner.systemInfo, null);
                     Owner.Camera.Connect();
                     return 0;
                 }
@@ -253,8 +206,8 @@ namespace BottomScanSetupTool
                 if (UseStoredSettings && !Owner.WaitForDiscovery())
                     return -1;
 
-                EthSystemDiscoverer.SystemInfo info = (EthSystemDiscoverer.SystemInfo)Owner.systemInfo.SystemInfo;
-                esc = new EthSystemConnector(info.IPAddress, info.Port);
+                EthSystemDiscoverer.SystemInfo info = Owner.systemInfo.SystemInfo;
+                connector = new EthSystemConnector(info.IPAddress, info.Port);
 
                 // The old connection is cleaned up, but Owner.Camera is still set at this point.
                 // That lets the next line take its StoredSettings over to the new camera.
@@ -263,7 +216,7 @@ namespace BottomScanSetupTool
 
                 // The new camera gets the old StoredSettings only when UseStoredSettings is set
                 // and a camera already existed. Otherwise it gets null.
-                Owner.Camera = new BSCamera(esc, Owner.systemInfo, UseStoredSettings && Owner.Camera != null ? Owner.Camera.StoredSettings : null);
+                Owner.Camera = new BSCamera(connector, Owner.systemInfo, UseStoredSettings && Owner.Camera != null ? Owner.Camera.StoredSettings : null);
 
                 // Handlers are attached before Connect, so events raised while connecting are not
                 // lost.
@@ -271,13 +224,13 @@ namespace BottomScanSetupTool
 
                 Owner.Camera.Disconnected += new EventHandler(Owner.OnReaderStateChanged);
 
-                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.DmccClient_XmlResultArrivedEvent);
+                Owner.Camera.XmlResultArrived += new XmlResultArrivedHandler(Owner.OnXmlResultArrived);
 
                 try
                 {
                     Owner.Camera.Connect();
                     // TransY is read on the UI thread after a successful Connect, because
-                    // detailLabel3 is a WinForms control.
+                    // transYLabel is a WinForms control.
                     Owner.syncContext.Post(new SendOrPostCallback(UpdateTransYText), null);
                 }
                 catch (System.Exception)
@@ -299,7 +252,7 @@ namespace BottomScanSetupTool
                     {
                         Owner.Camera.StoreSettings();
 
-                        if (RestoreSettings && !String.IsNullOrEmpty(BackupFolder) && !String.IsNullOrEmpty(BackupFile))
+                        if (WriteBackup && !String.IsNullOrEmpty(BackupFolder) && !String.IsNullOrEmpty(BackupFile))
                             Owner.Camera.Backup(BackupFolder, BackupFile);
                     }
                 }
@@ -324,7 +277,7 @@ namespace BottomScanSetupTool
             /// </summary>
             internal void UpdateTransYText(object state)
             {
-                Owner.detailLabel3.Text = Owner.Camera.Parameters.TransY.ToString();
+                Owner.transYLabel.Text = Owner.Camera.Parameters.TransY.ToString();
             }
         }
 
@@ -390,7 +343,7 @@ namespace BottomScanSetupTool
         /// </summary>
         private sealed class ConnectionStateUpdater
         {
-            public bool IsConnected2;
+            public bool IsConnected;
             public DeviceDocument Owner;
 
             /// <summary>
@@ -399,20 +352,20 @@ namespace BottomScanSetupTool
             /// </summary>
             internal void UpdateConnectionUi(object state)
             {
-                if (IsConnected2)
+                if (IsConnected)
                     Owner.RaiseReaderConnected();
 
-                Owner.display.Enabled = IsConnected2;
-                Owner.middlePanel.Enabled = IsConnected2;
-                Owner.topPanel.Enabled = IsConnected2;
+                Owner.display.Enabled = IsConnected;
+                Owner.middlePanel.Enabled = IsConnected;
+                Owner.topPanel.Enabled = IsConnected;
 
                 string deviceName = Owner.systemInfo != null ? Owner.systemInfo.ToString() : null;
-                Owner.deviceNameLabel.Text = deviceName + (IsConnected2 ? "" : " (not connected)");
+                Owner.deviceNameLabel.Text = deviceName + (IsConnected ? "" : " (not connected)");
 
-                // firstButton is the opposite of the working panels. It is shown and enabled only
-                // while disconnected.
-                Owner.firstButton.Enabled = !IsConnected2;
-                Owner.firstButton.Visible = !IsConnected2;
+                // reconnectButton is the opposite of the working panels. It is shown and enabled
+                // only while disconnected.
+                Owner.reconnectButton.Enabled = !IsConnected;
+                Owner.reconnectButton.Visible = !IsConnected;
             }
         }
 

@@ -20,26 +20,26 @@ namespace BottomScanSetupTool
     {
         private void RefreshOnUiThread()
         {
-            // Marshals to the UI thread so that CalibrateAsync always runs where the display can
-            // be touched.
+            // Marshals to the UI thread so that ApplyManualGapLines always runs where the display
+            // can be touched.
             if (InvokeRequired)
             {
-                Invoke(new Action(CalibrateAsync));
+                Invoke(new Action(ApplyManualGapLines));
                 return;
             }
 
-            CalibrateAsync();
+            ApplyManualGapLines();
         }
 
-        private void CalibrateAsync() => OnGapLineChanged(null, null);
+        private void ApplyManualGapLines() => OnGapLineChanged(null, null);
 
         /// <returns>Returns the exception if train error encountered, otherwise null</returns>
         public async Task<Exception> RunRollTool(object sender = null, EventArgs e = null)
         {
             // The gap lines are found (or taken from the manual lines) first; the rulers measure
             // between points on them.
-            var rollError = await UpdatePerspectiveToolResultsContinued();
-            if (rollError != null) return rollError;
+            var gapError = await CalculateGapWithTimeout();
+            if (gapError != null) return gapError;
             var combinedImage = display.Image;
             CogPointMarker[] points;
             try
@@ -160,7 +160,7 @@ namespace BottomScanSetupTool
                 StitcherCalibrationResult result;
                 try
                 {
-                    result = (StitcherCalibrationResult)CalculateStitcherCalibration2(StitchingTrainer, combinedImage, SdsResult, null);
+                    result = StitchingTrainer.CalculateStitcherCalibration((CogImage8Grey)combinedImage, SdsResult, null);
                 }
                 catch (Exception exc)
                 {
@@ -207,7 +207,7 @@ namespace BottomScanSetupTool
             {
                 display.InteractiveGraphics.AddList(BuildCalibrationMarkers(), ResourceStrings.StringLookup.GetString(8118), true);
 
-                detailLabel13.Text = success
+                trainedTransYLabel.Text = success
                     ? StitcherCalibrationResult.RecommendedTransY.ToString()
                     : "Error";
             }
@@ -223,7 +223,7 @@ namespace BottomScanSetupTool
 
             // In manual gap mode the Expected points are kept as well, so they show as yellow
             // crosses; otherwise they are hidden.
-            IEnumerable<CalibrationPoint> calibrationPoints = UsingManualGap2
+            IEnumerable<CalibrationPoint> calibrationPoints = manualGapControlsShown
                 ? StitcherCalibrationResult.CalibrationPoints
                 : StitcherCalibrationResult.CalibrationPoints.Where(d => d.Found != FoundStatus.Expected);
 
@@ -266,15 +266,15 @@ namespace BottomScanSetupTool
 
             // Both labels are placed below the image (Height + 100/200) and 400 pixels left of the
             // right edge, so they do not cover the image content.
-            var transYLabel = new CogGraphicLabel
+            var recommendedTransYLabel = new CogGraphicLabel
             {
                 Text = string.Format("Recommended TransY:{0}", StitcherCalibrationResult.RecommendedTransY),
                 X = display.Image.Width - 400,
                 Y = display.Image.Height + 200,
             };
-            collection.Add(transYLabel);
+            collection.Add(recommendedTransYLabel);
 
-            var graphicsLabel = new CogGraphicLabel()
+            var resultLabel = new CogGraphicLabel()
             {
                 Text = string.Format("{0},{1}%",
                     StitcherCalibrationResult.Pass ? "PASS" : "FAIL",
@@ -283,7 +283,7 @@ namespace BottomScanSetupTool
                 Y = display.Image.Height + 100,
                 Color = StitcherCalibrationResult.Pass ? CogColorConstants.Green : CogColorConstants.Red
             };
-            collection.Add(graphicsLabel);
+            collection.Add(resultLabel);
 
             return collection;
         }
@@ -306,7 +306,7 @@ namespace BottomScanSetupTool
                     Camera.Parameters.TransY = StitcherCalibrationResult.RecommendedTransY;
                     Camera.SetStitchingParams();
                     applied = true;
-                    detailLabel3.Text = Camera.Parameters.TransY.ToString();
+                    transYLabel.Text = Camera.Parameters.TransY.ToString();
                 }
                 catch (Exception e)
                 {
@@ -389,7 +389,7 @@ namespace BottomScanSetupTool
                         // The gap counts as centered when the usable FOV center is within 50
                         // pixels of the target, e.g. 1012 against 1000; this decides between green
                         // and yellow guide lines.
-                        var centered = Math.Abs(Calibrator.UsableFovCenter.Item1 - Calibrator.TargetGapCenterPosition) < 50d;
+                        var centered = Math.Abs(Calibrator.UsableFovCenter.Item1 - Calibrator.TargetGapCenterPosition) < BSConstants.GapCenterPositionDevMax;
                         display.StaticGraphics.AddList(BuildGuideLines(centered), ResourceStrings.StringLookup.GetString(8504));
                     }
 
@@ -397,11 +397,11 @@ namespace BottomScanSetupTool
                     List<int> usableFov = Calibrator.UsableFov;
                     // Assumes UsableFov holds at least two entries, the start and the end of the
                     // slice.
-                    detailLabel5.Text = string.Format("Slice Location: {0} - {1}", usableFov[0], usableFov[1]);
+                    sliceLabel.Text = string.Format("Slice Location: {0} - {1}", usableFov[0], usableFov[1]);
                 }
                 else
                 {
-                    detailLabel5.Text = "Error";
+                    sliceLabel.Text = "Error";
                     conveyorRollLabel.Text = "Error";
                 }
             }

@@ -28,14 +28,14 @@ namespace BottomScanSetupTool
                 // Tool failures can arrive wrapped in an AggregateException. Too-few-vertices fit
                 // errors are shown with their message; any other inner exception gets the general
                 // failure message, as an unwrapped error does.
-                var e = error as AggregateException;
-                if (e != null)
+                var aggregate = error as AggregateException;
+                if (aggregate != null)
                 {
-                    foreach (Exception i in e.InnerExceptions)
+                    foreach (Exception inner in aggregate.InnerExceptions)
                     {
-                        if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                        if (inner is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                         {
-                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(36064));
+                            MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + inner.Message, ResourceStrings.StringLookup.GetString(36064));
                         }
                         else
                             MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(36064));
@@ -69,14 +69,14 @@ namespace BottomScanSetupTool
                 }
                 else
                 {
-                    var e = error as AggregateException;
-                    if (e != null)
+                    var aggregate = error as AggregateException;
+                    if (aggregate != null)
                     {
-                        foreach (Exception i in e.InnerExceptions)
+                        foreach (Exception inner in aggregate.InnerExceptions)
                         {
-                            if (i is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
+                            if (inner is Cognex.VisionPro.Exceptions.CogCalibFixTooFewVerticesException)
                             {
-                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + i.Message, ResourceStrings.StringLookup.GetString(35644));
+                                MessageBox.Show(ResourceStrings.StringLookup.GetString(35938) + inner.Message, ResourceStrings.StringLookup.GetString(35644));
                             }
                             else
                                 MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(35644));
@@ -88,8 +88,8 @@ namespace BottomScanSetupTool
         }
         private async void LoadDeviceSettings()
         {
-            this.firstButton.Enabled = false;
-            Task<int> restoreTask = Backup(false, true, "", "");
+            this.reconnectButton.Enabled = false;
+            Task<int> restoreTask = ConnectCamera(false, true, "", "");
             // The dialog receives the restore task, and ShowDialog blocks this handler until the
             // dialog closes.
             using var waitingDialog = new WaitingDialog(string.Concat(ResourceStrings.StringLookup.GetString(36124), this.DeviceName), restoreTask);
@@ -100,7 +100,7 @@ namespace BottomScanSetupTool
             {
                 PostEnabledState(true);
             }
-            this.firstButton.Enabled = true;
+            this.reconnectButton.Enabled = true;
         }
     }
 }
