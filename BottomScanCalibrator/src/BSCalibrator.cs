@@ -403,7 +403,7 @@ namespace BottomScanCalibrator
 
         /// <summary>
         /// X (Item1) and Y (Item2) pixel positions of the points of the last
-        /// CountRelativeEdgePointsInTwo.
+        /// GetGapCenterLinePoints.
         /// </summary>
         public Tuple<List<double>, List<double>> ExpectedEdgePixelPosition { get; private set; }
         #endregion
@@ -521,7 +521,7 @@ namespace BottomScanCalibrator
         /// Places count points on the centre line between the two gap lines, evenly spaced from
         /// LeftClip to RightClip within the image. Throws when the gap lines are not set.
         /// </summary>
-        public CogPointMarker[] CountRelativeEdgePointsInTwo(CogImage8Grey image, int count)
+        public CogPointMarker[] GetGapCenterLinePoints(CogImage8Grey image, int count)
         {
             if (TopGapLine == null || BottomGapLine == null)
                 throw new InvalidOperationException("No gap lines");

@@ -16,7 +16,7 @@ namespace BottomScanSetupTool
         /// </summary>
         private async void StartRollTool()
         {
-            this.GapClearButton.Enabled = false;
+            this.rollButton.Enabled = false;
             Exception error = await RunRollTool(null, null);
             var securityError = error as Cognex.VisionPro.Exceptions.CogSecurityViolationException;
             if (securityError != null)
@@ -46,7 +46,7 @@ namespace BottomScanSetupTool
                     MessageBox.Show(ResourceStrings.StringLookup.GetString(35938), ResourceStrings.StringLookup.GetString(36064));
                 }
             }
-            this.GapClearButton.Enabled = true;
+            this.rollButton.Enabled = true;
         }
         /// <summary>
         /// Same reporting as the roll path, except a timeout is handled first. An unwrapped error
@@ -54,7 +54,7 @@ namespace BottomScanSetupTool
         /// </summary>
         private async void StartPerspectiveTool()
         {
-            this.GapSetButton.Enabled = false;
+            this.perspectiveButton.Enabled = false;
             Exception error = await RunPerspectiveTool(null, null);
             if (error is TimeoutException)
             {
@@ -84,7 +84,7 @@ namespace BottomScanSetupTool
                     }
                 }
             }
-            this.GapSetButton.Enabled = true;
+            this.perspectiveButton.Enabled = true;
         }
         private async void LoadDeviceSettings()
         {

@@ -148,11 +148,11 @@ namespace BottomScanSetupTool
 
 		private void SetGapButtonsVisible(bool visible)
 		{
-			GapSetButton.Visible = visible;
-			GapClearButton.Visible = visible;
+			perspectiveButton.Visible = visible;
+			rollButton.Visible = visible;
 		}
 
-		internal void SetUsingManualGap(bool usingManualGap)
+		internal void SetManualGapControlsVisible(bool usingManualGap)
 		{
 			// Lines and buttons are shown or hidden together with the flag.
 			SetClipLinesVisible(usingManualGap);

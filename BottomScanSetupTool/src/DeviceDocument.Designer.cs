@@ -24,14 +24,14 @@ namespace BottomScanSetupTool
             virtualOptionsGroup = new GroupBox { Dock = DockStyle.Right, Width = 280, Text = "Virtual reader", Visible = DeviceDocumentType == DeviceDocumentType.Virtual };
             headerLabel = new Label { Text = "Device:", AutoSize = true, Location = new Point(6, 10) };
             deviceNameLabel = new Label { AutoSize = true, Location = new Point(60, 10) };
-            GapSetButton = new Button { Text = "Perspective", Location = new Point(320, 5), Size = new Size(95, 26), Visible = false };
-            GapClearButton = new Button { Text = "Roll", Location = new Point(420, 5), Size = new Size(95, 26), Visible = false };
+            perspectiveButton = new Button { Text = "Perspective", Location = new Point(320, 5), Size = new Size(95, 26), Visible = false };
+            rollButton = new Button { Text = "Roll", Location = new Point(420, 5), Size = new Size(95, 26), Visible = false };
             captureButton = new Button { Text = "Capture", Location = new Point(520, 5), Size = new Size(95, 26) };
             reconnectButton = new Button { Text = "Reconnect", Dock = DockStyle.Left, Width = 100, Visible = false };
             helpLink = new LinkLabel { Text = "Help", Dock = DockStyle.Bottom };
             virtualLabel = new Label { Text = "SDS result", Dock = DockStyle.Top };
             SdsResultBox = new TextBox { Multiline = true, Dock = DockStyle.Fill };
-            virtualButton = new Button { Text = "Open image...", Dock = DockStyle.Bottom };
+            openImageButton = new Button { Text = "Open image...", Dock = DockStyle.Bottom };
             SuspendLayout();
 
             SetControlDock(display, DockStyle.Fill);
@@ -54,18 +54,18 @@ namespace BottomScanSetupTool
             }
 
             reconnectButton.Click += (s, e) => LoadDeviceSettings();
-            GapSetButton.Click += (s, e) => StartPerspectiveTool();
-            GapClearButton.Click += (s, e) => StartRollTool();
+            perspectiveButton.Click += (s, e) => StartPerspectiveTool();
+            rollButton.Click += (s, e) => StartRollTool();
             AddControlClickHandler(captureButton, new EventHandler(OnCaptureClicked));
-            AddControlClickHandler(virtualButton, new EventHandler(OpenImageFile));
+            AddControlClickHandler(openImageButton, new EventHandler(OpenImageFile));
             SdsResultBox.TextChanged += OnSdsResultTextChanged;
             helpLink.LinkClicked += OnHelpLinkClicked;
 
             resultsGroup.Controls.Add(layoutPanel);
             staticPanel.Controls.AddRange(new Control[] { resultsGroup, helpLink });
-            virtualOptionsGroup.Controls.AddRange(new Control[] { SdsResultBox, virtualLabel, virtualButton });
+            virtualOptionsGroup.Controls.AddRange(new Control[] { SdsResultBox, virtualLabel, openImageButton });
             bottomPanel.Controls.AddRange(new Control[] { staticPanel, dynamicPanel, reconnectButton, virtualOptionsGroup });
-            topPanel.Controls.AddRange(new Control[] { headerLabel, deviceNameLabel, GapSetButton, GapClearButton, captureButton });
+            topPanel.Controls.AddRange(new Control[] { headerLabel, deviceNameLabel, perspectiveButton, rollButton, captureButton });
             middlePanel.Controls.Add(display);
             Controls.AddRange(new Control[] { middlePanel, topPanel, bottomPanel });
 

@@ -324,24 +324,24 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// Automatic mode hides the manual boundary lines and enables the gap clear button.
+        /// Automatic mode hides the manual boundary lines and enables the roll button.
         /// </summary>
         private void ApplyAutoGap()
         {
             UsingManualGap = false;
-            GapClearButton.Enabled = true;
+            rollButton.Enabled = true;
             ConveyorBoundaryOne.Visible = false;
             ConveyorBoundaryTwo.Visible = false;
         }
 
         /// <summary>
-        /// Manual mode shows both boundary lines for placement, disables clearing the gap, and
+        /// Manual mode shows both boundary lines for placement, disables the roll button, and
         /// clears the static graphics.
         /// </summary>
         private void ApplyManualGap()
         {
             UsingManualGap = true;
-            GapClearButton.Enabled = false;
+            rollButton.Enabled = false;
             ConveyorBoundaryOne.Visible = true;
             ConveyorBoundaryTwo.Visible = true;
             ClearStaticGraphics();

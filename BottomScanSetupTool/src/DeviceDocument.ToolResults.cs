@@ -47,7 +47,7 @@ namespace BottomScanSetupTool
                 // The 5 is passed straight to the calibrator. If the edge search throws, the
                 // train-result overlay is refreshed as failed and the exception is returned rather
                 // than rethrown.
-                points = Calibrator.CountRelativeEdgePointsInTwo(combinedImage as CogImage8Grey, 5);
+                points = Calibrator.GetGapCenterLinePoints(combinedImage as CogImage8Grey, 5);
             }
             catch (Exception exc)
             {

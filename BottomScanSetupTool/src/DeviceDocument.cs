@@ -40,8 +40,8 @@ namespace BottomScanSetupTool
 
         private IContainer components;
         private Button reconnectButton;
-        private Button GapSetButton;
-        private Button GapClearButton;
+        private Button perspectiveButton;
+        private Button rollButton;
         private CogDisplay display;
         private GroupBox resultsGroup;
         private Label headerLabel;
@@ -67,7 +67,7 @@ namespace BottomScanSetupTool
         private Panel staticPanel;
         private TableLayoutPanel layoutPanel;
         private GroupBox virtualOptionsGroup;
-        private Button virtualButton;
+        private Button openImageButton;
         private Label virtualLabel;
         private TextBox SdsResultBox;
 
@@ -143,7 +143,7 @@ namespace BottomScanSetupTool
             InitializeComponent();
             // The virtual-only controls can be set only after InitializeComponent has created
             // them.
-            virtualButton.Visible = DeviceDocumentType == DeviceDocumentType.Virtual;
+            openImageButton.Visible = DeviceDocumentType == DeviceDocumentType.Virtual;
             SdsResultBox.Visible = DeviceDocumentType == DeviceDocumentType.Virtual;
             virtualLabel.Visible = DeviceDocumentType == DeviceDocumentType.Virtual;
             imageFileTool.Ran += OnImageToolRan;

@@ -9,7 +9,5 @@ namespace BottomScanSetupTool
         /// Reports go under Documents\Cognex\BottomScanSetupTool\Reports, beside the error logs.
         /// </summary>
         internal static string ReportRootDir => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Cognex", "BottomScanSetupTool", "Reports");
-
-        internal static void CreateDir(string path) => Directory.CreateDirectory(path);
     }
 }

@@ -15,7 +15,7 @@ namespace BottomScanSetupTool
         private Button ToggleInputLinesButton;
         private Button StaticCalibrationButton;
         private Button SaveBackupRebootButton;
-        private FlowLayoutPanel validationMessage;
+        private FlowLayoutPanel ProgressPanel;
         private FlowLayoutPanel rightMostAnchoringPanel;
 
         /// <summary>
@@ -55,9 +55,9 @@ namespace BottomScanSetupTool
             HintLabel = new Label { Text = "Edit devices, go static, run the tools, run, then train.", Size = new Size(240, 32) };
             RollToleranceLabel = new Label { Text = "Conveyor roll out of tolerance", ForeColor = Color.Red, Visible = false, Size = new Size(240, 20) };
             InstructionLabel = new Label { Text = "Level the conveyor and run the roll tool again.", ForeColor = Color.Red, Visible = false, Size = new Size(240, 32) };
-            validationMessage = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
-            HelpLink = new LinkLabel { Text = "Advanced device settings", Visible = false, AutoSize = true };
-            HelpLink.LinkClicked += OnAdvancedSettingsLinkClicked;
+            ProgressPanel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
+            AdvancedSettingsLink = new LinkLabel { Text = "Advanced device settings", Visible = false, AutoSize = true };
+            AdvancedSettingsLink.LinkClicked += OnAdvancedSettingsLinkClicked;
             OutputFolderLink = new LinkLabel { Text = "Open output folder", AutoSize = true };
             OutputFolderLink.LinkClicked += (s, e) => OpenOutputFolderInBackground();
 
@@ -68,25 +68,25 @@ namespace BottomScanSetupTool
                 Group(SetupGroup = new GroupBox(), "Setup",
                     EditDevicesButton = NewButton("Edit devices", OnEditDevicesClick),
                     InstallationParametersButton = NewButton("Installation parameters", EditInstallationParameters),
-                    HelpButton = NewButton("Report info", OnEditReportInfoClicked),
+                    ReportInfoButton = NewButton("Report info", OnEditReportInfoClicked),
                     DeviceList),
                 Group(CameraGroup = new GroupBox(), "Exposure (us) and gain",
                     ExposureUpDown, GainUpDown),
                 Group(StaticSetupGroup = new GroupBox(), "Static setup",
-                    GoStaticButton = NewButton("Go static", goStaticButton_Click),
+                    GoStaticButton = NewButton("Go static", OnGoStaticClicked),
                     AcquireButton = NewButton("Acquire", AcquireFirstDocument),
                     PerspectiveButton = NewButton("Perspective", OnPerspectiveClicked),
                     RollButton = NewButton("Roll", OnRollClicked),
                     RollOptionsButton,
-                    StopButton = NewButton("Run", btnRun_Click),
+                    RunButton = NewButton("Run", OnRunClicked),
                     StaticCalibrationButton = NewButton("Static calibration mode", OnStaticCalibrationModeClicked),
                     CaptureBothSidesButton = NewButton("Capture both sides", OnStartStaticScan)),
                 Group(DynamicSetupGroup = new GroupBox(), "Dynamic setup and readers",
                     TrainButton = NewButton("Train", OnTrainClicked),
-                    BackupAllButton = NewButton("Backup all", CheckDeviceDocuments),
+                    BackupAllButton = NewButton("Backup all", OnBackupAllClicked),
                     SaveBackupRebootButton = NewButton("Save, backup and reboot", (s, e) => BackUpAll(true, true)),
                     ToggleInputLinesButton = NewButton("Toggle input lines", OnToggleInputLinesClicked)),
-                RollToleranceLabel, InstructionLabel, validationMessage, HelpLink, OutputFolderLink,
+                RollToleranceLabel, InstructionLabel, ProgressPanel, AdvancedSettingsLink, OutputFolderLink,
                 ExitButton = NewButton("Exit", (s, e) => Close())
             });
             ExitButton.Size = new Size(240, 28);

@@ -86,7 +86,7 @@ namespace BottomScanSetupTool
             // Caches the selected reader's calibration values by device name, replacing any
             // earlier entry for that name.
             CalibrationValueCache[reader.DeviceName] = reader.GetCalibrationValues();
-            StopButton.Enabled = CanStartCalibration();
+            RunButton.Enabled = CanStartCalibration();
             RollToleranceLabel.Visible = InstructionLabel.Visible = Calibrators.Any(c => c.IsRollOutOfTolerance);
             anglesDisplay.RefreshDevicesAsync(Documents);
         }
@@ -204,14 +204,14 @@ namespace BottomScanSetupTool
         {
             // All controls stay disabled while the mode change runs, so no other operation can
             // start on the readers in the meantime.
-            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
-                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = ReportInfoButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = RunButton.Enabled =
                 PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
                 RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
                 SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = false;
             await SetStaticCalibrationModeAsync(true);
-            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = HelpButton.Enabled =
-                BackupAllButton.Enabled = TrainButton.Enabled = StopButton.Enabled =
+            InstallationParametersButton.Enabled = EditDevicesButton.Enabled = ToggleInputLinesButton.Enabled = ReportInfoButton.Enabled =
+                BackupAllButton.Enabled = TrainButton.Enabled = RunButton.Enabled =
                 PerspectiveButton.Enabled = AcquireButton.Enabled = GoStaticButton.Enabled =
                 RollButton.Enabled = StaticCalibrationButton.Enabled = ExitButton.Enabled =
                 SaveBackupRebootButton.Enabled = RollOptionsButton.Enabled = CaptureBothSidesButton.Enabled = true;
@@ -263,14 +263,14 @@ namespace BottomScanSetupTool
             bool operationSuccess = await TryOperationWithTimeout(
                 preOperation: (deviceId) =>
                 {
-                    ProgressBar progressBar = (ProgressBar)validationMessage.Controls[$"{Resources.PROGRESSBAR_ELEMENT}{deviceId}"];
+                    ProgressBar progressBar = (ProgressBar)ProgressPanel.Controls[$"{Resources.PROGRESSBAR_ELEMENT}{deviceId}"];
                     progressBar.Value = 0;
                     rightMostAnchoringPanel.Invoke((MethodInvoker)(() => rightMostAnchoringPanel.Refresh()));
                     progressBar.Refresh();
                 },
                 postOperation: (deviceId) =>
                 {
-                    ProgressBar progressBar = (ProgressBar)validationMessage.Controls[$"{Resources.PROGRESSBAR_ELEMENT}{deviceId}"];
+                    ProgressBar progressBar = (ProgressBar)ProgressPanel.Controls[$"{Resources.PROGRESSBAR_ELEMENT}{deviceId}"];
                     progressBar.Value = 100;
                     progressBar.Refresh();
                 },
@@ -309,14 +309,14 @@ namespace BottomScanSetupTool
         }
 
         /// <summary>
-        /// Gives each device a progress bar in validationMessage, runs the operation on all
+        /// Gives each device a progress bar in ProgressPanel, runs the operation on all
         /// devices at once and returns true when every one succeeds before the timeout.
         /// </summary>
         private async Task<bool> TryOperationWithTimeout(Action<int> preOperation, Action<int> postOperation, Func<int, Task<bool>> operation, TimeSpan timeout)
         {
-            validationMessage.Controls.Clear();
+            ProgressPanel.Controls.Clear();
             for (int i = 0; i < Documents.Count; i++)
-                validationMessage.Controls.Add(new ProgressBar { Name = Resources.PROGRESSBAR_ELEMENT + i, Size = new System.Drawing.Size(220, 10) });
+                ProgressPanel.Controls.Add(new ProgressBar { Name = Resources.PROGRESSBAR_ELEMENT + i, Size = new System.Drawing.Size(220, 10) });
             Task<bool[]> all = Task.WhenAll(Enumerable.Range(0, Documents.Count).Select(async i =>
             {
                 preOperation(i);
@@ -403,7 +403,7 @@ namespace BottomScanSetupTool
         {
             // The result is sized for the worst case: the smallest usable FoV span and the highest
             // optical resolution. This throws if Calibrators is empty.
-            return GetNearestEncoderResolution(Calibrators.Min(DelegateCache.Instance.GetUsableFovWidth), Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm));
+            return GetNearestEncoderResolution(Calibrators.Min(DelegateCache.Instance.GetUsableFovHeight), Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm));
         }
 
         private EncoderUtilities.EncoderResolution GetNearestEncoderResolution(int fovSpan_px, double resolution_dpmm)

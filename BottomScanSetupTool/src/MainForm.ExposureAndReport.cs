@@ -152,7 +152,7 @@ namespace BottomScanSetupTool
             using (var dlg = new EditReportInfoDlg(Report))
             {
                 if (dlg.ShowDialog() != DialogResult.OK) return;
-                HelpButton.Enabled = Report.UserDataValid;
+                ReportInfoButton.Enabled = Report.UserDataValid;
             }
         }
 
@@ -162,7 +162,7 @@ namespace BottomScanSetupTool
             // Reports go into one folder per report timestamp under the report root, so saving
             // twice with the same timestamp overwrites the file.
             var resultFolder = Path.Combine(DirectoryMgr.ReportRootDir, reportData.Timestamp);
-            DirectoryMgr.CreateDir(resultFolder);
+            Directory.CreateDirectory(resultFolder);
             var lineId = SanitizeFileName(reportData.LineName).Replace('-', '_');
             var filename=Path.Combine(resultFolder, $@"TD_{SanitizeFileName(reportData.LineName)}_{lineId}_ResultReport.htm");
 
@@ -171,7 +171,7 @@ namespace BottomScanSetupTool
                 reportData.GetHtmlPage(),
                 Resources.htmlEnd);
             File.WriteAllText(filename, html);
-            StatusText = filename;
+            ReportFilePath = filename;
         }
 
         private string SanitizeFileName(string name)
@@ -194,7 +194,7 @@ namespace BottomScanSetupTool
                 if (e.KeyCode == Keys.G)
                 {
                     UseManualGap = !UseManualGap;
-                    HelpLink.Visible = UseManualGap;
+                    AdvancedSettingsLink.Visible = UseManualGap;
                     Documents.ForEach(ApplyManualGapSetting);
                 }
             }

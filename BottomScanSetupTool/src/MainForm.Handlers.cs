@@ -18,7 +18,7 @@ namespace BottomScanSetupTool
         /// </summary>
         /// <param name="sender">not used</param>
         /// <param name="e">not used</param>
-        private void CheckDeviceDocuments(object sender, EventArgs e)
+        private void OnBackupAllClicked(object sender, EventArgs e)
         {
             string message;
             BackupContext context = new BackupContext();
@@ -91,7 +91,7 @@ namespace BottomScanSetupTool
         /// </summary>
         /// <param name="sender">not used</param>
         /// <param name="e">not used</param>
-        private void goStaticButton_Click(object sender, EventArgs e)
+        private void OnGoStaticClicked(object sender, EventArgs e)
         {
             bool result;
             string macAddresses;

@@ -126,12 +126,12 @@ namespace BottomScanSetupTool
         /// </summary>
         private System.Diagnostics.Process OpenOutputFolder()
         {
-            return System.Diagnostics.Process.Start(StatusText);
+            return System.Diagnostics.Process.Start(ReportFilePath);
         }
 
         private void ApplyManualGapSetting(DeviceDocument document)
         {
-            document.SetUsingManualGap(UseManualGap);
+            document.SetManualGapControlsVisible(UseManualGap);
         }
 
         internal static object GetResourceString(int id)

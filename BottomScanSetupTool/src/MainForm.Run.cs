@@ -10,7 +10,7 @@ namespace BottomScanSetupTool
 {
     public partial class MainForm : Form
     {
-        private async void btnRun_Click(object sender, EventArgs e)
+        private async void OnRunClicked(object sender, EventArgs e)
         {
             var closure = new CalibrationClosure();
             closure.Owner = this;
@@ -23,7 +23,7 @@ namespace BottomScanSetupTool
             var firstDocument = Documents.First();
             // The smallest usable field of view across calibrators is paired with the highest
             // resolution, so one shared encoder step suits every reader.
-            int fovHeight = Calibrators.Min(DelegateCache.Instance.GetUsableFovWidth);
+            int fovHeight = Calibrators.Min(DelegateCache.Instance.GetUsableFovHeight);
             double maxDpmm = Calibrators.Max(DelegateCache.Instance.GetCalibrationDpmm);
             double avgResolution = Calibrators.Average(DelegateCache.Instance.GetCalibrationDpmm);
             EncoderUtilities.EncoderResolution encoderResolution = GetNearestEncoderResolution(fovHeight, maxDpmm);
@@ -63,7 +63,7 @@ namespace BottomScanSetupTool
 
             // ToDictionary throws if two documents share a device name, so device names must be
             // unique.
-            Dictionary<string, BSCameraParameters> individualCameraParameters = Documents.ToDictionary(DelegateCache.Instance.GetDeviceNameValue, DelegateCache.Instance.GetCameraParameters);
+            Dictionary<string, BSCameraParameters> individualCameraParameters = Documents.ToDictionary(DelegateCache.Instance.GetDeviceName, DelegateCache.Instance.GetCameraParameters);
             Dictionary<string, List<CalibrationCheck>> perReaderCalibrationChecks = individualCameraParameters.ToDictionary(DelegateCache.Instance.GetParameterKey, closure.InspectCameraPerformance);
 
             // The report is filled before the preview, so it is already set even if the operator

@@ -92,7 +92,7 @@ namespace BottomScanSetupTool
 		{
 			// The folder is opened only when a status text is present; Task.Run keeps process
 			// start off the UI thread.
-			if (!string.IsNullOrEmpty(StatusText))
+			if (!string.IsNullOrEmpty(ReportFilePath))
 			{
 				await Task.Run(new Func<Process>(OpenOutputFolder));
 			}
@@ -110,7 +110,7 @@ namespace BottomScanSetupTool
             internal StaticSetupStatus LoadSetupStatus()
             {
                 StaticSetupStatus status = OwnerForm.ApplyCalibrationToDevices(MacAddresses);
-                OwnerForm.BeginInvoke((Action)(() => Dialog.ShowSuccessMessage(status, OwnerForm.Documents)));
+                OwnerForm.BeginInvoke((Action)(() => Dialog.ShowResultAndClose(status, OwnerForm.Documents)));
                 return status;
             }
         }

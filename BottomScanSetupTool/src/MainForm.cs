@@ -45,7 +45,7 @@ namespace BottomScanSetupTool
         private readonly SynchronizationContext UiContext = SynchronizationContext.Current;
         private int CurrentExposure = DefaultExposure_us;
         private double CurrentGain = 2.0;
-        private string StatusText = "";
+        private string ReportFilePath = "";
         private bool IsDirty;
         private bool UseManualGap;
         private readonly string DataFolderPath;
@@ -61,7 +61,7 @@ namespace BottomScanSetupTool
         private Button AcquireButton;
         private Button InstallationParametersButton;
         private Button EditDevicesButton;
-        private Button StopButton;
+        private Button RunButton;
         private Button BackupAllButton;
         private Button PerspectiveButton;
         private Button RollButton;
@@ -73,7 +73,7 @@ namespace BottomScanSetupTool
         private Label RollToleranceLabel;
         private Label InstructionLabel;
         private ListView DeviceList;
-        private LinkLabel HelpLink;
+        private LinkLabel AdvancedSettingsLink;
         private NumericUpDown ExposureUpDown;
         private NumericUpDown GainUpDown;
         private SetupAnglesDisplay anglesDisplay;
@@ -85,7 +85,7 @@ namespace BottomScanSetupTool
         private Label HintLabel;
         private FlowLayoutPanel thumbnailPanel;
         private GroupBox DynamicSetupGroup;
-        private Button HelpButton;
+        private Button ReportInfoButton;
         private Button ExitButton;
         private LinkLabel OutputFolderLink;
         private StyleManager styleManager;
@@ -141,7 +141,7 @@ namespace BottomScanSetupTool
             RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
-            StopButton.Enabled = false;
+            RunButton.Enabled = false;
             TrainButton.Text = ResourceStrings.StringLookup.GetString(13838);
             TrainButton.Enabled = true;
             CaptureBothSidesButton.Enabled = false;
@@ -165,7 +165,7 @@ namespace BottomScanSetupTool
             RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
-            StopButton.Enabled = false;
+            RunButton.Enabled = false;
             TrainButton.Enabled = true;
             CaptureBothSidesButton.Enabled = true;
             if (!HasEnteredStaticState)
@@ -214,7 +214,7 @@ namespace BottomScanSetupTool
             RollOptionsButton.Enabled = false;
             ExposureUpDown.Enabled = false;
             GainUpDown.Enabled = false;
-            StopButton.Enabled = false;
+            RunButton.Enabled = false;
             TrainButton.Enabled = false;
             CaptureBothSidesButton.Enabled = false;
             ExitButton.Enabled = false;
@@ -416,7 +416,7 @@ namespace BottomScanSetupTool
         private static string JoinStrings(IEnumerable<string> values)
         {
             // The prefixed values are joined with no separator between them.
-            return string.Join("", values.Select(DelegateCache.Instance.GetPrefix));
+            return string.Join("", values.Select(DelegateCache.Instance.AddPrefix));
         }
     }
 }

@@ -66,7 +66,7 @@ namespace BottomScanSetupTool
       this.syncContext.Post(state => this.Close(), null);
     }
 
-    public void ShowSuccessMessage(StaticSetupStatus status, List<DeviceDocument> deviceDocuments)
+    public void ShowResultAndClose(StaticSetupStatus status, List<DeviceDocument> deviceDocuments)
     {
       // Stops the bar before any error dialog opens over this one.
       this.setupProgressBar.Enabled = false;

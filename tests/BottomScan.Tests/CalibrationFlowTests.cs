@@ -46,7 +46,7 @@ namespace BottomScan.Tests
         static WindowJobsTests.Ui Static()
         {
             var w = WindowJobsTests.MainWindow(Answer, Pair.Value);
-            w.Do("goStaticButton_Click");
+            w.Do("OnGoStaticClicked");
             w.Do("AcquireFirstDocument");
             w.Until(() => w.Documents.All(d => d.HasImage));
             return w;
@@ -59,7 +59,7 @@ namespace BottomScan.Tests
             w.Until(() => w.Documents.All(d => d.Calibrator.IsPerspectiveReady));
             w.Do(() => { ((CheckBox)Get(Get(w.Main, "RollOptions"), "checkBoxEnableSearchRegionFitting")).Checked = true; w.Documents.ForEach(d => d.Roi.Width = 350); });
             w.Do("OnRollClicked");
-            w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady) && ((Button)Get(w.Main, "StopButton")).Enabled);
+            w.Until(() => w.Documents.All(d => d.Calibrator.IsRollReady) && ((Button)Get(w.Main, "RunButton")).Enabled);
         }
 
         /// <summary>Waits until every reader's row of the angles display shows its figures inside the results grid.</summary>
@@ -125,7 +125,7 @@ namespace BottomScan.Tests
                 w.Do("AcquireFirstDocument");
                 w.Until(() => reader.HasImage);
                 w.Do(() => WindowJobsTests.Call(reader, "StartPerspectiveTool"));
-                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(reader, "GapSetButton")).Enabled);
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(reader, "perspectiveButton")).Enabled);
             }
         }
 
@@ -146,7 +146,7 @@ namespace BottomScan.Tests
                 // A ROI narrowed to nothing: the reader's own roll tool reports the failure and frees its button.
                 var first = w.Documents[0];
                 w.Do(() => { first.Roi.Width = 0; WindowJobsTests.Call(first, "StartRollTool"); });
-                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(first, "GapClearButton")).Enabled);
+                w.Until(() => w.Seen.Contains(ResourceStrings.StringLookup.GetString(35938)) && ((Button)Get(first, "rollButton")).Enabled);
             }
         }
 
@@ -161,7 +161,7 @@ namespace BottomScan.Tests
                 w.Do("OnEditDevicesClick");
                 var reader = w.Documents.Single();
                 w.Answer = f => WindowJobsTests.Ui.Open(f, file) || Answer(f);
-                w.Do(() => ((Button)Get(reader, "virtualButton")).PerformClick());
+                w.Do(() => ((Button)Get(reader, "openImageButton")).PerformClick());
                 w.Until(() => reader.HasImage);
                 // Training comes after the static setup: the encoder resolution needs the measured resolution and FOV.
                 w.Do("OnPerspectiveClicked");
@@ -225,9 +225,9 @@ namespace BottomScan.Tests
                     ((Button)Get(f, "okButton")).PerformClick();
                     return true;
                 };
-                w.Do("btnRun_Click");
+                w.Do("OnRunClicked");
                 // Last, the static-calibration mode asks to capture both sides, and the capture pulses every reader's input lines.
-                var bars = ((Control)Get(w.Main, "validationMessage")).Controls;
+                var bars = ((Control)Get(w.Main, "ProgressPanel")).Controls;
                 w.Until(() => w.Documents.All(d => d.Mode == DeviceDocumentMode.Dynamic) && w.Seen.Contains("Are you sure you want to capture both sides images?")
                     && bars.Count == 2 && bars.Cast<ProgressBar>().All(b => b.Value == 100));
                 Assert.Contains("PreviewSettingsDialog", w.Seen);
@@ -263,8 +263,8 @@ namespace BottomScan.Tests
                     f.DialogResult = DialogResult.No;
                     return true;
                 };
-                w.Do("btnRun_Click");
-                var bars = ((Control)Get(w.Main, "validationMessage")).Controls;
+                w.Do("OnRunClicked");
+                var bars = ((Control)Get(w.Main, "ProgressPanel")).Controls;
                 w.Until(() => w.Main.ApplicationState == BSConstants.AppState.StaticInProgress);
                 Assert.True(w.Read(() => bars.Count == 2 && bars.Cast<ProgressBar>().All(b => b.Value == 100)));
             }

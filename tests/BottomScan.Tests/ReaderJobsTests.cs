@@ -63,7 +63,7 @@ namespace BottomScan.Tests
                 ui.Do("OnEditDevicesClick");
                 var reader = ui.Documents[2];
                 ui.Answer = f => WindowJobsTests.Ui.Open(f, file);
-                ui.Do(() => { ((TabControl)Get(ui.Main, "DevicePages")).SelectedIndex = 2; ((Button)Get(reader, "virtualButton")).PerformClick(); });
+                ui.Do(() => { ((TabControl)Get(ui.Main, "DevicePages")).SelectedIndex = 2; ((Button)Get(reader, "openImageButton")).PerformClick(); });
                 ui.Until(() => reader.HasImage && Level(2) > 0);
                 ui.Do(() => ((TextBox)Get(reader, "SdsResultBox")).Text = "Slices 2048,1700,1352");
                 ui.Do(() => Call(reader, "RunStitchingCalibration"));
@@ -195,13 +195,13 @@ namespace BottomScan.Tests
                 Assert.All(documents, d => Assert.Equal("10", ((Cognex.DataMan.SDK.DataManSystem)Get(d.Camera, "DataManSystem")).SendCommand("{GET(2011)}").PayLoad));
 
                 DateTime start = DateTime.Now.AddSeconds(-1);
-                ui.Do("CheckDeviceDocuments");
+                ui.Do("OnBackupAllClicked");
                 Assert.Contains(S(15772), ui.Seen);
                 Assert.Equal(2, Directory.GetFiles(data, "Reader?_BACKUP.zip", SearchOption.AllDirectories).Count(p => File.GetLastWriteTime(p) > start));
 
                 // Reader1 drops out: backups fail for it, the other reader reboots and comes back, Reader1 is named.
                 ui.Do(() => documents[1].Camera.CleanupConnection());
-                ui.Do("CheckDeviceDocuments");
+                ui.Do("OnBackupAllClicked");
                 Assert.Contains(S(15692), ui.Seen);
                 ui.Do("BackUpAll", true, true);
                 ui.Until(() => ui.Seen.Contains(S(15172) + Environment.NewLine + S(15262) + "Reader1" + Environment.NewLine + S(15270)));

@@ -215,7 +215,7 @@ namespace BottomScan.Tests
                 Assert.Equal("Plant Atester", kept);
                 var report = (ReportData)Get(ui.Main, "Report");
                 Assert.Equal(new[] { "Plant A", "Hall 3", "L-01/x", "East", "tester", "second visit" }, new[] { report.SiteName, report.SiteLoc, report.LineName, report.LineLoc, report.Username, report.Comments });
-                Assert.True(report.UserDataValid && ui.Read(() => ((Button)Get(ui.Main, "HelpButton")).Enabled));
+                Assert.True(report.UserDataValid && ui.Read(() => ((Button)Get(ui.Main, "ReportInfoButton")).Enabled));
             }
         }
 
@@ -236,8 +236,8 @@ namespace BottomScan.Tests
                 ui.Do(() => { ui.Main.ApplicationState = BSConstants.AppState.DynamicInProgress; ((Button)Get(ui.Main, "ExitButton")).PerformClick(); });
 
                 Assert.True(ui.Ended(20));
-                string html = File.ReadAllText((string)Get(ui.Main, "StatusText"));
-                Assert.Equal(Path.Combine(DirectoryMgr.ReportRootDir, report.Timestamp), Path.GetDirectoryName((string)Get(ui.Main, "StatusText")));
+                string html = File.ReadAllText((string)Get(ui.Main, "ReportFilePath"));
+                Assert.Equal(Path.Combine(DirectoryMgr.ReportRootDir, report.Timestamp), Path.GetDirectoryName((string)Get(ui.Main, "ReportFilePath")));
                 Assert.Contains("<tr><th>SiteName</th><td>Plant A</td></tr>", html);
                 Assert.Contains("<th>LineName</th><td>L-01/x\\y</td>", html);
             }
@@ -266,7 +266,7 @@ namespace BottomScan.Tests
 
                 var documents = ui.Read(() => infos.Select(i => new DeviceDocument(i, Path.GetTempPath(), "BottomScan")).ToList());
                 documents.ForEach(d => d.ReaderDisconnected += (s, e) => Interlocked.Increment(ref dropped));
-                ui.Do(() => new WaitingDialog("PTP").ShowSuccessMessage(StaticSetupStatus.PTPTimeout, documents));
+                ui.Do(() => new WaitingDialog("PTP").ShowResultAndClose(StaticSetupStatus.PTPTimeout, documents));
                 ui.Until(() => dropped == 2 && documents.All(d => d.IsConnected));
                 Assert.EndsWith(Environment.NewLine + "Reader0, Reader1", listed);
                 ui.Do(() => documents.ForEach(d => d.Cleanup()));
@@ -285,7 +285,7 @@ namespace BottomScan.Tests
             using (var ui = MainWindow(null, ReaderList.Grey()))
             {
                 var document = ui.Documents[0];
-                int Shown() => ui.Read(() => new[] { Get(ui.Main, "HelpLink"), Get(document, "GapSetButton"), Get(document, "GapClearButton") }.Count(c => ((Control)c).Visible));
+                int Shown() => ui.Read(() => new[] { Get(ui.Main, "AdvancedSettingsLink"), Get(document, "perspectiveButton"), Get(document, "rollButton") }.Count(c => ((Control)c).Visible));
                 void Toggle() => ui.Do(() => Call(ui.Main, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Alt | Keys.G)));
 
                 Assert.Equal(0, Shown());
