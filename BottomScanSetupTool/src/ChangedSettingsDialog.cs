@@ -506,7 +506,7 @@ namespace BottomScanSetupTool
             this.lblPreStaticCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lblPreStaticCommandsArrow.Location = new System.Drawing.Point(707, 0);
             this.lblPreStaticCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPreStaticCommandsArrow.Name = "lblPreStaticCommandsCenter";
+            this.lblPreStaticCommandsArrow.Name = "lblPreStaticCommandsArrow";
             this.lblPreStaticCommandsArrow.Size = new System.Drawing.Size(60, 28);
             this.lblPreStaticCommandsArrow.TabIndex = 6;
             this.lblPreStaticCommandsArrow.Text = "▼";
@@ -566,7 +566,7 @@ namespace BottomScanSetupTool
             this.lblPostStaticCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lblPostStaticCommandsArrow.Location = new System.Drawing.Point(707, 0);
             this.lblPostStaticCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPostStaticCommandsArrow.Name = "lblPostStaticCommandsCenter";
+            this.lblPostStaticCommandsArrow.Name = "lblPostStaticCommandsArrow";
             this.lblPostStaticCommandsArrow.Size = new System.Drawing.Size(60, 28);
             this.lblPostStaticCommandsArrow.TabIndex = 8;
             this.lblPostStaticCommandsArrow.Text = "▼";
@@ -605,7 +605,7 @@ namespace BottomScanSetupTool
             this.lblPostDynamicCommandsArrow.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lblPostDynamicCommandsArrow.Location = new System.Drawing.Point(707, 0);
             this.lblPostDynamicCommandsArrow.Margin = new System.Windows.Forms.Padding(0);
-            this.lblPostDynamicCommandsArrow.Name = "lblPostDynamicCommandsCenter";
+            this.lblPostDynamicCommandsArrow.Name = "lblPostDynamicCommandsArrow";
             this.lblPostDynamicCommandsArrow.Size = new System.Drawing.Size(60, 28);
             this.lblPostDynamicCommandsArrow.TabIndex = 10;
             this.lblPostDynamicCommandsArrow.Text = "▼";

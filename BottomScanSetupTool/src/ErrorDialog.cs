@@ -84,20 +84,20 @@ namespace BottomScanSetupTool
             this.txtMessage.TabIndex = 1;
             this.txtMessage.TabStop = false;
             // 
-            // btnCopyToClipboard
+            // btnSaveErrorLog
             // 
             this.btnSaveErrorLog.Location = new Point(12, 148);
-            this.btnSaveErrorLog.Name = "btnCopyToClipboard";
+            this.btnSaveErrorLog.Name = "btnSaveErrorLog";
             this.btnSaveErrorLog.Size = new Size(160, 33);
             this.btnSaveErrorLog.TabIndex = 1;
             this.btnSaveErrorLog.Text = "Save Error Log";
             this.btnSaveErrorLog.UseVisualStyleBackColor = true;
             this.btnSaveErrorLog.Click += new EventHandler(this.btnSaveErrorLog_Click);
             // 
-            // btnMoreInfo
+            // btnClose
             // 
             this.btnClose.Location = new Point(210, 148);
-            this.btnClose.Name = "btnMoreInfo";
+            this.btnClose.Name = "btnClose";
             this.btnClose.Size = new Size(150, 33);
             this.btnClose.TabIndex = 2;
             this.btnClose.Text = "Close";

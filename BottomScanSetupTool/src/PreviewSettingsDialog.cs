@@ -220,7 +220,7 @@ namespace BottomScanSetupTool
             this.AcqIntervalUmLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.AcqIntervalUmLabel.Location = new System.Drawing.Point(11, 34);
             this.AcqIntervalUmLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.AcqIntervalUmLabel.Name = "AcqIntervalMsLabel";
+            this.AcqIntervalUmLabel.Name = "AcqIntervalUmLabel";
             this.AcqIntervalUmLabel.Size = new System.Drawing.Size(166, 17);
             this.AcqIntervalUmLabel.TabIndex = 1;
             this.AcqIntervalUmLabel.Text = "Acq Interval Um (um/pulse)";
@@ -253,7 +253,7 @@ namespace BottomScanSetupTool
             this.DecoderTimeoutMsLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.DecoderTimeoutMsLabel.Location = new System.Drawing.Point(11, 118);
             this.DecoderTimeoutMsLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.DecoderTimeoutMsLabel.Name = "LineSpacerICamCalLabel";
+            this.DecoderTimeoutMsLabel.Name = "DecoderTimeoutMsLabel";
             this.DecoderTimeoutMsLabel.Size = new System.Drawing.Size(143, 17);
             this.DecoderTimeoutMsLabel.TabIndex = 4;
             this.DecoderTimeoutMsLabel.Text = "Decoder Timeout (ms)";
@@ -288,7 +288,7 @@ namespace BottomScanSetupTool
             this.FovHeightValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.FovHeightValueLabel.Location = new System.Drawing.Point(317, 146);
             this.FovHeightValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.FovHeightValueLabel.Name = "FovHeightLabel";
+            this.FovHeightValueLabel.Name = "FovHeightValueLabel";
             this.FovHeightValueLabel.Size = new System.Drawing.Size(58, 17);
             this.FovHeightValueLabel.TabIndex = 11;
             this.FovHeightValueLabel.Text = "-";
@@ -312,7 +312,7 @@ namespace BottomScanSetupTool
             this.EncoderResolutionValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.EncoderResolutionValueLabel.Location = new System.Drawing.Point(317, 62);
             this.EncoderResolutionValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.EncoderResolutionValueLabel.Name = "EncoderResLabel";
+            this.EncoderResolutionValueLabel.Name = "EncoderResolutionValueLabel";
             this.EncoderResolutionValueLabel.Size = new System.Drawing.Size(58, 17);
             this.EncoderResolutionValueLabel.TabIndex = 13;
             this.EncoderResolutionValueLabel.Text = "-";
@@ -324,7 +324,7 @@ namespace BottomScanSetupTool
             this.ExposureValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.ExposureValueLabel.Location = new System.Drawing.Point(317, 90);
             this.ExposureValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.ExposureValueLabel.Name = "ExposureLabel";
+            this.ExposureValueLabel.Name = "ExposureValueLabel";
             this.ExposureValueLabel.Size = new System.Drawing.Size(58, 17);
             this.ExposureValueLabel.TabIndex = 14;
             this.ExposureValueLabel.Text = "-";
@@ -336,7 +336,7 @@ namespace BottomScanSetupTool
             this.DecoderTimeoutValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.DecoderTimeoutValueLabel.Location = new System.Drawing.Point(317, 118);
             this.DecoderTimeoutValueLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.DecoderTimeoutValueLabel.Name = "LineSpacerICamLabel";
+            this.DecoderTimeoutValueLabel.Name = "DecoderTimeoutValueLabel";
             this.DecoderTimeoutValueLabel.Size = new System.Drawing.Size(58, 17);
             this.DecoderTimeoutValueLabel.TabIndex = 15;
             this.DecoderTimeoutValueLabel.Text = "-";
@@ -348,7 +348,7 @@ namespace BottomScanSetupTool
             this.DecoderSettingsLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.DecoderSettingsLabel.Location = new System.Drawing.Point(11, 174);
             this.DecoderSettingsLabel.Margin = new System.Windows.Forms.Padding(3, 0, 3, 15);
-            this.DecoderSettingsLabel.Name = "tabPageLabel";
+            this.DecoderSettingsLabel.Name = "DecoderSettingsLabel";
             this.DecoderSettingsLabel.Size = new System.Drawing.Size(125, 17);
             this.DecoderSettingsLabel.TabIndex = 18;
             this.DecoderSettingsLabel.Text = "Decoder Settings";
@@ -386,7 +386,7 @@ namespace BottomScanSetupTool
             this.MinEncoderPosLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.MinEncoderPosLabel.ForeColor = System.Drawing.Color.FromArgb(192, 0, 0);
             this.MinEncoderPosLabel.Location = new System.Drawing.Point(12, 6);
-            this.MinEncoderPosLabel.Name = "CalibrationScanResolutionLabel";
+            this.MinEncoderPosLabel.Name = "MinEncoderPosLabel";
             this.MinEncoderPosLabel.Size = new System.Drawing.Size(307, 15);
             this.MinEncoderPosLabel.TabIndex = 21;
             this.MinEncoderPosLabel.Text = "Min Encoder Pos To Resume Capture (Encoder Ticks)";

@@ -295,42 +295,42 @@ namespace BottomScanSetupTool
             binFilePath.Size = new System.Drawing.Size(737, 22);
             binFilePath.TabIndex = 0;
             //
-            // buttonSavePath
+            // buttonBinFolder
             //
             buttonBinFolder.Location = new System.Drawing.Point(904, 15);
             buttonBinFolder.Margin = new System.Windows.Forms.Padding(4);
-            buttonBinFolder.Name = "buttonSavePath";
+            buttonBinFolder.Name = "buttonBinFolder";
             buttonBinFolder.Size = new System.Drawing.Size(147, 28);
             buttonBinFolder.TabIndex = 1;
             buttonBinFolder.Text = "Good 파일 열기";
             buttonBinFolder.UseVisualStyleBackColor = true;
             buttonBinFolder.Click += new System.EventHandler(buttonBinFolder_Click);
             //
-            // label1
+            // binFilePathLabel
             //
             binFilePathLabel.AutoSize = true;
             binFilePathLabel.Location = new System.Drawing.Point(47, 21);
             binFilePathLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            binFilePathLabel.Name = "label1";
+            binFilePathLabel.Name = "binFilePathLabel";
             binFilePathLabel.Size = new System.Drawing.Size(97, 17);
             binFilePathLabel.TabIndex = 2;
             binFilePathLabel.Text = "Bin File Path";
             //
-            // label2
+            // goodFilePathLabel
             //
             goodFilePathLabel.AutoSize = true;
             goodFilePathLabel.Location = new System.Drawing.Point(47, 66);
             goodFilePathLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            goodFilePathLabel.Name = "label2";
+            goodFilePathLabel.Name = "goodFilePathLabel";
             goodFilePathLabel.Size = new System.Drawing.Size(85, 17);
             goodFilePathLabel.TabIndex = 5;
             goodFilePathLabel.Text = "Good-Array Folder Path";
             //
-            // buttonOpenFile
+            // buttonGoodFolder
             //
             buttonGoodFolder.Location = new System.Drawing.Point(904, 60);
             buttonGoodFolder.Margin = new System.Windows.Forms.Padding(4);
-            buttonGoodFolder.Name = "buttonOpenFile";
+            buttonGoodFolder.Name = "buttonGoodFolder";
             buttonGoodFolder.Size = new System.Drawing.Size(147, 28);
             buttonGoodFolder.TabIndex = 4;
             buttonGoodFolder.Text = "Good 파일 열기";
@@ -345,25 +345,25 @@ namespace BottomScanSetupTool
             goodFilePath.Size = new System.Drawing.Size(737, 22);
             goodFilePath.TabIndex = 3;
             //
-            // groupBox1
+            // progressGroupBox
             //
             progressGroupBox.Controls.Add(rangeLabel);
             progressGroupBox.Controls.Add(progressBar);
             progressGroupBox.Location = new System.Drawing.Point(16, 137);
             progressGroupBox.Margin = new System.Windows.Forms.Padding(4);
-            progressGroupBox.Name = "groupBox1";
+            progressGroupBox.Name = "progressGroupBox";
             progressGroupBox.Padding = new System.Windows.Forms.Padding(4);
             progressGroupBox.Size = new System.Drawing.Size(1035, 89);
             progressGroupBox.TabIndex = 7;
             progressGroupBox.TabStop = false;
             progressGroupBox.Text = "Progress Bar";
             //
-            // Range
+            // rangeLabel
             //
             rangeLabel.AutoSize = true;
             rangeLabel.Location = new System.Drawing.Point(9, 62);
             rangeLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            rangeLabel.Name = "Range";
+            rangeLabel.Name = "rangeLabel";
             rangeLabel.Size = new System.Drawing.Size(0, 17);
             rangeLabel.TabIndex = 1;
             //
@@ -396,12 +396,12 @@ namespace BottomScanSetupTool
             xmlFilterResultTextBox.TabIndex = 9;
             xmlFilterResultTextBox.Text = ResourceStrings.StringLookup.GetString(29962);
             //
-            // xmlFilterResult
+            // xmlFilterResultLabel
             //
             xmlFilterResultLabel.AutoSize = true;
             xmlFilterResultLabel.Location = new System.Drawing.Point(47, 108);
             xmlFilterResultLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            xmlFilterResultLabel.Name = "xmlFilterResult";
+            xmlFilterResultLabel.Name = "xmlFilterResultLabel";
             xmlFilterResultLabel.Size = new System.Drawing.Size(98, 17);
             xmlFilterResultLabel.TabIndex = 10;
             xmlFilterResultLabel.Text = "XML Filter Result";
