@@ -388,7 +388,7 @@ namespace BottomScanCalibrator
             get
             {
                 // Items 0 and 1 are top and bottom, so Item1 is the vertical midpoint. Items 2 and
-                // 3 are left and right. GetCalibratorResult passes Item1 as StageCenter.
+                // 3 are left and right. GetCalibratorResult passes Item1 as the FovCenter.
                 int vertical_midpoint = (int)UsableFov.GetRange(0, 2).Average();
                 int horizontal_midpoint = (int)UsableFov.GetRange(2, 2).Average();
 
